@@ -1,0 +1,9 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace C1.WPF
+{
+	public class C1NewTabItemIcon : Control
+	{
+	}
+}

@@ -1,0 +1,20 @@
+namespace C1.WPF
+{
+    internal struct DoubleSumAggregator : IAggregator<double>
+    {
+        double IAggregator<double>.Zero()
+        {
+            return 0.0;
+        }
+
+        double IAggregator<double>.Sum(double left, double right)
+        {
+            return left + right;
+        }
+
+        int IAggregator<double>.Compare(double x, double y)
+        {
+            return x.CompareTo(y);
+        }
+    }
+}

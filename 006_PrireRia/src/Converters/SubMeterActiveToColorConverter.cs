@@ -1,0 +1,71 @@
+using System;
+using System.Windows.Data;
+using System.Windows.Media;
+
+namespace PrireRia.Converters
+{
+    public class SubMeterActiveToColorConverter : IMultiValueConverter
+    {
+        public object Convert(object[] values, Type targetType, object parameter,
+            System.Globalization.CultureInfo culture)
+        {
+            var retVal = Brushes.Black;
+
+            long opstatus;
+            var zeroVal = values[0];
+
+            if (zeroVal is long)
+            {
+                opstatus = (long)zeroVal;
+
+                Meters.SubMeter sm = values[1] as Meters.SubMeter;
+
+                // verify that the classes passed in were SubMeters
+                if (sm != null)
+                {
+                    int ionumber = sm.ionumber;
+
+                    uint bitopstatus = System.Convert.ToUInt32(opstatus);
+                    uint bit1 = System.Convert.ToUInt32("1");
+                    uint bit2 = System.Convert.ToUInt32("2");
+                    uint bit3 = System.Convert.ToUInt32("4");
+
+                    if (ionumber == 1)
+                    {
+                        retVal = checkbitvalue(bitopstatus, bit1);
+                    }
+                    else if (ionumber == 2)
+                    {
+                        retVal = checkbitvalue(bitopstatus, bit2);
+                    }
+                    else if (ionumber == 3)
+                    {
+                        retVal = checkbitvalue(bitopstatus, bit3);
+                    }
+                }
+            } // if ( zeroVal is long ) 
+            return retVal;
+        } // object Convert( object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture ) 
+
+
+
+        private static SolidColorBrush checkbitvalue(uint bitopstatus, uint bitvalue)
+        {
+            var retVal = Brushes.Black;
+
+            if ((bitopstatus & bitvalue) != 0)
+            {
+                retVal = Brushes.Green;
+            }
+
+            return retVal;
+        } // checkbitvalue( uint bitopstatus, uint bitvalue ) 
+
+        public object[] ConvertBack(object value, Type[] targetTypes, object parameter,
+            System.Globalization.CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+
+    } // class SubMeterActiveToColorConverter
+} // namespace PrireRia.Converters

@@ -1,0 +1,11 @@
+using System;
+
+namespace PrireRia.Parm
+{
+    public class ActivityItem
+    {
+        public string User;
+        public string Message;
+        public DateTime Date;
+    }
+}

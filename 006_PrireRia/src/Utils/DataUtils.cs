@@ -1,0 +1,8 @@
+using PrireRia.ISS;
+
+namespace PrireRia.Utils
+{
+    class DataUtils
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace PrireRia.Utils
+{
+    public enum ImportResponse
+    { 
+        Failed,
+        Success,
+        UnitsMismatchUS,
+        UnitsMismatchMetric,
+        Canceled
+    }
+}

@@ -1,0 +1,11 @@
+namespace PrireRia.Utils
+{
+    public enum RefCaseImportResponse
+    {
+        FileNotFound,
+        DiffrentMeterType,
+        Error,
+        Cancel,
+        Success
+    }
+}

@@ -1,0 +1,31 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using C1.WPF.FlexGrid;
+using System.Globalization;
+
+namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
+{
+    public class TagGridCellFacctory : CellFactory
+    {
+        public override void ApplyCellStyles(C1FlexGrid grid, CellType cellType, CellRange range, Border bdr)
+        {
+            int col = range.Column;
+            int row = range.Row;
+
+            TextBlock child = bdr.Child as TextBlock;
+            if (child != null)
+            {
+                FormattedText formattedText = new FormattedText(child.Text, CultureInfo.CurrentCulture, child.FlowDirection, new Typeface(child.FontFamily, child.FontStyle, child.FontWeight, child.FontStretch), child.FontSize, child.Foreground);
+                double width = System.Math.Max(grid.Columns[col].Width.Value, formattedText.Width + 10);
+
+                grid.Columns[col].Width = new GridLength(width, GridUnitType.Pixel);
+
+                if (child.Text.Contains("\r\n"))
+                {
+                    grid.Rows[row].Height = (System.Math.Max(formattedText.Height + 10, grid.Rows[row].Height));
+                }
+            }
+        }
+    }
+}

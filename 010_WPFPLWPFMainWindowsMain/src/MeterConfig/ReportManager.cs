@@ -1,0 +1,25 @@
+using System.Xml.Schema;
+using System.Windows;
+using iTextSharp.text;
+using iTextSharp.text.pdf;
+using PrireRia.Parm;
+using ISSLib;
+using PrireRia.Utils;
+using WPF.PL.WPFMain.Windows.Main.MeterConfig.XFormat;
+using PrireRia.Utils.ConfigSettings;
+using PrireRia;
+
+namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
+{
+    public partial class ReportManager
+    {
+        #region private DATA
+        private static PrireRia.Parm.ParmTreeManager ParmTreeManager;
+        private static string SonicUnit;
+        private static bool Version28;
+        private static PrireRia.Utils.Preferences Preferences;
+        private static PrireRia.LanguageManagerEx mLanguage;
+        private static PdfWriter currentwriter = null;
+        #endregion
+    }
+}
