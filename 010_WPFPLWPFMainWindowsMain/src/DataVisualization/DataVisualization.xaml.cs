@@ -1784,7 +1784,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                             if (oInst is int)
                             {
                                 instance = (int)oInst;
-                                ReferenceCase rc = dvmv.Meter.ReferenceCaseManager.CreateReferenceCase(dvmv.Name);
+                                ReferenceCase rc = dvmv.Meter.ReferenceCaseManager.CreateReferenceCase(dvmv.Name, 0);
 
                                 if (rc != null)
                                 {

@@ -12,6 +12,7 @@ using WPF.PL.WPFMain.Windows.Main.Security;
 using Midafen.Languages;
 using System.IO;
 using System.Windows.Threading;
+using WPF.PL.WPFMain.Windows.Main.Graphing;
 
 namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
 {

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Windows;
+using WPF.PL.WPFMain.Windows.Main.Graphing;
 
 namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
 {

@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
 using System.IO;
+using WPF.PL.WPFMain.Windows.Main.Graphing;
 
 
 namespace WPF.PL.WPFMain.Windows.Main.DataVisualization

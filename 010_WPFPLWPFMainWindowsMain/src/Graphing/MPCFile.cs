@@ -7,6 +7,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using WPF.PL.WPFMain.Windows.Main.DataVisualization;
 
 namespace WPF.PL.WPFMain.Windows.Main.Graphing
 {

@@ -16,6 +16,7 @@ using ISSLib.Communication.Enums;
 using Microsoft.Win32;
 using WPF.PL.WPFMain.CustomControls;
 using Timer = System.Timers.Timer;
+using WPF.PL.WPFMain.Windows.Main.DataVisualization;
 
 namespace WPF.PL.WPFMain.Windows.Main.Graphing
 {
