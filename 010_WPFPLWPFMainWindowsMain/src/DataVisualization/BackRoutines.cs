@@ -5,19 +5,11 @@ using System.Windows.Media;
 using EvdeNia;
 using PrireRia.Utils;
 using System.Collections.ObjectModel;
-using Utilities;
-using WPFApplicationResources;
 using System.Windows.Forms.DataVisualization.Charting;
 using System.Windows;
 using System.Windows.Media.Effects;
 using System.Windows.Media.Imaging;
 using System.Windows.Controls;
-using WPF.PL.WPFMain.Windows.Main.Tags.PrireRia.DTC;
-using WPF.PL.WPFMain.Windows.Main.Options;
-using CSFileManager.BL.CSFileRetrieval;
-using WPF.PL.WPFMain.Windows.Main.PrintRenderers;
-using CSFileManager.BL.CSFileRetrieval.CSFile;
-using Microsoft.Reporting.WinForms;
 
 namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
 {
