@@ -223,7 +223,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             try
             {
                 this.SignalDataMgr = new SignalDataMgr(meter);
-                this.SignalDataMgr.MPCFileCreated += new WPF.PL.WPFMain.Windows.Main.DataVisualization.SignalDataMgr.MPCFileCreatedDelegate(SignalDataMgr_MPCFileCreated);
+                this.SignalDataMgr.MPCFileCreated += new WPF.PL.WPFMain.Windows.Main.Graphing.SignalDataMgr.MPCFileCreatedDelegate(SignalDataMgr_MPCFileCreated);
                 this.SignalDataMgr.MPCFileCreateFailed += new SignalDataMgr.MPCFileCreateFailedDelegate(SignalDataMgr_MPCFileCreateFailed);
             }
             catch (Exception ex)

@@ -507,7 +507,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
 
             while (p != null)
             {
-                if (p.Parent.GetType() == typeof( ParentType ))
+                if (p.Parent is ParentType)
                 {
                     parent = p.Parent;
                     break;
