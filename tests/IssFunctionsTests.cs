@@ -1,0 +1,69 @@
+using System;
+using System.Collections;
+using Xunit;
+using Funcs = IssFunctions.IssFunctions;
+
+namespace GasFlowMeters.Tests
+{
+    // The custom functions of the tag expressions (009), computed through Midafen.Lib.Math and the Elm.dll stand-in.
+    public class IssFunctionsTests
+    {
+        static object Eval(string name, params object[] values) => Funcs.Evaluate(name, new ArrayList(values));
+
+        [Fact]
+        public void SrLatchSetsHoldsAndResets()
+        {
+            Assert.Equal(1.0, Eval("sr", "1", "0", "0"));
+            Assert.Equal(1.0, Eval("sr", "0", "0", "1"));   // held
+            Assert.Equal(0.0, Eval("sr", "0", "0", "0"));
+            Assert.Equal(0.0, Eval("SR", "1", "1", "1"));   // reset wins
+            Assert.Equal(double.NaN, Eval("sr", "1", "0")); // too few values
+            Assert.Equal(double.NaN, Eval("sr", "yes", "0", "0"));
+        }
+
+        [Fact]
+        public void GetTimeFormatsNow()
+        {
+            Assert.Equal(DateTime.Now.ToString("yyyy"), Eval("gettime", "yyyy"));
+            Assert.IsType<string>(Eval("GetTime"));
+        }
+
+        [Fact]
+        public void UnknownNameGivesNull()
+        {
+            Assert.Null(Eval("nosuchfunction", "1"));
+        }
+
+        [Fact]
+        public void IsCustomFunctionKnowsItsNamesAndTheMclOnes()
+        {
+            Assert.True(Funcs.IsCustomFunction("Maximum", false));
+            Assert.False(Funcs.IsCustomFunction("turbulence", false));
+            Assert.True(Funcs.IsCustomFunction("turbulence", true));
+            Assert.False(Funcs.IsCustomFunction("nosuchfunction", true));
+        }
+
+        [Fact]
+        public void SwPathsGivesTheSwirlPathMask()
+        {
+            Assert.Equal((short)102, Eval("swpaths", "8"));
+            Assert.Equal((short)0, Eval("swpaths", "x"));
+        }
+
+        [Fact]
+        public void MaximumAndItsRangeForm()
+        {
+            Assert.Equal(7.5, Eval("maximum", "3", "7.5", "-1"));
+            Assert.Equal(3.0, Eval("maximumrange", "2", "3", "-1", "7.5")); // two values after the size
+            Assert.Equal(double.NaN, Eval("maximum", "3", "abc"));
+        }
+
+        [Fact]
+        public void VosRatioThroughTheMathLibrary()
+        {
+            // 4 paths, path 1 (1-based), status 15, then the VoS of each path.
+            Assert.Equal(342.0 / 346.0, (double)Eval("vosratio", "4", "1", "15", "342", "344", "346", "348"), 12);
+            Assert.Equal(double.NaN, Eval("vosratio", "4", "5", "15", "342", "344", "346", "348"));
+        }
+    }
+}
