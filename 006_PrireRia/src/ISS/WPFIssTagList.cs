@@ -15,7 +15,6 @@ using Midafen.Languages;
 using ISSLib;
 using ISSProtocol;
 using ISSLib.Tag;
-using ISSLib.Device.BaseInformation;
 using ISSLib.Enums;
 using PrireRia.Utils;
 using SonicExplorerUtils.TagMap;

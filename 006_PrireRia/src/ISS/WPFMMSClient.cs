@@ -8,15 +8,12 @@ namespace PrireRia.ISS {
     using Midafen.CommManager.Protocols.Mms.MMSBase;
     using Midafen.CommManager.Protocols.Mms.MMSBase.ProgramInvocations;
     using Midafen.CommManager.Protocols.Mms.MMSBase.VMD;
-    using Midafen.CommProvider.Clients;
     using Midafen.Languages;
     using Preferences = PrireRia.Utils.Preferences;
-    using ISSLib.Communication.Clients;
     using ISSLib.Communication.Enums;
     using ISSLib.CommBlocks;
     using ISSLib.Config;
     using ISSLib.Delegates;
-    using ISSLib.Devices;
     using ISSLib.Enums;
     using ISSLib.Tag;
     using LogProvider.Core;

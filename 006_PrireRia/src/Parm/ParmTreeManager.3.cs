@@ -5,11 +5,9 @@ using System.Linq;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Text.RegularExpressions;
-using MIDAFENGasLibSFB.Utils;
-using GMM.Miscellaneous;
 using PrireRia.Meters;
+using Path = System.IO.Path;
 using PrireRia.Utils;
-using Midafen.Languages.UI.Base;
 
 namespace PrireRia.Parm
 {

@@ -15,6 +15,7 @@ using PrireRia.Utils;
 using ISSLib.Enums;
 using PrireRia.ISS;
 using PrireRia.Meters;
+using Path = System.IO.Path;
 using C1.C1Zip;
 using System.Windows.Documents;
 
@@ -380,7 +381,7 @@ namespace PrireRia.Parm
                 {
                     var containsknownnumber = false;
                     count++;
-                    foreach (var pc in p.Children)
+                    foreach (ParmTreeItem pc in p.Children)
                     {
                         var numberregex = new Regex(@"[0-9]+$");
                         var numbermatch = numberregex.Match(pc.ParXPath);

@@ -12,6 +12,7 @@ using System.ComponentModel;
 using System.Windows.Threading;
 using PrireRia.Utils;
 using PrireRia.Meters;
+using Path = System.IO.Path;
 
 namespace PrireRia.Parm
 {

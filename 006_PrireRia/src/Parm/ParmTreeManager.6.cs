@@ -9,6 +9,8 @@ namespace PrireRia.Parm {
     using PrireRia.Utils;
     using System.Text.RegularExpressions;
     using System.Text;
+    using Utils = PrireRia.Utils;
+    using Path = System.IO.Path;
 
     public partial class ParmTreeManager {
         private void LoadParmEventNodes(XmlNode parmNode, string rootname, bool useRootName, string oldXpath = "") {

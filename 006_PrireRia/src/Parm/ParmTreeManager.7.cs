@@ -7,7 +7,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Xml.Linq;
 
-using PrireRia.Localization;
 using PrireRia.Meters;
 using PrireRia.Utils;
 

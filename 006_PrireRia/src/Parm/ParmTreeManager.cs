@@ -14,6 +14,7 @@ using Microsoft.Win32;
 using System.Resources;
 using System.Xml;
 using PrireRia.Meters;
+using Path = System.IO.Path;
 using PrireRia.Utils;
 namespace PrireRia.Parm
 {

@@ -1,6 +1,5 @@
 using System;
 
-using PrireRia.Localization;
 using PrireRia.Utils;
 
 namespace PrireRia.Parm

@@ -9,6 +9,24 @@ using System.Windows.Media.Animation;
 
 namespace PrireRia.UserControls
 {
+    /// <summary>A text box for an ElDouble value (Value), shown and read through DoubleConverter.</summary>
+    public partial class MidafenDoubleBox : UserControl
+    {
+        public static readonly DependencyProperty ValueProperty =
+            DependencyProperty.Register("Value", typeof(ElDouble), typeof(MidafenDoubleBox), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public MidafenDoubleBox()
+        {
+            InitializeComponent();
+        }
+
+        public ElDouble Value
+        {
+            get { return (ElDouble)GetValue(ValueProperty); }
+            set { SetValue(ValueProperty, value); }
+        }
+    }
+
     [ValueConversion(typeof(ElDouble), typeof(String))]
     public class DoubleConverter : IValueConverter
     {

@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Controls;
 using PrireRia.Parm;
 using PrireRia.Utils;
-using PrireRia.Interface;
 using System.ComponentModel;
 
 namespace PrireRia.UserControls

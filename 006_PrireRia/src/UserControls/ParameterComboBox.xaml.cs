@@ -11,7 +11,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using PrireRia.Parm;
-using PrireRia.Interface;
 using PrireRia.Utils;
 
 namespace PrireRia.UserControls

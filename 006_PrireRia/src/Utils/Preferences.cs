@@ -125,7 +125,7 @@ namespace PrireRia.Utils
         /// from disk if asked. newmeter is passed through so that every data folder is reset to the
         /// standard path for this device.
         /// </summary>
-        public Preferences(bool load, String currentmetername, bool newmeter = false)
+        public Preferences(bool load, String currentmetername = null, bool newmeter = false)
         {
             this.gascompfolder = string.Empty;
             this.logfolder = string.Empty;

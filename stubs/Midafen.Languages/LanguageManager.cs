@@ -1,0 +1,71 @@
+// Stand-in for Midafen.Languages.LanguageManager: an XmlDataProvider over a .lng language file whose
+// texts are elements under the root (named by Identification) carrying the text in their Value attribute.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Windows.Data;
+using System.Xml;
+
+namespace Midafen.Languages
+{
+    public class LanguageManager : XmlDataProvider
+    {
+        public LanguageManager()
+        {
+            Identification = "Language";
+        }
+
+        /// <summary>Name of the language, e.g. "English"; the file is Languages\&lt;Language&gt;.lng.</summary>
+        public virtual string Language { get; set; }
+
+        /// <summary>Name of the root element of the language file.</summary>
+        public string Identification { get; set; }
+
+        /// <summary>Loads the language file named by Source into Document.</summary>
+        public virtual void Load()
+        {
+            if (Source == null)
+                return;
+            var doc = new XmlDocument { XmlResolver = null };
+            doc.Load(Source.LocalPath);
+            Document = doc;
+        }
+
+        /// <summary>The text stored under key (an element path below the root); the key itself when there is none.</summary>
+        public virtual string GetText(string key)
+        {
+            XmlNode node = FindNode(key);
+            if (node == null)
+                return key;
+            XmlAttribute value = node.Attributes == null ? null : node.Attributes["Value"];
+            return value != null ? value.Value : node.InnerText;
+        }
+
+        /// <summary>The text under key with the arguments put into its {0}, {1} ... places.</summary>
+        public virtual string FormatText(string key, params object[] args)
+        {
+            return string.Format(CultureInfo.CurrentCulture, GetText(key), args);
+        }
+
+        /// <summary>True when the language file holds a text under key.</summary>
+        public virtual bool StringExists(string key)
+        {
+            return FindNode(key) != null;
+        }
+
+        private XmlNode FindNode(string key)
+        {
+            XmlDocument doc = Document;
+            if (doc == null || doc.DocumentElement == null || string.IsNullOrEmpty(key))
+                return null;
+            try
+            {
+                return doc.DocumentElement.SelectSingleNode(key);
+            }
+            catch (System.Xml.XPath.XPathException)
+            {
+                return null;
+            }
+        }
+    }
+}
