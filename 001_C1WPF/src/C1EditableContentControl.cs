@@ -102,7 +102,7 @@ namespace C1.WPF
 			{
 				ContentControl.ContentTemplate = this.ContentTemplate;
 
-				this.Bind(ContentTemplateProperty, ContentControl, "ContentTemplate");
+				this.SetBinding(ContentTemplateProperty, ContentControl, "ContentTemplate", null);
 			}
 		}
 

@@ -10,7 +10,6 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Globalization;
 #if !SILVERLIGHT
-using C1.WPF.Localization;
 #endif
 
 namespace C1.WPF

@@ -1,0 +1,9 @@
+// Stand-in for the control library's C1TabItemCloseOptions enum (C1.WPF), which no file of the project holds.
+namespace C1.WPF
+{
+    public enum C1TabItemCloseOptions
+    {
+        None,
+        InEachTab
+    }
+}

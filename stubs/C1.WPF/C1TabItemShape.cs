@@ -1,0 +1,11 @@
+// Stand-in for the control library's C1TabItemShape enum (C1.WPF), which no file of the project holds.
+namespace C1.WPF
+{
+    public enum C1TabItemShape
+    {
+        Rectangle,
+        Rounded,
+        Sloped,
+        Ribbon
+    }
+}

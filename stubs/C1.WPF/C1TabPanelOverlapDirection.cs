@@ -1,0 +1,10 @@
+// Stand-in for the control library's C1TabPanelOverlapDirection enum (C1.WPF), which no file of the project holds.
+namespace C1.WPF
+{
+    public enum C1TabPanelOverlapDirection
+    {
+        Left,
+        Right,
+        RightLeftFromSelected
+    }
+}
