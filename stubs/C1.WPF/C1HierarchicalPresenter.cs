@@ -39,6 +39,27 @@ namespace C1.WPF
         }
 
         /// <summary>
+        /// A generated container joins the tree below this presenter; a <see cref="C1HierarchicalDataTemplate"/>
+        /// gives it its items source and item template.
+        /// </summary>
+        protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
+        {
+            base.PrepareContainerForItemOverride(element, item);
+            var child = element as C1HierarchicalPresenter;
+            if (child == null || child == item)
+                return;
+            child.InitializePresenter(RootPresenter ?? this, this);
+            var template = ItemTemplate as C1HierarchicalDataTemplate;
+            if (template != null)
+            {
+                if (template.ItemsSource != null)
+                    child.SetBinding(ItemsSourceProperty, template.ItemsSource);
+                if (template.ItemTemplate != null)
+                    child.ItemTemplate = template.ItemTemplate;
+            }
+        }
+
+        /// <summary>
         /// The element that shows <paramref name="item"/>.
         /// </summary>
         internal DependencyObject GetContainer(object item)

@@ -61,6 +61,17 @@ namespace C1.WPF
             return new C1TabItem();
         }
 
+        protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
+        {
+            base.PrepareContainerForItemOverride(element, item);
+            var tab = element as C1TabItem;
+            if (tab != null)
+            {
+                tab._tabControlParent = this;
+                tab.UpdateCloseButton();
+            }
+        }
+
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
             base.OnSelectionChanged(e);
