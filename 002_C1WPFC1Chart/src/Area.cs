@@ -108,9 +108,9 @@ namespace C1.WPF.C1Chart
 					{
 						Point[] rp = GetBaselinePoints(rc, inverted, points, lastValues);
 						SplineNew spline = new SplineNew(points);
-						points = spline.a();
+						points = spline.GetPs();
 						SplineNew spline2 = new SplineNew(rp);
-						rp = spline2.a();
+						rp = spline2.GetPs();
 						pointsCountXYZ = points.Length;
 						// The top edge runs forward and the baseline runs backward. For example,
 						// top T0 T1 T2 and baseline B0 B1 B2 give T0 T1 T2 B2 B1 B0, an outline
@@ -236,7 +236,7 @@ namespace C1.WPF.C1Chart
 			if (this.Smoothed && count > 3)
 			{
 				SplineNew spline = new SplineNew(points);
-				coll = spline.b();
+				coll = spline.GetPses();
 				count = points.Length;
 			}
 
@@ -277,7 +277,7 @@ namespace C1.WPF.C1Chart
 					_p[i] = coll[i];
 				_p = PolygonClipping.a(_p, clipRect);
 				if (_p != null)
-					coll = Utils.a(_p);
+					coll = Utils.PointArray2PointCollection(_p);
 				else
 					return null;
 			}

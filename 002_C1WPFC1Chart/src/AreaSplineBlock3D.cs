@@ -89,7 +89,7 @@ namespace C1.WPF.C1Chart
                 if (num2 < nSegments)
                 {
                     double val5 = val2 + num;
-                    double val6 = _spline.a(val5, _index);
+                    double val6 = _spline.GetValue(val5, _index);
                     array = new Point3D[8]
                     {
                         new Point3D(val2, val3, _start.Z - val), 

@@ -22,7 +22,7 @@ namespace C1.WPF.C1Chart
 				}
 				else
 				{
-					MeshInfo meshInfo2 = AreaBlockMesh.GetMesh(point3D, endPoint, heights[i - 1], heights[i], z0, flip2007textures);
+					MeshInfo meshInfo2 = AreaBlockMesh.GetMeshInfo(point3D, endPoint, heights[i - 1], heights[i], z0, flip2007textures);
 					meshInfo2.TextureCoordinates[9] = new Point(textureX, 0);
 					meshInfo2.TextureCoordinates[10] = new Point(textureX + textureDelta, 0);
 					meshInfo2.TextureCoordinates[14] = new Point(textureX + textureDelta, 1);
@@ -42,7 +42,7 @@ namespace C1.WPF.C1Chart
 		public static MeshGeometry3D GetMeshSpecific(Point3D[] points, double[] heights, double z0, bool flip2007textures) 
 		{
 			MeshInfo mesh = AreasMesh.GetMesh(points, heights, z0, flip2007textures);
-			return mesh.CreateMesh();
+			return mesh.ToGeometry();
 		}
 
 		public static MeshInfo GetMesh(AreaInfo areaInfo, double z0, bool flip2007textures) 
@@ -61,7 +61,7 @@ namespace C1.WPF.C1Chart
 			{
 				Point3D startPoint = pts[i * 2];
 				Point3D endPoint = pts[i * 2 + 1];
-				MeshInfo meshInfo2 = AreaBlockMesh.GetMesh(startPoint, endPoint, numArray[i * 2], numArray[i * 2 + 1], z0, flip2007textures);
+				MeshInfo meshInfo2 = AreaBlockMesh.GetMeshInfo(startPoint, endPoint, numArray[i * 2], numArray[i * 2 + 1], z0, flip2007textures);
 				meshInfo2.TextureCoordinates[9] = new Point(textureX, 0);
 				meshInfo2.TextureCoordinates[10] = new Point(textureX + textureDelta, 0);
 				meshInfo2.TextureCoordinates[14] = new Point(textureX + textureDelta, 1);
@@ -122,21 +122,21 @@ namespace C1.WPF.C1Chart
 					}
 				}
 
-				var meshInfo2 = AreaBlockMesh.GetMesh(p1, p2, p3, p4, z0, flip2007textures);
+				var meshInfo2 = AreaBlockMesh.GetMeshInfo(p1, p2, p3, p4, z0, flip2007textures);
 
-				var t1 = GetTextureCoord(meshInfo2.Points[10].X, meshInfo2.Points[10].Y, minRadius, maxRadius, minAngle, maxAngle, minHeight, maxHeight, textureX, textureDelta);
+				var t1 = GetTextureCoord(meshInfo2.Positions[10].X, meshInfo2.Positions[10].Y, minRadius, maxRadius, minAngle, maxAngle, minHeight, maxHeight, textureX, textureDelta);
 				meshInfo2.TextureCoordinates[10] = meshInfo2.TextureCoordinates[2] = meshInfo2.TextureCoordinates[18] =
 					meshInfo2.TextureCoordinates[3] = meshInfo2.TextureCoordinates[11] = meshInfo2.TextureCoordinates[19] = t1;
 
-				var t2 = GetTextureCoord(meshInfo2.Points[9].X, meshInfo2.Points[9].Y, minRadius, maxRadius, minAngle, maxAngle, minHeight, maxHeight, textureX, textureDelta);
+				var t2 = GetTextureCoord(meshInfo2.Positions[9].X, meshInfo2.Positions[9].Y, minRadius, maxRadius, minAngle, maxAngle, minHeight, maxHeight, textureX, textureDelta);
 				meshInfo2.TextureCoordinates[9] = meshInfo2.TextureCoordinates[1] = meshInfo2.TextureCoordinates[17] =
 					meshInfo2.TextureCoordinates[0] = meshInfo2.TextureCoordinates[8] = meshInfo2.TextureCoordinates[16] = t2;
 
-				var t3 = GetTextureCoord(meshInfo2.Points[13].X, meshInfo2.Points[13].Y, minRadius, maxRadius, minAngle, maxAngle, minHeight, maxHeight, textureX, textureDelta);
+				var t3 = GetTextureCoord(meshInfo2.Positions[13].X, meshInfo2.Positions[13].Y, minRadius, maxRadius, minAngle, maxAngle, minHeight, maxHeight, textureX, textureDelta);
 				meshInfo2.TextureCoordinates[13] = meshInfo2.TextureCoordinates[5] = meshInfo2.TextureCoordinates[21] =
 					meshInfo2.TextureCoordinates[4] = meshInfo2.TextureCoordinates[12] = meshInfo2.TextureCoordinates[20] = t3;
 
-				var t4 = GetTextureCoord(meshInfo2.Points[14].X, meshInfo2.Points[14].Y, minRadius, maxRadius, minAngle, maxAngle, minHeight, maxHeight, textureX, textureDelta);
+				var t4 = GetTextureCoord(meshInfo2.Positions[14].X, meshInfo2.Positions[14].Y, minRadius, maxRadius, minAngle, maxAngle, minHeight, maxHeight, textureX, textureDelta);
 				meshInfo2.TextureCoordinates[14] = meshInfo2.TextureCoordinates[6] = meshInfo2.TextureCoordinates[22] =
 					meshInfo2.TextureCoordinates[7] = meshInfo2.TextureCoordinates[15] = meshInfo2.TextureCoordinates[23] = t4;
 

@@ -140,10 +140,10 @@ namespace C1.WPF.C1Chart
 				normals[22] =
 				normals[23] = new Vector3D(0.0, 1.0, 0.0);
 
-			info.points = pts;
-			info.indices = inds;
-			info.coords = coords;
-			info.normals = normals;
+			info.Positions = pts;
+			info.TriangleIndices = inds;
+			info.TextureCoordinates = coords;
+			info.Normals = normals;
 
 			return info;
 		}

@@ -69,10 +69,10 @@ namespace C1.WPF.C1Chart
             ii[35] = 22;
 
             MeshInfo info = new MeshInfo();
-            info.Vertices = pp;
+            info.Positions = pp;
             Point[] uv = new Point[nPoints];
-            info.Indices = ii;
-            info.TexturePoints = uv;
+            info.TriangleIndices = ii;
+            info.TextureCoordinates = uv;
             return info;
         }
     }

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using System.Windows.Media;
 using System.Collections.Generic;
-using C1.Framework;
 using C1.Util.Licensing;
 using System.Windows.Markup;
 using System.Windows.Input;
@@ -35,7 +34,7 @@ namespace C1.WPF.C1Chart
         /// <summary>
         /// Identifies the <see cref="ChartType">ChartType</see> dependency property.
         /// </summary>
-		public static readonly DependencyProperty ChartTypeProperty = Utils.Register("ChartType", typeof(ChartType), typeof(C1Chart), _OnChartTypeChanged, ChartType.Column);
+		public static readonly DependencyProperty ChartTypeProperty = Utils.CreateProperty("ChartType", typeof(ChartType), typeof(C1Chart), _OnChartTypeChanged, ChartType.Column);
 
         /// <summary>
         /// Identifies the <see cref="Data">Data</see> dependency property.
@@ -288,7 +287,7 @@ namespace C1.WPF.C1Chart
 			}
 
 			BarColumnOptions.Reset(this);
-			PieOptions.Reset(this);
+			PieOptions.ClearLocals(this);
 			LineAreaOptions.Reset(this);
 			PolarRadarOptions.Reset(this);
 
@@ -467,7 +466,7 @@ namespace C1.WPF.C1Chart
                 if (_styleGenerator == null)
                 {
                     _styleGenerator = new StyleGenerator();
-                    _styleGenerator.CustomBrushGradientGenerator = _ApplyGradient;
+                    _styleGenerator.Convert = _ApplyGradient;
                 }
                 return _styleGenerator;
             }
@@ -599,7 +598,7 @@ namespace C1.WPF.C1Chart
 
                         if (itemNames != null)
                         {
-                            itemNames.Add(proxy.ResolveValueForBinding(nameBinding));
+                            itemNames.Add(proxy.GetValue(nameBinding));
                         }
                         foreach (var pair in dict)
                         {
@@ -608,7 +607,7 @@ namespace C1.WPF.C1Chart
                             {
                                 if (bindingList[ind] != null)
                                 {
-                                    itemValueLists[k++].Add(proxy.ResolveValueForBinding(bindingList[ind]));
+                                    itemValueLists[k++].Add(proxy.GetValue(bindingList[ind]));
                                 }
                             }
                         }
@@ -775,7 +774,7 @@ namespace C1.WPF.C1Chart
 				e.CanExecute = false;
 				return;
 			}
-			if (((BaseRenderer)c1Chart.View.Renderer).AxisView == AxisViews.None)
+			if (((BaseRenderer)c1Chart.View.Renderer).AxisView == AxisView.None)
 			{
 				e.CanExecute = false;
 				return;
@@ -1055,6 +1054,26 @@ namespace C1.WPF.C1Chart
 		private ResourceDictionary _theme;
 
 		internal C1ChartLegend _legend;
+
+		internal bool _enableOfflineRendering;
+		internal bool _resetCameraTransform;
+		internal bool _needLayout;
+
+		/// <summary>
+		/// Gets or sets the legend that shows the chart's items.
+		/// </summary>
+		public C1ChartLegend Legend
+		{
+			get { return _legend; }
+			set { _legend = value; }
+		}
+
+		internal void InvalidateLayout()
+		{
+			_shouldRescaleAxis = true;
+			InvalidateMeasure();
+			Invalidate();
+		}
 
 		/// <summary>
 		/// Gets or sets the current theme.

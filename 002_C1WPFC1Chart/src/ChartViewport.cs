@@ -106,11 +106,11 @@ namespace C1.WPF.C1Chart
 
         public void ResetCamera()
         {
-            _tb.Disable(this.VisualParent as FrameworkElement);
+            _tb.Detach(this.VisualParent as FrameworkElement);
             _tb = new Trackball();
             if (View != null && View.ChartView != null && View.ChartView.Chart != null)
             {
-                _tb.Enable(this.VisualParent as FrameworkElement, View.ChartView.Chart.Actions.Camera);
+                _tb.Attach(this.VisualParent as FrameworkElement, View.ChartView.Chart.Actions.Camera);
             }
             if (!_designMode)
             {
@@ -133,13 +133,13 @@ namespace C1.WPF.C1Chart
 
             if (oldParent != null && oldParent is FrameworkElement)
             {
-                _tb.Disable((FrameworkElement)oldParent);
+                _tb.Detach((FrameworkElement)oldParent);
             }
             if (this.Parent != null && this.Parent is FrameworkElement)
             {
                 if (View != null && View.ChartView != null && View.ChartView.Chart != null)
                 {
-                    _tb.Enable(this.VisualParent as FrameworkElement, View.ChartView.Chart.Actions.Camera);
+                    _tb.Attach(this.VisualParent as FrameworkElement, View.ChartView.Chart.Actions.Camera);
                 }
                 else
                 {
@@ -153,10 +153,10 @@ namespace C1.WPF.C1Chart
             var fe = this.VisualParent as FrameworkElement;
             if (fe != null)
             {
-                _tb.Disable(fe);
+                _tb.Detach(fe);
                 if (View != null && View.ChartView != null && View.ChartView.Chart != null)
                 {
-                    _tb.Enable(this.VisualParent as FrameworkElement, View.ChartView.Chart.Actions.Camera);
+                    _tb.Attach(this.VisualParent as FrameworkElement, View.ChartView.Chart.Actions.Camera);
                 }
             }
         }
@@ -479,7 +479,7 @@ namespace C1.WPF.C1Chart
         }
         private void CreateVisual3D()
         {
-            _mv = _view.GetRoot();
+            _mv = _view.CreateModelVisual3D();
             _mv.Transform = _tg;
             _tg.Changed += new EventHandler(_tg_Changed);
 
@@ -540,7 +540,7 @@ namespace C1.WPF.C1Chart
                     // get item into fov
                     // adjust size of item so item size == viewport size.
                     // bounding cube  
-                    Rect3D bounds = _view.GetBounds(false);
+                    Rect3D bounds = _view.GetBound(false);
                     Size3D size = bounds.Size;
                     double sizeItem = Math.Sqrt(size.X * bounds.Size.X + bounds.Size.Y * bounds.Size.Y + bounds.Size.Z * bounds.Size.Z);
                     Point3D pos = pc3d.Position;
@@ -552,7 +552,7 @@ namespace C1.WPF.C1Chart
                     pc3d.Position = pos;
                 }
 
-                _vpMatrix = Utils3D.GetViewportMatrix(this);
+                _vpMatrix = Utils3D.GetViewMatrix(this);
                 
                 Matrix3D rootTextventform = Matrix3D.Identity;
                 Point3D pt1 = new Point3D(0, 1, -pc.Position.Y / pc.Position.Z);
@@ -575,12 +575,12 @@ namespace C1.WPF.C1Chart
                 if (_mv != null && !double.IsNaN(length2))
                 {
                     _view.AxisX.Koef = _view.AxisY.Koef = _view.AxisZ.Koef = (length2 / (length1 * _ratioY));
-                    _view.ApplyTransformToLocation(pc.Position, rootTextventform, _vpMatrix);
+                    _view.CheckCube(pc.Position, rootTextventform, _vpMatrix);
                     _view.AxisX.CheckTicks(_vpMatrix, pc.Position);
                     _view.AxisY.CheckTicks(_vpMatrix, pc.Position);
                     _view.AxisZ.CheckTicks(_vpMatrix, pc.Position);
 
-                    _rect = GetViewportBounds(_view.GetBounds(_axisView != AxisView.None), _vpMatrix);
+                    _rect = GetViewportBounds(_view.GetBound(_axisView != AxisView.None), _vpMatrix);
                     if (!renderSize.IsEmpty)
                     {
                         var ratioX = renderSize.Width / _rect.Width;

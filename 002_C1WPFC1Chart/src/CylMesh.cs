@@ -120,11 +120,11 @@ namespace C1.WPF.C1Chart
 				}
 			}
 
-			info.points = pts;
-			info.indices = inds;
-			info.coords = coords;
-			info.normals = normals;
-			info.sideVerts = sidePoints;
+			info.Positions = pts;
+			info.TriangleIndices = inds;
+			info.TextureCoordinates = coords;
+			info.Normals = normals;
+			info.SideVertices = sidePoints;
 			return info;
 		}
 
@@ -134,7 +134,7 @@ namespace C1.WPF.C1Chart
 		}
 		public static MeshGeometry3D Create(Point3D location, Size3D size, int steps)
 		{
-			return Create(location, size, steps, 0.0, 360.0, true).ToMesh();
+			return Create(location, size, steps, 0.0, 360.0, true).ToGeometry();
 		}
 
 		private static Vector3D CalculateNormal(Point3D cent, double a0, double a1, double radX, double radZ)

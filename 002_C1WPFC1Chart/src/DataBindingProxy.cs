@@ -11,7 +11,7 @@ namespace C1.WPF.C1Chart
 {
     internal class DataBindingProxy : FrameworkElement
     {
-        public static readonly DependencyProperty ObjectProperty = Utils.Register("Object", typeof(object), typeof(DataBindingProxy));
+        public static readonly DependencyProperty ObjectProperty = Utils.CreateProperty("Object", typeof(object), typeof(DataBindingProxy));
         public object Object
         {
             get { return (object)GetValue(ObjectProperty); }

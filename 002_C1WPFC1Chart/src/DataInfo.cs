@@ -262,19 +262,19 @@ namespace C1.WPF.C1Chart
             {
                 if (double.IsNaN(ax.LogBase))
                 {
-                    i0 = Utils.NSigFig(range);
+                    i0 = Utils.GetSignificantDigits(range);
                     double k = range / ax.GetMajorCount();
                     double minorUnit = ax.MajorUnit;
                     if (double.IsNaN(minorUnit))
                     {
                         if (step == 0)
                         {
-                            step = Utils.GetStepForMajor(2 * k, -i0, true);
+                            step = Utils.GetNiceNumber(2 * k, -i0, true);
 
                             if (step < k)
-                                step = Utils.GetStepForMajor(k, -i0 + 1, false);
+                                step = Utils.GetNiceNumber(k, -i0 + 1, false);
                             if (step < k)
-                                step = Utils.GetStepForMajor(k);
+                                step = Utils.GetNiceNumber(k);
                         }
                     }
                     else
@@ -286,7 +286,7 @@ namespace C1.WPF.C1Chart
 
 
             if (step == 0)
-                step = Utils.GetStepForMajor(range) * 0.1;
+                step = Utils.GetNiceNumber(range) * 0.1;
             int n = (int)(range / step) + 1;
             v.ValuesList = new double[n];
             v.DisplayValue = new string[n];
@@ -478,6 +478,7 @@ namespace C1.WPF.C1Chart
         public int[] TriangleIndices;
         public System.Windows.Point[] TextureCoordinates;
         public System.Windows.Media.Media3D.Point3D[] MaterialCoordinates;
+        public System.Windows.Media.Media3D.Point3D[] SideVertices;
         /// <summary>
         /// Gets whether the mesh is empty; setting it clears the mesh.
         /// </summary>

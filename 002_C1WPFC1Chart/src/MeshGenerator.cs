@@ -20,7 +20,7 @@ namespace C1.WPF.C1Chart
         /// <returns>The polyhedron</returns>
         public static MeshInfo CreateMeshInfo(PathGeometry path, Point3D center, Size3D size, int num_interp)
         {
-            Point3D origin = Utils3D.GetCenter(center, size); // true center
+            Point3D origin = Utils3D.GetCenterPoint(center, size); // true center
 
             double top = center.Y;
             double bottom = center.Y + size.Y;
@@ -121,9 +121,9 @@ namespace C1.WPF.C1Chart
                 tx = tx1;
             } 
 
-            mesh.Vertices = points;
-            mesh.Indices = indices;
-            mesh.TexturePoints = texturePoints;
+            mesh.Positions = points;
+            mesh.TriangleIndices = indices;
+            mesh.TextureCoordinates = texturePoints;
             mesh.Normals = normals;
             return mesh;
         }

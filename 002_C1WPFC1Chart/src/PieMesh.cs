@@ -87,10 +87,10 @@ namespace C1.WPF.C1Chart
 			int[] array = new int[length1];
 			for (int index3 = 0; index3 < length1; ++index3)
 				array[index3] = index3;
-			meshInfo.Points = points;
-			meshInfo.Indices = array;
+			meshInfo.Positions = points;
+			meshInfo.TriangleIndices = array;
 			meshInfo.TextureCoordinates = texturePoints;
-			meshInfo.Normals = normals;
+			meshInfo.Normals = Array.ConvertAll(normals, n => (Vector3D)n);
 			return meshInfo;
 		}
 
@@ -264,8 +264,8 @@ namespace C1.WPF.C1Chart
 			int[] array = new int[length];
 			for (int index3 = 0; index3 < length; ++index3)
 				array[index3] = index3;
-			meshInfo.Points = points;
-			meshInfo.Indices = array;
+			meshInfo.Positions = points;
+			meshInfo.TriangleIndices = array;
 			meshInfo.TextureCoordinates = texturePoints;
 			return meshInfo;
 		}
@@ -273,7 +273,7 @@ namespace C1.WPF.C1Chart
 		public static MeshGeometry3D GetMeshSpecific(PieInfo info)
 		{
 			MeshInfo mesh = PieMesh.MeshOld(info);
-			return mesh.CreateMesh();
+			return mesh.ToGeometry();
 		}
 	}
 }

@@ -130,15 +130,15 @@ namespace C1.WPF.C1Chart
             {
                 indices[idx] = idx;
             }
-            meshInfo.ic = positions;
-            meshInfo.ie = indices;
-            meshInfo.ig = texCoords;
+            meshInfo.Positions = positions;
+            meshInfo.TriangleIndices = indices;
+            meshInfo.TextureCoordinates = texCoords;
             return meshInfo;
         }
 
         public static MeshGeometry3D CreateGeometry(PieInfo pie)
         {
-            return CreateMeshInfo(pie).f();
+            return CreateMeshInfo(pie).ToGeometry();
         }
     }
 }

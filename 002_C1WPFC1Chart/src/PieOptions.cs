@@ -28,7 +28,7 @@ namespace C1.WPF.C1Chart
         /// <summary>
         /// Indicates the StartingAngle property.
         /// </summary>
-        public static DependencyProperty StartingAngleProperty = Utils.Register("StartingAngle", typeof(double), typeof(PieOptions),
+        public static DependencyProperty StartingAngleProperty = Utils.CreateAttachedProperty("StartingAngle", typeof(double), typeof(PieOptions),
             new PropertyChangedCallback(C1Chart.OnPropertyChanged), 0.0);
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace C1.WPF.C1Chart
         /// <summary>
         /// Indicates the Direction property.
         /// </summary>
-        public static DependencyProperty DirectionProperty = Utils.Register("Direction", typeof(SweepDirection), typeof(PieOptions),
+        public static DependencyProperty DirectionProperty = Utils.CreateAttachedProperty("Direction", typeof(SweepDirection), typeof(PieOptions),
             new PropertyChangedCallback(C1Chart.OnPropertyChanged), SweepDirection.Clockwise);
 
         /// <summary>

@@ -114,8 +114,8 @@ namespace C1.WPF.C1Chart
 			this.m_pieNumRows = 0;
 			this.m_pieNumCols = 0;
 
-			int series = gz.hy; // number of series
-			int values = gz.b; // data values in series
+			int series = A.NRows; // number of series
+			int values = A.NCols; // data values in series
 
 			if (series > 0 && values > 0 &&
 				this.__calculateRowsColumns(series, sz)) // calculate number of pies in one row
@@ -131,8 +131,8 @@ namespace C1.WPF.C1Chart
 
 		Visual[] IView2DRenderer.Plot()
 		{
-			int series = gz.hy; // number of series
-			int values = gz.b; // data values in series
+			int series = A.NRows; // number of series
+			int values = A.NCols; // data values in series
 
 			if (series == 0 || values == 0)
 				return null;
@@ -165,7 +165,7 @@ namespace C1.WPF.C1Chart
 
 				var ds = Series[s];
 				var datasrc = ds as DataSeries;
-				double sum = gz.g[s];
+				double sum = (A.Posvals[s] - A.Negvals[s]);
 
 				// add pie label
 				if (!string.IsNullOrEmpty(datasrc.Label))
@@ -182,7 +182,7 @@ namespace C1.WPF.C1Chart
 						lbl.FontWeight = ctrl.FontWeight;
 					}
 
-					var sz = lbl.sz();
+					var sz = Utils.GetDesiredSize(lbl);
 					Canvas.SetLeft(lbl, p.X - 0.5 * sz.Width);
 					if (sz.Height + pieRadius > 0.5 * h) // reduce radius to fit label
 						pieRadius = 0.5 * h - sz.Height;
@@ -206,7 +206,7 @@ namespace C1.WPF.C1Chart
 						continue;
 
 					// create style
-					var fillstyle = this.StyleGen.Pie(v);
+					var fillstyle = this.StyleGen.Get(v);
 
 					double sweep = Math.Abs(d0) / sum * 360;
 					if (sweep == 0)

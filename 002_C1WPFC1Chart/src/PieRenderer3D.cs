@@ -91,7 +91,7 @@ namespace C1.WPF.C1Chart
             }
             return true;
         }
-        Rect3D IView3DRenderer.a(Size sz)
+        Rect3D IView3DRenderer.GetAxesRect(Size sz)
         {
             Rect3D rect = default(Rect3D);
 
@@ -101,8 +101,8 @@ namespace C1.WPF.C1Chart
             rows = 0;
             columns = 0;
 
-            int n = gz.hy;
-            int N = gz.b;
+            int n = A.NRows;
+            int N = A.NCols;
             rect.Z = -0.5;
             rect.SizeZ = 0.5;
 
@@ -119,12 +119,12 @@ namespace C1.WPF.C1Chart
             return rect;
         }
 
-        Size3D IView3DRenderer.a()
+        Size3D IView3DRenderer.GetAxisSize()
         {
             AnalyzeData(false);
 
-            int n = gz.hy;
-            int N = gz.b;
+            int n = A.NRows;
+            int N = A.NCols;
             if (n > 0 && N > 0)
             {
                 return new Size3D(0.5 * columns, 0.5 * rows, 0.5);
@@ -158,11 +158,11 @@ namespace C1.WPF.C1Chart
             return fe3d;
         }
 
-        FrameworkElement3D[] IView3DRenderer.a(double dz)
+        FrameworkElement3D[] IView3DRenderer.CreatePlotElements(double dz)
         {
             int i, y, x;
-            int nv = gz.hy;
-            int N = gz.b;
+            int nv = A.NRows;
+            int N = A.NCols;
             if (nv == 0 || N == 0)
             {
                 return null;
@@ -188,7 +188,7 @@ namespace C1.WPF.C1Chart
                 Point3D pt = new Point3D(x - 0.5 * columns + 0.5, y - 0.5 * rows + 0.5, dz);
                 IDataSeriesInfo sri = Series[sr];
                 DataSeries ds = sri as DataSeries;
-                double sum = gz.g[sr];
+                double sum = (A.Posvals[sr] - A.Negvals[sr]);
                 double[,] vls = sri.GetValues();
                 double a0 = 0;
 
@@ -221,7 +221,7 @@ namespace C1.WPF.C1Chart
                             FrameworkElement3D el = CreateElement(Symbol as System.Windows.DataTemplate, ds.SymbolStyle, rc);
                             if (el != null)
                             {
-                                el.a(StyleGen.c(i));
+                                el.ApplyShapeStyle(StyleGen.Get(i));
                                 el.DataSeries = sri;
                                 el.DataIndex = i;
                                 DataPoint dt = ds.CreateDataPoint(sr, i);
@@ -254,7 +254,7 @@ namespace C1.WPF.C1Chart
         {
         }
 
-        IChartViewportSettings IView3DRenderer.b()
+        IChartViewportSettings IView3DRenderer.GetViewportSettings()
         {
             return new PieViewPort();
         }

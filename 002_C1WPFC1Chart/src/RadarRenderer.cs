@@ -54,7 +54,7 @@ namespace C1.WPF.C1Chart
 			AnalyzeData(IsStacked);
 			Rect r = new Rect();
 
-			if (gz.hy > 0 && gz.b > 0)
+			if (A.NRows > 0 && A.NCols > 0)
 			{
 				// horizon
 				if (IsPolar)
@@ -62,15 +62,15 @@ namespace C1.WPF.C1Chart
 					r.X = 0;
 					r.Width = 360;
 				}
-				else if (gz.c >= 2) // X data available
+				else if (A.n1 >= 2) // X data available
 				{
-					r.X = gz.i;
-					r.Width = gz.j - gz.i;
+					r.X = A.Xmin;
+					r.Width = A.Xmax - A.Xmin;
 				}
 				else // no X axis data, by index
 				{
 					r.X = 0;
-					r.Width = gz.b;
+					r.Width = A.NCols;
 				}
 
 				if (r.Width == 0) // all values in index are equal
@@ -81,8 +81,8 @@ namespace C1.WPF.C1Chart
 				{
 					if (IsStacked100)
 					{
-						min = gz.e[0] * 100.0;
-						max = gz.d[0] * 100.0;
+						min = A.Minvals[0] * 100.0;
+						max = A.Maxvals[0] * 100.0;
 
 						if (min == max)
 						{
@@ -92,8 +92,8 @@ namespace C1.WPF.C1Chart
 					}
 					else
 					{
-						min = gz.e[0];
-						max = gz.d[0];
+						min = A.Minvals[0];
+						max = A.Maxvals[0];
 
 						if (max < 0)
 							max = 0;
@@ -103,8 +103,8 @@ namespace C1.WPF.C1Chart
 				}
 				else
 				{
-					min = gz.k;
-					max = gz.l;
+					min = A.Ymin;
+					max = A.Ymax;
 				}
 
 				if (min == max)
@@ -123,8 +123,8 @@ namespace C1.WPF.C1Chart
 
 		Visual[] IView2DRenderer.Plot()
 		{
-			int series = gz.hy; // number of series
-			int values = gz.b; // data values in series
+			int series = A.NRows; // number of series
+			int values = A.NCols; // data values in series
 
 			if (series == 0 || values == 0)
 				return null;
@@ -139,7 +139,7 @@ namespace C1.WPF.C1Chart
 
 				// current brush
 				if (ds.SymbolShape == null) // it can be defined in dataseries
-					ds.SymbolShape = StyleGen.RoundData();
+					ds.SymbolShape = StyleGen.GetShapeStyle();
 				var fillstyle = ds.SymbolShape;
 
 				double[,] data = ds.GetValues();
@@ -156,7 +156,7 @@ namespace C1.WPF.C1Chart
 				for (int v = 0; v < length; v++)
 				{
 					if (this.ColorScheme == ColorScheme.Point)
-						fillstyle = this.StyleGen.Pie(v);
+						fillstyle = this.StyleGen.Get(v);
 
 					// create style
 					double d0 = data[0, v]; // Y

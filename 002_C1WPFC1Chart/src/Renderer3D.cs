@@ -160,7 +160,7 @@ namespace C1.WPF.C1Chart
             AnalyzeData(IsStacked);
 
             Rect3D r = new Rect3D();
-            double clusterOffset = NClustered(Utils.GetSymbol(false, Symbol)) > 0 ? 0.5 * GetClusterWidth() : 0;
+            double clusterOffset = NClustered(Utils.IsClustered(false, Symbol)) > 0 ? 0.5 * GetClusterWidth() : 0;
             double forceMinimum = GetMinimum();
 
             if (A.NRows > 0 && A.NCols > 0)
@@ -325,7 +325,7 @@ namespace C1.WPF.C1Chart
                 IDataSeriesInfo dsi = Series[j];
                 DataSeries ditem = dsi as DataSeries;
                 if (ditem.SymbolShape == null)
-                    ditem.SymbolShape = StyleGen.Symbol3D();
+                    ditem.SymbolShape = StyleGen.GetShapeStyle();
                 ShapeStyle ss = ditem.SymbolShape;
 
                 double[,] v = dsi.GetValues();
@@ -342,7 +342,7 @@ namespace C1.WPF.C1Chart
                 {
                     // renderer color by point
                     if (ColorScheme == C1.WPF.C1Chart.ColorScheme.Point)
-                        ss = StyleGen.GetColor(i);
+                        ss = StyleGen.Get(i);
 
                     // calculate locations
                     double uz = 0, ux = x;
@@ -578,7 +578,7 @@ namespace C1.WPF.C1Chart
                     {
                         ((PlotElement)element).DataPoint = new DataPoint(ditem, j, -1, null);
                         if (ditem.ConnectionShape == null)
-                            ditem.ConnectionShape = StyleGen.GetColor(false);
+                            ditem.ConnectionShape = StyleGen.GetShapeStyle(false);
                         element.ApplyShapeStyle(ditem.ConnectionShape);
                         elements.Add(element);
                     }
@@ -609,7 +609,7 @@ namespace C1.WPF.C1Chart
                 {
                     Point3D pt = m3.Transform(p.Value);
                     var pt2 = m2.Transform(new Point(pt.X, pt.Y));
-                    Size size = Utils.MeasurePlatformLabel(ele);
+                    Size size = Utils.GetDesiredSize(ele);
                     pt2 = new Point(pt2.X - size.Width * 0.5, pt2.Y - size.Height * 0.5);
                     Canvas.SetLeft(ele, pt2.X);
                     Canvas.SetTop(ele, pt2.Y);

@@ -22,7 +22,7 @@ namespace C1.WPF.C1Chart
 				}
 				else
 				{
-					MeshInfo meshInfo2 = RibbonBlockMesh.GetMesh(point3D, p2, y0, y1);
+					MeshInfo meshInfo2 = RibbonBlockMesh.GetMeshInfo(point3D, p2, y0, y1);
 					meshInfo2.TextureCoordinates[0] = new Point(textureX, 1.0);
 					meshInfo2.TextureCoordinates[1] = new Point(textureX, 0.0);
 					meshInfo2.TextureCoordinates[2] = new Point(textureX + textureDelta, 0.0);
@@ -58,7 +58,7 @@ namespace C1.WPF.C1Chart
 				}
 				else
 				{
-					MeshInfo meshInfo = RibbonBlockMesh.GetMesh(point3D1, point3D2, y0, y1);
+					MeshInfo meshInfo = RibbonBlockMesh.GetMeshInfo(point3D1, point3D2, y0, y1);
 					meshInfo.TextureCoordinates[0] = new Point(textureX, 1d);
 					meshInfo.TextureCoordinates[1] = new Point(textureX, 0d);
 					meshInfo.TextureCoordinates[2] = new Point(textureX + textureDelta, 0d);
@@ -77,7 +77,7 @@ namespace C1.WPF.C1Chart
 		public static MeshGeometry3D GetMeshSpecific(Point3D[] points, double y0, double y1)
 		{
 			MeshInfo mesh = RibbonsMesh.GetMesh(points, y0, y1);
-			return mesh.CreateMesh();
+			return mesh.ToGeometry();
 		}
 	}
 }

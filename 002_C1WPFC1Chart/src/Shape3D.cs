@@ -44,9 +44,9 @@ namespace C1.WPF.C1Chart
                 {
                     if (!Transform.IsIdentity)
                     {
-                        msh.a(Transform);
+                        msh.Transform(Transform);
                     }
-                    return msh.f();
+                    return msh.ToGeometry();
                 }
                 return null;
             }
@@ -185,7 +185,7 @@ namespace C1.WPF.C1Chart
         {
             get
             {
-                return Utils3D.a(_loc, _sz);
+                return Utils3D.GetCenterPoint(_loc, _sz);
             }
         }
     }
@@ -198,7 +198,7 @@ namespace C1.WPF.C1Chart
         {
             if (_sz.IsEmpty)
             {
-                return MeshInfo.ii;
+                return MeshInfo.Empty;
             }
             if (_sz.Y == 0)
             {
@@ -207,9 +207,9 @@ namespace C1.WPF.C1Chart
             }
             if (EdgeSmoothing > 0)
             {
-                return SmoothedBarMesh.a(_loc, _sz, EdgeSmoothing);
+                return SmoothedBarMesh.Create(_loc, _sz, EdgeSmoothing);
             }
-            return BarMesh.a(_loc, _sz);
+            return BarMesh.Create(_loc, _sz);
         }
 
         public double EdgeSmoothing
@@ -233,9 +233,9 @@ namespace C1.WPF.C1Chart
         {
             if (NPlanes == null)
             {
-                return CylMesh.b(_loc, _sz);
+                return CylMesh.CreateEx(_loc, _sz);
             }
-            return CylMesh.a(_loc, _sz, NPlanes.Value + 1, 0, 360, true);
+            return CylMesh.Create(_loc, _sz, NPlanes.Value + 1, 0, 360, true);
         }
 
         public int? NPlanes
@@ -255,7 +255,7 @@ namespace C1.WPF.C1Chart
     {
         internal override MeshInfo CreateMeshInfo()
         {
-            return SphereMesh.b(_loc, _sz);
+            return SphereMesh.GetMeshInfo(_loc, _sz);
         }
     }
 
@@ -288,9 +288,9 @@ namespace C1.WPF.C1Chart
             if (Smoothed && _pts != null && _pts.Length > 1)
             {
                 Spline3D spl = new Spline3D(_pts);
-                _pts = spl.a();
+                _pts = spl.GetValueArray();
             }
-            return TubesMesh.b(_pts, _rad);
+            return TubesMesh.GetMeshInfo(_pts, _rad);
         }
 
         public override Point3D Center
@@ -344,10 +344,10 @@ namespace C1.WPF.C1Chart
                             }
                         }
                         SplineNew spnew = new SplineNew(pvPoints);
-                        pvPoints = spnew.a();
+                        pvPoints = spnew.GetPs();
                     }
                     Spline3D spl = new Spline3D(_pts);
-                    _pts = spl.a();
+                    _pts = spl.GetValueArray();
                 }
                 double r = 0;
                 if (inverted)
@@ -402,7 +402,7 @@ namespace C1.WPF.C1Chart
 
         internal override MeshInfo CreateMeshInfo()
         {
-            return AreasMesh.a(areaInfo, _rad, inverted);
+            return AreasMesh.GetMesh(areaInfo, _rad, inverted);
         }
 
     }
@@ -429,7 +429,7 @@ namespace C1.WPF.C1Chart
             if (Smoothed && _pts != null && _pts.Length > 1)
             {
                 Spline3D spl = new Spline3D(_pts);
-                _pts = spl.a();
+                _pts = spl.GetValueArray();
             }
             double leftClip = rc.ViewBounds.X;
             double rightClip = rc.ViewBounds.X + rc.ViewBounds.SizeX;
@@ -440,14 +440,14 @@ namespace C1.WPF.C1Chart
 
         internal override MeshInfo CreateMeshInfo()
         {
-            return RibbonsMesh.b(_pts, this.thickness * _rad, _rad);
+            return RibbonsMesh.GetMesh(_pts, this.thickness * _rad, _rad);
         }
     }
 
     public class Pie3DShape : Shape3D
     {
         public static readonly DependencyProperty EdgeSmoothingProperty = DependencyProperty.Register("EdgeSmoothing", typeof(double), typeof(Pie3DShape), new PropertyMetadata((double)0));
-        private PieInfo pieInfo = null;
+        private PieInfo pieInfo = default(PieInfo);
         public PieInfo PieInfo
         {
             get
@@ -468,11 +468,11 @@ namespace C1.WPF.C1Chart
             }
             else if (EdgeSmoothing > 0)
             {
-                return PieMesh.a(this.PieInfo, EdgeSmoothing);
+                return PieMesh.GetMesh(this.PieInfo, EdgeSmoothing);
             }
             else
             {
-                return PieMesh.b(this.PieInfo);
+                return PieMesh.MeshOld(this.PieInfo);
             }
         }
 

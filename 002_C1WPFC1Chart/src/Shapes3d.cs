@@ -172,7 +172,7 @@ namespace C1.WPF.C1Chart
         {
             Center = new Point3D(_p.X + _size.X * 0.5, _p.Y + _size.Y * 0.5, _p.Z + _size.Z * 0.5);
             return new GeometryModel3D(
-                BarMesh.Generate(_p, _size).GetMesh(),
+                BarMesh.Create(_p, _size).ToGeometry(),
                 Material);
         }
     }
@@ -193,7 +193,7 @@ namespace C1.WPF.C1Chart
         {
             Center = new Point3D(_p.X + _size.X * 0.5, _p.Y + _size.Y * 0.5, _p.Z + _size.Z * 0.5);
             return new GeometryModel3D(
-                PrismMesh.Generate(_p, _size, _edges),
+                PrismMesh.Create(_p, _size, _edges),
                 Material);
         }
     }
@@ -212,7 +212,7 @@ namespace C1.WPF.C1Chart
         protected override GeometryModel3D CreateModel()
         {
             Center = new Point3D(_p.X + _size.X * 0.5, _p.Y + _size.Y * 0.5, _p.Z + _size.Z * 0.5);
-            return new GeometryModel3D(SphereMesh.Generate(_p, _size), Material);
+            return new GeometryModel3D(SphereMesh.GetMesh(_p, _size), Material);
         }
     }
 
@@ -229,9 +229,9 @@ namespace C1.WPF.C1Chart
 
         protected override GeometryModel3D CreateModel()
         {
-            Center = Utils3D.GetMid(_p, _size);
+            Center = Utils3D.GetCenterPoint(_p, _size);
             return new GeometryModel3D(
-                TetraMesh.Generate(_p, _size),
+                TetraMesh.GetMesh(_p, _size),
                 Material);
         }
     }
@@ -398,7 +398,7 @@ namespace C1.WPF.C1Chart
         {
             var p = new Point3D(_center.X - _radius, _center.Y - 0.5 * _height, _center.Z - _radius);
             var s = new Size3D(2.0 * _radius, _height, 2.0 * _radius);
-            var mesh = CylMesh.Generate(p, s);
+            var mesh = CylMesh.Create(p, s);
             if (_axis.X != 0.0 || _axis.Y != 0.0 || _axis.Z != 0.0)
             {
                 var v0 = new Vector3D(0.0, 1.0, 0.0);
@@ -600,9 +600,9 @@ namespace C1.WPF.C1Chart
 
         protected override GeometryModel3D CreateModel()
         {
-            Center = Utils3D.GetMid(_p, _size);
+            Center = Utils3D.GetCenterPoint(_p, _size);
             return new GeometryModel3D(
-                TwoTetraMesh.Generate(_p, _size),
+                TwoTetraMesh.GetMesh(_p, _size),
                 Material);
         }
     }
@@ -619,13 +619,13 @@ namespace C1.WPF.C1Chart
 
         protected override GeometryModel3D CreateModel()
         {
-            Center = Utils3D.GetMid(_p, _size);
+            Center = Utils3D.GetCenterPoint(_p, _size);
 
             var pg = new PathGeometry();
             pg.AddGeometry(new RectangleGeometry(new Rect(0,0,1,1), 0.2, 0.2));
 
             return new GeometryModel3D(
-                MeshGenerator.Generate(pg, _p, _size,64).GetMesh(),
+                MeshGenerator.CreateMeshInfo(pg, _p, _size,64).ToGeometry(),
                 Material);
         }
 

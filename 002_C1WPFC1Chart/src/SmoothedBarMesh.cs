@@ -149,65 +149,65 @@ namespace C1.WPF.C1Chart
 				normals[23] = new Vector3D(0.0, 1.0, 0.0);
 
 			MeshInfo info = new MeshInfo();
-			info.points = pts;
-			info.indices = inds;
-			info.coords = coords;
-			info.normals = normals;
+			info.Positions = pts;
+			info.TriangleIndices = inds;
+			info.TextureCoordinates = coords;
+			info.Normals = normals;
 
 			Size3D innerSize = new Size3D(
 				2.0 * d,
 				2.0 * d,
 				2.0 * d);
 			int n = 8, p = 8;
-			MeshInfo sphere = SphereMesh.Create(center, innerSize, n, p,
+			MeshInfo sphere = SphereMesh.GetMeshInfo(center, innerSize, n, p,
 				90.0, 180.0, 180.0, 270.0);
 			MeshInfo corners = sphere;
 
-			MeshInfo corn = SphereMesh.Create(new Point3D(p1.X - 2.0 * d, center.Y, center.Z),
+			MeshInfo corn = SphereMesh.GetMeshInfo(new Point3D(p1.X - 2.0 * d, center.Y, center.Z),
 				innerSize, n, p, 90.0, 180.0, 90.0, 180.0);
-			corners = MeshInfo.Append(corners, corn);
+			corners = MeshInfo.Combine(corners, corn);
 
-			corn = SphereMesh.Create(new Point3D(center.X, center.Y, p1.Z - 2.0 * d),
+			corn = SphereMesh.GetMeshInfo(new Point3D(center.X, center.Y, p1.Z - 2.0 * d),
 				innerSize, n, p, 90.0, 180.0, 270.0, 360.0);
-			corners = MeshInfo.Append(corners, corn);
+			corners = MeshInfo.Combine(corners, corn);
 
-			corn = SphereMesh.Create(new Point3D(p1.X - 2.0 * d, center.Y, p1.Z - 2.0 * d),
+			corn = SphereMesh.GetMeshInfo(new Point3D(p1.X - 2.0 * d, center.Y, p1.Z - 2.0 * d),
 				innerSize, n, p, 90.0, 180.0, 0.0, 90.0);
-			corners = MeshInfo.Append(corners, corn);
+			corners = MeshInfo.Combine(corners, corn);
 
-			corn = SphereMesh.Create(new Point3D(center.X, p1.Y - 2.0 * d, center.Z),
+			corn = SphereMesh.GetMeshInfo(new Point3D(center.X, p1.Y - 2.0 * d, center.Z),
 				innerSize, n, p, 0.0, 90.0, 180.0, 270.0);
-			corners = MeshInfo.Append(corners, corn);
+			corners = MeshInfo.Combine(corners, corn);
 
-			corn = SphereMesh.Create(new Point3D(p1.X - 2.0 * d, p1.Y - 2.0 * d, center.Z),
+			corn = SphereMesh.GetMeshInfo(new Point3D(p1.X - 2.0 * d, p1.Y - 2.0 * d, center.Z),
 				innerSize, n, p, 0.0, 90.0, 90.0, 180.0);
-			corners = MeshInfo.Append(corners, corn);
+			corners = MeshInfo.Combine(corners, corn);
 
-			corn = SphereMesh.Create(new Point3D(center.X, p1.Y - 2.0 * d, p1.Z - 2.0 * d),
+			corn = SphereMesh.GetMeshInfo(new Point3D(center.X, p1.Y - 2.0 * d, p1.Z - 2.0 * d),
 				innerSize, n, p, 0.0, 90.0, 270.0, 360.0);
-			corners = MeshInfo.Append(corners, corn);
+			corners = MeshInfo.Combine(corners, corn);
 
-			corn = SphereMesh.Create(new Point3D(p1.X - 2.0 * d, p1.Y - 2.0 * d, p1.Z - 2.0 * d),
+			corn = SphereMesh.GetMeshInfo(new Point3D(p1.X - 2.0 * d, p1.Y - 2.0 * d, p1.Z - 2.0 * d),
 				innerSize, n, p, 0.0, 90.0, 0.0, 90.0);
-			corners = MeshInfo.Append(corners, corn);
+			corners = MeshInfo.Combine(corners, corn);
 
 			// #1
 			MeshInfo edge = CylMesh.Create(new Point3D(p1.X - 2.0 * d, center.Y + d, center.Z),
 				new Size3D(2.0 * d, size.Y - 2.0 * d, 2.0 * d),
 				36, 270.0, 360.0, false);
-			corners = MeshInfo.Append(corners, edge);
+			corners = MeshInfo.Combine(corners, edge);
 
 			// #2
 			edge = CylMesh.Create(new Point3D(center.X, center.Y + d, center.Z),
 				new Size3D(2.0 * d, size.Y - 2.0 * d, 2.0 * d),
 				36, 180.0, 270.0, false);
-			corners = MeshInfo.Append(corners, edge);
+			corners = MeshInfo.Combine(corners, edge);
 
 			// #3
 			edge = CylMesh.Create(new Point3D(p1.X - 2.0 * d, center.Y + d, p1.Z - 2.0 * d),
 				new Size3D(2.0 * d, size.Y - 2.0 * d, 2.0 * d),
 				36, 0.0, 90.0, false);
-			corners = MeshInfo.Append(corners, edge);
+			corners = MeshInfo.Combine(corners, edge);
 
 			Point3D smallCenter = new Point3D(
 				p0.X + 0.5 * size.X,
@@ -217,36 +217,36 @@ namespace C1.WPF.C1Chart
 			MeshInfo cyl;
 			// 17
 			cyl = CreateXLongCyl(smallCenter, size, d, 270.0, 360.0, -1, 1);
-			corners = MeshInfo.Append(corners, cyl);
+			corners = MeshInfo.Combine(corners, cyl);
 			// 19
 			cyl = CreateXLongCyl(smallCenter, size, d, 90.0, 180.0, 1, -1);
-			corners = MeshInfo.Append(corners, cyl);
+			corners = MeshInfo.Combine(corners, cyl);
 			// 21
 			cyl = CreateXLongCyl(smallCenter, size, d, 180.0, 270.0, 1, 1);
-			corners = MeshInfo.Append(corners, cyl);
+			corners = MeshInfo.Combine(corners, cyl);
 			// 24
 			cyl = CreateZLongCyl(smallCenter, size, d, 270.0, 360.0, -1, -1);
-			corners = MeshInfo.Append(corners, cyl);
+			corners = MeshInfo.Combine(corners, cyl);
 
 			// 26
 			cyl = CreateZLongCyl(smallCenter, size, d, 0.0, 90.0, -1, 1);
-			corners = MeshInfo.Append(corners, cyl);
+			corners = MeshInfo.Combine(corners, cyl);
 			// 27
 			cyl = CreateZLongCyl(smallCenter, size, d, 90.0, 180.0, 1, 1);
-			corners = MeshInfo.Append(corners, cyl);
+			corners = MeshInfo.Combine(corners, cyl);
 			// 28
 			cyl = CreateZLongCyl(smallCenter, size, d, 180.0, 270.0, 1, -1);
-			corners = MeshInfo.Append(corners, cyl);
+			corners = MeshInfo.Combine(corners, cyl);
 			// 30
 			cyl = CreateXLongCyl(smallCenter, size, d, 0.0, 90.0, -1, -1);
-			corners = MeshInfo.Append(corners, cyl);
+			corners = MeshInfo.Combine(corners, cyl);
 
 			// #9
 			edge = CylMesh.Create(new Point3D(center.X, center.Y + d, p1.Z - 2.0 * d),
 				new Size3D(2.0 * d, size.Y - 2.0 * d, 2.0 * d),
 				36, 90.0, 180.0, false);
-			corners = MeshInfo.Append(corners, edge);
-			corners = MeshInfo.Append(corners, info);
+			corners = MeshInfo.Combine(corners, edge);
+			corners = MeshInfo.Combine(corners, info);
 
 			return corners;
 		}

@@ -13,7 +13,7 @@ namespace C1.WPF.C1Chart
         public static MeshInfo GetMeshInfo(Point3D origin, Size3D size, int nSteps, int mSteps, double startPhi, double endPhi, double startAngle, double endAngle)
         {
             MeshInfo res = new MeshInfo();
-            Point3D o = Utils3D.GetCenter(origin,size);
+            Point3D o = Utils3D.GetCenterPoint(origin,size);
             Size3D sizeHalf = new Size3D(0.5 * size.X, 0.5 * size.Y, 0.5 * size.Z);
             MeshGeometry3D m = new MeshGeometry3D();
             double dPhi = Math.PI / 180 * (endAngle - startAngle) / nSteps;
@@ -61,9 +61,9 @@ namespace C1.WPF.C1Chart
                 }
             }
 
-            res.Vertices = pp;
-            res.Indices = index;
-            res.TexturePoints = textureMap;
+            res.Positions = pp;
+            res.TriangleIndices = index;
+            res.TextureCoordinates = textureMap;
             res.Normals = normals;
             return res;
         }
@@ -80,11 +80,11 @@ namespace C1.WPF.C1Chart
         }
         public static MeshGeometry3D GetMesh(Point3D origin, Size3D size)
         {
-            return SphereMesh.GetMeshInfo(origin, size, NStep, MStep, 0, 180, 0, 360).Mesh;
+            return SphereMesh.GetMeshInfo(origin, size, NStep, MStep, 0, 180, 0, 360).ToGeometry();
         }
         public static MeshGeometry3D GetMesh(Point3D origin, Size3D size, int nSteps, int mSteps)
         {
-            return SphereMesh.GetMeshInfo(origin, size, nSteps, mSteps, 0, 180, 0, 360).Mesh;
+            return SphereMesh.GetMeshInfo(origin, size, nSteps, mSteps, 0, 180, 0, 360).ToGeometry();
         }
         private static Point3D CreatePoint(double phi, double teta, Size3D size)
         {

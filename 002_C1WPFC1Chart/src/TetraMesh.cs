@@ -16,7 +16,7 @@ namespace C1.WPF.C1Chart
         /// <returns>The polyhedron</returns>
         public static MeshGeometry3D GetMesh(Point3D origin, Size3D size)
         {
-            return TetraMesh.GetMeshInfo(origin, size).Mesh;
+            return TetraMesh.GetMeshInfo(origin, size).ToGeometry();
         }
         public static MeshInfo GetMeshInfo(Point3D origin, Size3D size)
         {
@@ -27,7 +27,7 @@ namespace C1.WPF.C1Chart
             double r = (h + s);
             double a = 3 * r / Math.Sqrt(6);
             double b = a * Math.Sqrt(3) / 2;
-            Point3D org = Utils3D.GetCenter(origin, size);
+            Point3D org = Utils3D.GetCenterPoint(origin, size);
 
             p[0] = new Point3D(org.X, org.Y + s, org.Z);
             p[1] = new Point3D(org.X, org.Y - h, org.Z + 2 * b / 3);
@@ -66,9 +66,9 @@ namespace C1.WPF.C1Chart
             indices[9] = 9; indices[10] = 10; indices[11] = 11;
             uv[9] = new Point(0, 1); uv[10] = new Point(0.5, 0.5);uv[11] = new Point(1, 1);
             normals[9] = normals[10] = normals[11] = normal;
-            res.Vertices = pp;
-            res.Indices = indices;
-            res.TexturePoints = uv;
+            res.Positions = pp;
+            res.TriangleIndices = indices;
+            res.TextureCoordinates = uv;
             res.Normals = normals;
             return res;
         }
@@ -81,19 +81,19 @@ namespace C1.WPF.C1Chart
             MeshInfo middle1 = TetraMesh.GetMeshInfo(origin, size);
             MeshInfo middle2 = TetraMesh.GetMeshInfo(origin, size);
 
-            Point3D c0 = Utils3D.GetCenter(origin, size);
+            Point3D c0 = Utils3D.GetCenterPoint(origin, size);
             RotateTransform3D r0 = new RotateTransform3D(
               new AxisAngleRotation3D(new Vector3D(1, 0, 0),
               180), c0);
-            for (int i = 0; i < middle2.Vertices.Length; i++)
+            for (int i = 0; i < middle2.Positions.Length; i++)
             {
-                middle2.Vertices[i] = r0.Transform(middle2.Vertices[i]);
+                middle2.Positions[i] = r0.Transform(middle2.Positions[i]);
             }
             for (int i = 0; i < middle2.Normals.Length; i++)
             {
                 middle2.Normals[i] = r0.Transform(middle2.Normals[i]);
             }
-            return MeshInfo.Add(middle1, middle2).Mesh;
+            return MeshInfo.Combine(middle1, middle2).ToGeometry();
 
         }
     }
@@ -121,7 +121,7 @@ namespace C1.WPF.C1Chart
             if (mesh == null)
                 return;
             Rect3D range = mesh.Bounds;
-            Point3D center = Utils3D.GetCenter(range);
+            Point3D center = Utils3D.GetCenterPoint(range);
 
             Point3DCollection pp = mesh.Positions;
             Vector3DCollection nn = mesh.Normals;

@@ -22,7 +22,7 @@ namespace C1.WPF.C1Chart
             Point3D p1 = new Point3D(c.X - r, c.Y - len / 2, c.Z - r);
 
             Size3D size = new Size3D(2 * r, len, 2 * r);
-            MeshInfo mesh = CylMesh.CreateMeshInfo(p1,size);
+            MeshInfo mesh = CylMesh.CreateEx(p1,size);
             
             // rotate to make a tube
             Vector3D from = Utils3D.positive;
@@ -34,9 +34,9 @@ namespace C1.WPF.C1Chart
                 RotateTransform3D rotation = new RotateTransform3D
                     (new AxisAngleRotation3D(axis, angle), c);
 
-                for (int i = 0; i < mesh.Vertices.Length; i++)
+                for (int i = 0; i < mesh.Positions.Length; i++)
                 {
-                    mesh.Vertices[i] = rotation.Transform(mesh.Vertices[i]);
+                    mesh.Positions[i] = rotation.Transform(mesh.Positions[i]);
                 }
                 for (int i = 0; i < mesh.Normals.Length; i++)
                 {

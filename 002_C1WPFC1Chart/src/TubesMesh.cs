@@ -15,7 +15,7 @@ namespace C1.WPF.C1Chart
             {
                 Point3D p2 = pp[i];
                 MeshInfo m = TubeMesh.CreateMeshInfo(p, p2, r);
-                mesh = MeshInfo.Add(mesh,m);
+                mesh = MeshInfo.Combine(mesh,m);
                 p = p2;
             }
             return mesh;
@@ -23,7 +23,7 @@ namespace C1.WPF.C1Chart
 
         public static MeshGeometry3D GetMesh(Point3D[] pp, double r)
         {
-            return GetMeshInfo(pp, r).Mesh;
+            return GetMeshInfo(pp, r).ToGeometry();
         }
 
     }

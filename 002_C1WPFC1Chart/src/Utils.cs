@@ -203,6 +203,15 @@ namespace C1.WPF.C1Chart
 		}
 
 		/// <summary>
+		/// Scales a direction to unit length; a zero direction is returned as it is.
+		/// </summary>
+		public static Point NormalizePoint(Point pt)
+		{
+			double length = Math.Sqrt(pt.X * pt.X + pt.Y * pt.Y);
+			return length == 0 ? pt : new Point(pt.X / length, pt.Y / length);
+		}
+
+		/// <summary>
 		/// Measuring here updates the element's DesiredSize as a side effect.
 		/// </summary>
 		public static Size GetDesiredSize(UIElement uielement)

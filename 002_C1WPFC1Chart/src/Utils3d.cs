@@ -17,6 +17,8 @@ namespace C1.WPF.C1Chart
     {
         public static Vector3D Vector3DAxisX = new Vector3D(0, 1d, 0);
 		public static Vector3D Vector3DAxisY = new Vector3D(0, -1d, 0);
+		public static Vector3D negate = new Vector3D(0, -1d, 0);
+		public static Vector3D positive = new Vector3D(0, 1d, 0);
 		public static Material CreateMaterial(Brush brush)
         {
             return new DiffuseMaterial(brush);

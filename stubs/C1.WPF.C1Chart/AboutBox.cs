@@ -1,0 +1,23 @@
+// Stand-in for AboutBox (the chart library's C1.WPF.C1Chart): a plain version with only the members this program calls.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Media;
+using System.Windows.Media.Media3D;
+using System.Windows.Shapes;
+
+namespace C1.WPF.C1Chart
+{
+    /// <summary>The about box of the chart control; plain here: a message box.</summary>
+    internal static class AboutBox
+    {
+        public static void Show(C1Chart chart)
+        {
+            MessageBox.Show("Chart control", "About");
+        }
+    }
+}

@@ -1,0 +1,27 @@
+// Stand-in for AreaInfo (the chart library's C1.WPF.C1Chart): a plain version with only the members this program calls.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Media;
+using System.Windows.Media.Media3D;
+using System.Windows.Shapes;
+
+namespace C1.WPF.C1Chart
+{
+    /// <summary>The points of an area series and the heights (base values) it fills down to.</summary>
+    internal struct AreaInfo
+    {
+        public Point3D[] Points;
+        public double[] Heights;
+
+        public AreaInfo(Point3D[] points, double[] heights)
+        {
+            Points = points;
+            Heights = heights;
+        }
+    }
+}

@@ -1,0 +1,22 @@
+// Stand-in for Bar3D (the chart library's C1.WPF.C1Chart): a plain version with only the members this program calls.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Media;
+using System.Windows.Media.Media3D;
+using System.Windows.Shapes;
+
+namespace C1.WPF.C1Chart
+{
+    /// <summary>A 3D bar: an element drawn by a <see cref="BarShape3D"/>.</summary>
+    public class Bar3D : FrameworkElement3D
+    {
+        public Bar3D() : base(new BarShape3D())
+        {
+        }
+    }
+}

@@ -1,0 +1,21 @@
+// Stand-in for ChartBindings (the chart library's C1.WPF.C1Chart): a plain version with only the members this program calls.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Media;
+using System.Windows.Media.Media3D;
+using System.Windows.Shapes;
+
+namespace C1.WPF.C1Chart
+{
+    /// <summary>Bindings the chart uses for items of its source when the data names none.</summary>
+    public class ChartBindings
+    {
+        /// <summary>Binding of the item name to an item.</summary>
+        public BindingBase ItemNameBinding { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+// Stand-in for ChartType (the chart library's C1.WPF.C1Chart): a plain version with only the members this program calls.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Media;
+using System.Windows.Media.Media3D;
+
+namespace C1.WPF.C1Chart
+{
+    /// <summary>Chart types the chart can show.</summary>
+    public enum ChartType
+    {
+        Column, Bar, Line, LineSmoothed, LineStacked100pc, Scatter, XYPlot, Pie, Doughnut, Area, Ribbon
+    }
+}

@@ -1,0 +1,20 @@
+// Stand-in for IChartAction (the chart library's C1.WPF.C1Chart): a plain version with only the members this program calls.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Media;
+using System.Windows.Media.Media3D;
+using System.Windows.Shapes;
+
+namespace C1.WPF.C1Chart
+{
+    /// <summary>An action of the chart that follows the mouse.</summary>
+    public interface IChartAction
+    {
+        void Handle(C1Chart chart, System.Windows.Input.MouseEventArgs e);
+    }
+}

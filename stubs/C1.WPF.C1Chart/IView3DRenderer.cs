@@ -1,0 +1,24 @@
+// Stand-in for IView3DRenderer (the chart library's C1.WPF.C1Chart): a plain version with only the members this program calls.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Media;
+using System.Windows.Media.Media3D;
+using System.Windows.Shapes;
+
+namespace C1.WPF.C1Chart
+{
+    /// <summary>A renderer that draws a 3D view.</summary>
+    internal interface IView3DRenderer
+    {
+        ICoordConverter CoordConverter { get; set; }
+        Rect3D GetAxesRect(Size sz);
+        Size3D GetAxisSize();
+        FrameworkElement3D[] CreatePlotElements(double dz);
+        IChartViewportSettings GetViewportSettings();
+    }
+}

@@ -1,0 +1,21 @@
+// Stand-in for MathConsts (the chart library's C1.WPF.C1Chart): a plain version with only the members this program calls.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Media;
+using System.Windows.Media.Media3D;
+using System.Windows.Shapes;
+
+namespace C1.WPF.C1Chart
+{
+    /// <summary>Angle conversion factors.</summary>
+    internal static class MathConsts
+    {
+        public const double deg2rad = Math.PI / 180.0;
+        public const double rad2deg = 180.0 / Math.PI;
+    }
+}

@@ -1,0 +1,22 @@
+// Stand-in for NullableBoolConverter (the chart library's C1.WPF.C1Chart): a plain version with only the members this program calls.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Media;
+using System.Windows.Media.Media3D;
+using System.Windows.Shapes;
+
+namespace C1.WPF.C1Chart
+{
+    /// <summary>Converts nullable booleans to and from text (empty text is null).</summary>
+    public class NullableBoolConverter : NullableConverter
+    {
+        public NullableBoolConverter() : base(typeof(bool?))
+        {
+        }
+    }
+}

@@ -1,0 +1,20 @@
+// Stand-in for RenderMode (the chart library's C1.WPF.C1Chart): a plain version with only the members this program calls.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Media;
+using System.Windows.Media.Media3D;
+using System.Windows.Shapes;
+
+namespace C1.WPF.C1Chart
+{
+    /// <summary>How a series is drawn: full elements, or a fast plain path.</summary>
+    public enum RenderMode
+    {
+        Default, Fast, Bitmap
+    }
+}
