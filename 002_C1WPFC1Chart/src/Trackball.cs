@@ -282,7 +282,7 @@ namespace C1.WPF.C1Chart
                 this.r3daction.ChartView.EndGesture();
         }
 
-        private void Plot_MouseWheel(object sender, MouseWheelEventArgs e)
+        private void Plot_MouseWheel(object sender, System.Windows.Input.MouseWheelEventArgs e)
         {
             e.Handled = true;
             // A wheel notch of 120 changes zoom by 0.12. The view is re-applied with the committed
