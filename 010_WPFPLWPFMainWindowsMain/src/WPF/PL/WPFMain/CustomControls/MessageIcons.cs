@@ -1,0 +1,10 @@
+/*
+ * The icon a FrmMessage shows beside its text.
+ */
+namespace WPF.PL.WPFMain.CustomControls
+{
+    public enum MessageIcons
+    {
+        Error
+    }
+}
