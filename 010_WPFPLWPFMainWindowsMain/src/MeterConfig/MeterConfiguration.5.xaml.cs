@@ -31,14 +31,6 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 {
     public partial class MeterConfiguration : SonicWindow, INotifyPropertyChanged
     {
-        public enum MeterSaveState
-        {
-            NoChange,
-            MeterRestart,
-            Successful,
-            Error
-        };
-
         public void RemoveAFB(List<AFBFile> AFBsToRemove, ParmTreeManager Parms)
         {
             try

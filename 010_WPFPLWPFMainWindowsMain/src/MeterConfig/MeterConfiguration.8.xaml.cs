@@ -530,18 +530,5 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
             }));
            
         }
-
-
-        #region Nested type: MeterSaveState
-
-        public enum MeterSaveState {
-            None,
-            Successful,
-            MeterRestart,
-            Error,
-            NoChange
-        }
-
-        #endregion
     }
 }

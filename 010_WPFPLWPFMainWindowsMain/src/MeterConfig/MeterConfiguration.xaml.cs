@@ -44,7 +44,6 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
         private string BadTagWrites = string.Empty;
         private LanguageManagerEx mLanguage;
         public WorkingIndicator refreshpars;
-        public enum MeterSaveState { Nothing, Importing, Verifying, Saving, Defaulting, WritingTags, ReadingTags, WarmingUp };
         public MeterSaveState savestate;
 
         public BackgroundWorker importwork = new BackgroundWorker();

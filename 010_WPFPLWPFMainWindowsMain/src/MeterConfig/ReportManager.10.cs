@@ -11,10 +11,6 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 {
     public partial class ReportManager
     {
-        static ParmTreeManager ParmTreeManager;
-        static string SonicUnit;
-        static bool Version28;
-        static Preferences Preferences;
         static iTextSharp.text.Paragraph emptyheader = new iTextSharp.text.Paragraph(" ") { Font = { Size = 10f } };
 
         static BaseColor startpass = new BaseColor(255, 255, 255);
@@ -37,8 +33,6 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
         static float standardheightdiff = 3;
         static int standardpaddingleft = 15;
-        static PrireRia.LanguageManagerEx mLanguage;
-        static PdfWriter currentwriter;
 
         static void CreateMultiTestItemResults(PdfPTable table, EvdeNia.MasterTestManager testmanager, string testname, string testnamelabel, string itemlabel = "", string titledescriptor = "")
         {

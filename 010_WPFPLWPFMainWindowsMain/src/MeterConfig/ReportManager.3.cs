@@ -11,7 +11,6 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 {
     public partial class ReportManager
     {
-        static LanguageManagerEx mLanguage;
         private static void WriteHeaders(PdfPTable resultstable)
         {
             resultstable.AddCell(mLanguage.GetText("Test"));

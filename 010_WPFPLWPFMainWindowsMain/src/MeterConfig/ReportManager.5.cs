@@ -14,8 +14,6 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
     /// </summary>
     public partial class ReportManager
     {
-        static ParmTreeManager ParmTreeManager;
-        static LanguageManagerEx mLanguage;
         #region Manage Chart Test Methods
         /// <summary>
         /// Weighting Factor and Flow Correction Factor

@@ -11,8 +11,6 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 {
     public partial class ReportManager
     {
-        private static ParmTreeManager ParmTreeManager;
-        private static LanguageManagerEx mLanguage;
 
         #region Private
 

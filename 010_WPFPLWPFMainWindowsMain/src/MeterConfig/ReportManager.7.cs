@@ -31,8 +31,6 @@ using iTextSharp.text.pdf.draw;
 namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
 	public partial class ReportManager {
 
-		private static ParmTreeManager ParmTreeManager;
-		private static LanguageManagerEx mLanguage;
 
 		private static string ComModeStatus(int i, int comport) {
 			var modestatusstring = mLanguage.GetText("Unassigned");

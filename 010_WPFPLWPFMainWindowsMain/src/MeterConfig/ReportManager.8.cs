@@ -51,7 +51,6 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 {
     public partial class ReportManager
     {
-        static ParmTreeManager ParmTreeManager;
         #region General
 
         private static void CreateGasCompTable(PdfPTable gascomptable)

@@ -10,9 +10,6 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 {
     public partial class ReportManager
     {
-        private static ParmTreeManager ParmTreeManager;
-        private static LanguageManagerEx mLanguage;
-        private static PdfWriter currentwriter;
 
 
         private static void AddAnalogTable(PdfPTable masteranalogtable, int i )

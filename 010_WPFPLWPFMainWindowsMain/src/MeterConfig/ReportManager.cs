@@ -11,7 +11,7 @@ using PrireRia;
 
 namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 {
-    public partial class ReportManager
+    public static partial class ReportManager
     {
         #region private DATA
         private static PrireRia.Parm.ParmTreeManager ParmTreeManager;

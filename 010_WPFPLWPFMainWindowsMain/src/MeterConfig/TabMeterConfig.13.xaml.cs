@@ -20,17 +20,6 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
     /// </summary>
     public partial class TabMeterConfig : System.Windows.Controls.UserControl
     {
-        public enum ECommModes
-        {
-            Unassigned = 0,
-            UDataExtended = 1,
-            UDataS4Emulation = 2,
-            UDataEngineering = 3,
-            ModbusMaster = 4,
-            ModbusSlave = 5,
-            CPU3Link = 6
-        }
-
         public enum ETwinModes
         {
             Unassigned = 0,

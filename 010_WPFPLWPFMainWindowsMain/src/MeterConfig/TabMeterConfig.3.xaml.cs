@@ -31,7 +31,7 @@ using PrireRia.Parm;
 using System.Collections.Concurrent;
 using WPF.PL.WPFMain.AppCache;
 namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
-    public partial class TabMeterConfig : UserControl, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector {
+    public partial class TabMeterConfig : UserControl, System.Windows.Markup.IComponentConnector {
         private void InitAnalog21() {
             A2CurrentAdjGrid.Visibility = System.Windows.Visibility.Collapsed;
             A2CurrentOutputPanel.Visibility = System.Windows.Visibility.Collapsed;

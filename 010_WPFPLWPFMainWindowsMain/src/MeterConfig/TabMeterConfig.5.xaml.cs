@@ -19,7 +19,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
     using WPF.PL.WPFMain.Appl.Util;
     using WPF.PL.WPFMain.Windows.Main.MeterConfig.Parm;
 
-    public partial class TabMeterConfig : UserControl, IComponentConnector, IStyleConnector
+    public partial class TabMeterConfig : UserControl, IComponentConnector
     {
         /// <summary>
         /// Clicked TCP/IP
