@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using System.IO;
 using C1.C1Zip;
-using Midafen.Utils;
 using PrireRia;
 using WPF.PL.WPFMain.MainUtils;
 using WPF.PL.WPFMain.Windows.Main.Graphing;

@@ -11,12 +11,8 @@ using C1.WPF;
 using PrireRia.Parm;
 using PrireRia.Meters;
 using PrireRia.Utils;
-using PrireRia.Interfaces;
-using PrireRia.ConfigTool;
 
 using HealthCareDataModel;
-using HealthCareDataModel.Model;
-using Midafen.Common.HealthCareUtil;
 
 using SonicExplorerUtils;
 
@@ -26,7 +22,6 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 {
     using System.Windows.Threading;
 
-    using Midafen.Common.HealthCareUtil;
     using Midafen.Languages;
 
     using EvdeNia;
@@ -34,11 +29,6 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
     using Microsoft.Win32;
 
     using WPF.PL.WPFMain.Styles;
-    using WPF.PL.WPFMain.Windows.Administration.MessageWindow;
-    using WPF.PL.WPFMain.Windows.Main.CommDebug;
-    using WPF.PL.WPFMain.Windows.Main.Dialogues;
-    using WPF.PL.WPFMain.Windows.Main.ErrorWarningViewer;
-    using WPF.PL.WPFMain.Windows.Main.ParmTable.Controls;
 
     using units = Midafen.Common.HealthCareUtil.ConstValue.eElectrProdUnit;
     using units3Dec = Midafen.Common.HealthCareUtil.ConstValue.eElectrProdUnit3Decimal;

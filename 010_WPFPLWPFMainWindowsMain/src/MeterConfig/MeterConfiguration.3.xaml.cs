@@ -12,7 +12,6 @@
 
 using Midafen.LogProvider;
 using PrireRia;
-using PrireRia.Comm;
 using PrireRia.ISS;
 using PrireRia.Meters;
 using PrireRia.Parm;
@@ -21,7 +20,6 @@ using Midafen.CommManager.Protocols.Mms.MMSBase.ProgramInvocations;
 using WPF.PL.WPFMain.CustomControls;
 using WPF.PL.WPFMain.MainUtils;
 using WPF.PL.WPFMain.Styles;
-using WPF.PL.WPFMain.Windows.GasComp;
 using WPF.PL.WPFMain.Windows.Main.MeterConfig;
 using System;
 using System.ComponentModel;

@@ -11,20 +11,16 @@ using System.Windows.Media;
 using System.Xml;
 using System.ComponentModel;
 
-using Midafen.CommProvider;
 using Midafen.Languages;
-using Midafen.Protocols.Mms;
 using PrireRia.ISS;
 using PrireRia.Meters;
 using PrireRia.Parm;
 using PrireRia.Utils;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
-using SonicExplorerUtils.Measurement;
 using WPF.PL.WPFMain.CustomControls;
 using WPF.PL.WPFMain.MainUtils;
 using WPF.PL.WPFMain.Styles;
-using WPF.PL.WPFMain.Windows.Main.Benchmarking;
 using PrireRia;
 
 namespace WPF.PL.WPFMain.Windows.Main.MeterConfig

@@ -12,19 +12,13 @@ using System.Windows.Forms;
 
 //Program specific usings
 using Midafen.Languages;
-using PrireRia.CommProvider;
-using PrireRia.MainPage;
 using PrireRia.Meters;
 using PrireRia.Parm;
 using PrireRia.Utils;
-using PrireRia.Utilities;
 using ISSLib;
 using SonicExplorerUtils;
-using SonicExplorerUtils.XmlConfigTools;
 using WPF.PL.WPFMain.Styles;
-using WPF.PL.WPFMain.Windows.Main.MeasurementFunctions;
 
-using WPF.PL.WPFMain.Windows.Main.MeterBoard;
 using DataCol = WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.DataCol;
 using Utils = PrireRia.Utils.Utils;
 #endregion

@@ -15,10 +15,6 @@ using ISSLib.Tag;
 using WPF.PL.WPFMain.CustomControls;
 using WPF.PL.WPFMain.MainUtils;
 using WPF.PL.WPFMain.Styles;
-using WPF.PL.WPFMain.UserUtils;
-using WPF.PL.WPFMain.Windows.Main.Labels;
-using PrireRia.DataLogging;
-using PrireRia.Parm.TOU;
 using System.Linq;
 
 namespace WPF.PL.WPFMain.Windows.Main.MeterConfig

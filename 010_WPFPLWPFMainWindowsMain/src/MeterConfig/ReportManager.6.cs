@@ -1,11 +1,9 @@
-using DataModel;
 using PrireRia;
 using PrireRia.Parm;
 using Midafen.Languages;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using System;
-using PrireRia.Utility;
 
 namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 {

@@ -1,31 +1,16 @@
 using System;
 using System.IO;
 using System.Windows;
-using DetectorProvider;
 using PrireRia;
 using Midafen.Languages;
-using Midafen.MeterCommunication;
-using PrireRia.FWLoader;
 using PrireRia.Meters;
 using PrireRia.Parm;
 using PrireRia.Utils;
-using HealthCareDataModel.MeterDataContext;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using Xceed.Wpf.Toolkit.Primitives;
-using WPF.PL.Common.DesignPatterns.MVP;
-using WPF.PL.WPFCommon.Controls;
-using WPF.PL.Common.MBox;
-using WPF.PL.WPFMain.CommManagerStates;
-using WPF.PL.WPFMain.Windows.Main.MeterConfig.Report;
-using WPF.PL.WPFMain.Windows.Modes;
-using WPF.PL.WPFMain.ExplorerControl;
 using System.Windows.Threading;
-using PrireRia.DetectionColumnsLFERPLoader;
-using WPF.PL.WPFCommon.Windows;
 using System.IO.Packaging;
-using HealthCareDataModel.FiscalProtocol.FiscalDataModel;
-using HealthCareDataModel.IssCommon;
 using iTextSharp.text.pdf.draw;
 
 namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {

@@ -1,5 +1,3 @@
-using Midafen.Utility.Localization.LanguageProvider;
-using MeterComm.DLMS.ParameterInterface;
 using System.Windows;
 using C1.WPF.Docking;
 using System.Windows.Media;
@@ -10,33 +8,15 @@ using IChannel = MidafenWPFIssUI.IssObjectInterface.IChannel;
 using IFrameData = MidafenWPFIssUI.IssObjectInterface.IFrameData;
 using IOptionBoard = MidafenWPFIssUI.IssObjectInterface.IOptionBoard;
 using IYearChannel = MidafenWPFIssUI.IssObjectInterface.IYearChannel;
-using ISSLoggerService.Admin;
-using Midafen.Utility.Localization.Utils;
-using Midafen.Utility.Localization.Database;
 using PrireRia;
-using PrireRia.Error;
-using PrireRia.EventHelper;
-using PrireRia.FrameHelper;
 using PrireRia.Parm;
 using HealthCareDataModel;
-using MeterComm.DLMS.ParameterInterface.CapturePeriod;
-using MeterComm.DLMS.ParameterInterface.FlowParmFU;
-using MeterComm.DLMS.ParameterInterface.P66Parm;
-using MeterComm.DLMS.ParameterInterface.RemoteIO;
-using MeterComm.DLMS.ParameterInterface.Strap;
 using WPF.PL.WPFMain.Windows.Main.MeterConfig;
 using System.Windows.Controls;
-using WPF.BL.ConfigParm.Health.Config;
-using WPF.PL.WPFMain.Windows.Main.DaySet;
-using WPF.PL.WPFMain.Windows.Main.ChannelConfig;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.Drawing.Text;
 using System.Drawing.Imaging;
-using WPF.PL.WPFMain.Windows.Main.AlarmConfig;
-using WPF.PL.WPFMain.Windows.Main.DLMSParam.RTCConfigure;
-using WPF.PL.WPFMain.Windows.Main.SealTest;
-using WPF.PL.WPFMain.Windows.Main.ValveControl;
 using wpfgrid = System.Windows.Controls;
 using wfgrid = System.Windows.Forms;
 using iTextSharp.text;
@@ -44,8 +24,6 @@ using Font = System.Drawing.Font;
 using Point = System.Drawing.Point;
 using SortOrder = C1.WPF.FlexGrid.SortOrder;
 using C1.WPF.FlexGrid;
-using ISSLogger;
-using ISSLoggerService.Data;
 
 namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 {

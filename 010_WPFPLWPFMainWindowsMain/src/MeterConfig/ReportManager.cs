@@ -5,8 +5,6 @@ using iTextSharp.text.pdf;
 using PrireRia.Parm;
 using ISSLib;
 using PrireRia.Utils;
-using WPF.PL.WPFMain.Windows.Main.MeterConfig.XFormat;
-using PrireRia.Utils.ConfigSettings;
 using PrireRia;
 
 namespace WPF.PL.WPFMain.Windows.Main.MeterConfig

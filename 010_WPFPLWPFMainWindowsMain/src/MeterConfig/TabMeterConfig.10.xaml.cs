@@ -12,7 +12,6 @@ using C1.WPF;
 using C1.WPF.Docking;
 using PrireRia.ISS;
 using PrireRia.Parm;
-using PrireRia.Preferences;
 using PrireRia.UserControls;
 using SonicExplorerUtils;
 using WPF.PL.WPFMain.Windows.Main.MeterConfig.IO;

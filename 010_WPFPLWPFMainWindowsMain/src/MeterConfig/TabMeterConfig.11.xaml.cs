@@ -12,10 +12,6 @@ using PrireRia.ISS;
 using PrireRia.Meters;
 using PrireRia.Parm;
 using PrireRia.Utils;
-using SonicAPI;
-using SonicExplorer;
-using SonicExplorer.Correction;
-using WPF.PL.WPFMain.Windows.Global;
 
 namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 {

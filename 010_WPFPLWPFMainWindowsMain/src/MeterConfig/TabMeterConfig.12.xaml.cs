@@ -6,9 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 
-using WPF.PL.WPFMain.Windows.Main.MeterConfig.PipeTest;
 using WPF.PL.WPFMain.Windows.Main.MeterConfig.MeterBody;
-using WPF.PL.WPFMain.Windows.Main.MeterConfig.Spares;
 using WPF.PL.WPFMain.CustomControls;
 using WPF.PL.WPFMain.MainUtils;
 
@@ -16,7 +14,6 @@ using PrireRia;
 using PrireRia.ISS;
 using PrireRia.UserControls;
 using PrireRia.Utils;
-using PrireRia.Docking;
 using PrireRia.Parm;
 using PrireRia.Meters;
 

@@ -5,13 +5,10 @@ using System.Windows.Input;
 using WPF.PL.WPFMain.Windows.Main.MeterConfig.MeterBody;
 using WPF.PL.WPFMain.Windows.Main.MeterConfig.Gain;
 using PrireRia.ISS;
-using PrireRia.Units;
 using PrireRia.Utils;
-using PrireRia.Language;
 using PrireRia.Parm;
 using WPF.PL.WPFMain.CustomControls;
 using PrireRia.UserControls;
-using SonicExplorerUtils.Misc;
 
 namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 {

@@ -8,7 +8,6 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
     using PrireRia.Utils;
 
     using SonicExplorerUtils;
-    using SonicExplorerUtils.HealthCareDataModel;
     using PrireRia.Parm;
 
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing.Imaging;
-using PrireRia.Comm;
 using PrireRia.Utils;
 using PrireRia.Parm;
 using System.Collections.Generic;
@@ -9,18 +8,12 @@ using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.IO.Ports;
 using System.Net.NetworkInformation;
-using PrireRia.DebugConfig;
 using System.Xml.Serialization;
-using PrireRia.Data;
 using C1.WPF.C1Chart;
 using System.Windows.Controls;
 using Midafen.Languages.Methods;
 using System.Xml.XPath;
-using WPF.PL.WPFMain.AppCache;
 using System.ComponentModel;
-using WPF.PL.WPFMain.Windows.Show;
-using WPF.PL.WPFMain.Reports;
-using WPF.PL.WPFMain.Reports.Partials;
 using System.Data.Entity;
 using Midafen.SkidFlow;
 using ISSLib;
@@ -29,7 +22,6 @@ using System.ComponentModel;
 using PrireRia.Utils;
 using PrireRia.Parm;
 using System.Collections.Concurrent;
-using WPF.PL.WPFMain.AppCache;
 namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
     public partial class TabMeterConfig : UserControl, System.Windows.Markup.IComponentConnector {
         private void InitAnalog21() {

@@ -10,8 +10,6 @@ using PrireRia.Utils;
 using PrireRia.UserControls;
 
 using WPF.PL.WPFMain.Windows.Main.MeterConfig.Parm;
-using WPF.PL.WPFMain.Languages;
-using PrireRia.ObjConfig;
 using PrireRia.Parm;
 
 using System.Text.RegularExpressions;

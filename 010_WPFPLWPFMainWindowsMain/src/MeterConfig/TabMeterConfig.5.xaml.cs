@@ -1,8 +1,5 @@
 using C1.WPF;
 using C1.WPF.Docking;
-using Midafen.COMMANAGER.PROTOCOLS.MMS;
-using EvdeNia.MeterData;
-using PrireRia.Log;
 using PrireRia.Parm;
 using PrireRia.UserControls;
 using PrireRia.Utils;
@@ -16,7 +13,6 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 {
     using PrireRia.Parm;
     using System.Windows.Markup;
-    using WPF.PL.WPFMain.Appl.Util;
     using WPF.PL.WPFMain.Windows.Main.MeterConfig.Parm;
 
     public partial class TabMeterConfig : UserControl, IComponentConnector

@@ -4,8 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using PrireRia;
-using PrireRia.Langauge;
-using PrireRia.Menu;
 using PrireRia.Meters;
 using PrireRia.Parm;
 using PrireRia.Utils;

@@ -25,7 +25,6 @@ using PrireRia.Parm;
 using PrireRia.Utils;
 using PrireRia.ISS;
 using PrireRia;
-using PrireRia.Status;
 using WPF.PL.WPFMain.Windows.Main.MeterConfig.IO;
 
 

@@ -1,4 +1,3 @@
-using WPF.PL.WPFMain.LowLevel.MeterCommunication;
 using WPF.PL.WPFMain.Windows.Main.MeterConfig.Gain;
 using WPF.PL.WPFMain.Windows.Main.MeterConfig.MeterBody;
 using System.Collections.Generic;

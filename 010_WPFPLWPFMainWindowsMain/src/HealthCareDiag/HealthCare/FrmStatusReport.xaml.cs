@@ -4,10 +4,8 @@ using System.Windows;
 using System.Windows.Controls;
 using PrireRia.Parm;
 using PrireRia.ISS;
-using WPF.PL.WPFMain.Works;
 using System.Collections.ObjectModel;
 using PrireRia.Meters;
-using PrireRia.Archive;
 
 namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
 {

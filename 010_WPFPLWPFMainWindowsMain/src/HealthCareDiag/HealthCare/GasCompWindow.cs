@@ -1,4 +1,3 @@
-using EA.Midafen.CSharpScada.SonicLib.HealthCare;
 using PrireRia.Utils;
 using System;
 using System.Windows;

@@ -13,8 +13,6 @@ using WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing;
 using EvdeNia;
 using WPF.PL.WPFMain.CustomControls;
 using PrireRia.ISS;
-using CommonISS.Meters;
-using CommonISS.Utils;
 using PrireRia.Utils;
 using System.Diagnostics;
 using WPF.PL.WPFMain.Windows.Main.MeterConfig;
@@ -24,7 +22,6 @@ using System.ComponentModel;
 using WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.Reports;
 using WPF.PL.WPFMain.Styles;
 using HealthCareDataModel;
-using WPF.PL.WPFMain.Controls.Controls;
 
 namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
 {

@@ -1,4 +1,3 @@
-using WPF.PL.WPFMain.CommandMessages;
 using WPF.PL.WPFMain.CustomControls;
 using System.Windows.Controls;
 using WPF.PL.WPFMain.Windows;

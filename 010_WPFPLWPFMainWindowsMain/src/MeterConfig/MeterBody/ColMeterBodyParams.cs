@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using PrireRia.ISS;
 using PrireRia.Utils;
-using PrireRia.Units;
 using PrireRia.Meters;
 
 namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.MeterBody

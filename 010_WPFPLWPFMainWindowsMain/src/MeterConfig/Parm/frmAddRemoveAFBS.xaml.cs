@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Controls;
 using PrireRia;
-using PrireRia.Configs;
 using PrireRia.Meters;
 using PrireRia.Utils;
 using WPF.PL.WPFMain.Styles;

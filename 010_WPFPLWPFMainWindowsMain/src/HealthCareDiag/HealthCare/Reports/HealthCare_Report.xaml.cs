@@ -10,13 +10,9 @@ using System.Reflection;
 using System.Security;
 using System.Security.Permissions;
 using System.Security.Policy;
-using Midafen.Sonic.Database;
 using System.Windows.Resources;
-using VisualComponents.Windows.Forms;
 using PrireRia.Utils;
 using PrireRia.Meters;
-using Modules.SonicExplorer.Maintenance;
-using Midafen.Sonic.Utility.Log;
 
 namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.Reports
 {
