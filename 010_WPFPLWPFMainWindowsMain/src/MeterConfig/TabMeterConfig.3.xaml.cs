@@ -23,7 +23,7 @@ using PrireRia.Utils;
 using PrireRia.Parm;
 using System.Collections.Concurrent;
 namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
-    public partial class TabMeterConfig : UserControl, System.Windows.Markup.IComponentConnector {
+    public partial class TabMeterConfig : UserControl, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector {
         private void InitAnalog21() {
             A2CurrentAdjGrid.Visibility = System.Windows.Visibility.Collapsed;
             A2CurrentOutputPanel.Visibility = System.Windows.Visibility.Collapsed;

@@ -15,7 +15,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
     using System.Windows.Markup;
     using WPF.PL.WPFMain.Windows.Main.MeterConfig.Parm;
 
-    public partial class TabMeterConfig : UserControl, IComponentConnector
+    public partial class TabMeterConfig : UserControl, IComponentConnector, IStyleConnector
     {
         /// <summary>
         /// Clicked TCP/IP
