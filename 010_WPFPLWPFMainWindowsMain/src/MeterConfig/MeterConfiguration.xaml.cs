@@ -26,16 +26,6 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
     {
         public Dispatcher meterconfigdispatcher;
 
-        internal MeterConfiguration meterconfigwindow;
-        internal ComboBox MeasApplInstanceComboBox;
-        internal TabMeterConfig tabMC;
-        internal Button refreshParFilesBtn;
-        internal Button farcBtn;
-        internal Button VerifyBtn;
-        internal Button configReportBtn;
-        internal Button importParmBtn;
-        internal Button exportParmBtn;
-        internal Button configSaveBtn;
 
         public string username = string.Empty;
         public string password = string.Empty;
