@@ -5,13 +5,11 @@ using iTextSharp.text.pdf;
 using PrireRia.Parm;
 using ISSLib;
 using PrireRia.Utils;
-using WPF.PL.WPFMain.Windows.Main.MeterConfig.XFormat;
-using PrireRia.Utils.ConfigSettings;
 using PrireRia;
 
 namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 {
-    public partial class ReportManager
+    public static partial class ReportManager
     {
         #region private DATA
         private static PrireRia.Parm.ParmTreeManager ParmTreeManager;

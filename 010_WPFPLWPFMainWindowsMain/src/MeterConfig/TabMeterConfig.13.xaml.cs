@@ -5,13 +5,10 @@ using System.Windows.Input;
 using WPF.PL.WPFMain.Windows.Main.MeterConfig.MeterBody;
 using WPF.PL.WPFMain.Windows.Main.MeterConfig.Gain;
 using PrireRia.ISS;
-using PrireRia.Units;
 using PrireRia.Utils;
-using PrireRia.Language;
 using PrireRia.Parm;
 using WPF.PL.WPFMain.CustomControls;
 using PrireRia.UserControls;
-using SonicExplorerUtils.Misc;
 
 namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 {
@@ -20,17 +17,6 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
     /// </summary>
     public partial class TabMeterConfig : System.Windows.Controls.UserControl
     {
-        public enum ECommModes
-        {
-            Unassigned = 0,
-            UDataExtended = 1,
-            UDataS4Emulation = 2,
-            UDataEngineering = 3,
-            ModbusMaster = 4,
-            ModbusSlave = 5,
-            CPU3Link = 6
-        }
-
         public enum ETwinModes
         {
             Unassigned = 0,
