@@ -26,16 +26,6 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
     {
         public Dispatcher meterconfigdispatcher;
 
-        internal MeterConfiguration meterconfigwindow;
-        internal ComboBox MeasApplInstanceComboBox;
-        internal TabMeterConfig tabMC;
-        internal Button refreshParFilesBtn;
-        internal Button farcBtn;
-        internal Button VerifyBtn;
-        internal Button configReportBtn;
-        internal Button importParmBtn;
-        internal Button exportParmBtn;
-        internal Button configSaveBtn;
 
         public string username = string.Empty;
         public string password = string.Empty;
@@ -44,7 +34,6 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
         private string BadTagWrites = string.Empty;
         private LanguageManagerEx mLanguage;
         public WorkingIndicator refreshpars;
-        public enum MeterSaveState { Nothing, Importing, Verifying, Saving, Defaulting, WritingTags, ReadingTags, WarmingUp };
         public MeterSaveState savestate;
 
         public BackgroundWorker importwork = new BackgroundWorker();

@@ -1,18 +1,14 @@
-using DataModel;
 using PrireRia;
 using PrireRia.Parm;
 using Midafen.Languages;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using System;
-using PrireRia.Utility;
 
 namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 {
     public partial class ReportManager
     {
-        private static ParmTreeManager ParmTreeManager;
-        private static LanguageManagerEx mLanguage;
 
         #region Private
 
