@@ -9,7 +9,6 @@ using Midafen.Languages;
 using PrireRia.ISS;
 using System.Windows;
 using SonicExplorerUtils.TagMap;
-using PrireRia.DataLoggingUtilities;
 using PrireRia;
 
 namespace WPF.PL.WPFMain.Windows.Main.DataLogging

@@ -13,8 +13,6 @@ using C1.WPF;
 using System.ComponentModel;
 using Midafen.Languages;
 using PrireRia.Utils;
-using PrireRia.WPFControls.FlexGrid;
-using SonicExplorerUtils.DataLogger;
 
 
 namespace WPF.PL.WPFMain.Windows.Main.DataLogging

@@ -11,7 +11,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
         public MPCFileBuilder(string sOutputFile, string sInputFolder)
         {
             OutputFilePath = sOutputFile;
-            Utils.Utils.EnsureLastChar(ref sInputFolder,Path.DirectorySeparatorChar);
+            PrireRia.Utils.Utils.EnsureLastChar(ref sInputFolder,Path.DirectorySeparatorChar);
             InputFolder = sInputFolder;
         }
 
@@ -45,7 +45,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                Utils.Utils.WriteException(ex);
+                PrireRia.Utils.Utils.WriteException(ex);
             }
         }
 
@@ -200,7 +200,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                Utils.Utils.WriteException(ex);
+                PrireRia.Utils.Utils.WriteException(ex);
             }
         }
 

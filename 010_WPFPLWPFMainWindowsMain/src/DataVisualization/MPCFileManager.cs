@@ -28,7 +28,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             this.Meter = meter;
             string sMPCFolder = this.Meter.Preferences.MPCFileFolder;
             mDispatcher = System.Windows.Application.Current.MainWindow.Dispatcher;
-            Utils.Utils.EnsureDirectoryExists(sMPCFolder);
+            PrireRia.Utils.Utils.EnsureDirectoryExists(sMPCFolder);
             this.MPCFiles = this.GetMPCFiles(sMPCFolder);
             this.BuildMPCFileViews();
             this.InitSignalDataMgr(meter);
@@ -61,7 +61,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                Utils.Utils.WriteException(ex);
+                PrireRia.Utils.Utils.WriteException(ex);
             }
             return mpcFile;
         }
@@ -142,7 +142,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                Utils.Utils.WriteException(ex);
+                PrireRia.Utils.Utils.WriteException(ex);
             }
         }
         #region Self Database
@@ -158,7 +158,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                Utils.Utils.WriteException(ex);
+                PrireRia.Utils.Utils.WriteException(ex);
             }
         }
         public ObservableCollection<MPCFile> GetMPCFiles(string pathname)
@@ -179,7 +179,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                         }
                         catch (Exception ex)
                         {
-                            Utils.Utils.WriteException(ex);
+                            PrireRia.Utils.Utils.WriteException(ex);
                         }
                     }
                 }
@@ -194,7 +194,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                Utils.Utils.WriteException(ex);
+                PrireRia.Utils.Utils.WriteException(ex);
             }
             return MPCFiles;
         }
@@ -212,7 +212,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                Utils.Utils.WriteException(ex);
+                PrireRia.Utils.Utils.WriteException(ex);
             }
         }
         #endregion
@@ -228,7 +228,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                Utils.Utils.WriteException(ex);
+                PrireRia.Utils.Utils.WriteException(ex);
             }
         }
         #endregion Signal Data Manager
@@ -261,7 +261,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                Utils.Utils.WriteException(ex);
+                PrireRia.Utils.Utils.WriteException(ex);
             }
         }
         /// <summary>
@@ -299,14 +299,14 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                Utils.Utils.WriteException(ex);
+                PrireRia.Utils.Utils.WriteException(ex);
             }
         }
         public void FileSysWatcher_Deleted(object sender, FileSystemEventArgs e)
         {
             try
             {
-                if (System.IO.File.Exists(e.FullPath) && Utils.Utils.IsFileOpen(e.FullPath) == false)
+                if (System.IO.File.Exists(e.FullPath) && PrireRia.Utils.Utils.IsFileOpen(e.FullPath) == false)
                 {
                     mDispatcher.Invoke(new Action(() =>
                     {
@@ -333,14 +333,14 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                         }
                         catch (Exception ex)
                         {
-                            Utils.Utils.WriteException(ex);
+                            PrireRia.Utils.Utils.WriteException(ex);
                         }
                     }));
                 }
             }
             catch (Exception ex)
             {
-                Utils.Utils.WriteException(ex);
+                PrireRia.Utils.Utils.WriteException(ex);
             }
         }
         public void FileSysWatcher_Renamed(object sender, RenamedEventArgs e)
@@ -369,7 +369,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                 }
                 catch (Exception ex)
                 {
-                    Utils.Utils.WriteException(ex);
+                    PrireRia.Utils.Utils.WriteException(ex);
                 }
             }));
 

@@ -28,7 +28,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                Utils.Utils.WriteException(ex);
+                PrireRia.Utils.Utils.WriteException(ex);
             }
             this.Channel = int.Parse(rows[2]);
             this.Transducer = int.Parse(rows[3]);

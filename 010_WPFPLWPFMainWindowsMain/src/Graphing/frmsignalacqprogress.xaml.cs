@@ -60,7 +60,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing
             }
             catch (Exception ex)
             {
-                Utils.Utils.WriteException(ex);
+                PrireRia.Utils.Utils.WriteException(ex);
             }
         }
     }
