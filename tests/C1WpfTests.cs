@@ -96,6 +96,12 @@ namespace GasFlowMeters.Tests
 
             Assert.Equal("Meter works", C1PropertyPathHelper.CreateSelector<Order, string>("Customer.Name")(order));
             Assert.Equal("flow", C1PropertyPathHelper.CreateSelector<Order, string>("Lines[1]")(order));
+
+            // A row that describes its own columns is read through its type descriptor.
+            var table = new System.Data.DataTable();
+            table.Columns.Add("Meter", typeof(string));
+            table.Rows.Add("SN 4711");
+            Assert.Equal("SN 4711", C1PropertyPathHelper.CreateSelector<System.Data.DataRowView, object>("Meter")(table.DefaultView[0]));
         }
 
         [Fact]
