@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
-using Converters;
 using Midafen.Languages;
 using PrireRia;
 using PrireRia.Meters;

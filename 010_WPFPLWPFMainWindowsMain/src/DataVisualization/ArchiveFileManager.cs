@@ -8,9 +8,7 @@ using System.Windows;
 using System.Windows.Threading;
 using System.Xml.Linq;
 using Midafen.Languages;
-using Midafen.QA.LogProvider;
 using PrireRia.Utils;
-using SonicUtility;
 
 namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
 {

@@ -22,30 +22,14 @@ using PrireRia;
 using PrireRia.ISS;
 using PrireRia.Parm;
 using PrireRia.Utils;
-using PrireRia.DataMgmt;
 using PrireRia.Meters;
 using PrireRia.UserControls;
-using PrireRia.SystemMgmt;
 using EvdeNia;
-using PrireRia.PL.WPFMain.CustomControls;
 using WPF.PL.WPFMain.CustomControls;
 
-using PrireRia.Status;
-using PrireRia.IO;
-using PrireRia.PL.WPFLogOn;
-using WPF.PL.WPFMain.TestUtilUI;
 
-using PrireRia.Jobs;
-using PrireRia.Verification;
 using System.Windows.Media.Animation;
-using PrireRia.Work;
-using PrireRia.AbstractData;
 using Midafen.Languages;
-using PrireRia.Helpers;
-using CommonHelpers;
-using PrireRia.ViewStateRestore;
-using PrireRia.CrossThreadAccess;
-using PrireRia.BackgroundJobs;
 using WPF.PL.WPFMain.Windows.Main.DataLogging;
 
 

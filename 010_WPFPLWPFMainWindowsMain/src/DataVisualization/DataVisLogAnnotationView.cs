@@ -7,8 +7,6 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using PrireRia.PL.WPFMain.Windows.CommonWindows;
-using PrireRia.DataMgmt.DB;
 using WPF.PL.WPFMain.Windows.Main.DataLogging;
 
 namespace WPF.PL.WPFMain.Windows.Main.DataVisualization

@@ -1,4 +1,3 @@
-using Midafen.SkidFlow.Sonic;
 using PrireRia.Meters;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

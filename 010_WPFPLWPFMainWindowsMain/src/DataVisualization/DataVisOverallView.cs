@@ -7,7 +7,6 @@ using PrireRia.Meters;
 using System.ComponentModel;
 using System.Windows;
 using Midafen;
-using PrireRia.Meters.FileTypes;
 
 namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
 {

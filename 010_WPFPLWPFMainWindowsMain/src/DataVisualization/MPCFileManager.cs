@@ -7,7 +7,6 @@ using System.Data.SQLite;
 using System.Windows;
 using PrireRia;
 using PrireRia.Meters;
-using Midafen.Protocols.Mms.Utils;
 using WPF.PL.WPFMain.Windows.Main.Security;
 using Midafen.Languages;
 using System.IO;

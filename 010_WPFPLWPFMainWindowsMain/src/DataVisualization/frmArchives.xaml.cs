@@ -16,13 +16,7 @@ using Midafen.CommManager.Protocols.Mms.MMSBase.Variables;
 using Midafen.Languages;
 using PrireRia;
 using PrireRia.ArchiveInfo;
-using PrireRia.DataSources.ISS;
-using PrireRia.Definitions;
-using PrireRia.Interfaces;
-using PrireRia.Interfaces.Logging;
-using PrireRia.Interfaces.Meters;
 using PrireRia.Meters;
-using PrireRia.ProtocolInterface;
 using PrireRia.Utils;
 using ISSLib;
 using ISSLib.Delegates;
@@ -42,10 +36,7 @@ using System.Windows.Threading;
 using WPF.PL.WPFMain.CustomControls;
 using WPF.PL.WPFMain.MainUtils;
 using WPF.PL.WPFMain.Styles;
-using Xceed.Wpf.Toolkit.Core;
-using PrireRia.Events;
 using Midafen.CommManager.Protocols.Mms.MMSBase;
-using Midafen.CommManager.Protocols.Mms.MMSBase.Lists;
 
 namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
 {

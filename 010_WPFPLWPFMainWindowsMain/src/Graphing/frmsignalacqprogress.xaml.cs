@@ -4,13 +4,8 @@ using System.Windows.Controls;
 using WPF.PL.WPFMain.Styles;
 using WPF.PL.WPFMain.CustomControls;
 using PrireRia;
-using PrireRia.Formats;
 using PrireRia.Meters;
-using PrireRia.RadioLinks;
 using PrireRia.Utils;
-using SonicExplorer;
-using Midafen.Protocols.Mms.Utils;
-using WPF.PL.WPFMain.Utils;
 using System.Windows.Threading;
 
 namespace WPF.PL.WPFMain.Windows.Main.Graphing

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using WPF.PL.SonicExplorerMDI.Windows.Main.SonicExplorerWindow;
-using WPF.PL.WPFMain.Controls.Carousel;
 using PrireRia.Utils;
 
 namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing

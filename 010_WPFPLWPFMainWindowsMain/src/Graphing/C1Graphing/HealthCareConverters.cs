@@ -11,7 +11,6 @@ using System.Windows.Media;
 using System.Linq;
 using System.Windows.Controls;
 using PrireRia.Utils;
-using PrireRia.Data;
 using System.Windows.Markup;
 using System.Windows.Media.Effects;
 using System.Windows.Threading;

@@ -11,7 +11,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using EvdeNia;
 using PrireRia.Utils;
-using WPFPanel.PL.WPF.IssControls;
 using PrireRia;
 using System.Windows.Media.Imaging;
 

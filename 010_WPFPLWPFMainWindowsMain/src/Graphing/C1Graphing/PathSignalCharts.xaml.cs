@@ -18,7 +18,6 @@ using PrireRia;
 using PrireRia.Utils;
 using WPF.PL.WPFMain.Windows.Main.DataVisualization;
 using WPF.PL.WPFMain.CustomControls;
-using WPFPanel.PL.WPF.IssControls;
 
 using C1.WPF.C1Chart;
 

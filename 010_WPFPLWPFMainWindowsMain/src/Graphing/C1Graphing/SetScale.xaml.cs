@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using ISSLib.Ceil;
 
 namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
 {

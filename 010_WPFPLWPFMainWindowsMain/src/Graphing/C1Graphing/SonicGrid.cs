@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SonicExplorer.UTILS.SonicData;
 using PrireRia;
 using PrireRia.ISS;
 using System.Data;

@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using C1.WPF.C1Chart;
 using PrireRia.Meters;
-using PrireRia.Preferences_and_Limits;
 using PrireRia.Utils;
 using EvdeNia;
 using Midafen.Languages;
