@@ -382,7 +382,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataLogging
                 for (int i = 0; i < Tags.Count && i < items.Count; i++)
                 {
                     WPFIssTag tag = Tags[i];
-                    if (tag.Name == name || tag.GenericName == name || tag.DisplayName == name)
+                    if (tag.Name == name || tag.GenericName == name || tag.Label == name)
                     {
                         return i;
                     }

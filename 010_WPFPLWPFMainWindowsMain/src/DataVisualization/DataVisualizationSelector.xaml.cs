@@ -473,6 +473,21 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                 }
             }
 
+            if (OverallView != null && data == OverallView.FileSystemLogs)
+            {
+                AddMenuItem(menu, Text("OpenDataLog", "Open Data Log..."), () => OpenFile("*.dat|*.dat", path =>
+                {
+                    DataLoggingSession dls = new DataLoggingSession();
+                    dls.InitFromExistingFile(path, null, true);
+                    OverallView.FileSystemLogs.Items.Add(new DataVisLogView(dls, null, null));
+                }));
+            }
+            if (OverallView != null && data == OverallView.FileSystemMPCFiles)
+            {
+                AddMenuItem(menu, Text("OpenSignalFile", "Open Signal File..."), () => OpenFile("*.mpc|*.mpc|*.*|*.*", path =>
+                    OverallView.FileSystemMPCFiles.Items.Add(new MPCFileView(new MPCFile(path), null))));
+            }
+
             DataVisHealthCareReportView reportView = data as DataVisHealthCareReportView;
             if (reportView != null)
             {
@@ -480,6 +495,18 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
 
             return menu;
+        }
+
+        /// <summary>
+        /// Asks for a file and hands its path on; the file-system groups list only what the user opened.
+        /// </summary>
+        private static void OpenFile(string filter, Action<string> open)
+        {
+            Microsoft.Win32.OpenFileDialog ofd = new Microsoft.Win32.OpenFileDialog() { Filter = filter };
+            if (ofd.ShowDialog() == true)
+            {
+                open(ofd.FileName);
+            }
         }
 
         #endregion
