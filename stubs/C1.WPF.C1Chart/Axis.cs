@@ -165,6 +165,15 @@ namespace C1.WPF.C1Chart
         /// <summary>Items whose values and labels the axis shows instead of computed ones.</summary>
         public IEnumerable ItemsSource { get; set; }
 
+        /// <summary>Binding of an item's value (position) on the axis, for <see cref="ItemsSource"/>.</summary>
+        public BindingBase ItemsValueBinding { get; set; }
+
+        /// <summary>Binding of an item's label, for <see cref="ItemsSource"/>.</summary>
+        public BindingBase ItemsLabelBinding { get; set; }
+
+        /// <summary>Whether the axis takes its range from another axis instead of the data.</summary>
+        public bool IsDependent { get; set; }
+
         /// <summary>Scroll bar shown beside the axis.</summary>
         public FrameworkElement ScrollBar { get; set; }
 

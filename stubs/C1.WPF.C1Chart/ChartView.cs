@@ -141,6 +141,32 @@ namespace C1.WPF.C1Chart
             axis.View = null;
         }
 
+        /// <summary>Converts a point in data units into a point on the plot area.</summary>
+        public Point PointFromData(Point point)
+        {
+            var c = Viewport.Converter;
+            return c == null ? new Point(double.NaN, double.NaN) : c.ConvertPoint(point);
+        }
+
+        /// <summary>Converts a point on the plot area into data units.</summary>
+        public Point PointToData(Point point)
+        {
+            return Viewport.ToData(point);
+        }
+
+        /// <summary>The plot area's rectangle within the chart.</summary>
+        public Rect PlotRect
+        {
+            get
+            {
+                var vp = Viewport;
+                var origin = new Point();
+                if (Chart != null && vp.IsVisible && Chart.IsAncestorOf(vp))
+                    origin = vp.TranslatePoint(origin, Chart);
+                return new Rect(origin, new Size(vp.ActualWidth, vp.ActualHeight));
+            }
+        }
+
         /// <summary>Resets axes and renderer to their defaults.</summary>
         public void Reset()
         {

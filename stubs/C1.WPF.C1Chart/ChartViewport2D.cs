@@ -26,6 +26,16 @@ namespace C1.WPF.C1Chart
             _view = view;
         }
 
+        /// <summary>The data-to-view conversion of the last plot; null before the first.</summary>
+        internal ICoordConverter Converter { get; private set; }
+
+        /// <summary>Converts a point in view units back into data units.</summary>
+        internal Point ToData(Point p)
+        {
+            var c = Converter as Converter2D;
+            return c == null ? new Point(double.NaN, double.NaN) : c.ToData(p);
+        }
+
         internal void AddAxisView(Axis axis)
         {
             if (!_axes.Contains(axis))
@@ -53,9 +63,10 @@ namespace C1.WPF.C1Chart
                 return;
             var sz = new Size(double.IsNaN(width) ? ActualWidth : width, double.IsNaN(height) ? ActualHeight : height);
             Rect data = r2.__view(sz);
+            Converter = new Converter2D(data, sz);
             var br = renderer as BaseRenderer;
             if (br != null)
-                br.CoordConverter = new Converter2D(data, sz);
+                br.CoordConverter = Converter;
             var visuals = r2.Plot();
             if (visuals == null)
                 return;
@@ -97,6 +108,13 @@ namespace C1.WPF.C1Chart
             public Point ConvertPoint(Point point)
             {
                 return new Point(ConvertX(point.X), ConvertY(point.Y));
+            }
+
+            public Point ToData(Point p)
+            {
+                double x = _size.Width == 0 ? _data.X : _data.X + p.X / _size.Width * _data.Width;
+                double y = _size.Height == 0 ? _data.Y : _data.Y + (_size.Height - p.Y) / _size.Height * _data.Height;
+                return new Point(x, y);
             }
 
             public Rect3D DataBounds

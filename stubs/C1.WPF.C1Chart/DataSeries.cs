@@ -78,6 +78,9 @@ namespace C1.WPF.C1Chart
             set { _valueBinding = value; AssignPropertyChanged("ValueBinding"); }
         }
 
+        /// <summary>Name of the Y axis the series is plotted against; null for the main one.</summary>
+        public string AxisY { get; set; }
+
         public ChartType? ChartType { get; set; }
         public RenderMode RenderMode { get; set; }
         public SeriesDisplay Display { get; set; }
@@ -203,7 +206,13 @@ namespace C1.WPF.C1Chart
             for (int d = 0; d < rows.Count; d++)
                 for (int i = 0; i < n; i++)
                     res[d, i] = i < rows[d].Length ? rows[d][i] : double.NaN;
-            return res;
+            return FitValues(res);
+        }
+
+        /// <summary>The values as drawn; a plain series draws them as they are.</summary>
+        internal virtual double[,] FitValues(double[,] values)
+        {
+            return values;
         }
 
         #endregion

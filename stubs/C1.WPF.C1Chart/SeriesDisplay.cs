@@ -15,6 +15,6 @@ namespace C1.WPF.C1Chart
     /// <summary>When a series is shown.</summary>
     public enum SeriesDisplay
     {
-        SkipNaN, ShowNaNGap, Hidden
+        SkipNaN, ShowNaNGap, Lines, Hidden
     }
 }
