@@ -2,7 +2,7 @@
  * One live value of a meter as the views see it: it wraps an ISSLib IssTag (name, id, definition and
  * the value as received) and adds the DOM/generic names, label, unit, enum translation, the value
  * multiplier and the unit conversion to US values. Setting Value (or TagValue) stores the received
- * value in the wrapped tag, stamps ValueTime and raises PropertyChanged and TagValueChanged; reading
+ * value in the wrapped tag (keeping the one before as PreviousTagValue), stamps ValueTime and raises PropertyChanged and TagValueChanged; reading
  * Value gives the received value scaled by Multiplier and, for a list in US units, converted from the
  * tag's metric unit. AddRef/Release count the subscribers; the first AddRef asks the client for the value.
  */
@@ -195,6 +195,7 @@ namespace PrireRia.ISS
             }
             set
             {
+                PreviousTagValue = mIssTag.TagValue;
                 mIssTag.TagValue = value;
                 mValueTime = DateTime.Now;
                 NotifyPropertyChanged("Value");
@@ -205,6 +206,9 @@ namespace PrireRia.ISS
                     evnt(this, value);
             }
         }
+
+        /// <summary>The received value before the last one.</summary>
+        public object PreviousTagValue { get; private set; }
 
         /// <summary>The value as shown: the enum display text for enum tags, else the value.</summary>
         public object DisplayValue

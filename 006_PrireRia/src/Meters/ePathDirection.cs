@@ -5,6 +5,13 @@ namespace PrireRia.Meters
     {
         None = 0,
         Clockwise = 1,
-        CounterClockwise = 2
+        CounterClockwise = 2,
+        // Other spellings of the directions above that the code uses.
+        CW = Clockwise,
+        CCW = CounterClockwise,
+        CLOCKWISE = Clockwise,
+        COUNTERCLOCKWISE = CounterClockwise,
+        // Paths measured as a pair (code not known, see README).
+        Paired = 3
     }
 }

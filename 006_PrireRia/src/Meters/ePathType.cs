@@ -7,6 +7,21 @@ namespace PrireRia.Meters
         Swirl = 1,
         HalfSquare = 2,
         Direct = 3,
-        Custom = 4
+        Custom = 4,
+        // Other spellings of the types above that the code uses.
+        AXIAL = Axial,
+        SWIRL = Swirl,
+        DIRECT = Direct,
+        HS = HalfSquare,
+        HalfSquared = HalfSquare,
+        // Further path types the code names; their numeric codes are not known (see README).
+        Angle = 5,
+        VelocityAxis = 6,
+        DirectBelow = 7,
+        LONGITUDAL = 8,
+        TRIDIANGLE = 9,
+        SpoolPiece = 10,
+        ClampCheckSonic = 11,
+        CheckSonicAxialSpoolPiece = 12
     }
 }
