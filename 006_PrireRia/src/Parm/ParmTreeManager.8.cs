@@ -52,10 +52,12 @@ namespace PrireRia.Parm
             XmlNode parmNode = root.SelectSingleNode(nodeName);
             if (parmNode == null)
                 return;
-            var afbItem = (ParmTreeItem)Listofparmtreeitems[Utils.Utils.ConvertParNameToTagName(root.Name, parFile)];
+            // One AFB item per instance (par file) under Root.
+            ParmTreeItem afbItem = Root.Children.OfType<ParmTreeItem>().FirstOrDefault(c => c.XPath == root.Name && c.ParPath == parFile);
             if (afbItem == null)
             {
-                afbItem = new ParmTreeItem { Name = LoadNameLR(root.Name, root.Name), XPath = root.Name, ParXPath = root.Name, ParPath = parFile, DefPath = DefFile.BaseURI, Type = "AFB" };
+                afbItem = new ParmTreeItem { Name = LoadNameLR(root.Name, root.Name), XPath = root.Name, ParXPath = root.Name, ParPath = parFile, DefPath = DefFile.BaseURI, Type = "AFB", Parent = Root };
+                Root.Children.Add(afbItem);
                 AddToParmTreeItems(afbItem);
             }
             var nodeItem = new ParmTreeItem
@@ -204,6 +206,40 @@ namespace PrireRia.Parm
         }
 
         #endregion Units
+
+        #region Item lists
+
+        /// <summary>Takes a parameter out of Listofparmitems (the reverse of AddToParmItems).</summary>
+        public void RemoveFromParmItems(ParmItem p)
+        {
+            string key = Utils.Utils.ConvertParNameToTagName(p.ParXPath, p.ParPath);
+            if (Listofparmitems.ContainsKey(key))
+                Listofparmitems.Remove(key);
+        }
+
+        /// <summary>Takes a tree item out of Listofparmtreeitems (the reverse of AddToParmTreeItems).</summary>
+        public void RemoveFromParmTreeItems(ParmTreeItem p)
+        {
+            string key = Utils.Utils.ConvertParNameToTagName(p.ParXPath, p.ParPath);
+            if (Listofparmtreeitems.ContainsKey(key))
+                Listofparmtreeitems.Remove(key);
+        }
+
+        /// <summary>
+        /// Takes the physical class (Ph) of a parameter from the parameter its LinkXPath names (in the same
+        /// instance). When that changes it, the tag name and value of the parameter come back so the caller
+        /// can write it; otherwise a TagNameValue without a name.
+        /// </summary>
+        public TagNameValue RefreshParmItem(ParmItem p)
+        {
+            ParmItem linked = GetLinkedParmItem(p.LinkXPath ?? string.Empty, PathParsing.GetI0FromPath(p.ParPath));
+            if (linked == null || linked.Val == p.Ph)
+                return new TagNameValue();
+            p.Ph = linked.Val;
+            return new TagNameValue(Utils.Utils.ConvertParNameToTagName(p.ParXPath, p.ParPath) + "$Val", p.Val);
+        }
+
+        #endregion Item lists
 
         #region Import
 
