@@ -1,7 +1,10 @@
 /*
- * One path of a measuring unit at run time: its position, its type, the live diagnostic-bits tag of
- * the path and whether the path is in use. Status follows the tag: 0 means the path is fine.
+ * One path of a measuring unit at run time: its number (position in the path configuration), its
+ * type, the live diagnostic-bits tag of the path and whether the path is in use. Status is the
+ * tag's value as a whole number (0 = no diagnostic bit set); it and StatusDescription follow the
+ * tag's value changes.
  */
+using System.Collections.Generic;
 using System.ComponentModel;
 using PrireRia.ISS;
 
@@ -9,48 +12,59 @@ namespace PrireRia.Meters
 {
     public class Path : INotifyPropertyChanged
     {
-        public Path(int number, ePathType pathType, WPFIssTag diagBits, bool active)
+        public Path(int pathNumber, ePathType pathType, WPFIssTag pathDiagTag, bool active)
         {
-            Number = number;
+            PathNumber = pathNumber;
             PathType = pathType;
-            DiagBits = diagBits;
+            PathDiagTag = pathDiagTag;
             Active = active;
-            if (DiagBits != null)
-                DiagBits.PropertyChanged += DiagBits_PropertyChanged;
+            if (PathDiagTag != null)
+                PathDiagTag.PropertyChanged += PathDiagTag_PropertyChanged;
         }
 
-        public int Number { get; private set; }
+        public int PathNumber { get; private set; }
 
         public ePathType PathType { get; private set; }
 
         /// <summary>The path's DiagBits tag (MeasAppl$I0x$Results$DiagBits$DiagBits_n$Val); null when the list has none.</summary>
-        public WPFIssTag DiagBits { get; private set; }
+        public WPFIssTag PathDiagTag { get; private set; }
 
         public bool Active { get; set; }
 
         /// <summary>The diagnostic bits of the path; 0 when there is no value.</summary>
-        public long Status
+        public int Status
         {
             get
             {
-                long bits;
-                if (DiagBits == null || DiagBits.Value == null || !long.TryParse(DiagBits.Value.ToString(), out bits))
+                int bits;
+                if (PathDiagTag == null || PathDiagTag.Value == null || !int.TryParse(PathDiagTag.Value.ToString(), out bits))
                     return 0;
                 return bits;
             }
         }
 
-        public bool IsOk
+        /// <summary>"OK" when no diagnostic bit is set, else the numbers of the bits that are set.</summary>
+        public string StatusDescription
         {
-            get { return Status == 0; }
+            get
+            {
+                int status = Status;
+                if (status == 0)
+                    return "OK";
+                var bits = new List<string>();
+                for (int bit = 0; bit < 32; bit++)
+                    if ((status & (1 << bit)) != 0)
+                        bits.Add(bit.ToString());
+                return "Diagnostic bits set: " + string.Join(", ", bits.ToArray());
+            }
         }
 
-        private void DiagBits_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void PathDiagTag_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "Value")
             {
                 NotifyPropertyChanged("Status");
-                NotifyPropertyChanged("IsOk");
+                NotifyPropertyChanged("StatusDescription");
             }
         }
 
