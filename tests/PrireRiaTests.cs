@@ -1,19 +1,59 @@
 using System.Globalization;
+using System.Linq;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
 using PrireRia;
+using PrireRia.Parm;
 using PrireRia.Utils;
 using Xunit;
 
 namespace GasFlowMeters.Tests
 {
     /// <summary>
-    /// Tests of 006 PrireRia that run without WPF: unit conversion, ElDouble, XML link paths and
-    /// the serializable hashtable.
+    /// Tests of 006 PrireRia that run without WPF: the unit service files of an AFB folder, unit
+    /// conversion, ElDouble, XML link paths and the serializable hashtable.
     /// </summary>
     public class PrireRiaTests
     {
+        // CodeBase: the test runner may run a shadow copy of the assembly; the data stays beside the original.
+        private static readonly string UnitServiceFolder = Path.Combine(Path.GetDirectoryName(new System.Uri(typeof(PrireRiaTests).Assembly.CodeBase).LocalPath),
+                                                                         "data", "prireria", "AFB", "UnitService");
+
+        [Fact]
+        public void UnitServiceFilesOfAnAfbFolderGiveTheUnitsOfEachPhysicalClass()
+        {
+            var units = new UnitManager();
+            units.LoadProperties(Path.Combine(UnitServiceFolder, "Lang", "UnitService.properties"), string.Empty);
+            units.Load(Path.Combine(UnitServiceFolder, "PhyUnitConv.xml"));
+
+            UnitTypes flow = units.UnitTypes["PhVolFlowrate"];
+            Assert.Equal("UnCbmPerHour", flow.DefaultUnit);
+            Assert.Equal(new[] { "UnCbmPerHour", "UnCftPerHour" }, flow.Units.Select(u => u.Value).ToArray());
+            // Names come from the .properties file, with its \u escapes decoded.
+            Assert.Equal(new[] { "m\u00b3/h", "ft\u00b3/h" }, flow.Units.Select(u => u.Name).ToArray());
+            Assert.Equal("Temperature: T", units.UnitNames["PhTemp"]);
+
+            // The meter's UnitService.par overrides the default unit of a class.
+            units.LoadDefaultUnits(Path.Combine(UnitServiceFolder, "I01", "UnitService.par"));
+            Assert.Equal("UnGradFahrenheit", units.UnitTypes["PhTemp"].DefaultUnit);
+            Assert.Equal("UnCbmPerHour", units.UnitTypes["PhVolFlowrate"].DefaultUnit);
+        }
+
+        [Fact]
+        public void MissingUnitServiceFilesLeaveTheUnitsAsTheyAre()
+        {
+            var units = new UnitManager();
+            units.LoadProperties(Path.Combine(UnitServiceFolder, "Lang", "NoSuch.properties"), string.Empty);
+            Assert.Empty(units.UnitNames);
+            units.Load(Path.Combine(UnitServiceFolder, "NoSuch.xml"));
+            Assert.Null(units.UnitTypes);
+
+            units.Load(Path.Combine(UnitServiceFolder, "PhyUnitConv.xml"));
+            units.LoadDefaultUnits(Path.Combine(UnitServiceFolder, "I02", "UnitService.par"));
+            Assert.Equal("UnGradCelsius", units.UnitTypes["PhTemp"].DefaultUnit);
+        }
+
         [Fact]
         public void FlowInCubicMetresPerHourIsShownInCubicFeetPerHourForUsUnits()
         {
