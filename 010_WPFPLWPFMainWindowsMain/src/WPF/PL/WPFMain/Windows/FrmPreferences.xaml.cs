@@ -23,7 +23,6 @@ namespace WPF.PL.WPFMain.Windows
     using System.Windows.Controls;
     using System.Windows.Input;
     using System.Xml;
-    using Constants;
     using CustomControls;
     using Midafen.Languages;
     using PrireRia;
