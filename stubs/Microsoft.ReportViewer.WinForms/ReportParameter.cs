@@ -16,6 +16,11 @@ namespace Microsoft.Reporting.WinForms
             Visible = true;
         }
 
+        public ReportParameter(string name, string value)
+            : this(name, new[] { value })
+        {
+        }
+
         public ReportParameter(string name, string value, bool visible)
             : this(name, new[] { value })
         {

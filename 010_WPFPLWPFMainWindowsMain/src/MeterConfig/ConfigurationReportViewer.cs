@@ -684,7 +684,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             foreach (AFBFile afb in afblist)
             {
                bool IDoNotHaveThisGroupYet = true;
-               afb.CheckSum = Utils.GetAFBCheckSum(meterpath, afb);
+               afb.CheckSum = Utils.GetAFBCheckSum(meterpath, afb, false);
 
                 TestConfigurationValue tcv = mce.TestConfigurationValues.CreateObject();
                 tcv.TestRun_ID = TempTestRunID;
@@ -779,7 +779,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             int i = 0;
             foreach (ClsGasComponent gcc in gccol)
             {
-                GasComponent gc = mce.GasComponents.CreateObject();
+                HealthCareDataModel.GasComponent gc = mce.GasComponents.CreateObject();
 
                 gc.Acronym = gcc.ComponentAcronym;
                 gc.MolPercent = gcc.MolPercent;

@@ -16,7 +16,6 @@ using HealthCareDataModel;
 
 using SonicExplorerUtils;
 
-using Language = HealthCareDataModel.Model.Language;
 
 namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 {
@@ -30,12 +29,6 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
     using WPF.PL.WPFMain.Styles;
 
-    using units = Midafen.Common.HealthCareUtil.ConstValue.eElectrProdUnit;
-    using units3Dec = Midafen.Common.HealthCareUtil.ConstValue.eElectrProdUnit3Decimal;
-    using units4Dec = Midafen.Common.HealthCareUtil.ConstValue.eElectrProdUnit4Decimal;
-    using units6Dec = Midafen.Common.HealthCareUtil.ConstValue.eElectrProdUnit6Decimal;
-    using unitsBits = Midafen.Common.HealthCareUtil.ConstValue.eStatus2Bits;
-    using valuesType = Midafen.Common.HealthCareUtil.ConstValue.eConfigItemValuesType;
 
     /// <summary>
     /// Interaction logic for MeterConfiguration.xaml

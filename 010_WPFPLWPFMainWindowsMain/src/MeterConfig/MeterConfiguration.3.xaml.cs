@@ -10,7 +10,6 @@
  */
 #region Using Directives
 
-using Midafen.LogProvider;
 using PrireRia;
 using PrireRia.ISS;
 using PrireRia.Meters;

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using Path = System.IO.Path;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -478,7 +479,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                     foreach (VerifyParmItem pv in diffitems)
                     {
 
-                        if (pv.Type == VerifyParmItem.ParType.PARDef)
+                        if (pv.Type == VerifyParmItem.ParType.ParTreeItem)
                         {
                             table0.AddCell(new Phrase(pv.FullName, regular));
                             table0.AddCell(new Phrase(pv.MeterDefaultValue, regular));

@@ -19,7 +19,6 @@ using ISSLib;
 using SonicExplorerUtils;
 using WPF.PL.WPFMain.Styles;
 
-using DataCol = WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.DataCol;
 using Utils = PrireRia.Utils.Utils;
 #endregion
 

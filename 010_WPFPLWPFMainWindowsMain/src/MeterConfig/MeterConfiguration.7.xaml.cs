@@ -32,7 +32,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             {
                 CleanEventHandlers();
 
-                if (Meter.Status != Meter.MeterStatus.Offline)
+                if (Meter.Status != PrireRia.Meters.Meter.MeterStatus.Offline)
                 {
                     Meter.Client.MeterDisconnect -= Client_MeterDisconnect;
                     Meter.Client.ParamSuccess -= Client_ParamSuccess;

@@ -43,7 +43,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
 
                 VerifyParmItem vpi = new VerifyParmItem
                                          {
-                                             Type = VerifyParmItem.ParType.Item,
+                                             Type = VerifyParmItem.ParType.ParItem,
                                              RootParent = rootparent.Name
                                          };
 
@@ -267,7 +267,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
             var retval = new VerifyParmItem();
 
             if(o.GetType() == typeof(ParmTreeItem)) {
-                retval.Type = VerifyParmItem.ParType.Node;
+                retval.Type = VerifyParmItem.ParType.ParTreeItem;
 
                 if(((ParmTreeItem) o).DefaultValue != null) {
                     retval.MeterDefaultValue = ((ParmTreeItem) o).DefaultValue;
@@ -301,7 +301,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
                 retval.RootParent = rootnode.Name;
             }
             else if(o.GetType() == typeof(ParmItem)) {
-                retval.Type = VerifyParmItem.ParType.Item;
+                retval.Type = VerifyParmItem.ParType.ParItem;
                 retval.MeterDefaultValue = string.Empty;
                 retval.MeterValue = ((ParmItem) o).Val;
 

@@ -5,6 +5,7 @@ using iTextSharp.text.pdf;
 using PrireRia.Parm;
 using PrireRia;
 using PrireRia.Utils;
+using Utils = PrireRia.Utils;
 
 
 namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
@@ -131,7 +132,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                     switch (test.SubOutcomes[subresultcounter])
                     {
 
-                        case EvdeNia.EHealthcareTestOutcome.passed:
+                        case EvdeNia.EHealthcareTestOutcome.PASSED:
                             newparagraph = new Paragraph(mLanguage.GetText("Passed")) { Font = { Size = 10 } };
                             newparagraph.Font.SetStyle(iTextSharp.text.Font.BOLD);
                             newcell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, Border = 0 };
@@ -140,7 +141,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                             table.AddCell(newcell);
                             break;
 
-                        case EvdeNia.EHealthcareTestOutcome.warning:
+                        case EvdeNia.EHealthcareTestOutcome.WARNING:
                             newparagraph = new Paragraph(mLanguage.GetText("Warning")) { Font = { Size = 10 } };
                             newparagraph.Font.SetStyle(iTextSharp.text.Font.BOLD);
                             newcell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, Border = 0 };
@@ -149,7 +150,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                             table.AddCell(newcell);
                             break;
 
-                        case EvdeNia.EHealthcareTestOutcome.failed:
+                        case EvdeNia.EHealthcareTestOutcome.FAILED:
                             newparagraph = new Paragraph(mLanguage.GetText("Failed")) { Font = { Size = 10 } };
                             newparagraph.Font.SetStyle(iTextSharp.text.Font.BOLD);
                             newcell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, Border = 0 };
@@ -158,7 +159,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                             table.AddCell(newcell);
                             break;
 
-                        case EvdeNia.EHealthcareTestOutcome.notperformed:
+                        case EvdeNia.EHealthcareTestOutcome.NotPerformed:
                             newparagraph = new Paragraph(mLanguage.GetText("NotPerformed")) { Font = { Size = 10 } };
                             newparagraph.Font.SetStyle(iTextSharp.text.Font.BOLD);
                             newcell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, Border = 0 };
@@ -192,7 +193,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 switch (testoutcome)
                 {
                     
-                    case EvdeNia.EHealthcareTestOutcome.passed:
+                    case EvdeNia.EHealthcareTestOutcome.PASSED:
                         newparagraph = new Paragraph(mLanguage.GetText("Passed")) { Font = { Size = 10 } };
                         newparagraph.Font.SetStyle(iTextSharp.text.Font.BOLD);
                         newcell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, Border = 0 };
@@ -200,7 +201,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                         table.AddCell(newcell);
                         break;
 
-                    case EvdeNia.EHealthcareTestOutcome.warning:
+                    case EvdeNia.EHealthcareTestOutcome.WARNING:
                         newparagraph = new Paragraph(mLanguage.GetText("Warning")) { Font = { Size = 10 } };
                         newparagraph.Font.SetStyle(iTextSharp.text.Font.BOLD);
                         newcell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, Border = 0 };
@@ -208,7 +209,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                         table.AddCell(newcell);
                         break;
 
-                    case EvdeNia.EHealthcareTestOutcome.failed:
+                    case EvdeNia.EHealthcareTestOutcome.FAILED:
                         newparagraph = new Paragraph(mLanguage.GetText("Failed")) { Font = { Size = 10 } };
                         newparagraph.Font.SetStyle(iTextSharp.text.Font.BOLD);
                         newcell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, Border = 0 };
@@ -216,7 +217,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                         table.AddCell(newcell);
                         break;
 
-                    case EvdeNia.EHealthcareTestOutcome.notperformed:
+                    case EvdeNia.EHealthcareTestOutcome.NotPerformed:
                         newparagraph = new Paragraph(mLanguage.GetText("NotPerformed")) { Font = { Size = 10 } };
                         newparagraph.Font.SetStyle(iTextSharp.text.Font.BOLD);
                         newcell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, Border = 0 };

@@ -76,7 +76,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 HTable02.DefaultCell.Border = 0;
                 HTable02.WidthPercentage = 100;
                 HTable02.SetWidths(new int[] { 50, 50 });
-                var labelHeader = new iTextSharp.text.Paragraph(mLanguage.GetText("ReportSummary")) { Font = { Size = 12, Color = BaseColor.BLACK } };
+                var labelHeader = new iTextSharp.text.Paragraph(mLanguage.GetText("ReportSummary")) { Font = { Size = 12, Color = BaseColor.Black } };
                 labelHeader.Font.SetStyle(iTextSharp.text.Font.BOLD);
                 HTable02.AddCell(labelHeader);
                 HTable02.AddCell(emptyheader);
@@ -150,7 +150,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 HTable03.WidthPercentage = 100;
                 HTable03.SetWidths(new int[] { 100 });
 
-                var labelHeader3 = new iTextSharp.text.Paragraph(mLanguage.GetText("OverallHealthStatus")) { Font = { Size = 12, Color = BaseColor.BLACK } };
+                var labelHeader3 = new iTextSharp.text.Paragraph(mLanguage.GetText("OverallHealthStatus")) { Font = { Size = 12, Color = BaseColor.Black } };
                 labelHeader3.Font.SetStyle(iTextSharp.text.Font.BOLD);
                 PdfPCell celloverall = new PdfPCell(labelHeader3);
                 celloverall.Border = 0;
@@ -162,15 +162,15 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
                 switch (testmanager.Results.Outcome)
                 {
-                    case EHealthcareTestOutcome.Pass:
+                    case EHealthcareTestOutcome.PASSED:
                         resulticon = new BitmapImage(new Uri("pack://application:,,,/Pictures/passmark.png"));
                         resulttext = mLanguage.GetText("Passed");
                         break;
-                    case EHealthcareTestOutcome.Warning:
+                    case EHealthcareTestOutcome.WARNING:
                         resulticon = new BitmapImage(new Uri("pack://application:,,,/Pictures/warning.png"));
                         resulttext = mLanguage.GetText("Warning");
                         break;
-                    case EHealthcareTestOutcome.Fail:
+                    case EHealthcareTestOutcome.FAILED:
                         resulticon = new BitmapImage(new Uri("pack://application:,,,/Pictures/fail.png"));
                         resulttext = mLanguage.GetText("Failed");
                         break;
@@ -189,7 +189,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 celloverall2.PaddingTop = 10;
                 HTable03.AddCell(celloverall2);
 
-                var resulttext2 = new iTextSharp.text.Paragraph(resulttext) { Font = { Size = 12, Color = BaseColor.BLACK } };
+                var resulttext2 = new iTextSharp.text.Paragraph(resulttext) { Font = { Size = 12, Color = BaseColor.Black } };
                 resulttext2.Font.SetStyle(iTextSharp.text.Font.BOLD);
 
                 PdfPCell celloverall3 = new PdfPCell(resulttext2);
@@ -636,7 +636,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 HTable911.WidthPercentage = 100;
                 HTable911.SetWidths(new int[] { 100 });
 
-                var meterconfig = new Paragraph(mLanguage.GetText("SpoolpieceParameters")) { Font = { Size = 12, Color = BaseColor.BLUE } };
+                var meterconfig = new Paragraph(mLanguage.GetText("SpoolpieceParameters")) { Font = { Size = 12, Color = BaseColor.Blue } };
                 meterconfig.Font.SetStyle(iTextSharp.text.Font.BOLD);
                 HTable911.AddCell(meterconfig);
 
@@ -662,7 +662,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 HTable911.AddCell(emptyheader);
                 
 
-                var DensityViscosity = new Paragraph(mLanguage.GetText("DensityViscosity")) { Font = { Size = 12, Color = BaseColor.BLUE }, IndentationLeft = 5 };
+                var DensityViscosity = new Paragraph(mLanguage.GetText("DensityViscosity")) { Font = { Size = 12, Color = BaseColor.Blue }, IndentationLeft = 5 };
                 DensityViscosity.Font.SetStyle(iTextSharp.text.Font.BOLD);
                 HTable911.AddCell(DensityViscosity);
 
@@ -677,7 +677,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 HTable911.AddCell(emptyheader);
 
                 //Profile Correction Table
-                var ProfileCorrection = new Paragraph(mLanguage.GetText("ProfileCorrection")) { Font = { Size = 12, Color = BaseColor.BLUE }, IndentationLeft = 5 };
+                var ProfileCorrection = new Paragraph(mLanguage.GetText("ProfileCorrection")) { Font = { Size = 12, Color = BaseColor.Blue }, IndentationLeft = 5 };
                 ProfileCorrection.Font.SetStyle(iTextSharp.text.Font.BOLD);
                 HTable911.AddCell(ProfileCorrection);
                 PdfPTable HTPC = new PdfPTable(4);
@@ -696,7 +696,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 HTable912.WidthPercentage = 100;
                 HTable912.SetWidths(new int[] { 100 });
 
-                var DSPSettings = new Paragraph(mLanguage.GetText("DSP")) { Font = { Size = 12, Color = BaseColor.BLUE }, IndentationLeft = 5 };
+                var DSPSettings = new Paragraph(mLanguage.GetText("DSP")) { Font = { Size = 12, Color = BaseColor.Blue }, IndentationLeft = 5 };
                 DSPSettings.Font.SetStyle(iTextSharp.text.Font.BOLD);
                 HTable912.AddCell(DSPSettings);
                 
@@ -714,7 +714,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 
 
                 #region Limits
-                var limitHeader = new Paragraph(mLanguage.GetText("LimitHeader")) { Font = { Size = 12, Color = BaseColor.BLUE }, IndentationLeft = 5 };
+                var limitHeader = new Paragraph(mLanguage.GetText("LimitHeader")) { Font = { Size = 12, Color = BaseColor.Blue }, IndentationLeft = 5 };
                 limitHeader.Font.SetStyle(iTextSharp.text.Font.BOLD);
                 HTable912.AddCell(limitHeader);
                 PdfPTable HTLim = new PdfPTable(3);
@@ -739,7 +739,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 HTable912.AddCell(emptyheader);
                 #endregion
                 #region Gain
-                var gainHeader = new Paragraph(mLanguage.GetText("Gain")) { Font = { Size = 12, Color = BaseColor.BLUE }, IndentationLeft = 5 };
+                var gainHeader = new Paragraph(mLanguage.GetText("Gain")) { Font = { Size = 12, Color = BaseColor.Blue }, IndentationLeft = 5 };
                 gainHeader.Font.SetStyle(iTextSharp.text.Font.BOLD);
                 HTable912.AddCell(gainHeader);
                 PdfPTable HTG = new PdfPTable(4);
@@ -759,7 +759,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 document.Add(emptyheader);
                 document.Add(emptyheader);
 
-                var detectionSettings = new Paragraph(mLanguage.GetText("DetectionSettings")) { Font = { Size = 12, Color = BaseColor.BLUE } };
+                var detectionSettings = new Paragraph(mLanguage.GetText("DetectionSettings")) { Font = { Size = 12, Color = BaseColor.Blue } };
                 detectionSettings.Font.SetStyle(iTextSharp.text.Font.BOLD);
                 document.Add(detectionSettings);
 
@@ -787,7 +787,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 HTable911m.WidthPercentage = 100;
                 HTable911m.SetWidths(new int[] { 100 });
 
-                var adjlinearizationparams = new Paragraph("Adjustment and Linearization Parameters") { Font = { Size = 12, Color = BaseColor.BLUE } };
+                var adjlinearizationparams = new Paragraph("Adjustment and Linearization Parameters") { Font = { Size = 12, Color = BaseColor.Blue } };
                 adjlinearizationparams.Font.SetStyle(iTextSharp.text.Font.BOLD);
                 HTable911m.AddCell(adjlinearizationparams);
 
@@ -799,7 +799,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 CreateAdjustmentTable(i, emptyheader, HTF);
                 HTable911m.AddCell(HTF);
 
-                var combparams = new Paragraph("Combination Parameters") { Font = { Size = 10, Color = BaseColor.BLUE } };
+                var combparams = new Paragraph("Combination Parameters") { Font = { Size = 10, Color = BaseColor.Blue } };
                 HTable911m.AddCell(combparams);
 
                 PdfPTable HTFt = new PdfPTable(2);
@@ -810,10 +810,10 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
                 CreateLabelValue(HTFt, string.Format(@"MeasAppl$I0{0}$Parameter$CalParameter$CombiMethod", i), "", "");
 
-                var weightingfactors = new Paragraph("Weighting Factors") { Font = { Size = 10, Color = BaseColor.BLUE } };
+                var weightingfactors = new Paragraph("Weighting Factors") { Font = { Size = 10, Color = BaseColor.Blue } };
                 HTFt.AddCell(weightingfactors);
 
-                var ftfactors = new Paragraph("FT Factors") { Font = { Size = 10, Color = BaseColor.BLUE } };
+                var ftfactors = new Paragraph("FT Factors") { Font = { Size = 10, Color = BaseColor.Blue } };
                 HTFt.AddCell(ftfactors);
 
                 HTable911m.AddCell(HTFt);
@@ -827,7 +827,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 CreateWeightingFTTable(i, paramstable);
                 HTable911m.AddCell(paramstable);
 
-                var temppreseesure = new Paragraph(mLanguage.GetText("BodyTemperaturePressure")) { Font = { Size = 12, Color = BaseColor.BLUE }, SpacingAfter = 5 };
+                var temppreseesure = new Paragraph(mLanguage.GetText("BodyTemperaturePressure")) { Font = { Size = 12, Color = BaseColor.Blue }, SpacingAfter = 5 };
                 temppreseesure.Font.SetStyle(iTextSharp.text.Font.BOLD);
                 HTable911m.AddCell(temppreseesure);
                 Paragraph indentParagraph = new Paragraph { IndentationLeft = 25 };
@@ -852,7 +852,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 CreatePressureTable(i, transparamstable);
                 HTable911m.AddCell(transparamstable);
 
-                var filterlimits = new Paragraph("Wet Gas Filter Limits") { Font = { Size = 12, Color = BaseColor.BLUE } };
+                var filterlimits = new Paragraph("Wet Gas Filter Limits") { Font = { Size = 12, Color = BaseColor.Blue } };
                 filterlimits.Font.SetStyle(iTextSharp.text.Font.BOLD);
                 HTable911m.AddCell(filterlimits);
 
@@ -889,7 +889,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 HTable913.AddCell(sj);
                 HTable913.AddCell(sj2);
 
-                var geomcorr = new Paragraph(mLanguage.GetText("GeomertyCorrectionOnOff")) { Font = { Size = 12, Color = BaseColor.BLUE } };
+                var geomcorr = new Paragraph(mLanguage.GetText("GeomertyCorrectionOnOff")) { Font = { Size = 12, Color = BaseColor.Blue } };
                 geomcorr.Font.SetStyle(iTextSharp.text.Font.BOLD);
                 HTable913.AddCell(geomcorr);
 
@@ -928,7 +928,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 }
 
                 #region FO
-                var frequencyoutput = new Paragraph("Frequency Output") { Font = { Size = 12, Color = BaseColor.BLUE } };
+                var frequencyoutput = new Paragraph("Frequency Output") { Font = { Size = 12, Color = BaseColor.Blue } };
                 frequencyoutput.Font.SetStyle(iTextSharp.text.Font.BOLD);
                 document.Add(frequencyoutput);
 
@@ -960,7 +960,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 document.Add(fo);
 
                 //Analog/Digital
-                var analogdigital = new Paragraph("Analog/Digital") { Font = { Size = 12, Color = BaseColor.BLUE } };
+                var analogdigital = new Paragraph("Analog/Digital") { Font = { Size = 12, Color = BaseColor.Blue } };
                 analogdigital.Font.SetStyle(iTextSharp.text.Font.BOLD);
                 document.Add(analogdigital);
 
@@ -978,7 +978,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 #region AFB/SFB
                 MakeNewPage(document);
 
-                var afbsfb = new Paragraph(mLanguage.GetText("AFB Versions")) { Font = { Size = 12, Color = BaseColor.BLUE }, SpacingAfter = 5 };
+                var afbsfb = new Paragraph(mLanguage.GetText("AFB Versions")) { Font = { Size = 12, Color = BaseColor.Blue }, SpacingAfter = 5 };
                 afbsfb.Font.SetStyle(iTextSharp.text.Font.BOLD);
                 document.Add(afbsfb);
 

@@ -62,7 +62,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             p.Add(table);
             document.Add(p);
             document.Add(emptyheader);
-            Paragraph metID = new Paragraph(mLanguage.GetText("MeterIdentification")) { Font = { Size = 12, Color = BaseColor.BLUE } };
+            Paragraph metID = new Paragraph(mLanguage.GetText("MeterIdentification")) { Font = { Size = 12, Color = BaseColor.Blue } };
             metID.Font.SetStyle(Font.BOLD);
             metID.SpacingAfter = 5;
             document.Add(metID);
@@ -81,7 +81,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
           
             document.Add(p1);
             document.Add(emptyheader);
-            Paragraph dspIdentification = new Paragraph("DSP") { Font = { Size = 12, Color = BaseColor.BLUE }, IndentationLeft = 5 };
+            Paragraph dspIdentification = new Paragraph("DSP") { Font = { Size = 12, Color = BaseColor.Blue }, IndentationLeft = 5 };
             dspIdentification.Font.SetStyle(Font.BOLD);
             dspIdentification.SpacingAfter = 5;
             document.Add(dspIdentification);
@@ -97,7 +97,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
             document.Add(emptyheader);
 
-            Paragraph detSett = new Paragraph(mLanguage.GetText("DetectionSettings")) { Font = { Size = 12, Color = BaseColor.BLUE } };
+            Paragraph detSett = new Paragraph(mLanguage.GetText("DetectionSettings")) { Font = { Size = 12, Color = BaseColor.Blue } };
             detSett.Font.SetStyle(Font.BOLD);
             detSett.SpacingAfter = 5;
             document.Add(detSett);
@@ -112,7 +112,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             document.Add(table2);
             document.Add(emptyheader);
 
-            Paragraph phhspl = new Paragraph(mLanguage.GetText("SpoolpieceParameters")) { Font = { Size = 12, Color = BaseColor.BLUE } };
+            Paragraph phhspl = new Paragraph(mLanguage.GetText("SpoolpieceParameters")) { Font = { Size = 12, Color = BaseColor.Blue } };
             phhspl.Font.SetStyle(Font.BOLD);
             detSett.SpacingAfter = 5;
             phhspl.SpacingAfter = 5;
@@ -135,12 +135,12 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             p3.Add(spLineTable);
             document.Add(p3);
             MakeNewPage(document, false);
-            if (Utils.Utils.CompareVersions(meter, new Version("3.0"), true))
+            if (PrireRia.Utils.Utils.CompareVersions(meter, new Version("3.0"), true))
             {
                 MakeDSP2Page(i, document);
                 MakeNewPage(document, false);
             }
-            Paragraph velMod = new Paragraph(mLanguage.GetText("V_moduleParameters")) { Font = { Size = 12, Color = BaseColor.BLUE } };
+            Paragraph velMod = new Paragraph(mLanguage.GetText("V_moduleParameters")) { Font = { Size = 12, Color = BaseColor.Blue } };
             velMod.Font.SetStyle(Font.BOLD);
             velMod.SpacingAfter = 5;
             document.Add(velMod);
@@ -177,7 +177,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             CreateUnit(velModTable, String.Format("MeasAppl$I0{0}$Parameter$VParameter$MaxTTimeStdDev", i), String.Empty, standardheightdiff);
             pvelmod.Add(velModTable);
             document.Add(pvelmod);
-            Paragraph prco = new Paragraph(mLanguage.GetText("ProfileCorrection")) { Font = { Size = 12, Color = BaseColor.BLUE } };
+            Paragraph prco = new Paragraph(mLanguage.GetText("ProfileCorrection")) { Font = { Size = 12, Color = BaseColor.Blue } };
             prco.Font.SetStyle(Font.BOLD);
             prco.SpacingAfter = 5;
             document.Add(prco);
@@ -187,7 +187,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             profiletable.WidthPercentage = 75; profiletable.SetWidths(new int[] { 25, 25, 25, 25 }); CreateProfileCorrTable(i, profiletable);
             pprofile.Add(profiletable);
             document.Add(pprofile);
-            Paragraph tempPress = new Paragraph(mLanguage.GetText("BodyTemperaturePressure")) { Font = { Size = 10, Color = BaseColor.BLUE } };
+            Paragraph tempPress = new Paragraph(mLanguage.GetText("BodyTemperaturePressure")) { Font = { Size = 10, Color = BaseColor.Blue } };
             tempPress.Font.SetStyle(Font.BOLD);
             document.Add(tempPress);
             Paragraph pres = new Paragraph() { IndentationLeft = 25, SpacingAfter = 5 };
@@ -201,7 +201,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             CreatePressureTable(i, typres);
             pres.Add(typres);
             document.Add(pres);
-            Paragraph phdenvis = new Paragraph(mLanguage.GetText("DensityViscosity")) { Font = { Size = 12, Color = BaseColor.BLUE }, SpacingAfter = 5 };
+            Paragraph phdenvis = new Paragraph(mLanguage.GetText("DensityViscosity")) { Font = { Size = 12, Color = BaseColor.Blue }, SpacingAfter = 5 };
             phdenvis.Font.SetStyle(Font.BOLD);
             document.Add(phdenvis);
             Paragraph pdenvis = new Paragraph() { IndentationLeft = 25, SpacingAfter = 5 };
@@ -228,7 +228,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             piup.Add(uistable);
             document.Add(piup);
             MakeNewPage(document, false);
-            Paragraph pgas = new Paragraph(mLanguage.GetText("GasComposition")) { Font = { Size = 12, Color = BaseColor.BLUE }, SpacingAfter = 5 };
+            Paragraph pgas = new Paragraph(mLanguage.GetText("GasComposition")) { Font = { Size = 12, Color = BaseColor.Blue }, SpacingAfter = 5 };
             pgas.Font.SetStyle(Font.BOLD);
             document.Add(pgas);
             PdfPTable gastable = new PdfPTable(3) { HorizontalAlignment = Element.ALIGN_LEFT, SpacingAfter = 5 };
@@ -239,7 +239,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             CreateGasCompTable(gastable);
             pgastable.Add(gastable);
             document.Add(pgastable);
-            Paragraph padadl = new Paragraph("Adjustment and Linearization Parameters") { Font = { Size = 12, Color = BaseColor.BLUE }, SpacingAfter = 5 };
+            Paragraph padadl = new Paragraph("Adjustment and Linearization Parameters") { Font = { Size = 12, Color = BaseColor.Blue }, SpacingAfter = 5 };
             padadl.Font.SetStyle(Font.BOLD);
             document.Add(padadl);
             PdfPTable adjtable = new PdfPTable(3) { HorizontalAlignment = Element.ALIGN_LEFT, SpacingAfter = 5 };
@@ -266,7 +266,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             document.Add(pllin);
             document.Add(plintab);
             MakeNewPage(document, false);
-            Paragraph pwet = new Paragraph("Wet Gas Filter Limits") { Font = { Size = 12, Color = BaseColor.BLUE }, SpacingAfter = 5 };
+            Paragraph pwet = new Paragraph("Wet Gas Filter Limits") { Font = { Size = 12, Color = BaseColor.Blue }, SpacingAfter = 5 };
             pwet.Font.SetStyle(Font.BOLD);
             document.Add(pwet);
             PdfPTable wettable_6 = new PdfPTable(5) { HorizontalAlignment = Element.ALIGN_LEFT, SpacingAfter = 5 };
@@ -285,7 +285,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             wettable_6.AddCell(emptyheader);
             pwettable.Add(wettable_6);
             document.Add(pwettable);
-            Paragraph pcompara = new Paragraph("Combination Parameters") { Font = { Size = 12, Color = BaseColor.BLUE }, SpacingAfter = 5 };
+            Paragraph pcompara = new Paragraph("Combination Parameters") { Font = { Size = 12, Color = BaseColor.Blue }, SpacingAfter = 5 };
             pcompara.Font.SetStyle(Font.BOLD);
             document.Add(pcompara);
             PdfPTable combitable = new PdfPTable(3) { HorizontalAlignment = Element.ALIGN_LEFT, SpacingAfter = 5 };
@@ -302,10 +302,10 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             weighting.WidthPercentage = 75;
             weighting.SetWidths(new int[] { 25, 25, 25, 25 });
             Paragraph pweig = new Paragraph() { IndentationLeft = 25 };
-            Paragraph pwigh = new Paragraph("Weighting Factors") { Font = { Size = 10, Color = BaseColor.BLUE } };
+            Paragraph pwigh = new Paragraph("Weighting Factors") { Font = { Size = 10, Color = BaseColor.Blue } };
             weighting.AddCell(pwigh);
             weighting.AddCell(emptyheader);
-            Paragraph pftfac = new Paragraph("FT Factors") { Font = { Size = 10, Color = BaseColor.BLUE } };
+            Paragraph pftfac = new Paragraph("FT Factors") { Font = { Size = 10, Color = BaseColor.Blue } };
             weighting.AddCell(pftfac);
             weighting.AddCell(emptyheader);
             CreateWeightingFTTable(i, weighting);
@@ -315,7 +315,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             gints.DefaultCell.Border = Rectangle.NO_BORDER;
             gints.WidthPercentage = 75;
             gints.SetWidths(new int[] { 50, 25, 25 });
-            Paragraph pgains = new Paragraph("Gain Parameters") { Font = { Size = 12, Color = BaseColor.BLUE } };
+            Paragraph pgains = new Paragraph("Gain Parameters") { Font = { Size = 12, Color = BaseColor.Blue } };
             pgains.Font.SetStyle(Font.BOLD);
             gints.AddCell(pgains);
             gints.AddCell("A->B [db]");
@@ -333,7 +333,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             pcomme.DefaultCell.Border = Rectangle.NO_BORDER;
             pcomme.WidthPercentage = 77;
             pcomme.SetWidths(new int[] { 46, 27, 27 });
-            Paragraph pcomp = new Paragraph("ComPort") { Font = { Size = 12, Color = BaseColor.BLUE }, SpacingAfter = 5 };
+            Paragraph pcomp = new Paragraph("ComPort") { Font = { Size = 12, Color = BaseColor.Blue }, SpacingAfter = 5 };
             pcomp.Font.SetStyle(Font.BOLD);
             pcomme.AddCell(pcomp);
             pcomme.AddCell(new PdfPCell(new Paragraph("Com 1") { Font = { Size = 12 } }) { HorizontalAlignment = Element.ALIGN_RIGHT, VerticalAlignment = Element.ALIGN_LEFT, Border = Rectangle.NO_BORDER });
@@ -349,7 +349,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             document.Add(pcomtab);
             if (ParmTreeManager.Listofparmitems[String.Format("MeasAppl$I0{0}$Parameter$TwinSonic$Mode", i)] != null)
             {
-                Paragraph ptwin = new Paragraph("TwinSonic") { Font = { Size = 12, Color = BaseColor.BLUE }, SpacingAfter = 5 };
+                Paragraph ptwin = new Paragraph("TwinSonic") { Font = { Size = 12, Color = BaseColor.Blue }, SpacingAfter = 5 };
                 ptwin.Font.SetStyle(Font.BOLD);
                 document.Add(ptwin);
                 PdfPTable twintable = new PdfPTable(2) { HorizontalAlignment = Element.ALIGN_LEFT, SpacingAfter = 5 };
@@ -366,7 +366,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             pffoutp.DefaultCell.Border = Rectangle.NO_BORDER;
             pffoutp.WidthPercentage = 100;
             pffoutp.SetWidths(new int[] { 25, 25, 50 });
-            Paragraph pfreqp = new Paragraph("Frequency Output") { Font = { Size = 12, Color = BaseColor.BLUE }, SpacingAfter = 5 };
+            Paragraph pfreqp = new Paragraph("Frequency Output") { Font = { Size = 12, Color = BaseColor.Blue }, SpacingAfter = 5 };
             pfreqp.Font.SetStyle(Font.BOLD);
             pffoutp.AddCell(pfreqp);
             Paragraph pfrq1 = new Paragraph(mLanguage.GetText("FreqOutput1")) { Font = { Size = 10 } };
@@ -387,7 +387,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             panaldig.DefaultCell.Border = Rectangle.NO_BORDER;
             panaldig.WidthPercentage = 100;
             panaldig.SetWidths(new int[] { 25, 25, 50 });
-            Paragraph panag = new Paragraph("Analog/Digital") { Font = { Size = 12, Color = BaseColor.BLUE }, SpacingAfter = 5 };
+            Paragraph panag = new Paragraph("Analog/Digital") { Font = { Size = 12, Color = BaseColor.Blue }, SpacingAfter = 5 };
             panag.Font.SetStyle(Font.BOLD);
             panaldig.AddCell(panag);
             Paragraph pan1 = new Paragraph(mLanguage.GetText("Analog1")) { Font = { Size = 10 } };
@@ -404,7 +404,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             AddAnalogTable(panaldgTab, 1);
             AddAnalogTable(panaldgTab, 2);
             document.Add(panaldgTab);
-            Paragraph pgemcor = new Paragraph(mLanguage.GetText("GeomertyCorrectionOnOff")) { Font = { Size = 12, Color = BaseColor.BLUE }, SpacingAfter = 5 };
+            Paragraph pgemcor = new Paragraph(mLanguage.GetText("GeomertyCorrectionOnOff")) { Font = { Size = 12, Color = BaseColor.Blue }, SpacingAfter = 5 };
             pgemcor.Font.SetStyle(Font.BOLD);
             document.Add(pgemcor);
             PdfPTable pgeom = new PdfPTable(3) { HorizontalAlignment = Element.ALIGN_LEFT };
@@ -418,7 +418,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             document.Add(pgeom);
             MakeNewPage(document, false);
             #region version table
-            Paragraph pafb = new Paragraph(mLanguage.GetText("AFB Versions")) { Font = { Size = 12, Color = BaseColor.BLUE }, SpacingAfter = 5 };
+            Paragraph pafb = new Paragraph(mLanguage.GetText("AFB Versions")) { Font = { Size = 12, Color = BaseColor.Blue }, SpacingAfter = 5 };
             pafb.Font.SetStyle(Font.BOLD);
             document.Add(pafb);
             PdfPTable afbtable = new PdfPTable(3) { HorizontalAlignment = Element.ALIGN_LEFT };

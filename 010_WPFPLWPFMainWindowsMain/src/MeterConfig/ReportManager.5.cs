@@ -60,7 +60,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                     Font = new iTextSharp.text.Font()
                     {
                         Size = 12,
-                        Color = BaseColor.BLUE,
+                        Color = BaseColor.Blue,
                     },
                     IndentationLeft = 5,
                 };
@@ -100,7 +100,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
             if (color)
             {
-                temphdr.Font.Color = BaseColor.BLUE;
+                temphdr.Font.Color = BaseColor.Blue;
             }
 
             temphdr.IndentationLeft = indentleft;

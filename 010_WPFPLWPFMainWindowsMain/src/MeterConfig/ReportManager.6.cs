@@ -19,7 +19,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             if (merge)
             {
                 //Title
-                Paragraph p = new Paragraph("ComPort") { Font = { Size = 12, Color = BaseColor.BLUE } };
+                Paragraph p = new Paragraph("ComPort") { Font = { Size = 12, Color = BaseColor.Blue } };
                 p.Font.SetStyle(Font.BOLD);
                 comtable.AddCell(p);
 

@@ -8,7 +8,6 @@ using PrireRia.Parm;
 using PrireRia.Utils;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
-using Xceed.Wpf.Toolkit.Primitives;
 using System.Windows.Threading;
 using System.IO.Packaging;
 using iTextSharp.text.pdf.draw;

@@ -3,11 +3,6 @@ using C1.WPF.Docking;
 using System.Windows.Media;
 
 using iTextSharp.text.pdf;
-using IModule = MidafenWPFIssUI.IssObjectInterface.IModule;
-using IChannel = MidafenWPFIssUI.IssObjectInterface.IChannel;
-using IFrameData = MidafenWPFIssUI.IssObjectInterface.IFrameData;
-using IOptionBoard = MidafenWPFIssUI.IssObjectInterface.IOptionBoard;
-using IYearChannel = MidafenWPFIssUI.IssObjectInterface.IYearChannel;
 using PrireRia;
 using PrireRia.Parm;
 using HealthCareDataModel;

@@ -289,7 +289,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             table.AddCell(result);
                 switch (test.Outcome)
                 {
-                    case EHealthcareTestOutcome.Passed:
+                    case EHealthcareTestOutcome.PASSED:
                         Paragraph p1 = new Paragraph(mLanguage.GetText("Passed", new object[0]));
                         p1.Font.Size = 10;
                         p1.Font.SetStyle(Font.BOLD);
@@ -301,7 +301,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                         passcell.CellEvent = new ColorTestCellEvent(currentwriter, startpass, endpass);
                         table.AddCell(passcell);
                         break;
-                    case EHealthcareTestOutcome.Warning:
+                    case EHealthcareTestOutcome.WARNING:
                         Paragraph p2 = new Paragraph(mLanguage.GetText("Warning", new object[0]));
                         p2.Font.Size = 10;
                         p2.Font.SetStyle(Font.BOLD);
@@ -314,7 +314,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                         warningcell.CellEvent = new ColorTestCellEvent(currentwriter,startwarning,endwarning);
                         table.AddCell(warningcell);
                         break;
-                    case EHealthcareTestOutcome.Failed:
+                    case EHealthcareTestOutcome.FAILED:
                         Paragraph p3 = new Paragraph(mLanguage.GetText("Failed", new object[0]));
                         p3.Font.Size = 10;
                         p3.Font.SetStyle(Font.BOLD);

@@ -19,6 +19,7 @@ using WPF.PL.WPFMain.Windows.Main.MeterConfig.MeterBody;
 using WPF.PL.WPFMain.Windows.Main.MeterConfig.Parm;
 using PrireRia.Utils;
 using PrireRia.Meters;
+using Utils = PrireRia.Utils;
 
 namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 {

@@ -635,7 +635,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 						{
 							metercorrection.meterconfigdispatcher = Dispatcher;
 							parmEditor.InitParmEditor(Meter, Utils.GetDevicesMeterConfigurationFolder(Meter.Name) + @"\AFB"); 
-							parmEditor.Parms.VerifyValidInputs();
+							parmEditor.Parms.VerifyValidInputs(null);
 							parmEditor.ValidateParameters();	  
 							SetupTestModes();
 							UpdateReadEnableUsers();
@@ -671,7 +671,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 							Meter.InitAFBManager();
 							var path = Utils.GetDevicesMeterConfigurationFolder(Meter.Name) + @"\AFB";
 							parmEditor.InitParmEditor(Meter, path);		
-							parmEditor.Parms.VerifyValidInputs();
+							parmEditor.Parms.VerifyValidInputs(null);
 							parmEditor.ValidateParameters();
 							SetupTestModes();	  
 							UpdateReadEnableUsers();

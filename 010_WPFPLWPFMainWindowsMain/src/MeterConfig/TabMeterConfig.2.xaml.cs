@@ -13,7 +13,7 @@ using System.Windows.Threading;
 using System.Collections;
 using System.Windows.Markup;
 using WPF.PL.WPFMain.Windows.Main.MeterConfig.Parm;
-using static PrireRia.Utils.Dictionaries.DicParms;
+using Utils = PrireRia.Utils;
 
 namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 {

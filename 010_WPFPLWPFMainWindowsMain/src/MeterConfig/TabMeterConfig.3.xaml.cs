@@ -11,7 +11,6 @@ using System.Net.NetworkInformation;
 using System.Xml.Serialization;
 using C1.WPF.C1Chart;
 using System.Windows.Controls;
-using Midafen.Languages.Methods;
 using System.Xml.XPath;
 using System.ComponentModel;
 using System.Data.Entity;
@@ -22,6 +21,7 @@ using System.ComponentModel;
 using PrireRia.Utils;
 using PrireRia.Parm;
 using System.Collections.Concurrent;
+using Utils = PrireRia.Utils;
 namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
     public partial class TabMeterConfig : UserControl, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector {
         private void InitAnalog21() {

@@ -6,6 +6,7 @@ using PrireRia.Parm;
 using PrireRia.ISS;
 using System.Collections.ObjectModel;
 using PrireRia.Meters;
+using Utils = PrireRia.Utils;
 
 namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
 {

@@ -506,7 +506,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
             int i = 0;
             foreach (ClsGasComponent component in gc)
             {
-                processConditions.GasComponents.Add(new GasComponent(i++, component.ComponentName,
+                processConditions.GasComponents.Add(new EvdeNia.GasComponent(i++, component.ComponentName,
                                                                 component.ComponentAcronym,
                                                                 component.MolPercent));
             }

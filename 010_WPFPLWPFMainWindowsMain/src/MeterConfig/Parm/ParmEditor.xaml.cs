@@ -19,6 +19,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Parm
     using PrireRia.Meters;
     using PrireRia.Parm;
     using PrireRia.Utils;
+    using Utils = PrireRia.Utils;
 
     #endregion
 
@@ -717,7 +718,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Parm
                 Utils.Utils.AddFilesEdited(this.FilesEdited, p, string.Empty, string.Empty);
                 this.DoUpload = true;
                 this.lastSelectedTreeViewItem.IsExpanded = true;
-                this.Parms.VerifyValidInputs();
+                this.Parms.VerifyValidInputs(null);
                 
                 this.BuildParmDataGrid(p);
             }
@@ -737,7 +738,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Parm
                     Utils.Utils.AddFilesEdited(this.FilesEdited, p, string.Empty, string.Empty);
                 }
 
-                this.Parms.VerifyValidInputs();
+                this.Parms.VerifyValidInputs(null);
                 this.DoUpload = true;
                 this.BuildParmDataGrid(p);
             }
@@ -764,7 +765,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Parm
                         Utils.Utils.AddFilesEdited(this.FilesEdited, p, string.Empty, string.Empty);
                         this.DoUpload = true;
                         this.lastSelectedTreeViewItem.IsExpanded = true;
-                        this.Parms.VerifyValidInputs();
+                        this.Parms.VerifyValidInputs(null);
                         this.BuildParmDataGrid(p);
                     }
                 }
@@ -2774,7 +2775,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Parm
 
                         LoadTemplateGridChildren(temppti, templistbox);
 
-                        this.Parms.VerifyValidInputs();
+                        this.Parms.VerifyValidInputs(null);
 
                         this.DoUpload = true;
                         this.BuildParmDataGrid(temppti);
@@ -3729,7 +3730,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Parm
                         this.Copy(this.currentCopyParmTreeItem, tempparmtreeitem);
                         this.Parms.LoadLiveValuesFromDefFile(tempparmtreeitem);
                         this.LoadChildLiveValues(tempparmtreeitem);
-                        this.Parms.VerifyValidInputs();
+                        this.Parms.VerifyValidInputs(null);
                         this.AddItemsToSave(tempparmtreeitem);
                     }
                 }

@@ -613,9 +613,9 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Signal
 										else
 											newValue = param.DetectionThreshold;
 									}
-									var TagNameValueToBeSaved = new TagNameValue(param.DetectionThresholdTag.Name, newValue.ToString());
+									var TagNameValueToBeSaved1 = new TagNameValue(param.DetectionThresholdTag.Name, newValue.ToString());
 
-									tagNamesToSave.Add(TagNameValueToBeSaved);
+									tagNamesToSave.Add(TagNameValueToBeSaved1);
 									if (e.RemovedItems.Count != 0)
 									{
 										param.DetectionThresholdTag.FontColor = Utils.changedBrush;

@@ -141,7 +141,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.VModule
         //*****************************************************
         public void UpdateMeterWindow(string name)
         {
-            Windows.MeterConfiguration lwindow = Utils.FindVisualParent<Windows.MeterConfiguration>(this) as Windows.MeterConfiguration;
+            MeterConfiguration lwindow = Utils.FindVisualParent<MeterConfiguration>(this) as MeterConfiguration;
             if (lwindow != null)
             {
                 if (lwindow.Title.Contains("*") == false)

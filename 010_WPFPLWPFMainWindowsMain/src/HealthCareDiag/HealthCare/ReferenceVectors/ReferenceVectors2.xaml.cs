@@ -33,6 +33,7 @@ using System.Windows.Input;
 using WPF.PL.WPFMain.CustomControls;
 using WPF.PL.WPFMain.Windows.Main.DataLogging;
 using WPF.PL.WPFMain.Windows.Main.DataVisualization;
+using Utils = PrireRia.Utils;
 
 namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.ReferenceVectors {
     public partial class ReferenceVectors2 : System.Windows.Controls.UserControl, System.ComponentModel.INotifyPropertyChanged {
@@ -478,7 +479,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.ReferenceVectors
             ColGasComposition gl = pcs.GasComponents;
             int i = 0;
             foreach (ClsGasComponent c in gl) {
-                pc.GasComponents.Add(new GasComponent(i++, c.ComponentName, c.ComponentAcronym, c.MolPercent));
+                pc.GasComponents.Add(new EvdeNia.GasComponent(i++, c.ComponentName, c.ComponentAcronym, c.MolPercent));
             }
             return pc;
         }
