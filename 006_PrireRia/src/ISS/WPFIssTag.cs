@@ -229,6 +229,16 @@ namespace PrireRia.ISS
             }
         }
 
+        /// <summary>The value in the units the user sees (as Value); setting it stores a value the user entered.</summary>
+        public object UserValue
+        {
+            get { return Value; }
+            set { Value = value; }
+        }
+
+        /// <summary>Whether the user may change the tag (taken from its parameter's Enabled).</summary>
+        public bool Enabled { get; set; }
+
         public DateTime ValueTime
         {
             get { return mValueTime; }
