@@ -1,4 +1,5 @@
 using WPF.PL.WPFMain.Windows.Main.MeterConfig;
+using WPF.PL.WPFMain.Windows.Main.MeterConfig.Signal;
 using Xunit;
 
 namespace GasFlowMeters.Tests
@@ -25,6 +26,45 @@ namespace GasFlowMeters.Tests
         {
             Assert.Equal("0", Calculations.CalcMeterFactor("", "1000", "PhVolFlowrate", ""));
             Assert.Equal("0", Calculations.CalcMeterFactor("3600", "fast", "PhVolFlowrate", ""));
+        }
+
+        [Fact]
+        public void SignalThresholdAbove100SwitchesToFourPeakAndShowsTheExcess()
+        {
+            var p = new ClsSignalParam { DetectionMethod = "3 Peak" };
+            p.ConfigDetectionThreshold = 150;
+            Assert.Equal("4 Peak", p.DetectionMethod);
+            Assert.Equal(150, p.DetectionThreshold);
+            Assert.Equal(50, p.ConfigDetectionThreshold);
+            p.ConfigDetectionThreshold = 250;
+            Assert.Equal(200, p.DetectionThreshold);
+            Assert.Equal(100, p.ConfigDetectionThreshold);
+        }
+
+        [Fact]
+        public void SignalThresholdInFourPeakIsOffsetBy100AndPseudoEnvelopeTakesItAsIs()
+        {
+            var p = new ClsSignalParam { DetectionMethod = "4 Peak" };
+            p.ConfigDetectionThreshold = 30;
+            Assert.Equal(130, p.DetectionThreshold);
+
+            var q = new ClsSignalParam { DetectionMethod = "3 Peak", DetectionMethodType = "Pseudo Env." };
+            q.ConfigDetectionThreshold = 150;
+            Assert.Equal(150, q.DetectionThreshold);
+            Assert.Equal(150, q.ConfigDetectionThreshold);
+            Assert.Equal("3 Peak", q.DetectionMethod);
+        }
+
+        [Fact]
+        public void SignalLabelsTakeAnIndexOrALabelAndIgnoreOtherText()
+        {
+            var p = new ClsSignalParam { DetectionMethodType = "1", ZeroCross = "2nd" };
+            Assert.Equal("Pseudo Env.", p.DetectionMethodType);
+            Assert.Equal("2nd", p.ZeroCross);
+            p.ZeroCross = "0";
+            p.DetectionMethodType = "QSonic 9";
+            Assert.Equal("1st", p.ZeroCross);
+            Assert.Equal("Pseudo Env.", p.DetectionMethodType);
         }
     }
 }
