@@ -9,7 +9,7 @@ namespace GasFlowMeters.Tests
 {
     /// <summary>
     /// 002's logic that runs without WPF's presentation assemblies: the splines of smoothed
-    /// series, the range bookkeeping of the 3D renderers and the chart-type order of the designer.
+    /// series, pie slice geometry, the range bookkeeping of the 3D renderers and the chart-type order.
     /// Mesh math (Point3D, MeshGeometry3D) and JSExpression (Microsoft.JScript) can't load under Mono.
     /// </summary>
     public class C1ChartTests
@@ -66,6 +66,22 @@ namespace GasFlowMeters.Tests
             Assert.Equal(1, info.Zmin);
             Assert.Equal(1, info.Zmax);
             Assert.True(double.IsNaN(info.Xmin) && double.IsNaN(info.Xmax));
+        }
+
+        [Fact]
+        public void PieSliceClampsItsInnerRadiusAndOffsetsTowardsTheMiddleOfItsSweep()
+        {
+            var slice = new PieInfo(new Point(10, 10), 2, 1, 1.5, 0, 180, 0);
+            Assert.Equal(1, slice.InnerRadius);
+            Assert.Equal(0, new PieInfo(new Point(), 1, 1, -0.2, 0, 90, 0).InnerRadius);
+
+            // Middle of 0..180 degrees is 90: straight along +Y, scaled by RadiusY.
+            Point offset = slice.GetOffsetPoint();
+            Assert.Equal(0, offset.X, 10);
+            Assert.Equal(1, offset.Y, 10);
+
+            Assert.True(slice == new PieInfo(new Point(10, 10), 2, 1, 7, 0, 180, 0));
+            Assert.False(slice.Equals(new PieInfo(new Point(10, 10), 2, 1, 1, 0, 90, 0)));
         }
 
         [Fact]
