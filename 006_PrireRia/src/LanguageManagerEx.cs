@@ -30,7 +30,7 @@ namespace PrireRia
         public CultureInfo Culture { get; set; }
 
         /// <summary>Folder holding the .lng files: Languages beside the program.</summary>
-        public string LanguageFolder
+        private string LanguageFolder
         {
             get
             {

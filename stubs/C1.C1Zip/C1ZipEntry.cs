@@ -19,20 +19,10 @@ namespace C1.C1Zip
             get { return mEntry.FullName; }
         }
 
-        public long SizeUncompressed
-        {
-            get { return mEntry.Length; }
-        }
-
         /// <summary>Writes the entry's content to a file (overwriting it).</summary>
         public void Extract(string destFileName)
         {
             mEntry.ExtractToFile(destFileName, true);
-        }
-
-        public Stream OpenReader()
-        {
-            return mEntry.Open();
         }
     }
 }

@@ -17,20 +17,6 @@ namespace C1.C1Zip
             mOwner = owner;
         }
 
-        public int Count
-        {
-            get { return mOwner.Archive.Entries.Count; }
-        }
-
-        public C1ZipEntry this[string name]
-        {
-            get
-            {
-                ZipArchiveEntry e = mOwner.Archive.GetEntry(Normalize(name));
-                return e == null ? null : new C1ZipEntry(e);
-            }
-        }
-
         /// <summary>True when the zip holds an entry of that name.</summary>
         public bool Contains(string name)
         {
@@ -63,13 +49,6 @@ namespace C1.C1Zip
                 string relative = file.FullName.Substring(root.Length + 1);
                 Add(file.FullName, dir.Name + "/" + relative);
             }
-        }
-
-        public void Remove(string name)
-        {
-            ZipArchiveEntry e = mOwner.Archive.GetEntry(Normalize(name));
-            if (e != null)
-                e.Delete();
         }
 
         public IEnumerator<C1ZipEntry> GetEnumerator()

@@ -13,9 +13,6 @@ namespace C1.C1Zip
             Entries = new C1ZipEntryCollection(this);
         }
 
-        /// <summary>Path of the open zip file.</summary>
-        public string FileName { get; private set; }
-
         public C1ZipEntryCollection Entries { get; private set; }
 
         internal ZipArchive Archive
@@ -32,7 +29,6 @@ namespace C1.C1Zip
         public void Create(string fileName)
         {
             Close();
-            FileName = fileName;
             mArchive = ZipFile.Open(fileName, ZipArchiveMode.Create);
             mArchive.Dispose();
             mArchive = ZipFile.Open(fileName, ZipArchiveMode.Update);
@@ -42,7 +38,6 @@ namespace C1.C1Zip
         public void Open(string fileName)
         {
             Close();
-            FileName = fileName;
             mArchive = ZipFile.Open(fileName, ZipArchiveMode.Update);
         }
 

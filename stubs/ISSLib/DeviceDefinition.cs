@@ -20,12 +20,7 @@ namespace ISSLib.Config
 
 namespace ISSLib.CommBlocks
 {
+    /// <summary>Definitions of communication blocks (the program hands in empty lists).</summary>
     [Serializable]
-    public class CommBlockDefinition
-    {
-        public string Name { get; set; }
-    }
-
-    [Serializable]
-    public class CommBlockDefinitionList : System.Collections.Generic.List<CommBlockDefinition> { }
+    public class CommBlockDefinitionList : System.Collections.Generic.List<object> { }
 }

@@ -1,4 +1,4 @@
-// Stand-in for ISSLib: a tag (name, id, value, quality, time) with its definition and a value-changed event.
+// Stand-in for ISSLib: a tag (name, id, value) with its definition and a value-changed event.
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
@@ -19,16 +19,13 @@ namespace ISSLib.Tag
         {
             Name = name;
             Definition = new TagDefinition { TagAddress = name };
-            Quality = EQuality.QUALITY_UNKNOWN;
         }
 
         public string Name { get; set; }
         public int TagId { get; set; }
         public TagDefinition Definition { get; set; }
-        public EQuality Quality { get; set; }
-        public DateTime TimeStamp { get; set; }
 
-        /// <summary>The value; setting a different value stamps the time and raises TagValueChanged.</summary>
+        /// <summary>The value; setting a different value raises TagValueChanged.</summary>
         public object TagValue
         {
             get { return mTagValue; }
@@ -36,10 +33,8 @@ namespace ISSLib.Tag
             {
                 bool changed = !Equals(mTagValue, value);
                 mTagValue = value;
-                TimeStamp = DateTime.Now;
                 if (changed)
                 {
-                    Quality = EQuality.QUALITY_CHANGED;
                     var evnt = TagValueChanged;
                     if (evnt != null) evnt(this, value);
                 }

@@ -13,7 +13,5 @@ namespace ISSLib.Tag
         public EDataType DataType { get; set; }
         public float Minimum { get; set; }
         public float Maximum { get; set; }
-        public string Unit { get; set; }
-        public string Description { get; set; }
     }
 }

@@ -8,10 +8,6 @@ namespace ISSLib.Tag
     [Serializable]
     public class TagList : List<IssTag>
     {
-        public TagList() { }
-
-        public TagList(IEnumerable<IssTag> tags) : base(tags) { }
-
         /// <summary>The tag of that name, or null.</summary>
         public IssTag this[string name]
         {

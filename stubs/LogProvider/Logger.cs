@@ -3,7 +3,6 @@
 // beside the program's own daily log).
 using System;
 using System.IO;
-using LogProvider.Core;
 
 namespace LogProvider
 {
@@ -11,8 +10,7 @@ namespace LogProvider
     {
         private static readonly object LogLock = new object();
 
-        /// <summary>Folder the log goes to.</summary>
-        public static string LogFolder
+        private static string LogFolder
         {
             get
             {
@@ -25,30 +23,30 @@ namespace LogProvider
 
         public static void WriteDebug(string message)
         {
-            Write(new LogEntry(LogLevel.Debug, message));
+            Write("Debug", message);
         }
 
         public static void WriteException(Exception ex)
         {
-            if (ex == null)
-                return;
-            Write(new LogEntry(LogLevel.Exception, ex.GetType().FullName + ": " + ex.Message + Environment.NewLine + ex.StackTrace));
+            if (ex != null)
+                Write("Exception", ex.GetType().FullName + ": " + ex.Message + Environment.NewLine + ex.StackTrace);
         }
 
-        /// <summary>Marks in the log that the forms (the program's windows) have started.</summary>
+        /// <summary>Marks in the log that the program's windows have started.</summary>
         public static void StartForms()
         {
-            Write(new LogEntry(LogLevel.Debug, "Forms started"));
+            Write("Debug", "Forms started");
         }
 
-        private static void Write(LogEntry entry)
+        private static void Write(string level, string message)
         {
             lock (LogLock)
             {
                 try
                 {
                     Directory.CreateDirectory(LogFolder);
-                    File.AppendAllText(Path.Combine(LogFolder, "LogProvider.log"), entry + Environment.NewLine);
+                    File.AppendAllText(Path.Combine(LogFolder, "LogProvider.log"),
+                                       string.Format("[{0:yyyy-MM-dd HH:mm:ss.fff}] {1} {2}{3}", DateTime.Now, level, message, Environment.NewLine));
                 }
                 catch (IOException)
                 {

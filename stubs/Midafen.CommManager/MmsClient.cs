@@ -8,7 +8,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using ISSLib.CommBlocks;
-using ISSLib.Communication.Enums;
 using ISSLib.Config;
 using ISSLib.Delegates;
 using ISSLib.Enums;
@@ -34,7 +33,6 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase
         }
 
         private readonly Dictionary<string, SimulatedMeter> mDevices = new Dictionary<string, SimulatedMeter>();
-        private readonly HashSet<string> mRunningPrograms = new HashSet<string>();
         private DeviceDefinitionList mDeviceDefinitions = new DeviceDefinitionList();
         private bool mConnected;
 
@@ -59,7 +57,6 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase
         public event DataEventHandler ArchiveComplete;
         public event DataEventHandler ArchiveError;
         public event DataEventHandler ArchiveNamesComplete;
-        public event DataEventHandler Error;
 
         #region Connection
         /// <summary>Connects to the local gateway; the simulated meter needs none, so this only reports the connection.</summary>
@@ -90,10 +87,7 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase
             {
                 SimulatedMeter meter = SimulatedMeter.ForDevice(def.DeviceName);
                 if (meter == null)
-                {
-                    Raise(Error, ECommError.Source_Error);
                     continue;
-                }
                 mDevices[def.DeviceName] = meter;
                 Raise(DeviceConnected, def.DeviceName);
                 if (getTagList)
@@ -157,13 +151,8 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase
             string device = string.IsNullOrEmpty(tag.Definition.DeviceName) ? mDevices.Keys.FirstOrDefault() : tag.Definition.DeviceName;
             string value = Device(device).ReadTag(tag.Definition.TagAddress ?? tag.Name);
             if (value == null)
-            {
-                tag.Quality = EQuality.QUALITY_BAD;
-                Raise(Error, ECommError.Object_Error);
                 return;
-            }
             tag.TagValue = ToValue(value, tag.Definition.DataType);
-            tag.Quality = EQuality.QUALITY_GOOD;
             Raise(NewTagValue, tag);
         }
 
@@ -192,26 +181,12 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase
         #region Files
         public void ReadFile(string device, string meterPath)
         {
-            try
-            {
-                Raise(FileRead, Device(device).ReadFile(meterPath));
-            }
-            catch (IOException)
-            {
-                Raise(Error, ECommError.MMS_File_Read_Error);
-            }
+            Raise(FileRead, Device(device).ReadFile(meterPath));
         }
 
         public void ReadDirectory(string device, string meterPath)
         {
-            try
-            {
-                Raise(DirectoryRead, Device(device).ReadDirectory(meterPath));
-            }
-            catch (IOException)
-            {
-                Raise(Error, ECommError.MMS_File_Directory_Error);
-            }
+            Raise(DirectoryRead, Device(device).ReadDirectory(meterPath));
         }
 
         /// <summary>The AFBs in the meter's AFB folder (name, instance folders I01.., version from a Version file).</summary>
@@ -269,19 +244,12 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase
         public void StartProgramInvocation(string device, string program, string argument)
         {
             Device(device);
-            mRunningPrograms.Add(device + "/" + program);
             Raise(InformationReport, new MmsInformationReportStatus { DeviceName = device, Message = program + " started " + argument });
         }
 
         public void StopProgramInvocation(string device, string program)
         {
-            mRunningPrograms.Remove(device + "/" + program);
             Raise(InformationReport, new MmsInformationReportStatus { DeviceName = device, Message = program + " stopped" });
-        }
-
-        public bool IsProgramRunning(string device, string program)
-        {
-            return mRunningPrograms.Contains(device + "/" + program);
         }
         #endregion
 

@@ -1,5 +1,5 @@
-// Stand-in for Midafen.CommManager's MmsCommLayer: the process-wide MMS layer settings. With the simulated
-// meter there is no gateway process to open; the layer only records its settings.
+// Stand-in for Midafen.CommManager's MmsCommLayer: the process-wide MMS layer. With the simulated meter
+// there is no gateway process to open and no MMS logging, so these calls have nothing to do.
 using ISSLib.CommBlocks;
 using ISSLib.Config;
 
@@ -10,23 +10,16 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase.VMD
         /// <summary>Port of the local MMS gateway (ISS) on this machine.</summary>
         public const int VirtualISSPort = 5100;
 
-        public static bool LoggingEnabled { get; private set; }
-        public static bool IsOpen { get; private set; }
-        public static DeviceDefinitionList Devices { get; private set; }
-
         public static void Initialize(bool enableLogging)
         {
-            LoggingEnabled = enableLogging;
         }
 
         public static void InitializeLogging(DeviceDefinitionList devices, CommBlockDefinitionList commBlocks)
         {
-            Devices = devices;
         }
 
         public static void OpenCommManager()
         {
-            IsOpen = true;
         }
     }
 }

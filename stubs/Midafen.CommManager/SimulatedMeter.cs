@@ -67,20 +67,18 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase.VMD
             {
                 Name = Path.GetFileName(local),
                 Path = meterPath,
-                Data = File.ReadAllBytes(local),
-                Size = new FileInfo(local).Length,
-                LastModified = File.GetLastWriteTime(local)
+                Data = File.ReadAllBytes(local)
             };
         }
 
         public VmdNode ReadDirectory(string meterPath)
         {
             var dir = new DirectoryInfo(LocalPath(meterPath));
-            var node = new VmdNode { Name = dir.Name, Path = meterPath, IsDirectory = true, LastModified = dir.LastWriteTime };
+            var node = new VmdNode { Name = dir.Name, Path = meterPath, IsDirectory = true };
             foreach (DirectoryInfo sub in dir.GetDirectories().OrderBy(d => d.Name))
-                node.Childs.Add(new VmdNode { Name = sub.Name, Path = meterPath.TrimEnd('/') + "/" + sub.Name, IsDirectory = true, LastModified = sub.LastWriteTime });
+                node.Childs.Add(new VmdNode { Name = sub.Name, Path = meterPath.TrimEnd('/') + "/" + sub.Name, IsDirectory = true });
             foreach (FileInfo file in dir.GetFiles().OrderBy(f => f.Name))
-                node.Childs.Add(new VmdNode { Name = file.Name, Path = meterPath.TrimEnd('/') + "/" + file.Name, Size = file.Length, LastModified = file.LastWriteTime });
+                node.Childs.Add(new VmdNode { Name = file.Name, Path = meterPath.TrimEnd('/') + "/" + file.Name });
             return node;
         }
 

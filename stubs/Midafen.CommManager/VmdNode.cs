@@ -14,8 +14,6 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase.VMD
         /// <summary>Path on the meter, e.g. /SDCard/Current/AFB.</summary>
         public string Path { get; set; }
         public bool IsDirectory { get; set; }
-        public long Size { get; set; }
-        public System.DateTime LastModified { get; set; }
         public List<VmdNode> Childs { get; set; }
     }
 

@@ -10,9 +10,13 @@ namespace Midafen.Languages
 {
     public class LanguageManager : XmlDataProvider
     {
+        private XmlDocument mTexts;
+
         public LanguageManager()
         {
             Identification = "Language";
+            // Load the file on the calling thread, so the texts are there once Source is set.
+            IsAsynchronous = false;
         }
 
         /// <summary>Name of the language, e.g. "English"; the file is Languages\&lt;Language&gt;.lng.</summary>
@@ -21,14 +25,14 @@ namespace Midafen.Languages
         /// <summary>Name of the root element of the language file.</summary>
         public string Identification { get; set; }
 
-        /// <summary>Loads the language file named by Source into Document.</summary>
+        /// <summary>Reads the texts of the language file named by Source (the provider itself loads Document for bindings).</summary>
         public virtual void Load()
         {
             if (Source == null)
                 return;
             var doc = new XmlDocument { XmlResolver = null };
             doc.Load(Source.LocalPath);
-            Document = doc;
+            mTexts = doc;
         }
 
         /// <summary>The text stored under key (an element path below the root); the key itself when there is none.</summary>
@@ -55,7 +59,7 @@ namespace Midafen.Languages
 
         private XmlNode FindNode(string key)
         {
-            XmlDocument doc = Document;
+            XmlDocument doc = mTexts ?? Document;
             if (doc == null || doc.DocumentElement == null || string.IsNullOrEmpty(key))
                 return null;
             try

@@ -200,7 +200,6 @@ namespace PrireRia.ISS
                 mValueTime = DateTime.Now;
                 NotifyPropertyChanged("Value");
                 NotifyPropertyChanged("TagValue");
-                NotifyPropertyChanged("DisplayValue");
                 var evnt = TagValueChanged;
                 if (evnt != null)
                     evnt(this, value);
@@ -209,25 +208,6 @@ namespace PrireRia.ISS
 
         /// <summary>The received value before the last one.</summary>
         public object PreviousTagValue { get; private set; }
-
-        /// <summary>The value as shown: the enum display text for enum tags, else the value.</summary>
-        public object DisplayValue
-        {
-            get
-            {
-                object value = Value;
-                if (EnumXLator != null && value != null)
-                {
-                    foreach (DictionaryEntry entry in EnumXLator)
-                    {
-                        var ev = (DODLEnumValue)entry.Value;
-                        if (ev.EnumStringValue == value.ToString() || ev.EnumIntValue.ToString(CultureInfo.InvariantCulture) == value.ToString())
-                            return ev.DisplayValue ?? ev.EnumStringValue;
-                    }
-                }
-                return value;
-            }
-        }
 
         public DateTime ValueTime
         {
@@ -242,12 +222,6 @@ namespace PrireRia.ISS
         #endregion Values
 
         #region Subscription
-
-        /// <summary>Number of subscribers of the tag.</summary>
-        public int RefCount
-        {
-            get { return mRefCount; }
-        }
 
         /// <summary>Adds a subscriber; the first one asks the client for the current value.</summary>
         public void AddRef()

@@ -16,7 +16,6 @@ namespace PrireRia.ISS {
     using ISSLib.Delegates;
     using ISSLib.Enums;
     using ISSLib.Tag;
-    using LogProvider.Core;
     using SonicExplorerUtils.TagMap;
 
     public class WPFMMSClient {
