@@ -35,6 +35,7 @@ namespace PrireRia.ISS
         [NonSerialized]
         private Brush mFontColor;
         private DateTime mValueTime;
+        private string mMetricUnit;
         private int mRefCount;
 
         #region Constructors
@@ -114,8 +115,21 @@ namespace PrireRia.ISS
         /// <summary>Unit text shown with the value.</summary>
         public string Unit { get; set; }
 
-        /// <summary>The meter's (metric) unit of the value, e.g. UnCbmPerHour.</summary>
-        public string MetricUnit { get; set; }
+        /// <summary>
+        /// The meter's (metric) unit of the value, e.g. UnCbmPerHour: the one set, else the value of the
+        /// sibling unit tag in the client's list (…$Un for …$Val), as the unit text boxes read it.
+        /// </summary>
+        public string MetricUnit
+        {
+            get
+            {
+                if (mMetricUnit != null || Name == null || !Name.EndsWith("$Val") || Client == null || Client.Tags == null)
+                    return mMetricUnit;
+                WPFIssTag unitTag = Client.Tags[Name.Substring(0, Name.Length - 3) + "Un"];
+                return unitTag == null || unitTag.Value == null ? null : unitTag.Value.ToString();
+            }
+            set { mMetricUnit = value; }
+        }
 
         /// <summary>Pressure handling of the value (PhAbsPress, PhRelPress ...).</summary>
         public string Ph { get; set; }
