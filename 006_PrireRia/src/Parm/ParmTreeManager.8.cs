@@ -105,7 +105,7 @@ namespace PrireRia.Parm
             XmlNode groupNode = root == null ? null : root.SelectSingleNode(group);
             if (groupNode == null)
                 return;
-            LoadResultEventNodes(groupNode, root.Name, true, root.Name + "/" + group, string.Empty, -1, io);
+            LoadResultEventNodes(groupNode, root.Name, false, group, string.Empty, -1, io);
         }
 
         #endregion Results
@@ -113,17 +113,20 @@ namespace PrireRia.Parm
         #region Names
 
         /// <summary>
-        /// The display name of an array element: the name with the element's number (from its path
-        /// Name_n, or templateNumber + 1 for template items); other names stay as they are.
+        /// The display name of an array element: a placeholder in braces in the label (e.g. "Path {No}")
+        /// takes the element's number - templateNumber for template items, else the number of the
+        /// element in its path (Name_n). A template item without placeholder gets the number appended;
+        /// other names stay as they are.
         /// </summary>
         private string SetArrayName(string xpath, string name, bool templateItem, int templateNumber)
         {
-            if (templateItem)
-                return name + " " + (templateNumber + 1);
-            int number = PathParsing.GetTemplateNumber(xpath);
-            if (number > 0 && !(name ?? string.Empty).EndsWith(" " + number))
-                return name + " " + number;
-            return name;
+            if (string.IsNullOrEmpty(name))
+                return name;
+            int number = templateItem ? templateNumber : PathParsing.GetTemplateNumber(xpath);
+            var placeholder = new System.Text.RegularExpressions.Regex(@"\{[^}]*\}");
+            if (placeholder.IsMatch(name))
+                return number > 0 || templateItem ? placeholder.Replace(name, number.ToString(System.Globalization.CultureInfo.InvariantCulture)) : name;
+            return templateItem ? name + " " + number.ToString(System.Globalization.CultureInfo.InvariantCulture) : name;
         }
 
         /// <summary>The names of the .def children of a tree item in .def order (the order nodes must have in the .par file).</summary>
