@@ -1,10 +1,11 @@
 /*
  * One live value of a meter as the views see it: it wraps an ISSLib IssTag (name, id, definition and
  * the value as received) and adds the DOM/generic names, label, unit, enum translation, the value
- * multiplier and the unit conversion to US values. Setting Value (or TagValue) stores the received
- * value in the wrapped tag (keeping the one before as PreviousTagValue), stamps ValueTime and raises PropertyChanged and TagValueChanged; reading
- * Value gives the received value scaled by Multiplier and, for a list in US units, converted from the
- * tag's metric unit. AddRef/Release count the subscribers; the first AddRef asks the client for the value.
+ * multiplier and the unit conversion. Setting Value (or TagValue) stores the received value in the
+ * wrapped tag (keeping the one before as PreviousTagValue), stamps ValueTime and raises
+ * PropertyChanged and TagValueChanged. Reading Value gives the received value scaled by Multiplier
+ * or, when GlobalUnit is US, converted from the tag's metric unit. AddRef/Release count the
+ * subscribers; the first AddRef asks the client for the value.
  */
 using System;
 using System.Collections;
@@ -112,6 +113,9 @@ namespace PrireRia.ISS
 
         #region Units and translation
 
+        /// <summary>Units all tags are shown in ("US" or "METRIC"); the main window sets it from Unit.xml.</summary>
+        public static string GlobalUnit { get; set; } = "METRIC";
+
         /// <summary>Unit text shown with the value.</summary>
         public string Unit { get; set; }
 
@@ -201,7 +205,7 @@ namespace PrireRia.ISS
                 }
                 if (!double.IsNaN(Multiplier))
                     d = d * Multiplier;
-                else if (!string.IsNullOrEmpty(MetricUnit) && Client != null && Client.Tags != null && Client.Tags.Unit == "US")
+                else if (GlobalUnit == Utils.Utils.UnitsUS && !string.IsNullOrEmpty(MetricUnit))
                     d = ConversionFactors.ConvertToUsValues(d, MetricUnit, Preferences, Version28, Ph);
                 else
                     return value;
