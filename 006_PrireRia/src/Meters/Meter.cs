@@ -94,6 +94,7 @@ namespace PrireRia.Meters
         private CommunicationStatus mCommStatus = CommunicationStatus.NoConnectionToISSEngine;
         private TwinSonicStatus mTwinStatus = TwinSonicStatus.None;
         private Preferences mPreferences;
+        private string mUnits;
 
         public Meter()
         {
@@ -142,10 +143,17 @@ namespace PrireRia.Meters
             set { mPreferences = value; }
         }
 
-        /// <summary>Units the values are shown in: "US" or "METRIC".</summary>
+        /// <summary>Units the values are shown in: "US" or "METRIC" (the main window sets them; until then those of the tag list).</summary>
         public string Units
         {
-            get { return Tags != null && Tags.Unit != null ? Tags.Unit : Utils.Utils.UnitsMetric; }
+            get { return mUnits ?? (Tags != null && Tags.Unit != null ? Tags.Unit : Utils.Utils.UnitsMetric); }
+            set
+            {
+                mUnits = value;
+                if (Tags != null)
+                    Tags.Unit = value;
+                NotifyPropertyChanged("Units");
+            }
         }
 
         /// <summary>True when the meter's core AFB is version 2.8 or later.</summary>
