@@ -123,18 +123,25 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase.VMD
             return row == null ? null : row[2];
         }
 
-        /// <summary>Sets a tag's value in the tag table; false when the meter has no such tag.</summary>
+        /// <summary>Sets a tag's value in the tag table (other lines stay as they are); false when the meter has no such tag.</summary>
         public bool WriteTag(string name, object value)
         {
             lock (mLock)
             {
-                List<string[]> rows = ReadTagTable();
-                string[] row = rows.FirstOrDefault(r => r[0] == name);
-                if (row == null)
+                string path = Path.Combine(Root, TagTableName);
+                if (!File.Exists(path))
                     return false;
-                row[2] = Convert.ToString(value, CultureInfo.InvariantCulture);
-                File.WriteAllLines(Path.Combine(Root, TagTableName), rows.Select(r => string.Join(";", r)).ToArray(), new UTF8Encoding(false));
-                return true;
+                string[] lines = File.ReadAllLines(path, Encoding.UTF8);
+                for (int i = 0; i < lines.Length; i++)
+                {
+                    string[] parts = lines[i].Split(new[] { ';' }, 3);
+                    if (lines[i].StartsWith("#") || parts[0].Trim() != name)
+                        continue;
+                    lines[i] = parts[0] + ";" + (parts.Length > 1 ? parts[1] : string.Empty) + ";" + Convert.ToString(value, CultureInfo.InvariantCulture);
+                    File.WriteAllLines(path, lines, new UTF8Encoding(false));
+                    return true;
+                }
+                return false;
             }
         }
 
