@@ -76,7 +76,7 @@ namespace C1.WPF.C1Chart
 		public C1ChartLegend()
 		{
             // In a DockPanel the legend docks to the right unless this attached value is changed.
-            DockPanel.SetDock(this, Dock.Right);
+            DockPanel.SetDock(this, System.Windows.Controls.Dock.Right);
             DataContextChanged += new DependencyPropertyChangedEventHandler(C1ChartLegend_DataContextChanged);
             this.Loaded += new RoutedEventHandler(C1ChartLegend_Loaded);
 		}
