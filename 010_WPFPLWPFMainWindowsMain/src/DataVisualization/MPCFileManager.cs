@@ -7,7 +7,6 @@ using System.Data.SQLite;
 using System.Windows;
 using PrireRia;
 using PrireRia.Meters;
-using Midafen.Protocols.Mms.Utils;
 using WPF.PL.WPFMain.Windows.Main.Security;
 using Midafen.Languages;
 using System.IO;
@@ -28,7 +27,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             this.Meter = meter;
             string sMPCFolder = this.Meter.Preferences.MPCFileFolder;
             mDispatcher = System.Windows.Application.Current.MainWindow.Dispatcher;
-            Utils.Utils.EnsureDirectoryExists(sMPCFolder);
+            PrireRia.Utils.Utils.EnsureDirectoryExists(sMPCFolder);
             this.MPCFiles = this.GetMPCFiles(sMPCFolder);
             this.BuildMPCFileViews();
             this.InitSignalDataMgr(meter);
@@ -61,7 +60,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                Utils.Utils.WriteException(ex);
+                PrireRia.Utils.Utils.WriteException(ex);
             }
             return mpcFile;
         }
@@ -142,7 +141,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                Utils.Utils.WriteException(ex);
+                PrireRia.Utils.Utils.WriteException(ex);
             }
         }
         #region Self Database
@@ -158,7 +157,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                Utils.Utils.WriteException(ex);
+                PrireRia.Utils.Utils.WriteException(ex);
             }
         }
         public ObservableCollection<MPCFile> GetMPCFiles(string pathname)
@@ -179,7 +178,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                         }
                         catch (Exception ex)
                         {
-                            Utils.Utils.WriteException(ex);
+                            PrireRia.Utils.Utils.WriteException(ex);
                         }
                     }
                 }
@@ -194,7 +193,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                Utils.Utils.WriteException(ex);
+                PrireRia.Utils.Utils.WriteException(ex);
             }
             return MPCFiles;
         }
@@ -212,7 +211,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                Utils.Utils.WriteException(ex);
+                PrireRia.Utils.Utils.WriteException(ex);
             }
         }
         #endregion
@@ -223,12 +222,12 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             try
             {
                 this.SignalDataMgr = new SignalDataMgr(meter);
-                this.SignalDataMgr.MPCFileCreated += new WPF.PL.WPFMain.Windows.Main.DataVisualization.SignalDataMgr.MPCFileCreatedDelegate(SignalDataMgr_MPCFileCreated);
+                this.SignalDataMgr.MPCFileCreated += new WPF.PL.WPFMain.Windows.Main.Graphing.SignalDataMgr.MPCFileCreatedDelegate(SignalDataMgr_MPCFileCreated);
                 this.SignalDataMgr.MPCFileCreateFailed += new SignalDataMgr.MPCFileCreateFailedDelegate(SignalDataMgr_MPCFileCreateFailed);
             }
             catch (Exception ex)
             {
-                Utils.Utils.WriteException(ex);
+                PrireRia.Utils.Utils.WriteException(ex);
             }
         }
         #endregion Signal Data Manager
@@ -261,7 +260,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                Utils.Utils.WriteException(ex);
+                PrireRia.Utils.Utils.WriteException(ex);
             }
         }
         /// <summary>
@@ -299,14 +298,14 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                Utils.Utils.WriteException(ex);
+                PrireRia.Utils.Utils.WriteException(ex);
             }
         }
         public void FileSysWatcher_Deleted(object sender, FileSystemEventArgs e)
         {
             try
             {
-                if (System.IO.File.Exists(e.FullPath) && Utils.Utils.IsFileOpen(e.FullPath) == false)
+                if (System.IO.File.Exists(e.FullPath) && PrireRia.Utils.Utils.IsFileOpen(e.FullPath) == false)
                 {
                     mDispatcher.Invoke(new Action(() =>
                     {
@@ -333,14 +332,14 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                         }
                         catch (Exception ex)
                         {
-                            Utils.Utils.WriteException(ex);
+                            PrireRia.Utils.Utils.WriteException(ex);
                         }
                     }));
                 }
             }
             catch (Exception ex)
             {
-                Utils.Utils.WriteException(ex);
+                PrireRia.Utils.Utils.WriteException(ex);
             }
         }
         public void FileSysWatcher_Renamed(object sender, RenamedEventArgs e)
@@ -369,7 +368,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                 }
                 catch (Exception ex)
                 {
-                    Utils.Utils.WriteException(ex);
+                    PrireRia.Utils.Utils.WriteException(ex);
                 }
             }));
 
