@@ -80,23 +80,23 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
                     String entryfilename = String.Empty;
                     ImportResponse response = tabMC.parmEditor.Parms.ImportParams("import", ref entryfilename);
 
-                    if (response == ImportResponse.UsAsMetric || response == ImportResponse.MetricAsUs) {
+                    if (response == ImportResponse.UnitsMismatchUS || response == ImportResponse.UnitsMismatchMetric) {
                         String fromUnits = string.Empty;
                         String toUnits = string.Empty;
-                        if (response == ImportResponse.UsAsMetric) {
+                        if (response == ImportResponse.UnitsMismatchUS) {
                             fromUnits = Utils.UnitsUS;
                             toUnits = Utils.UnitsMetric;
                         }
-                        else if (response == ImportResponse.MetricAsUs) {
+                        else if (response == ImportResponse.UnitsMismatchMetric) {
                             fromUnits = Utils.UnitsMetric;
                             toUnits = Utils.UnitsUS;
                         }
                         if (MidafenMessageBox.ShowDialog(mLanguage.GetText("ImportUnitsDoNotMatchDetail", toUnits, fromUnits), mLanguage.GetText("ImportUnitsDoNotMatchHeader"), MessageBoxButton.YesNo) == MessageBoxResult.Yes) {
-                            response = ImportResponse.OK;
+                            response = ImportResponse.Success;
                         }
                     }
 
-                    if (response == ImportResponse.OK) {
+                    if (response == ImportResponse.Success) {
                         // Write to Activity Log
                         var description = string.Format(mLanguage.GetText("ImportingArchive"), entryfilename);
                         DataBaseUtils.WriteToActivity(Meter.MCE, string.Empty, description, Meter.Name);
@@ -119,7 +119,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
 
                         importwork.RunWorkerAsync();
                     }
-                    else if (response == ImportResponse.BadFile) {
+                    else if (response == ImportResponse.Failed) {
                         EnabledMeterConfigButtons();
                         importrunning = false;
                         MidafenMessageBox.ShowDialog(mLanguage.GetText("ParFileInvalidMessage"), mLanguage.GetText("ParFileInvalid"), MessageBoxButton.OK);

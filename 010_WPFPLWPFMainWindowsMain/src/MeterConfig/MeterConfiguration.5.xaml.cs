@@ -351,7 +351,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                                             Font =
                                             {
                                                 Size = 10, 
-                                                Color = BaseColor.BLUE
+                                                Color = BaseColor.Blue
                                             }
                                         };
                         table2.AddCell(p00);
@@ -457,7 +457,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                                         Font =
                                         {
                                             Size = 10, 
-                                            Color = BaseColor.BLUE
+                                            Color = BaseColor.Blue
                                         }
                                     };
                     table2.AddCell(p00);

@@ -418,7 +418,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                         switch (ResultFile)
                         {
                             case (ImportResponse.Success):
-                            case (ImportResponse.WrongMeter):
+                            case (ImportResponse.Canceled):
                                 break;
                             default:
                                 VerifyParFiles();
