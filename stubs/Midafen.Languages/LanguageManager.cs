@@ -41,6 +41,12 @@ namespace Midafen.Languages
             return value != null ? value.Value : node.InnerText;
         }
 
+        /// <summary>GetText with the arguments put into the text's {0}, {1} ... places (as FormatText).</summary>
+        public string GetText(string key, params object[] args)
+        {
+            return FormatText(key, args);
+        }
+
         /// <summary>The text under key with the arguments put into its {0}, {1} ... places.</summary>
         public virtual string FormatText(string key, params object[] args)
         {
