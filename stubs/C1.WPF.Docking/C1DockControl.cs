@@ -1,5 +1,4 @@
-// Stand-in for ComponentOne C1.WPF.Docking.C1DockControl: the docking host; holds its groups and tab controls
-// docked in a DockPanel by their Dock value.
+// Stand-in for C1.WPF.Docking's C1DockControl: the container of dock groups and dock tab controls.
 using System.Windows;
 using System.Windows.Controls;
 
@@ -7,20 +6,35 @@ namespace C1.WPF.Docking
 {
     public class C1DockControl : ItemsControl
     {
-        public C1DockControl()
+        static C1DockControl()
         {
-            ItemsPanel = new ItemsPanelTemplate(new FrameworkElementFactory(typeof(DockPanel)));
+            ItemsPanelProperty.OverrideMetadata(typeof(C1DockControl),
+                new FrameworkPropertyMetadata(new ItemsPanelTemplate(new FrameworkElementFactory(typeof(DockPanel)))));
         }
 
-        protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
+        /// <summary>
+        /// Slides closed every sliding tab control in this dock control (nested groups included).
+        /// </summary>
+        public void SlideClose(bool animate)
         {
-            base.PrepareContainerForItemOverride(element, item);
-            var group = item as C1DockGroup;
-            var tabs = item as C1DockTabControl;
-            if (group != null)
-                DockPanel.SetDock(group, (System.Windows.Controls.Dock)group.Dock);
-            else if (tabs != null)
-                DockPanel.SetDock(tabs, (System.Windows.Controls.Dock)tabs.Dock);
+            SlideClose(Items);
+        }
+
+        private static void SlideClose(ItemCollection items)
+        {
+            foreach (object item in items)
+            {
+                C1DockTabControl tabcontrol = item as C1DockTabControl;
+                if (tabcontrol != null && tabcontrol.DockMode == DockMode.Sliding)
+                {
+                    tabcontrol.SlideClose();
+                }
+                C1DockGroup group = item as C1DockGroup;
+                if (group != null)
+                {
+                    SlideClose(group.Items);
+                }
+            }
         }
     }
 }

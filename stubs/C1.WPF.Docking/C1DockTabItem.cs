@@ -1,17 +1,7 @@
-// Stand-in for ComponentOne C1.WPF.Docking.C1DockTabItem: one pane of a dock tab control.
-using System.Windows.Controls;
-
+// Stand-in for C1.WPF.Docking's C1DockTabItem: a tab of a dock tab control (all it needs is the tab item's).
 namespace C1.WPF.Docking
 {
-    public class C1DockTabItem : TabItem
+    public class C1DockTabItem : C1TabItem
     {
-        public C1DockTabItem()
-        {
-            IsSelectable = true;
-        }
-
-        public bool CanUserClose { get; set; }
-        public bool IsSelectable { get; set; }
-        public C1TabItemShape TabShape { get; set; }
     }
 }

@@ -1,11 +1,10 @@
-// Stand-in for ComponentOne C1.WPF.Docking.DockMode: whether a dock pane stays docked or floats.
+// Stand-in for C1.WPF.Docking's DockMode: how a dock group or tab control sits in its dock control.
 namespace C1.WPF.Docking
 {
     public enum DockMode
     {
         Normal,
         Floating,
-        Hidden,
         Sliding
     }
 }
