@@ -35,6 +35,7 @@ namespace PrireRia.ISS
         [NonSerialized]
         private Brush mFontColor;
         private DateTime mValueTime;
+        private string mMetricUnit;
         private int mRefCount;
 
         #region Constructors
@@ -114,8 +115,21 @@ namespace PrireRia.ISS
         /// <summary>Unit text shown with the value.</summary>
         public string Unit { get; set; }
 
-        /// <summary>The meter's (metric) unit of the value, e.g. UnCbmPerHour.</summary>
-        public string MetricUnit { get; set; }
+        /// <summary>
+        /// The meter's (metric) unit of the value, e.g. UnCbmPerHour: the one set, else the value of the
+        /// sibling unit tag in the client's list (…$Un for …$Val), as the unit text boxes read it.
+        /// </summary>
+        public string MetricUnit
+        {
+            get
+            {
+                if (mMetricUnit != null || Name == null || !Name.EndsWith("$Val") || Client == null || Client.Tags == null)
+                    return mMetricUnit;
+                WPFIssTag unitTag = Client.Tags[Name.Substring(0, Name.Length - 3) + "Un"];
+                return unitTag == null || unitTag.Value == null ? null : unitTag.Value.ToString();
+            }
+            set { mMetricUnit = value; }
+        }
 
         /// <summary>Pressure handling of the value (PhAbsPress, PhRelPress ...).</summary>
         public string Ph { get; set; }
@@ -200,7 +214,6 @@ namespace PrireRia.ISS
                 mValueTime = DateTime.Now;
                 NotifyPropertyChanged("Value");
                 NotifyPropertyChanged("TagValue");
-                NotifyPropertyChanged("DisplayValue");
                 var evnt = TagValueChanged;
                 if (evnt != null)
                     evnt(this, value);
@@ -209,25 +222,6 @@ namespace PrireRia.ISS
 
         /// <summary>The received value before the last one.</summary>
         public object PreviousTagValue { get; private set; }
-
-        /// <summary>The value as shown: the enum display text for enum tags, else the value.</summary>
-        public object DisplayValue
-        {
-            get
-            {
-                object value = Value;
-                if (EnumXLator != null && value != null)
-                {
-                    foreach (DictionaryEntry entry in EnumXLator)
-                    {
-                        var ev = (DODLEnumValue)entry.Value;
-                        if (ev.EnumStringValue == value.ToString() || ev.EnumIntValue.ToString(CultureInfo.InvariantCulture) == value.ToString())
-                            return ev.DisplayValue ?? ev.EnumStringValue;
-                    }
-                }
-                return value;
-            }
-        }
 
         /// <summary>The value in the units the user sees (as Value); setting it stores a value the user entered.</summary>
         public object UserValue
@@ -252,12 +246,6 @@ namespace PrireRia.ISS
         #endregion Values
 
         #region Subscription
-
-        /// <summary>Number of subscribers of the tag.</summary>
-        public int RefCount
-        {
-            get { return mRefCount; }
-        }
 
         /// <summary>Adds a subscriber; the first one asks the client for the current value.</summary>
         public void AddRef()
