@@ -17,7 +17,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
         /// </summary>
         public void Client_InformationReportReceived(object sender, object informationReport)
         {
-            MmsInformationReportInfo report = informationReport as MmsInformationReportInfo;
+            MmsInformationReport report = informationReport as MmsInformationReport;
             if (report == null)
             {
                 return;
@@ -25,7 +25,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             try
             {
                 bool found = false;
-                string message = ((MmsInformationReport)report).Message ?? string.Empty;
+                string message = report.Message ?? string.Empty;
                 foreach (string pair in message.Split(new[] { ';', ',', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
                 {
                     int eq = pair.IndexOf('=');
