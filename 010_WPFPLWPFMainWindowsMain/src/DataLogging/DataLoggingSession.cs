@@ -26,6 +26,7 @@ using PrireRia;
 using PrireRia.ISS;
 using PrireRia.Meters;
 using PrireRia.Utils;
+using Path = System.IO.Path;
 
 namespace WPF.PL.WPFMain.Windows.Main.DataLogging
 {
