@@ -1,10 +1,11 @@
 /*
  * One live value of a meter as the views see it: it wraps an ISSLib IssTag (name, id, definition and
  * the value as received) and adds the DOM/generic names, label, unit, enum translation, the value
- * multiplier and the unit conversion to US values. Setting Value (or TagValue) stores the received
- * value in the wrapped tag (keeping the one before as PreviousTagValue), stamps ValueTime and raises PropertyChanged and TagValueChanged; reading
- * Value gives the received value scaled by Multiplier and, for a list in US units, converted from the
- * tag's metric unit. AddRef/Release count the subscribers; the first AddRef asks the client for the value.
+ * multiplier and the unit conversion. Setting Value (or TagValue) stores the received value in the
+ * wrapped tag (keeping the one before as PreviousTagValue), stamps ValueTime and raises
+ * PropertyChanged and TagValueChanged. Reading Value gives the received value scaled by Multiplier
+ * or, when GlobalUnit is US, converted from the tag's metric unit. AddRef/Release count the
+ * subscribers; the first AddRef asks the client for the value.
  */
 using System;
 using System.Collections;
@@ -35,6 +36,7 @@ namespace PrireRia.ISS
         [NonSerialized]
         private Brush mFontColor;
         private DateTime mValueTime;
+        private string mMetricUnit;
         private int mRefCount;
 
         #region Constructors
@@ -111,11 +113,27 @@ namespace PrireRia.ISS
 
         #region Units and translation
 
+        /// <summary>Units all tags are shown in ("US" or "METRIC"); the main window sets it from Unit.xml.</summary>
+        public static string GlobalUnit { get; set; } = "METRIC";
+
         /// <summary>Unit text shown with the value.</summary>
         public string Unit { get; set; }
 
-        /// <summary>The meter's (metric) unit of the value, e.g. UnCbmPerHour.</summary>
-        public string MetricUnit { get; set; }
+        /// <summary>
+        /// The meter's (metric) unit of the value, e.g. UnCbmPerHour: the one set, else the value of the
+        /// sibling unit tag in the client's list (…$Un for …$Val), as the unit text boxes read it.
+        /// </summary>
+        public string MetricUnit
+        {
+            get
+            {
+                if (mMetricUnit != null || Name == null || !Name.EndsWith("$Val") || Client == null || Client.Tags == null)
+                    return mMetricUnit;
+                WPFIssTag unitTag = Client.Tags[Name.Substring(0, Name.Length - 3) + "Un"];
+                return unitTag == null || unitTag.Value == null ? null : unitTag.Value.ToString();
+            }
+            set { mMetricUnit = value; }
+        }
 
         /// <summary>Pressure handling of the value (PhAbsPress, PhRelPress ...).</summary>
         public string Ph { get; set; }
@@ -187,7 +205,7 @@ namespace PrireRia.ISS
                 }
                 if (!double.IsNaN(Multiplier))
                     d = d * Multiplier;
-                else if (!string.IsNullOrEmpty(MetricUnit) && Client != null && Client.Tags != null && Client.Tags.Unit == "US")
+                else if (GlobalUnit == Utils.Utils.UnitsUS && !string.IsNullOrEmpty(MetricUnit))
                     d = ConversionFactors.ConvertToUsValues(d, MetricUnit, Preferences, Version28, Ph);
                 else
                     return value;
@@ -200,7 +218,6 @@ namespace PrireRia.ISS
                 mValueTime = DateTime.Now;
                 NotifyPropertyChanged("Value");
                 NotifyPropertyChanged("TagValue");
-                NotifyPropertyChanged("DisplayValue");
                 var evnt = TagValueChanged;
                 if (evnt != null)
                     evnt(this, value);
@@ -209,25 +226,6 @@ namespace PrireRia.ISS
 
         /// <summary>The received value before the last one.</summary>
         public object PreviousTagValue { get; private set; }
-
-        /// <summary>The value as shown: the enum display text for enum tags, else the value.</summary>
-        public object DisplayValue
-        {
-            get
-            {
-                object value = Value;
-                if (EnumXLator != null && value != null)
-                {
-                    foreach (DictionaryEntry entry in EnumXLator)
-                    {
-                        var ev = (DODLEnumValue)entry.Value;
-                        if (ev.EnumStringValue == value.ToString() || ev.EnumIntValue.ToString(CultureInfo.InvariantCulture) == value.ToString())
-                            return ev.DisplayValue ?? ev.EnumStringValue;
-                    }
-                }
-                return value;
-            }
-        }
 
         public DateTime ValueTime
         {
@@ -242,12 +240,6 @@ namespace PrireRia.ISS
         #endregion Values
 
         #region Subscription
-
-        /// <summary>Number of subscribers of the tag.</summary>
-        public int RefCount
-        {
-            get { return mRefCount; }
-        }
 
         /// <summary>Adds a subscriber; the first one asks the client for the current value.</summary>
         public void AddRef()
