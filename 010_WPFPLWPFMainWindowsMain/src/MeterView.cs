@@ -13,7 +13,6 @@ using PrireRia;
 using PrireRia.ISS;
 using PrireRia.Meters;
 using PrireRia.Parm;
-using PrireRia.Tags.Template;
 using PrireRia.Utils;
 using Midafen.CommManager.Protocols.Mms;
 using Midafen.Languages;

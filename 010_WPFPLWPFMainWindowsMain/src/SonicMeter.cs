@@ -7,23 +7,32 @@
  * log belong to each submeter, keyed by its I0 number. The meter's own windows (configuration,
  * preferences, configuration report) are opened from here, as are the saved tag configurations
  * (MeterConfig.xml and the user's exports), the tag writes and the background signal timer.
+ * Life cycle: once the client has read the meter's tag list, the meter's AFB files
+ * (/SDCard/Current/AFB) are copied into its configuration folder, the parameter tree is read from
+ * them, one SubMeter is made for each measuring unit (MeasAppl$I0n) found in the tags, and the
+ * meter reports MSTConnected; the main window's tiles follow these events.
  */
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Timers;
 using System.Windows;
 using System.Xml;
 using EvdeNia;
 using HealthCareDataModel;
-using ISSLib;
+using ISSLib.Delegates;
+using ISSLib.Enums;
 using ISSLib.Tag;
 using PrireRia;
 using PrireRia.ISS;
 using PrireRia.Meters;
 using PrireRia.Parm;
 using PrireRia.Utils;
+using Midafen.CommManager.Protocols.Mms.MMSBase.VMD;
+using WPF.PL.WPFMain.MainUtils;
 using WPF.PL.WPFMain.Windows.Main.DataLogging;
 using WPF.PL.WPFMain.Windows.Main.DataVisualization;
 using WPF.PL.WPFMain.Windows.Main.HealthCareDiag;
@@ -34,6 +43,433 @@ namespace WPF.PL.WPFMain.Windows.Main
 {
     public class SonicMeter : Meter
     {
+        /// <summary>
+        /// Where the meter keeps its AFB files.
+        /// </summary>
+        public const string MeterAFBFolder = "/SDCard/Current/AFB";
+
+        public SonicMeter()
+        {
+            EventStatus = new ObservableCollection<WPFIssTag>();
+            PropertyChanged += SonicMeter_PropertyChanged;
+        }
+
+        #region Life cycle
+
+        private bool downloading;
+        private int pendingreads;
+        private HealthCareDataModel.MeasConEntities2 mce;
+
+        /// <summary>
+        /// Raised when the submeters have been made (data: the meter).
+        /// </summary>
+        public event DataEventHandler SubMetersAdded;
+
+        /// <summary>
+        /// Raised on every change of Status (data: the new status).
+        /// </summary>
+        public event DataEventHandler StatusChanged;
+
+        /// <summary>
+        /// Raised when the connection to the meter is lost.
+        /// </summary>
+        public event DataEventHandler Disconnected;
+
+        /// <summary>
+        /// Raised when the meter's files have been read into the parameter tree.
+        /// </summary>
+        public event DataEventHandler FilesReadComplete;
+
+        /// <summary>
+        /// The program's database (the main window's context unless one is set).
+        /// </summary>
+        public HealthCareDataModel.MeasConEntities2 MCE
+        {
+            get
+            {
+                if (mce == null)
+                {
+                    FrmMain main = Application.Current == null ? null : Application.Current.MainWindow as FrmMain;
+                    if (main != null)
+                    {
+                        mce = main.MCE;
+                    }
+                }
+                return mce;
+            }
+            set { mce = value; }
+        }
+
+        /// <summary>
+        /// True once the meter has its client to the local ISS engine (InitMeter).
+        /// </summary>
+        public bool ISSEngineLoaded
+        {
+            get { return Client != null; }
+        }
+
+        /// <summary>
+        /// How far the meter's static (parameter) tags are: READ_COMPLETE once the tag list is read,
+        /// Valid once the parameter tree has been read from the meter's files.
+        /// </summary>
+        public StaticTagStatus StaticTagState { get; set; }
+
+        /// <summary>
+        /// The event tags that are active (kept by the meter's tile).
+        /// </summary>
+        public ObservableCollection<WPFIssTag> EventStatus { get; private set; }
+
+        /// <summary>
+        /// The serial number of the meter body, from its parameters.
+        /// </summary>
+        public string ResourceTicketSN
+        {
+            get
+            {
+                ParmItem item = ParmTreeManager == null ? null : ParmTreeManager.Listofparmitems["MeasAppl$I01$Parameter$SpoolPiece$MeterBodySerialNumber"] as ParmItem;
+                return item == null ? string.Empty : item.Val;
+            }
+        }
+
+        /// <summary>
+        /// The client of a replayed log (null for a real meter).
+        /// </summary>
+        private WPFLogFileClient LogClient
+        {
+            get { return Client as WPFLogFileClient; }
+        }
+
+        /// <summary>
+        /// The timer that plays a replayed log back; its interval is the playback speed.
+        /// </summary>
+        public Timer SimulatorTagUpdateDelayTimer
+        {
+            get { return LogClient == null ? null : LogClient.UpdateTimer; }
+        }
+
+        /// <summary>
+        /// The row of a replayed log that is played next (1 = the first row); setting it jumps there.
+        /// </summary>
+        public int CurrentLogRow
+        {
+            get { return LogClient == null ? 0 : LogClient.CurrentRecord + 1; }
+            set
+            {
+                if (LogClient != null)
+                {
+                    LogClient.CurrentRecord = Math.Max(0, value - 1);
+                }
+                NotifyPropertyChanged("CurrentLogRow");
+            }
+        }
+
+        public override void InitMeter(string issEngineAddress, WPFMMSClient client, bool connect)
+        {
+            base.InitMeter(issEngineAddress, client, connect);
+            Client.TagListRead += Client_TagListRead;
+            Client.DirectoryRead += Client_DirectoryRead;
+            Client.FileRead += Client_FileRead;
+            Client.MeterDisconnect += (s, e) =>
+            {
+                StaticTagState = StaticTagStatus.NotRead;
+                Disconnected?.Invoke(this, null);
+            };
+        }
+
+        private void SonicMeter_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "Status")
+            {
+                StatusChanged?.Invoke(this, Status);
+            }
+        }
+
+        private void Client_TagListRead(object sender, WPFIssTagList tags)
+        {
+            try
+            {
+                StaticTagState = StaticTagStatus.READ_COMPLETE;
+                if (LogClient != null && LogClient.LogData != null)
+                {
+                    logdata = new MeterLogData();
+                    foreach (System.Data.DataRow row in LogClient.LogData.Rows)
+                    {
+                        logdata.DataItems.Add(row.ItemArray);
+                    }
+                    LogClient.UpdateTimer.Elapsed += (s, e) => NotifyPropertyChanged("CurrentLogRow");
+                }
+                InitMeterConfigFiles(false);
+                // A replayed log has no files on a meter: its parameters are the local copy.
+                RefreshParameters(!(Client is WPFLogFileClient) && Preferences.DownloadMeterFiles);
+            }
+            catch (Exception ex)
+            {
+                Utils.WriteException(ex, "");
+            }
+        }
+
+        /// <summary>
+        /// Makes sure the meter's configuration folder and its AFB folder exist; refresh=true
+        /// marks the local copy for a new download from the meter.
+        /// </summary>
+        public void InitMeterConfigFiles(bool refresh)
+        {
+            Directory.CreateDirectory(LocalAFBFolder);
+            if (refresh)
+            {
+                ReloadParms = true;
+            }
+        }
+
+        /// <summary>
+        /// Removes the local instance folders (I01, I02 ...) of one AFB, so that the next download
+        /// brings exactly the instances the meter has now.
+        /// </summary>
+        public void ScrambleInstances(string afbname)
+        {
+            string afbfolder = Path.Combine(LocalAFBFolder, afbname);
+            if (!Directory.Exists(afbfolder))
+            {
+                return;
+            }
+            foreach (string instance in Directory.GetDirectories(afbfolder, "I0*"))
+            {
+                Utils.SetAttributesNormal(new DirectoryInfo(instance));
+                Directory.Delete(instance, true);
+            }
+        }
+
+        /// <summary>
+        /// Reads the meter's parameters: with download=true the meter's AFB files are copied into
+        /// the local AFB folder first (the parameters are read when the last file has arrived),
+        /// otherwise the local copy is read at once. FilesReadComplete follows.
+        /// </summary>
+        public void RefreshParameters(bool download)
+        {
+            if (download && IsConnectedToMeter)
+            {
+                downloading = true;
+                pendingreads = 1;
+                Client.ReadDirectory(MeterAFBFolder);
+            }
+            else
+            {
+                ReadParameters();
+            }
+        }
+
+        private string LocalAFBFolder
+        {
+            get { return Utils.GetDevicesMeterConfigurationFolder(Name) + "\\AFB"; }
+        }
+
+        private void Client_DirectoryRead(object sender, VmdNode directory)
+        {
+            if (!downloading || directory == null || directory.Path == null ||
+                !directory.Path.StartsWith(MeterAFBFolder, StringComparison.OrdinalIgnoreCase))
+            {
+                return;
+            }
+            foreach (VmdNode child in directory.Childs)
+            {
+                pendingreads++;
+                if (child.IsDirectory)
+                {
+                    Client.ReadDirectory(child.Path);
+                }
+                else
+                {
+                    Client.ReadFile(child.Path);
+                }
+            }
+            ReadDone();
+        }
+
+        private void Client_FileRead(object sender, object data)
+        {
+            VmdFileNode file = data as VmdFileNode;
+            if (!downloading || file == null || file.Path == null ||
+                !file.Path.StartsWith(MeterAFBFolder + "/", StringComparison.OrdinalIgnoreCase))
+            {
+                return;
+            }
+            try
+            {
+                string relative = file.Path.Substring(MeterAFBFolder.Length + 1).Replace('/', '\\');
+                string local = Path.GetFullPath(Path.Combine(LocalAFBFolder, relative));
+                if (local.StartsWith(Path.GetFullPath(LocalAFBFolder), StringComparison.OrdinalIgnoreCase))
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(local));
+                    if (File.Exists(local))
+                    {
+                        Utils.SetFileAttributesNormal(new FileInfo(local));
+                    }
+                    File.WriteAllBytes(local, file.Data ?? new byte[0]);
+                }
+            }
+            catch (Exception ex)
+            {
+                Utils.WriteException(ex, "");
+            }
+            ReadDone();
+        }
+
+        private void ReadDone()
+        {
+            if (--pendingreads == 0)
+            {
+                downloading = false;
+                ReadParameters();
+            }
+        }
+
+        private void ReadParameters()
+        {
+            try
+            {
+                CommStatus = CommunicationStatus.ReadingMeterParameters;
+                ParmTreeManager = new ParmTreeManager(this, LocalAFBFolder);
+                ReloadParms = false;
+                StaticTagState = StaticTagStatus.Valid;
+                FilesReadComplete?.Invoke(this, ParmTreeManager);
+                CommStatus = CommunicationStatus.SubMeterInitializing;
+                SubMeters.Clear();
+                CreateSubMeters(true);
+                CommStatus = CommunicationStatus.MSTConnected;
+            }
+            catch (Exception ex)
+            {
+                Utils.WriteException(ex, "");
+            }
+        }
+
+        /// <summary>
+        /// Gives the meter's tags the values of the parameter tree (tag name = parameter name +
+        /// "$Val"); overwrite=false fills only tags that have no value yet.
+        /// </summary>
+        public void SetDefaultTagValues(bool overwrite)
+        {
+            if (Tags == null || ParmTreeManager == null)
+            {
+                return;
+            }
+            foreach (WPFIssTag tag in Tags)
+            {
+                if (tag.Name == null || !tag.Name.EndsWith("$Val") || (!overwrite && tag.TagValue != null))
+                {
+                    continue;
+                }
+                ParmItem item = ParmTreeManager.Listofparmitems[tag.Name.Substring(0, tag.Name.Length - 4)] as ParmItem;
+                if (item != null)
+                {
+                    tag.TagValue = item.Val;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Fills the meter's AFB and SFB lists from its parameter tree, reading the local AFB
+        /// folder first when no tree has been read (the meter is not connected).
+        /// </summary>
+        public void InitAFBManager()
+        {
+            if (ParmTreeManager == null || ReloadParms)
+            {
+                InitMeterConfigFiles(false);
+                ParmTreeManager = new ParmTreeManager(this, LocalAFBFolder);
+                ReloadParms = false;
+            }
+            AFBs = ParmTreeManager.AFBs;
+            SFBs = ParmTreeManager.SFBs;
+        }
+
+        /// <summary>
+        /// Shows the meter's tags (and its units' live tags) in the program's unit system
+        /// (WPFIssTag.GlobalUnit, the main window's choice).
+        /// </summary>
+        public void SetUnits()
+        {
+            Units = WPFIssTag.GlobalUnit;
+            foreach (SubMeter submeter in SubMeters)
+            {
+                if (submeter.LiveValues != null)
+                {
+                    submeter.LiveValues.Unit = WPFIssTag.GlobalUnit;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The name a unit key (e.g. UnBar) has in the meter's unit table
+        /// (AFB\UnitService\PhyUnitConv.xml); the key itself when the table does not name it.
+        /// UnNone shows as nothing.
+        /// </summary>
+        public string GetDisplayUnit(string unitkey, string unitsystem)
+        {
+            if (string.IsNullOrEmpty(unitkey) || unitkey == "UnNone")
+            {
+                return string.Empty;
+            }
+            string table = Path.Combine(LocalAFBFolder, "UnitService", "PhyUnitConv.xml");
+            if (File.Exists(table))
+            {
+                XmlDocument doc = new XmlDocument { XmlResolver = null };
+                doc.Load(table);
+                foreach (XmlNode key in doc.GetElementsByTagName("Key"))
+                {
+                    if (key.InnerText == unitkey && key.ParentNode != null)
+                    {
+                        XmlNode name = key.ParentNode.SelectSingleNode("Name") ?? key.ParentNode.SelectSingleNode("Label");
+                        if (name != null)
+                        {
+                            return name.InnerText;
+                        }
+                    }
+                }
+            }
+            return unitkey;
+        }
+
+        /// <summary>
+        /// Makes one SubMeter for each measuring unit (MeasAppl$I0n) in the meter's tags, with
+        /// its live tags, paths and status; notify=true raises SubMetersAdded for the tiles.
+        /// </summary>
+        public void CreateSubMeters(bool notify)
+        {
+            if (Tags == null)
+            {
+                return;
+            }
+            SortedSet<int> units = new SortedSet<int>();
+            foreach (WPFIssTag tag in Tags)
+            {
+                int number;
+                if (tag.Name != null && tag.Name.StartsWith("MeasAppl$I0") && tag.Name.Length > 11 &&
+                    int.TryParse(tag.Name.Substring(11, 1), out number))
+                {
+                    units.Add(number);
+                }
+            }
+            foreach (int number in units)
+            {
+                SubMeter submeter = new SubMeter(number);
+                submeter.MeterType = MeterType;
+                submeter.LiveValues = Tags.GetTagListByRegEx("^MeasAppl\\$I0" + number + "\\$");
+                submeter.InitalizeOpStatus();
+                SubMeters.Add(submeter);
+                if (!TestManagers.ContainsKey(number))
+                {
+                    TestManagers[number] = new MasterTestManager(MCE, this, submeter.PathConfigurations, Units, 0, number);
+                }
+            }
+            if (notify)
+            {
+                SubMetersAdded?.Invoke(this, this);
+            }
+        }
+
+        #endregion
+
         #region Managers
 
         private DataLoggingManager dataloggingmanager;
@@ -275,24 +711,12 @@ namespace WPF.PL.WPFMain.Windows.Main
         #region Writing tags
 
         /// <summary>
-        /// Writes one value to the meter; see the array form.
+        /// Writes one value to a tag of the meter, waiting up to timeout milliseconds; the
+        /// quality of the write comes back (null when the meter has no connection).
         /// </summary>
         public EQuality[] WriteTagValue(IssTag tag, object value, int timeout = 5000)
         {
             return WriteTagValue(new[] { tag }, new[] { value }, timeout);
-        }
-
-        /// <summary>
-        /// Writes the values to the meter's tags, waiting up to timeout milliseconds, and returns
-        /// one quality a tag; null when the meter is not connected.
-        /// </summary>
-        public EQuality[] WriteTagValue(IssTag[] tags, object[] values, int timeout)
-        {
-            if (Client == null || Client.Client == null || !IsConnectedToMeter)
-            {
-                return null;
-            }
-            return Client.Client.WriteTags(Name, tags, values, timeout);
         }
 
         #endregion

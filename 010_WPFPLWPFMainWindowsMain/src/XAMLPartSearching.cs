@@ -3,7 +3,6 @@ using System.Linq;
 using System.Data;
 using System.Windows;
 using System.Windows.Controls;
-using ISSViewerSL.Views;
 using System.Windows.Media.Effects;
 using PrireRia.Utils;
 using System.Windows.Media.Animation;

@@ -1,4 +1,5 @@
 // Stand-in for the control library's C1TabControl (C1.WPF), which no file of the project holds.
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -101,9 +102,24 @@ namespace C1.WPF
             return null;
         }
 
+        /// <summary>
+        /// Raised before a tab item closes; setting Cancel keeps it.
+        /// </summary>
+        public event EventHandler<CancelSourceEventArgs> TabItemClosing;
+
+        /// <summary>
+        /// Raised after a tab item has been closed (removed).
+        /// </summary>
+        public event EventHandler<SourcedEventArgs> TabItemClosed;
+
         internal void OnTabItemClosing(C1TabItem tabItem)
         {
+            var closing = new CancelSourceEventArgs { Source = tabItem };
+            TabItemClosing?.Invoke(this, closing);
+            if (closing.Cancel)
+                return;
             Items.Remove(tabItem);
+            TabItemClosed?.Invoke(this, new SourcedEventArgs { Source = tabItem });
         }
     }
 }

@@ -82,6 +82,15 @@ namespace PrireRia.Meters
             WaitCalTimeOut
         }
 
+        /// <summary>How far the meter's static (parameter) tags are read: READ_COMPLETE once the tag list is
+        /// read, Valid once the parameters have been read from the meter's files.</summary>
+        public enum StaticTagStatus
+        {
+            NotRead = 0,
+            READ_COMPLETE,
+            Valid
+        }
+
         #endregion Enums
 
         [NonSerialized]
@@ -172,6 +181,10 @@ namespace PrireRia.Meters
         public ParmTreeManager ParmTreeManager { get; set; }
 
         public bool UserLoggedIn { get; set; }
+
+        /// <summary>The rows of the log a replayed (log-file) meter plays back; null for a real meter.</summary>
+        [field: NonSerialized]
+        public MeterLogData logdata { get; set; }
 
         public MeterStatus Status
         {

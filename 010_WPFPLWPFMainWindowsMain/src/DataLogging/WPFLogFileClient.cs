@@ -37,6 +37,21 @@ namespace WPF.PL.WPFMain.Windows.Main.DataLogging
         public ELogPlaybackState LogPlaybackState { get; set; }
 
         /// <summary>
+        /// The playback timer; its interval is the playback speed (set up when the tag list is read).
+        /// </summary>
+        public Timer UpdateTimer { get { return mUpdateTimer; } }
+
+        /// <summary>
+        /// The row played back next (0-based).
+        /// </summary>
+        public int CurrentRecord { get { return mCurrentRecord; } set { mCurrentRecord = value; } }
+
+        /// <summary>
+        /// The log's rows (read on connect).
+        /// </summary>
+        public DataTable LogData { get { return mLogData; } }
+
+        /// <summary>
         /// Initialize the update timer
         /// </summary>
         private void InitTimer()

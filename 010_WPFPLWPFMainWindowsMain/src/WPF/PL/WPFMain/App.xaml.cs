@@ -19,9 +19,7 @@ using PrireRia.Utils;
 using System.Threading;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using PrireRia.Config;
 using WPF.PL.WPFMain.Windows;
-using PrireRia.Config.DB;
 using WPF.PL.WPFMain.Windows.Main;
 
 namespace WPF.PL.WPFMain
