@@ -11,6 +11,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.IO;
+using Path = System.IO.Path;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;

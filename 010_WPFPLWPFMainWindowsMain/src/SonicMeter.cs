@@ -17,6 +17,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.IO;
+using Path = System.IO.Path;
 using System.Linq;
 using System.Timers;
 using System.Windows;
@@ -128,6 +129,33 @@ namespace WPF.PL.WPFMain.Windows.Main
             {
                 ParmItem item = ParmTreeManager == null ? null : ParmTreeManager.Listofparmitems["MeasAppl$I01$Parameter$SpoolPiece$MeterBodySerialNumber"] as ParmItem;
                 return item == null ? string.Empty : item.Val;
+            }
+        }
+
+        /// <summary>
+        /// The path layout of the meter's type.
+        /// </summary>
+        public PathConfigurations PathConfigurations
+        {
+            get { return MeterPathTypeConfigurations.GetMeterPathTypeConfigurations(MeterType); }
+        }
+
+        /// <summary>
+        /// True while the meter's calibration switch is closed (its CalSwitch tag is set): the
+        /// meter then refuses parameter changes.
+        /// </summary>
+        public bool CalSwitch
+        {
+            get
+            {
+                WPFIssTag tag = Tags == null ? null : Tags["CalSwitch"];
+                if (tag == null || tag.Value == null)
+                {
+                    return false;
+                }
+                string value = tag.Value.ToString();
+                int number;
+                return value.Equals("true", StringComparison.OrdinalIgnoreCase) || (int.TryParse(value, out number) && number != 0);
             }
         }
 

@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
+using Path = System.IO.Path;
 using System.Linq;
 using System.Threading;
 using System.Windows;

@@ -6,6 +6,8 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase.ProgramInvocations
     {
         public string DeviceName { get; set; }
         public string Message { get; set; }
+        /// <summary>The meter's error code for the request (0 = none).</summary>
+        public int ErrCode { get; set; }
     }
 
     public class MmsInformationReportInfo : MmsInformationReport { }

@@ -135,6 +135,12 @@ namespace PrireRia.Meters
             get { return Client == null ? null : Client.Tags; }
         }
 
+        /// <summary>The meter's parameter tags (MeasAppl$I0x$Parameter$...), which its tag list holds with the results.</summary>
+        public WPFIssTagList ParameterTags
+        {
+            get { return Tags; }
+        }
+
         public bool IsConnectedToMeter
         {
             get { return Client != null && Client.IsConnectedToMeter; }

@@ -4031,7 +4031,7 @@ namespace PrireRia.Utils
         /// <param name="title">title of the window to find</param>
         /// <param name="windowtypes">optional, list of window types</param>
         /// <returns></returns>
-        public static Window GetCurrentWindow(string title, List<Type> windowtypes)
+        public static Window GetCurrentWindow(string title, List<Type> windowtypes = null)
         {
             Window curwindow = null;
             foreach (Window w in Application.Current.Windows)

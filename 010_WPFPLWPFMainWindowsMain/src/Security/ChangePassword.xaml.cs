@@ -127,7 +127,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Security
                     salt = null;
                     script = null;
                     Meter.Client.Client.StopProgramInvocation(Meter.Name, "Users_I01_PI_Users");
-                    Window parent = PrireRia.Utils.Utils.FindVisualParent<Window>(this);
+                    Window parent = PrireRia.Utils.Utils.FindVisualParent<Window>(this) as Window;
                     parent.DialogResult = true;
                     parent.Close();
                 }
@@ -146,7 +146,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Security
             if (SecurityUtils.StringFromSecureString(txtNewPassword.SecurePassword) == SecurityUtils.StringFromSecureString(txtConfirmPassword.SecurePassword))
             {
                 UVM.ChangeUserPassword(txtUser.Text, txtPassword.SecurePassword, txtNewPassword.SecurePassword);
-                Window parent = PrireRia.Utils.Utils.FindVisualParent<Window>(this);
+                Window parent = PrireRia.Utils.Utils.FindVisualParent<Window>(this) as Window;
                 parent.DialogResult = true;
                 parent.Close();
             }

@@ -96,7 +96,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Security
             userlogingdispatcher.BeginInvoke(new Action(() =>
             {
                 CleanUp();
-                Window parent = Utils.FindVisualParent<Window>(this);
+                Window parent = Utils.FindVisualParent<Window>(this) as Window;
                 if (parent != null)
                 {
                     DataBaseUtils.WriteToActivity(UVM.MCE, username, mLanguage.GetText("LoggedIn"), Meter.Name);
@@ -144,7 +144,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Security
             {
                 if (UVM.LogInUser(txtUser.Text, txtPassword.SecurePassword))
                 {
-                    Window parent = Utils.FindVisualParent<Window>(this);
+                    Window parent = Utils.FindVisualParent<Window>(this) as Window;
                     if (parent != null)
                     {
                         username = "admin";
@@ -201,7 +201,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Security
         private void btnChangePassword_Click(object sender, RoutedEventArgs e)
         {
             ChangePassword win = new ChangePassword(UVM, Meter);
-            Window parent = Utils.FindVisualParent<Window>(this);
+            Window parent = Utils.FindVisualParent<Window>(this) as Window;
             if (parent != null)
             {
                 SonicWindow changePasswordWindow = new SonicWindow { Owner = parent, Width = 395, Height = 240, WindowStartupLocation = WindowStartupLocation.CenterScreen, Content = win };

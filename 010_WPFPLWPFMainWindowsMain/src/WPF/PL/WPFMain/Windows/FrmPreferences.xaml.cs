@@ -18,6 +18,7 @@ namespace WPF.PL.WPFMain.Windows
     using System.Data.SQLite;
     using System.Diagnostics;
     using System.IO;
+    using Path = System.IO.Path;
     using System.Reflection;
     using System.Windows;
     using System.Windows.Controls;
