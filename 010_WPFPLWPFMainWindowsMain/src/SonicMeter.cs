@@ -460,7 +460,8 @@ namespace WPF.PL.WPFMain.Windows.Main
 
         /// <summary>
         /// Makes one SubMeter for each measuring unit (MeasAppl$I0n) in the meter's tags, with
-        /// its live tags, paths and status; notify=true raises SubMetersAdded for the tiles.
+        /// its live tags, paths and status, its test manager and (live meter) its system log;
+        /// notify=true raises SubMetersAdded for the tiles.
         /// </summary>
         public void CreateSubMeters(bool notify)
         {
@@ -488,6 +489,14 @@ namespace WPF.PL.WPFMain.Windows.Main
                 if (!TestManagers.ContainsKey(number))
                 {
                     TestManagers[number] = new MasterTestManager(MCE, this, submeter.PathConfigurations, Units, 0, number);
+                }
+                // A live meter records each unit in its system log (the health-care screen and the
+                // customer-service package read it); a replayed log is its own record.
+                if (!DefaultLogs.ContainsKey(number) && LogClient == null && IsConnectedToMeter)
+                {
+                    string logfile = Path.Combine(Utils.GetDataLogFolderPath(this), "System", Name + "_I0" + number + "_System.dat");
+                    Directory.CreateDirectory(Path.GetDirectoryName(logfile));
+                    DefaultLogs[number] = DataLoggingManager.NewLog(logfile, this, submeter, true, false, false);
                 }
             }
             if (notify)
