@@ -1,4 +1,7 @@
+using System;
+using System.IO;
 using HealthCareDataModel;
+using WPF.PL.WPFMain.Utilities;
 using WPF.PL.WPFMain.Windows.Main.Security;
 using Xunit;
 
@@ -45,6 +48,51 @@ namespace GasFlowMeters.Tests
             user.AccessRights = "ijVvFnODkE1t2zhWBywSggxCEpY77mmVFSKg+vdiYUM=";
             Assert.False(AccessRights.DoesUserHaveAccess(user, AccessRights.EAccessRights.Admin));
             Assert.False(AccessRights.DoesUserHaveAccess(user, AccessRights.EAccessRights.Configuration));
+        }
+
+        [Fact]
+        public void GasCompositionFileReadsBackWhatWasSaved()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "gascomp" + Guid.NewGuid().ToString("N") + ".csv");
+            try
+            {
+                GasList saved = new GasList();
+                saved.Add(new Gas { Name = "MolPercent_0", MolPct = 90.5 });
+                saved.Add(new Gas { Name = "MolPercent_2", MolPct = 9.5 });
+                saved.Save(file);
+
+                GasList loaded = new GasList();
+                loaded.Load(file);
+                Assert.True(loaded.LoadSuccessful);
+                Assert.Equal(2, loaded.Length);
+                Assert.Equal("MolPercent_0", loaded[0].Name);
+                Assert.Equal(90.5, loaded[0].MolPct);
+                Assert.Equal("MolPercent_2", loaded[1].Name);
+                Assert.Equal(9.5, loaded[1].MolPct);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void GasCompositionInPpmIsReadAsPercent()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "gascomp" + Guid.NewGuid().ToString("N") + ".csv");
+            try
+            {
+                File.WriteAllLines(file, new[] { "Gas Comp", ",MolPct", "H2S, 50 PPM", "TOTAL,0.005" });
+                GasList loaded = new GasList();
+                loaded.Load(file);
+                Assert.True(loaded.LoadSuccessful);
+                Assert.Equal("MolPercent_6", loaded[0].Name);
+                Assert.Equal(0.005, loaded[0].MolPct, 10);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
     }
 }
