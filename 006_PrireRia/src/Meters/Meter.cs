@@ -82,6 +82,15 @@ namespace PrireRia.Meters
             WaitCalTimeOut
         }
 
+        /// <summary>How far the meter's static (parameter) tags are read: READ_COMPLETE once the tag list is
+        /// read, Valid once the parameters have been read from the meter's files.</summary>
+        public enum StaticTagStatus
+        {
+            NotRead = 0,
+            READ_COMPLETE,
+            Valid
+        }
+
         #endregion Enums
 
         [NonSerialized]
@@ -124,6 +133,12 @@ namespace PrireRia.Meters
         public WPFIssTagList Tags
         {
             get { return Client == null ? null : Client.Tags; }
+        }
+
+        /// <summary>The meter's parameter tags (MeasAppl$I0x$Parameter$...), which its tag list holds with the results.</summary>
+        public WPFIssTagList ParameterTags
+        {
+            get { return Tags; }
         }
 
         public bool IsConnectedToMeter
@@ -172,6 +187,10 @@ namespace PrireRia.Meters
         public ParmTreeManager ParmTreeManager { get; set; }
 
         public bool UserLoggedIn { get; set; }
+
+        /// <summary>The rows of the log a replayed (log-file) meter plays back; null for a real meter.</summary>
+        [field: NonSerialized]
+        public MeterLogData logdata { get; set; }
 
         public MeterStatus Status
         {
