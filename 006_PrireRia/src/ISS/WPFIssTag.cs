@@ -227,6 +227,25 @@ namespace PrireRia.ISS
         /// <summary>The received value before the last one.</summary>
         public object PreviousTagValue { get; private set; }
 
+        /// <summary>The value as shown: the enum display text for enum tags, else the value.</summary>
+        public object DisplayValue
+        {
+            get
+            {
+                object value = Value;
+                if (EnumXLator != null && value != null)
+                {
+                    foreach (DictionaryEntry entry in EnumXLator)
+                    {
+                        var ev = (DODLEnumValue)entry.Value;
+                        if (ev.EnumStringValue == value.ToString() || ev.EnumIntValue.ToString(CultureInfo.InvariantCulture) == value.ToString())
+                            return ev.DisplayValue ?? ev.EnumStringValue;
+                    }
+                }
+                return value;
+            }
+        }
+
         /// <summary>The value in the units the user sees (as Value); setting it stores a value the user entered.</summary>
         public object UserValue
         {
