@@ -28,8 +28,8 @@ namespace EvdeNia
                 Outcome = EHealthcareTestOutcome.PASSED;
                 Limits = new List<HealthCareLimits>() {TestManager.TestLimits["AGCElevated_Level_Test"]};
 
-                List<PrireRia.ISS.WPFIssTagAccumulator> agclevelsacc =
-                    (List<PrireRia.ISS.WPFIssTagAccumulator>) TestManager.CompletedAccumulators["AGCLevels_Test"];
+                List<WPFIssTagAccumulator> agclevelsacc =
+                    (List<WPFIssTagAccumulator>) TestManager.CompletedAccumulators["AGCLevels_Test"];
                 int numgoodpath = 0;
 
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Midafen.Languages;
 using PrireRia;
-using PrireRia.Calibration;
 using PrireRia.Utils;
 
 namespace EvdeNia

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PrireRia.ModbusTCP;
 using PrireRia;
 using PrireRia.Meters;
 using PrireRia.Utils;

@@ -7,6 +7,7 @@ using System.Xml.Serialization;
 using System.Data.Objects;
 using PrireRia;
 using PrireRia.Utils;
+using Utils = PrireRia.Utils;
 using Midafen.Languages;
 using HealthCareDataModel;
 using PrireRia.Meters;
@@ -385,7 +386,7 @@ namespace EvdeNia
             else
             {
                 throw new FileNotFoundException(
-                    mLanguage.GetText("FileNotFoundExceptionexceptionloadingtestlimits"), null);
+                    mLanguage.GetText("FileNotFoundExceptionexceptionloadingtestlimits"), (string)null);
             }
         }
 

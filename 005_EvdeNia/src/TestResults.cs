@@ -7,7 +7,6 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
-using EvdeNia.Installation;
 using PrireRia.ISS;
 using PrireRia.Meters;
 using PrireRia.Parm;
@@ -792,7 +791,7 @@ namespace EvdeNia
             testResultsChart.TestRun_ID = testRunID;
             testResultsChart.ChartName = chartName;
             testResultsChart.Data = ImagingUtils.ConvertImageToByteArray(file);
-            testResultsChart.ImageType = Path.GetExtension(file);
+            testResultsChart.ImageType = System.IO.Path.GetExtension(file);
             testResultsChart.ImagePath = path.ToString();
 
             mMCE.TestResultsCharts.AddObject(testResultsChart);

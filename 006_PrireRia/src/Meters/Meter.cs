@@ -8,6 +8,7 @@
  * the new value as data.
  */
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Threading;
@@ -124,6 +125,16 @@ namespace PrireRia.Meters
         public WPFIssTagList Tags
         {
             get { return Client == null ? null : Client.Tags; }
+        }
+
+        /// <summary>The meter's parameter tags (path lengths, angles ... of the spool piece), as loaded with its parameters.</summary>
+        [field: NonSerialized]
+        public WPFIssTagList ParameterTags { get; set; }
+
+        /// <summary>Number of paths of all its sub-meters (measurement applications).</summary>
+        public int NumPaths
+        {
+            get { return SubMeters == null ? 0 : SubMeters.Sum(sm => sm.NumPaths); }
         }
 
         public bool IsConnectedToMeter

@@ -190,14 +190,14 @@ namespace PrireRia.Parm
         #region Units
 
         /// <summary>Loads the unit table (UnitService\PhyUnitConv.xml of the AFB folder) into unitDoc.</summary>
-        private void LoadUnitNameTable()
+        public void LoadUnitNameTable()
         {
             unitDoc = new XmlDocument { XmlResolver = null };
             unitDoc.Load(ParmFilePath + @"\UnitService\PhyUnitConv.xml");
         }
 
         /// <summary>The display name of a unit key in the unit table (its Name or Label element); the key when none.</summary>
-        private string LoadUnitName(string xpath, string unitKey)
+        public string LoadUnitName(string xpath, string unitKey)
         {
             if (unitDoc == null)
                 LoadUnitNameTable();
