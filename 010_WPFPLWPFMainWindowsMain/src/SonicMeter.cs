@@ -488,7 +488,24 @@ namespace WPF.PL.WPFMain.Windows.Main
                 SubMeters.Add(submeter);
                 if (!TestManagers.ContainsKey(number))
                 {
-                    TestManagers[number] = new MasterTestManager(MCE, this, submeter.PathConfigurations, Units, 0, number);
+                    // Each unit's health-care tests collect Preferences.NumberOfDataPoints samples
+                    // from the start, with the limits of the database (as after a preference change).
+                    int numberofdatapoints;
+                    if (!int.TryParse(Preferences.NumberOfDataPoints, out numberofdatapoints))
+                    {
+                        numberofdatapoints = 120;
+                    }
+                    MasterTestManager manager = new MasterTestManager(MCE, this, submeter.PathConfigurations, Units, numberofdatapoints, number);
+                    TestManagers[number] = manager;
+                    try
+                    {
+                        manager.InitLimits(false);
+                        manager.Start();
+                    }
+                    catch (Exception ex)
+                    {
+                        Utils.WriteException(ex, "");
+                    }
                 }
                 // A live meter records each unit in its system log (the health-care screen and the
                 // customer-service package read it); a replayed log is its own record.
