@@ -357,6 +357,8 @@ namespace WPF.PL.WPFMain.Windows.Main
             {
                 CommStatus = CommunicationStatus.ReadingMeterParameters;
                 ParmTreeManager = new ParmTreeManager(this, LocalAFBFolder);
+                // The meter's tag list holds its parameter tags along with the results.
+                ParameterTags = Tags;
                 ReloadParms = false;
                 StaticTagState = StaticTagStatus.Valid;
                 FilesReadComplete?.Invoke(this, ParmTreeManager);

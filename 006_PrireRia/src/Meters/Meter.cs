@@ -8,6 +8,7 @@
  * the new value as data.
  */
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Threading;
@@ -135,10 +136,14 @@ namespace PrireRia.Meters
             get { return Client == null ? null : Client.Tags; }
         }
 
-        /// <summary>The meter's parameter tags (MeasAppl$I0x$Parameter$...), which its tag list holds with the results.</summary>
-        public WPFIssTagList ParameterTags
+        /// <summary>The meter's parameter tags (path lengths, angles ... of the spool piece), as loaded with its parameters.</summary>
+        [field: NonSerialized]
+        public WPFIssTagList ParameterTags { get; set; }
+
+        /// <summary>Number of paths of all its sub-meters (measurement applications).</summary>
+        public int NumPaths
         {
-            get { return Tags; }
+            get { return SubMeters == null ? 0 : SubMeters.Sum(sm => sm.NumPaths); }
         }
 
         public bool IsConnectedToMeter
