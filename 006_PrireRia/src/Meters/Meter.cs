@@ -8,6 +8,7 @@
  * the new value as data.
  */
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Threading;
@@ -139,6 +140,12 @@ namespace PrireRia.Meters
         public WPFIssTagList ParameterTags
         {
             get { return Tags; }
+        }
+
+        /// <summary>Number of paths of all its sub-meters (measurement applications).</summary>
+        public int NumPaths
+        {
+            get { return SubMeters == null ? 0 : SubMeters.Sum(sm => sm.NumPaths); }
         }
 
         public bool IsConnectedToMeter
