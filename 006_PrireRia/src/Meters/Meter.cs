@@ -136,11 +136,9 @@ namespace PrireRia.Meters
             get { return Client == null ? null : Client.Tags; }
         }
 
-        /// <summary>The meter's parameter tags (MeasAppl$I0x$Parameter$...), which its tag list holds with the results.</summary>
-        public WPFIssTagList ParameterTags
-        {
-            get { return Tags; }
-        }
+        /// <summary>The meter's parameter tags (path lengths, angles ... of the spool piece), as loaded with its parameters.</summary>
+        [field: NonSerialized]
+        public WPFIssTagList ParameterTags { get; set; }
 
         /// <summary>Number of paths of all its sub-meters (measurement applications).</summary>
         public int NumPaths
