@@ -48,6 +48,10 @@ namespace Microsoft.Reporting.WinForms
         {
         }
 
+        public void ReleaseSandboxAppDomain()
+        {
+        }
+
         /// <summary>
         /// Lines of the report: each text box of the definition in order, "=Parameters!Name.Value" replaced by the
         /// parameter's values; then each data source as a header line and one line a row.

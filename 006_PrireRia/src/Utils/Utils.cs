@@ -4183,7 +4183,7 @@ namespace PrireRia.Utils
         /// <summary>
         /// Health care chart types
         /// </summary>
-        public enum HealthCareChartType { Radio, RightClick }
+        public enum HealthCareChartType { Radio, RightClick, Default, Normal, Ratio, SonicMeter }
         #endregion
     }
 }

@@ -202,8 +202,8 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
 					ChartsForBitmaps.Add("Velocity Path Ratios", CreatePathVelocityRatioChart(tab, "VelocityRatios", ChartType.Column, 0, EVOSRatioType.Direct, Dock.Top, null, null));
 					break;
 				default:
-					ChartsForBitmaps.Add("VOS Ratios", CreatePathVOSRatioChart(tab, "PathVOSAGA10Ratio", ChartType.Column, 0, EVOSRatioType.Standard, Dock.Top, null, null));
-					ChartsForBitmaps.Add("Velocity Path Ratios", CreatePathVelocityRatioChart(tab, "VelocityRatios", ChartType.Column, 0, EVOSRatioType.Standard, Dock.Top, null, null));
+					ChartsForBitmaps.Add("VOS Ratios", CreatePathVOSRatioChart(tab, "PathVOSAGA10Ratio", ChartType.Column, 0, EVOSRatioType.Normal, Dock.Top, null, null));
+					ChartsForBitmaps.Add("Velocity Path Ratios", CreatePathVelocityRatioChart(tab, "VelocityRatios", ChartType.Column, 0, EVOSRatioType.Normal, Dock.Top, null, null));
 					break;
 			}
 			windowWidth += 2040d;
@@ -218,8 +218,8 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
 						windowWidth += 510d;
 						if (TestManager.PathConfigurations.GetHalfSquarePaths().Count() > 0)
 						{
-							CreateProfileFactorChart(tab, EProfileType.AxialHalfSquare, "AxialHalfSquare", ChartType.Bar, 0, Dock.Top, EProfileType.AxialHalfSquare, profileChart, null, null);
-							CreateProfileFactorChart(tab, EProfileType.SwirlHalfSquare, "SwirlHalfSquare", ChartType.Bar, 0, Dock.Top, EProfileType.SwirlHalfSquare, profileChart, null, null);
+							CreateProfileFactorChart(tab, EProfileType.AxialHalfsquare, "AxialHalfSquare", ChartType.Bar, 0, Dock.Top, EProfileType.AxialHalfsquare, profileChart, null, null);
+							CreateProfileFactorChart(tab, EProfileType.SwirlHalfsquare, "SwirlHalfSquare", ChartType.Bar, 0, Dock.Top, EProfileType.SwirlHalfsquare, profileChart, null, null);
 						}
 					}
 				}
@@ -230,8 +230,8 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
 					windowWidth += 510d;
 					if (TestManager.PathConfigurations.GetHalfSquarePaths().Count() > 0)
 					{
-						CreateProfileFactorChart(tab, EProfileType.AxialHalfSquare, "AxialHalfSquare", ChartType.Bar, 0, Dock.Top, EProfileType.AxialHalfSquare, profileChart, null, null);
-						CreateProfileFactorChart(tab, EProfileType.SwirlHalfSquare, "SwirlHalfSquare", ChartType.Bar, 0, Dock.Top, EProfileType.SwirlHalfSquare, profileChart, null, null);
+						CreateProfileFactorChart(tab, EProfileType.AxialHalfsquare, "AxialHalfSquare", ChartType.Bar, 0, Dock.Top, EProfileType.AxialHalfsquare, profileChart, null, null);
+						CreateProfileFactorChart(tab, EProfileType.SwirlHalfsquare, "SwirlHalfSquare", ChartType.Bar, 0, Dock.Top, EProfileType.SwirlHalfsquare, profileChart, null, null);
 					}
 				}
 			}
@@ -322,7 +322,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
 			HealthCareMultiOutcomeTest test = (HealthCareMultiOutcomeTest)TestManager.Results.Tests["Performance_Test"];
 			double[] values = new double[mNumPaths];
 			List<AxisAnnotation> annotations = new List<AxisAnnotation>();
-			if (test.Outcome != EHealthcareTestOutcome.NotRun)
+			if (test.Outcome != EHealthcareTestOutcome.NotPerformed)
 			{
 				for (int i = 1; i < test.ResultNames.Length; i++)
 				{
@@ -420,7 +420,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
 						case EVOSRatioType.Axial:
 							pathIndexes.AddRange(TestManager.TestSubMeter.PathConfigurations.GetAxialPaths());
 							break;
-						case EVOSRatioType.Standard:
+						case EVOSRatioType.Normal:
 							foreach (MeterPath path in TestManager.TestSubMeter.Paths)
 							{
 								pathIndexes.Add(path.PathNumber);
@@ -481,7 +481,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
 			PeakSkipTransitTimeTest hct = (PeakSkipTransitTimeTest)TestManager.Results.Tests["PeakSkipTransitTime_Test"];
 			HealthCareDataModel.ChartLimit chartLimit = GetChartLimits("PeakSkipTransitTime_Test");
 			List<AxisAnnotation> annotations = hct.ResultNames.Select((t, i) => new AxisAnnotation { Text = t, Outcome = hct.SubOutcomes[i] }).Reverse().ToList();
-			double[] values = hct.CalculatedResults.Reverse().ToArray();
+			double[] values = Enumerable.Reverse(hct.CalculatedResults).ToArray();
 			SonicHealthCareChart chart = chartTab.AddChart(TestManager.Meter, mLanguage.GetText("PeakSkip"), seriesType, hct.OutcomeUnit, TestManager.TestLimits["PeakSkipTransitTime_Test"], chartLimit, values, annotations, template, hct.Outcome, false, row, dock, "PeakSkipTransitTime_Test", null, null, IssUtils.HealthCareChartType.Default);
 			chart.Name = "PeakSkipTransitTime_Test";
 			return chart;
@@ -555,7 +555,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
 					values = new double[1];
 					switch (type)
 					{
-						case EVOSRatioType.Standard:
+						case EVOSRatioType.Normal:
 							values = new double[] { test.CalculatedResults[0] };
 							annotations.Add(new AxisAnnotation { Text = mLanguage.GetText("VOSCheck"), Outcome = test.Outcome });
 							break;
@@ -759,7 +759,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
 				case EProfileType.AxialSwirl:
 					testName = "ProfileFactor_Axial_Swirl_Test";
 					break;
-				case EProfileType.SwirlHalfSquare:
+				case EProfileType.SwirlHalfsquare:
 					testName = "ProfileFactor_Swirl_HalfSquare_Test";
 					break;
 				case EProfileType.SwirlAxial:
@@ -961,7 +961,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
 					}
 					break;
 				default:
-					chart = CreateVOSAGA10RatioChart(tab, "VOSAGA10Ratio", ChartType.Bar, 0, EVOSRatioType.Standard, Dock.Left, null, null);
+					chart = CreateVOSAGA10RatioChart(tab, "VOSAGA10Ratio", ChartType.Bar, 0, EVOSRatioType.Normal, Dock.Left, null, null);
 					SetupChart(chart);
 					break;
 			}
@@ -977,7 +977,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
 					SetupChart(allPathsChart);
 					break;
 				default:
-					chart = CreatePathVOSRatioChart(tab, "PathVOSAGA10Ratio", ChartType.Column, 1, EVOSRatioType.Standard, Dock.Left, null, null);
+					chart = CreatePathVOSRatioChart(tab, "PathVOSAGA10Ratio", ChartType.Column, 1, EVOSRatioType.Normal, Dock.Left, null, null);
 					SetupChart(chart);
 					break;
 			}
@@ -987,7 +987,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
 				case eMeterType.QSonicMaxL:
 				case eMeterType.QSonicMaxS:
 				case eMeterType.QSonicMaxX:
-					chart = CreatePathVelocityRatioChart(tab, "VelocityRatios", ChartType.Column, 1, EVOSRatioType.Standard, Dock.Top, null, null);
+					chart = CreatePathVelocityRatioChart(tab, "VelocityRatios", ChartType.Column, 1, EVOSRatioType.Normal, Dock.Top, null, null);
 					SetupChart(chart);
 					break;
 				default:
@@ -1179,7 +1179,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
 		{
 			foreach (SonicHealthCareChartTab tab in mChartTabs)
 			{
-				tab.HealthCareOutcome = EHealthcareTestOutcome.Passed;
+				tab.HealthCareOutcome = EHealthcareTestOutcome.PASSED;
 			}
 		}
 
@@ -1432,7 +1432,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
 								}
 								for (int bar = 0; bar < numBars; bar++)
 								{
-									if (outcomes[bar] != EHealthcareTestOutcome.NotRun)
+									if (outcomes[bar] != EHealthcareTestOutcome.NotPerformed)
 									{
 										barValues.Add(test.CalculatedResults[bar]);
 									}

@@ -41,7 +41,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
             IONumber = datalog.SubMeter.ionumber;
             //never prompt for check vog because its based off on the past
             PromptBadCheckVOG = false;
-            if (datalog.State != DataLoggingState.RUNNING)
+            if (datalog.State != DataLoggingSession.LogState.STARTED)
             {
                 dls.browseforfiles = browseforfiles;
                 mLogData = dls.GetValuesAsDataTable(startTime, endTime);
@@ -145,7 +145,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
             {
                 //we already read from the log so we cant use the accumulator to deal with the tag.
                 WPFIssTagAccumulator acc;
-                if (datalog.State == DataLoggingState.RUNNING)
+                if (datalog.State == DataLoggingSession.LogState.STARTED)
                     acc = new WPFIssTagAccumulator(Tags[name], name, NumDataPointsNeeded, multipler);
                 else
                 {
@@ -194,7 +194,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
             List<WPFIssTagAccumulator> lstAccs = new List<WPFIssTagAccumulator>();
             // only one speed of gas accumulator
             WPFIssTagAccumulator acc;
-            if (datalog.State == DataLoggingState.RUNNING)
+            if (datalog.State == DataLoggingSession.LogState.STARTED)
                 acc = new
                    WPFIssTagAccumulator(datalog.Tags[string.Format("MeasAppl$I0{0}$Results$Vline$Val", IONumber)],
                        string.Format("MeasAppl$I0{0}$Results$Vline$Val", IONumber),
@@ -240,7 +240,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
             List<WPFIssTagAccumulator> lstAccs = new List<WPFIssTagAccumulator>();
             //one speed of sound accumulator
             WPFIssTagAccumulator acc;
-            if (datalog.State == DataLoggingState.RUNNING)
+            if (datalog.State == DataLoggingSession.LogState.STARTED)
                 acc = new WPFIssTagAccumulator(Tags[string.Format("MeasAppl$I0{0}$Results$VoS_avg$Val", IONumber)],
                 string.Format("MeasAppl$I0{0}$Results$VoS_avg$Val", IONumber),
                 NumDataPointsNeeded);
@@ -277,7 +277,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
 
                 WPFIssTagAccumulator ctagA, ctagB;
 
-                if (datalog.State == DataLoggingState.RUNNING)
+                if (datalog.State == DataLoggingSession.LogState.STARTED)
                 {
                     ctagA = new WPFIssTagAccumulator(Tags[tagAname], tagAname, NumDataPointsNeeded);
                     ctagB = new WPFIssTagAccumulator(Tags[tagBname], tagBname, NumDataPointsNeeded);
@@ -312,7 +312,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
 
 
                 WPFIssTagAccumulator ctagA, ctagB;
-                if (datalog.State == DataLoggingState.RUNNING)
+                if (datalog.State == DataLoggingSession.LogState.STARTED)
                 {
                     ctagA = new WPFIssTagAccumulator(Tags[tagAname], tagAname, NumDataPointsNeeded);
                     ctagB = new WPFIssTagAccumulator(Tags[tagBname], tagBname, NumDataPointsNeeded);
@@ -361,11 +361,11 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
         {
             //recreates accumulators from the log file in case the user changed something
             bool has_accs=false;
-            if (datalog.State != DataLoggingState.RUNNING)
+            if (datalog.State != DataLoggingSession.LogState.STARTED)
                 has_accs = true;
             InitTestDataAccumulators(has_accs);
             // allow tests to go... we just need to reexecute 
-           if (datalog.State == DataLoggingState.RUNNING)
+           if (datalog.State == DataLoggingSession.LogState.STARTED)
               NumUpdates = -1;
             else
                NumUpdates = NumDataPointsNeeded;
