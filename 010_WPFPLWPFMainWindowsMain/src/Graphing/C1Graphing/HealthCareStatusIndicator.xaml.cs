@@ -61,16 +61,16 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
          // the same error picture.
          string mFillColor = "Pack://application:,,,/Pictures/";
          switch (outcome) {
-            case EHealthcareTestOutcome.Error:
+            case EHealthcareTestOutcome.FAILED:
                mFillColor += "hrederror.png";
                break;
-            case EHealthcareTestOutcome.Warning:
+            case EHealthcareTestOutcome.WARNING:
                mFillColor += "Warning-Small.png";
                break;
-            case EHealthcareTestOutcome.Pass:
+            case EHealthcareTestOutcome.PASSED:
                mFillColor += "hgreencheck.png";
                break;
-            case EHealthcareTestOutcome.Unknown:
+            case EHealthcareTestOutcome.NotPerformed:
                mFillColor += "hrederror.png";
                break;
          }
@@ -84,16 +84,16 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
          // brush, and any other value keeps the nominal default.
          string mFillColor = "LimitNominalGelBrush";
          switch (outcome) {
-            case EHealthcareTestOutcome.Error:
+            case EHealthcareTestOutcome.FAILED:
                mFillColor = "LimitAlarmGelBrush";
                break;
-            case EHealthcareTestOutcome.Warning:
+            case EHealthcareTestOutcome.WARNING:
                mFillColor = "LimitWarningGelBrush";
                break;
-            case EHealthcareTestOutcome.Pass:
+            case EHealthcareTestOutcome.PASSED:
                mFillColor = "LimitNominalGelBrush";
                break;
-            case EHealthcareTestOutcome.Unknown:
+            case EHealthcareTestOutcome.NotPerformed:
                mFillColor = "LimitAlarmGelBrush";
                break;
          }

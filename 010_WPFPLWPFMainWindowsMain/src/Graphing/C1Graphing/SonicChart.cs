@@ -899,7 +899,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
             xmax = (DateTime.FromOADate(xmin) + TimeSpan.FromSeconds(600)).ToOADate();
           }
 
-          if (xmin.IsValidDouble() && xmax.IsValidDouble())
+          if (Utils.IsValidDouble(xmin) && Utils.IsValidDouble(xmax))
           {
             axisX.Min = xmin;
             axisX.Max = xmax;
@@ -914,12 +914,12 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
           nmin = ymin - diff * .1;
           nmax = ymax + diff * .1;
 
-          if (nmin.IsValidDouble() && auto)
+          if (Utils.IsValidDouble(nmin) && auto)
           {
             axisY.Min = nmin;
           }
 
-          if (nmax.IsValidDouble() && auto)
+          if (Utils.IsValidDouble(nmax) && auto)
           {
             axisY.Max = nmax;
           }
@@ -932,7 +932,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
           nmin = !double.IsNaN(axisY.Min) ? Math.Min(axisY.Min, ymin) : ymin;
           nmax = !double.IsNaN(axisY.Max) ? Math.Max(axisY.Max, ymax) : ymax;
 
-          if (nmin.IsValidDouble() && nmax.IsValidDouble())
+          if (Utils.IsValidDouble(nmin) && Utils.IsValidDouble(nmax))
           {
             if (auto)
             {
@@ -946,7 +946,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
           nmin = (DateTime.FromOADate(xmin) - TimeSpan.FromSeconds(10)).ToOADate();
           nmax = (DateTime.FromOADate(xmax) + TimeSpan.FromSeconds(10)).ToOADate();
           // add some pading
-          if (nmin.IsValidDouble() && nmax.IsValidDouble())
+          if (Utils.IsValidDouble(nmin) && Utils.IsValidDouble(nmax))
           {
             if (auto)
             {
@@ -958,7 +958,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
           nmin = !double.IsNaN(axisX.Min) ? Math.Min(axisX.Min, ymin) : ymin;
           nmax = !double.IsNaN(axisX.Max) ? Math.Max(axisX.Max, ymax) : ymax;
 
-          if (nmin.IsValidDouble() && nmax.IsValidDouble())
+          if (Utils.IsValidDouble(nmin) && Utils.IsValidDouble(nmax))
           {
             axisX.Min = nmin;
             axisX.Max = nmax;
@@ -1053,18 +1053,18 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
           double oldMinScale = axis.MinScale;
 
           double i = 1 / ((List<XYNameData>)((DataSeries)base.Data.Children[0]).ItemsSource).Count() / MinPointsOnScreen;
-          if (i.IsValidDouble())
+          if (Utils.IsValidDouble(i))
           {
             axis.MinScale = i;
           }
 
           i = axis.Value - oldMinScale;
-          if (i.IsValidDouble())
+          if (Utils.IsValidDouble(i))
           {
             axis.Value = i;
           }
 
-          if (s.IsValidDouble())
+          if (Utils.IsValidDouble(s))
           {
             axis.Scale = s;
           }
@@ -1080,7 +1080,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
       if (c > MaxDataPointsOnScreen)
       {
         double s = (double)MaxDataPointsOnScreen / (double)c;
-        if (s.IsValidDouble())
+        if (Utils.IsValidDouble(s))
         {
           base.View.AxisX.Scale = s;
         }

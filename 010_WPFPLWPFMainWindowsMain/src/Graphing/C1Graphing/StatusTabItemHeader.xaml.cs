@@ -49,7 +49,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
             // and mIndicator, which exist only after the XAML is loaded.
             InitializeComponent();
             HeaderText= sText;
-            HealthCareOutcome = EHealthcareTestOutcome.NoValue;
+            HealthCareOutcome = EHealthcareTestOutcome.NotPerformed;
         }
 
        public string HeaderText
