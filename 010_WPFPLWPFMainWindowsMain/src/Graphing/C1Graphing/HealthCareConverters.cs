@@ -6,7 +6,6 @@ using C1.WPF.C1Chart;
 using System.Windows;
 using System.Collections.ObjectModel;
 using EvdeNia;
-using C1.WPF.Extended;
 using System.Windows.Media;
 using System.Linq;
 using System.Windows.Controls;
@@ -167,12 +166,12 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
             EvdeNia.HealthCareLimits.LimitState state = limits.GetLimitState(value);
             switch (state)
             {
-                case HealthCareLimits.LimitState.AlarmHigh:
-                case HealthCareLimits.LimitState.AlarmLow:
+                case HealthCareLimits.LimitState.HighLimit:
+                case HealthCareLimits.LimitState.LowLimit:
                     resource = "LimitAlarmSolidBrush";
                     break;
-                case HealthCareLimits.LimitState.WarningHigh:
-                case HealthCareLimits.LimitState.WarningLow:
+                case HealthCareLimits.LimitState.HighWarning:
+                case HealthCareLimits.LimitState.LowWarning:
                     resource = "LimitWarningSolidBrush";
                     break;
                 case HealthCareLimits.LimitState.Nominal:
