@@ -223,7 +223,8 @@ namespace EvdeNia
                 };
                 Accumulators = accumulators;
                 var swirlPaths = new List<WPFIssTagAccumulator>();
-                if (PathConfigurations.GetSwirlPaths().Length > 0)
+                // The swirl angle takes the beam angles from the meter's parameter tags.
+                if (PathConfigurations.GetSwirlPaths().Length > 0 && TestSubMeter != null && Meter.ParameterTags != null)
                     swirlPaths.Add(new WPFIssSwirlAngleAccumulator_SwirlPaths("SwirlAngle_SwirlPaths", Math.Max(1, NumDataPointsNeeded), this));
                 Accumulators["SwirlAngle_SwirlPaths"] = swirlPaths;
                 if (hasAccumulators)
@@ -463,9 +464,16 @@ namespace EvdeNia
             tests.Add(Entry("VelocityPathRatio_Test", new VelocityPathRatioTest(this)));
             tests.Add(Entry("Turbulence_Test", new TurbulenceTest(this)));
             tests.Add(Entry("Asymmetry_Test", new AsymmetryTest(this)));
-            tests.Add(Entry("ProfileFactor_Test", new ProfileFactorTest(this, string.Empty)));
-            tests.Add(Entry("SwirlAngle_Test", new SwirlAngleTest(this)));
-            tests.Add(Entry("PeakSkipTransitTime_Test", new PeakSkipTransitTimeTest(this)));
+            // The same meters as the results view shows these tests for.
+            if (SubMeterType != eMeterType.QSonicAtom &&
+                ((PathConfigurations.GetSwirlPaths().Length > 0 && SubMeterType != eMeterType.QSonicPlus) ||
+                 (PathConfigurations.GetSwirlPaths().Length == 0 && PathConfigurations.GetPathsByType(ePathType.Direct).Length > 0)))
+                tests.Add(Entry("ProfileFactor_Test", new ProfileFactorTest(this, string.Empty)));
+            if (Meter.MeterType != eMeterType.QSonicAtom)
+            {
+                tests.Add(Entry("SwirlAngle_Test", new SwirlAngleTest(this)));
+                tests.Add(Entry("PeakSkipTransitTime_Test", new PeakSkipTransitTimeTest(this)));
+            }
 
             Results.Tests = new Hashtable();
             Results.Outcome = EHealthcareTestOutcome.NotPerformed;
