@@ -33,7 +33,6 @@ using PrireRia.Meters;
 using PrireRia.Parm;
 using PrireRia.Utils;
 using Midafen.CommManager.Protocols.Mms.MMSBase.VMD;
-using WPF.PL.WPFMain.MainUtils;
 using WPF.PL.WPFMain.Windows.Main.DataLogging;
 using WPF.PL.WPFMain.Windows.Main.DataVisualization;
 using WPF.PL.WPFMain.Windows.Main.HealthCareDiag;
