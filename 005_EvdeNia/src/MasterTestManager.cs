@@ -431,8 +431,8 @@ namespace EvdeNia
 
         /// <summary>
         /// Runs the health-care tests of this sub-meter on the completed samples. The calculated VOS
-        /// comes from the gas composition at line pressure (bar(a)) and temperature (degC), or is the
-        /// manual VOS when that is on. restrictAVGToNValues &gt; 0 averages only the last N samples.
+        /// comes from the gas composition at the line pressure and temperature (in the user's units), or
+        /// is the manual VOS when that is on. restrictAVGToNValues &gt; 0 averages only the last N samples.
         /// Returns whether all tests passed without failure.
         /// </summary>
         public virtual bool ExecuteTests(double[] gasComp, double press, double temp, int restrictAVGToNValues,
@@ -444,9 +444,12 @@ namespace EvdeNia
                         if (acc.NumValuesAccumulated > restrictAVGToNValues)
                             acc.MaxValues = restrictAVGToNValues;
 
+            // The gas library takes bar(a) and degC; press and temp are in the user's units.
+            double pressBara = ConversionFactors.ConvertPreferencePressureToBara(press, Meter.Preferences, Meter.Units);
+            double tempC = Units == Utils.UnitsUS ? ConversionFactors.ConvertFtoC(temp) : temp;
             double calculatedVos = manualvosonoff
                 ? manualvos
-                : SkidFlowWrapper.CalculateSkidFlowResults(press, temp, gasComp).VOS;
+                : SkidFlowWrapper.CalculateSkidFlowResults(pressBara, tempC, gasComp).VOS;
             if (!manualvosonoff && Units == Utils.UnitsUS)
                 calculatedVos = ConversionFactors.ConvertMetersToFeet(calculatedVos);
 
