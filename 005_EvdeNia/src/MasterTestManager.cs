@@ -223,7 +223,8 @@ namespace EvdeNia
                 };
                 Accumulators = accumulators;
                 var swirlPaths = new List<WPFIssTagAccumulator>();
-                if (PathConfigurations.GetSwirlPaths().Length > 0)
+                // The swirl angle takes the beam angles from the meter's parameter tags.
+                if (PathConfigurations.GetSwirlPaths().Length > 0 && TestSubMeter != null && Meter.ParameterTags != null)
                     swirlPaths.Add(new WPFIssSwirlAngleAccumulator_SwirlPaths("SwirlAngle_SwirlPaths", Math.Max(1, NumDataPointsNeeded), this));
                 Accumulators["SwirlAngle_SwirlPaths"] = swirlPaths;
                 if (hasAccumulators)
@@ -430,8 +431,8 @@ namespace EvdeNia
 
         /// <summary>
         /// Runs the health-care tests of this sub-meter on the completed samples. The calculated VOS
-        /// comes from the gas composition at line pressure (bar(a)) and temperature (degC), or is the
-        /// manual VOS when that is on. restrictAVGToNValues &gt; 0 averages only the last N samples.
+        /// comes from the gas composition at the line pressure and temperature (in the user's units), or
+        /// is the manual VOS when that is on. restrictAVGToNValues &gt; 0 averages only the last N samples.
         /// Returns whether all tests passed without failure.
         /// </summary>
         public virtual bool ExecuteTests(double[] gasComp, double press, double temp, int restrictAVGToNValues,
@@ -443,9 +444,12 @@ namespace EvdeNia
                         if (acc.NumValuesAccumulated > restrictAVGToNValues)
                             acc.MaxValues = restrictAVGToNValues;
 
+            // The gas library takes bar(a) and degC; press and temp are in the user's units.
+            double pressBara = ConversionFactors.ConvertPreferencePressureToBara(press, Meter.Preferences, Meter.Units);
+            double tempC = Units == Utils.UnitsUS ? ConversionFactors.ConvertFtoC(temp) : temp;
             double calculatedVos = manualvosonoff
                 ? manualvos
-                : SkidFlowWrapper.CalculateSkidFlowResults(press, temp, gasComp).VOS;
+                : SkidFlowWrapper.CalculateSkidFlowResults(pressBara, tempC, gasComp).VOS;
             if (!manualvosonoff && Units == Utils.UnitsUS)
                 calculatedVos = ConversionFactors.ConvertMetersToFeet(calculatedVos);
 
@@ -463,9 +467,16 @@ namespace EvdeNia
             tests.Add(Entry("VelocityPathRatio_Test", new VelocityPathRatioTest(this)));
             tests.Add(Entry("Turbulence_Test", new TurbulenceTest(this)));
             tests.Add(Entry("Asymmetry_Test", new AsymmetryTest(this)));
-            tests.Add(Entry("ProfileFactor_Test", new ProfileFactorTest(this, string.Empty)));
-            tests.Add(Entry("SwirlAngle_Test", new SwirlAngleTest(this)));
-            tests.Add(Entry("PeakSkipTransitTime_Test", new PeakSkipTransitTimeTest(this)));
+            // The same meters as the results view shows these tests for.
+            if (SubMeterType != eMeterType.QSonicAtom &&
+                ((PathConfigurations.GetSwirlPaths().Length > 0 && SubMeterType != eMeterType.QSonicPlus) ||
+                 (PathConfigurations.GetSwirlPaths().Length == 0 && PathConfigurations.GetPathsByType(ePathType.Direct).Length > 0)))
+                tests.Add(Entry("ProfileFactor_Test", new ProfileFactorTest(this, string.Empty)));
+            if (Meter.MeterType != eMeterType.QSonicAtom)
+            {
+                tests.Add(Entry("SwirlAngle_Test", new SwirlAngleTest(this)));
+                tests.Add(Entry("PeakSkipTransitTime_Test", new PeakSkipTransitTimeTest(this)));
+            }
 
             Results.Tests = new Hashtable();
             Results.Outcome = EHealthcareTestOutcome.NotPerformed;
