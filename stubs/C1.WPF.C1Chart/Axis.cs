@@ -154,7 +154,7 @@ namespace C1.WPF.C1Chart
 
         public string AnnoFormat { get; set; }
 
-        public DataTemplate AnnoTemplate { get; set; }
+        public object AnnoTemplate { get; set; }
 
         public object Title { get; set; }
 

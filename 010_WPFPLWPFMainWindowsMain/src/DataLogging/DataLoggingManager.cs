@@ -14,6 +14,7 @@ using SonicExplorerUtils;
 using WPF.PL.WPFMain.CustomControls;
 using WPF.PL.WPFMain.Windows.Main.DataVisualization;
 using System.Windows.Automation.Peers;
+using Path = System.IO.Path;
 
 namespace WPF.PL.WPFMain.Windows.Main.DataLogging
 {

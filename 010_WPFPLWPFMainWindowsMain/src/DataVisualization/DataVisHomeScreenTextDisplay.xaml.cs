@@ -234,7 +234,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             measPressureLabelUnit.UnitText = Utils.GetPressureUnitName(Meter);
 
             Binding measPressureLabelUnitBinding = new Binding("Pressure");
-            measPressureLabelUnit.SetBinding(LabeledTextBox.TextBoxTextProperty, measPressureLabelUnitBinding);
+            measPressureLabelUnit.SetBinding(LabelUnit.ValueProperty, measPressureLabelUnitBinding);
         }
 
         public void invalid()
@@ -398,7 +398,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             PSITextVisualizer psitv;
 
             psitv = new PSITextVisualizer();
-            psitv.Init(psiParent, Orientation.Horizontal, ColSize, true, true);
+            psitv.Init(psiParent, Orientation.Horizontal, ColSize, true, true, null);
             psitv.SetValue(Grid.RowProperty, mNextRow++);
             psitv.SetValue(Grid.ColumnProperty, 1);
             psitv.SetValue(Grid.ColumnSpanProperty, 6);

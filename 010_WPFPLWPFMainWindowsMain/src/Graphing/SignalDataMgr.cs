@@ -17,6 +17,7 @@ using Microsoft.Win32;
 using WPF.PL.WPFMain.CustomControls;
 using Timer = System.Timers.Timer;
 using WPF.PL.WPFMain.Windows.Main.DataVisualization;
+using Path = System.IO.Path;
 
 namespace WPF.PL.WPFMain.Windows.Main.Graphing
 {

@@ -31,6 +31,7 @@ using ISSLib;
 using WPF.PL.WPFMain.Windows.Main.DataLogging;
 using WPF.PL.WPFMain.Windows.Main.DataVisualization;
 using WPF.PL.WPFMain.CustomControls;
+using ColorConverter = System.Windows.Media.ColorConverter;
 
 namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
 {
@@ -1046,12 +1047,12 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
     {
       if (Data.Children.Count > 0)
       {
-        List<XYNameData> data = (List<XYNameData>)LiveData[((WPFIssTag)Data.Children[0].Tag).MeterName + ((WPFIssTag)Data.Children[0].Tag).DisplayName];
+        List<XYNameData> data = (List<XYNameData>)LiveData[((WPFIssTag)Data.Children[0].Tag).MeterName + ((WPFIssTag)Data.Children[0].Tag).GenericName];
         DateTime minrecord = DateTime.FromOADate(data[data.Count() - 1].X) - TimeSpan.FromMinutes(mMaxLiveDataMinutesOnScreen);
 
         foreach (var ds in Data.Children)
         {
-          data = (List<XYNameData>)LiveData[((WPFIssTag)ds.Tag).MeterName + ((WPFIssTag)ds.Tag).DisplayName];
+          data = (List<XYNameData>)LiveData[((WPFIssTag)ds.Tag).MeterName + ((WPFIssTag)ds.Tag).GenericName];
           int lastidx = 0;
           foreach (var item in data)
           {
@@ -1080,7 +1081,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
     {
       try
       {
-        foreach (string tagName in Data.Children.Select((ds) => ((WPFIssTag)ds.Tag).DisplayName).ToArray())
+        foreach (string tagName in Data.Children.Select((ds) => ((WPFIssTag)ds.Tag).GenericName).ToArray())
         {
           int index = dls.GetTagIndexByName(tagName);
           XYNameData xyData = new XYNameData
@@ -1098,7 +1099,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
           }
           else
           {
-            DataSeries key = Data.Children.First((s) => ((WPFIssTag)s.Tag).DisplayName == tagName);
+            DataSeries key = Data.Children.First((s) => ((WPFIssTag)s.Tag).GenericName == tagName);
             List<XYNameData> value = (List<XYNameData>)LiveData[dls.Meter.Name + tagName];
             value.Add(xyData);
             key.ItemsSource = null;
@@ -1258,7 +1259,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
         }
         else if (Data.Children.Count > 0)
         {
-          var ds = Data.Children.First((s) => ((WPFIssTag)s.Tag).DisplayName == ((WPFIssTag)tag).DisplayName && ((WPFIssTag)s.Tag).MeterName == tag.MeterName);
+          var ds = Data.Children.First((s) => ((WPFIssTag)s.Tag).GenericName == ((WPFIssTag)tag).GenericName && ((WPFIssTag)s.Tag).MeterName == tag.MeterName);
           ds.ItemsSource = null;
           List<XYNameData> data = (List<XYNameData>)LiveData[tag.MeterName + tag.Name];
 

@@ -436,7 +436,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
 
         public bool IsScrolledToBottom()
         {
-            var retVal = (from sb in this.FindVisualChildren<ScrollBar>(false).Cast<ScrollBar>()
+            var retVal = (from sb in Utils.FindVisualChildren<ScrollBar>(this, false).Cast<ScrollBar>()
                           where sb.Orientation == Orientation.Vertical
                           select sb.Value == sb.Maximum).FirstOrDefault<Boolean>();
             return retVal;
@@ -446,7 +446,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
             var col = FindVisibleColumn();
             if (col != null)
             {
-                var hsb = (from sb in this.FindVisualChildren<ScrollBar>(false).Cast<ScrollBar>()
+                var hsb = (from sb in Utils.FindVisualChildren<ScrollBar>(this, false).Cast<ScrollBar>()
                            where sb.Orientation == Orientation.Horizontal
                            select sb).FirstOrDefault<ScrollBar>();
                 double? hsbval = null;

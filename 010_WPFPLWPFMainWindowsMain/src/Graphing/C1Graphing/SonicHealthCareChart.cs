@@ -121,7 +121,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
         public void ShowLimits(bool bShow)
         {
             mShowLimits = bShow;
-            Grid chartGrid = Utils.FindVisualParent<Grid>(this);
+            Grid chartGrid = (Grid)Utils.FindVisualParent<Grid>(this);
             Canvas limitsCanvas =
                 (Canvas)Utils.FindVisualChildByName(chartGrid, GetLimitsCanvasName());
             if (limitsCanvas != null)
@@ -142,8 +142,8 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
                     currentupdatevalue = 0;
                     if (seriesName.Contains("Peak"))
                     {
-                        data = data.Reverse().ToArray();
-                        outcomes = outcomes.Reverse().ToArray();
+                        data = Enumerable.Reverse(data).ToArray();
+                        outcomes = Enumerable.Reverse(outcomes).ToArray();
                     }
 
                     View.AxisX.AutoMax = View.AxisX.AutoMin = View.AxisY.AutoMax = View.AxisY.AutoMin = false;
@@ -792,7 +792,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
         private void SetLimitsBackground(DrawingGroup dg)
         {
 
-            Grid parent = Utils.FindVisualParent<Grid>(this);
+            Grid parent = (Grid)Utils.FindVisualParent<Grid>(this);
             Canvas limitsCanvas =
                 (Canvas)Utils.FindVisualChildByName(parent, GetLimitsCanvasName());
 

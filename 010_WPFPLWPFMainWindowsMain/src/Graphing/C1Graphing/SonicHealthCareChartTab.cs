@@ -90,7 +90,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
             Charts = new List<SonicHealthCareChart>();
             MouseDown += SonicHealthCareChartTab_MouseDown;
 
-            lSetupStatusTabHeaderItem.HealthCareOutcome = EvdeNia.EHealthcareTestOutcome.PERFORMING;
+            lSetupStatusTabHeaderItem.HealthCareOutcome = EvdeNia.EHealthcareTestOutcome.NotPerformed;
 
             Template = (ControlTemplate) Application.Current.FindResource("c1DockTabItemStyle");
             Header = lSetupStatusTabHeaderItem;
