@@ -242,6 +242,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
         private void InitVModule()
         {
+            tabVModule.Init(Tags);
         }
 
         private void InputParam_GotFocus(object sender, RoutedEventArgs e)

@@ -658,6 +658,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 InitIpAddress();
 			InitMeterBody();
 			InitVModule();
+			tabSignals.InitSignals(Tags, mNumPaths);
+			tabCorrection.InitCorrection(Meter, Tags, mPathConfigurations, parmEditor.Parms, parmEditor);
 			InitInstrumentTypeCombo();
 			mInitialized = true;
 			InitVisualCodeBehind();
