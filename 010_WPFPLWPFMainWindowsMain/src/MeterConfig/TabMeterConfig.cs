@@ -657,13 +657,13 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             if (Meter.Status != PrireRia.Meters.Meter.MeterStatus.Restarting)
                 InitIpAddress();
 			InitMeterBody();
-			tabVModule.tagNamesToSave = tabSignals.tagNamesToSave = tabCorrection.tagNamesToSave = tagNamesToSave;
 			InitVModule();
-			tabSignals.InitSignals(Tags, mNumPaths);
-			tabCorrection.InitCorrection(Meter, Tags, mPathConfigurations, parmEditor.Parms, parmEditor);
 			InitInstrumentTypeCombo();
 			mInitialized = true;
 			InitVisualCodeBehind();
+			tabVModule.tagNamesToSave = tabSignals.tagNamesToSave = tabCorrection.tagNamesToSave = tagNamesToSave;
+			tabSignals.InitSignals(Tags, mNumPaths);
+			tabCorrection.InitCorrection(Meter, Tags, mPathConfigurations, parmEditor.Parms, parmEditor);
 		}
 
 		/// <summary>
