@@ -661,6 +661,9 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 			InitInstrumentTypeCombo();
 			mInitialized = true;
 			InitVisualCodeBehind();
+			tabVModule.tagNamesToSave = tabSignals.tagNamesToSave = tabCorrection.tagNamesToSave = tagNamesToSave;
+			tabSignals.InitSignals(Tags, mNumPaths);
+			tabCorrection.InitCorrection(Meter, Tags, mPathConfigurations, parmEditor.Parms, parmEditor);
 		}
 
 		/// <summary>
