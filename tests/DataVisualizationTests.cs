@@ -77,5 +77,27 @@ namespace GasFlowMeters.Tests
             Assert.Equal(11.0, view.WarnHigh.Limit);
             Assert.Equal(0.5, lf.AlarmHigh);
         }
+
+        [Fact]
+        public void CalibrationSegmentAveragesTheGasVelocityOfItsOwnRows()
+        {
+            DateTime start = new DateTime(2024, 3, 1, 10, 0, 0);
+            LogSegment segment = new LogSegment("Metric", start, null, string.Empty, 7.0, 0);
+            CalibrationLogSegmentView view = new CalibrationLogSegmentView(segment);
+
+            view.AddValue(start.AddSeconds(-1), 100.0); // before the segment
+            view.AddValue(start.AddSeconds(1), 2.0);
+            view.AddValue(start.AddSeconds(2), double.NaN); // no number
+            view.AddValue(start.AddSeconds(3), 4.0);
+            view.AddValue(start.AddSeconds(4), 6.0);
+
+            // Mean of 2, 4, 6 and their sample standard deviation, kept in the segment itself.
+            Assert.Equal(4.0, segment.VOG, 10);
+            Assert.Equal(2.0, segment.StdDev, 10);
+
+            segment.EndTime = start.AddSeconds(4);
+            view.AddValue(start.AddSeconds(5), 1000.0); // after the segment ended
+            Assert.Equal(4.0, view.VOG, 10);
+        }
     }
 }
