@@ -1,6 +1,6 @@
 // Stand-in for the meter device that Midafen.CommManager talks to: a plain simulated meter served from a
 // folder on this machine. The folder is named by the appSetting "SimulatedMeterFolder" or, failing that, the
-// environment variable SIMULATED_METER_FOLDER. It holds the meter's file store (e.g. SDCard/Current/AFB/...),
+// environment variable SIMULATED_METER_FOLDER (a relative folder is taken from the program folder). It holds the meter's file store (e.g. SDCard/Current/AFB/...),
 // the tag table tags.csv (lines "name;datatype;value"), users.csv (lines "user;password") and archives as
 // Archives/<name>.csv (first line the column names). A subfolder named after the device, if present, is used
 // for that device.
@@ -42,6 +42,8 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase.VMD
             }
             if (string.IsNullOrEmpty(folder))
                 folder = Environment.GetEnvironmentVariable(FolderVariable);
+            if (!string.IsNullOrEmpty(folder))
+                folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, folder);
             if (string.IsNullOrEmpty(folder) || !Directory.Exists(folder))
                 return null;
             if (!string.IsNullOrEmpty(deviceName) && Directory.Exists(Path.Combine(folder, deviceName)))

@@ -1,13 +1,13 @@
 /*
  * The path layouts of all meter types, read once from MeterPathConfigurations.xml in the global
- * configuration folder (an XML-serialized list of PathConfigurations). A meter type that the file
- * does not hold gets an empty layout named after the type.
+ * configuration folder, else from the copy that ships in the program's Configuration folder (an
+ * XML-serialized list of PathConfigurations). A meter type that the file does not hold gets an
+ * empty layout named after the type.
  */
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Xml;
 using System.Xml.Serialization;
 
 namespace PrireRia.Meters
@@ -25,7 +25,12 @@ namespace PrireRia.Meters
             lock (mLock)
             {
                 if (mConfigurations == null)
-                    mConfigurations = Load(Utils.Utils.GetDevicesMeterConfigurationFolder("") + "\\" + FileName);
+                {
+                    string path = Utils.Utils.GetDevicesMeterConfigurationFolder("") + "\\" + FileName;
+                    if (!File.Exists(path))
+                        path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Configuration", FileName);
+                    mConfigurations = Load(path);
+                }
                 return mConfigurations;
             }
         }
@@ -38,7 +43,7 @@ namespace PrireRia.Meters
                 if (!File.Exists(path))
                     return new List<PathConfigurations>();
                 var serializer = new XmlSerializer(typeof(List<PathConfigurations>));
-                using (XmlReader reader = XmlReader.Create(path, new XmlReaderSettings { XmlResolver = null, DtdProcessing = DtdProcessing.Prohibit }))
+                using (StreamReader reader = new StreamReader(path))
                 {
                     return (List<PathConfigurations>)serializer.Deserialize(reader);
                 }
