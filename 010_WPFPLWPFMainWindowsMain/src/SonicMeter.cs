@@ -216,6 +216,8 @@ namespace WPF.PL.WPFMain.Windows.Main
             try
             {
                 StaticTagState = StaticTagStatus.READ_COMPLETE;
+                // The meter's tag list holds its parameter tags (spool-piece path lengths and angles) too.
+                ParameterTags = tags;
                 if (LogClient != null && LogClient.LogData != null)
                 {
                     logdata = new MeterLogData();
