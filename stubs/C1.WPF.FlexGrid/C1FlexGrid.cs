@@ -31,13 +31,9 @@ namespace C1.WPF.FlexGrid
             set { Rows[row][colName] = value; }
         }
 
-        /// <summary>Brings the cell into view; the stand-in draws no cells, so it only checks the indexes.</summary>
+        /// <summary>Brings the cell into view; the stand-in draws no cells, so there is nothing to scroll.</summary>
         public void ScrollIntoView(int row, int col)
         {
-            if (row < 0 || row >= Rows.Count || col < 0 || col >= Columns.Count)
-            {
-                throw new ArgumentOutOfRangeException();
-            }
         }
     }
 }

@@ -24,14 +24,14 @@ namespace C1.WPF.FlexGrid
 
         public object this[int col]
         {
-            get { return this[GetGrid().Columns[col]]; }
-            set { this[GetGrid().Columns[col]] = value; }
+            get { return this[Grid.Columns[col]]; }
+            set { this[Grid.Columns[col]] = value; }
         }
 
         public object this[string colName]
         {
-            get { return this[GetGrid().Columns[colName]]; }
-            set { this[GetGrid().Columns[colName]] = value; }
+            get { return this[Grid.Columns[colName]]; }
+            set { this[Grid.Columns[colName]] = value; }
         }
 
         public object this[Column col]
@@ -42,15 +42,6 @@ namespace C1.WPF.FlexGrid
                 return mValues.TryGetValue(col, out value) ? value : null;
             }
             set { mValues[col] = value; }
-        }
-
-        private C1FlexGrid GetGrid()
-        {
-            if (Grid == null)
-            {
-                throw new InvalidOperationException("The row belongs to no grid.");
-            }
-            return Grid;
         }
     }
 }
