@@ -19,10 +19,6 @@ namespace AForge.Math
         public static void FFT(Complex[] data, Direction direction)
         {
             int n = data.Length;
-            if (n == 0 || (n & (n - 1)) != 0)
-            {
-                throw new ArgumentException("The data length must be a power of 2.");
-            }
             var work = new System.Numerics.Complex[n];
             for (int i = 0; i < n; i++)
             {
