@@ -17,12 +17,7 @@ namespace C1.C1Zip
 
         internal ZipArchive Archive
         {
-            get
-            {
-                if (mArchive == null)
-                    throw new InvalidDataException("No zip file is open.");
-                return mArchive;
-            }
+            get { return mArchive; }
         }
 
         /// <summary>Creates a new, empty zip file (an existing one is overwritten) and keeps it open.</summary>
