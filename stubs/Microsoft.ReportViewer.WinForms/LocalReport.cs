@@ -58,10 +58,6 @@ namespace Microsoft.Reporting.WinForms
         /// </summary>
         public IList<string> RenderLines()
         {
-            if (string.IsNullOrEmpty(ReportPath) || !File.Exists(ReportPath))
-            {
-                throw new FileNotFoundException("The report definition was not found.", ReportPath);
-            }
             XDocument rdl = XDocument.Load(ReportPath);
             var lines = new List<string>();
             foreach (XElement value in rdl.Descendants().Where(e => e.Name.LocalName == "Value" && e.Parent != null && e.Parent.Name.LocalName == "TextRun"))
