@@ -32,8 +32,6 @@ namespace C1.WPF.C1Chart
 
         double _min = double.NaN, _max = double.NaN;
         double _value = 0.5, _scale = 1;
-        double[] _labelValues;
-        object[] _labels;
 
         public Axis()
         {
@@ -160,8 +158,6 @@ namespace C1.WPF.C1Chart
 
         public AxisPosition Position { get; set; }
 
-        public bool Reversed { get; set; }
-
         /// <summary>Items whose values and labels the axis shows instead of computed ones.</summary>
         public IEnumerable ItemsSource { get; set; }
 
@@ -199,21 +195,9 @@ namespace C1.WPF.C1Chart
             return 10;
         }
 
-        /// <summary>Sets the values and labels the axis shows.</summary>
+        /// <summary>Sets the values and labels the axis shows; the plain axis draws no labels.</summary>
         public void SetItemLabels(double[] values, object[] labels)
         {
-            _labelValues = values;
-            _labels = labels;
-        }
-
-        internal double[] LabelValues
-        {
-            get { return _labelValues; }
-        }
-
-        internal object[] Labels
-        {
-            get { return _labels; }
         }
 
         /// <summary>Back to automatic range, full window.</summary>
@@ -222,8 +206,6 @@ namespace C1.WPF.C1Chart
             _min = _max = double.NaN;
             _value = 0.5;
             _scale = 1;
-            _labelValues = null;
-            _labels = null;
         }
 
         void Invalidate()

@@ -87,15 +87,11 @@ namespace C1.WPF.C1Chart
         public object Symbol { get; set; }
         public Style SymbolStyle { get; set; }
         public Marker SymbolMarker { get; set; }
-        public Brush SymbolFill { get; set; }
-        public Brush SymbolStroke { get; set; }
-        public Size SymbolSize { get; set; }
         public object Connection { get; set; }
         public Style ConnectionStyle { get; set; }
         public Brush ConnectionStroke { get; set; }
         public Brush ConnectionFill { get; set; }
         public double ConnectionStrokeThickness { get; set; } = 1;
-        public DoubleCollection ConnectionStrokeDashes { get; set; }
         public DataTemplate PointLabelTemplate { get; set; }
         public DataTemplate PointTooltipTemplate { get; set; }
         public object PointToolTip { get; set; }

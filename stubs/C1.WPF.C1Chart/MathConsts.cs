@@ -16,6 +16,5 @@ namespace C1.WPF.C1Chart
     internal static class MathConsts
     {
         public const double deg2rad = Math.PI / 180.0;
-        public const double rad2deg = 180.0 / Math.PI;
     }
 }

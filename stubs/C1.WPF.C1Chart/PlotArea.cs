@@ -12,13 +12,8 @@ using System.Windows.Shapes;
 
 namespace C1.WPF.C1Chart
 {
-    /// <summary>One plot area of the chart view: its place in the rows and columns of the view.</summary>
+    /// <summary>One plot area of the chart view (the item of PlotAreaCollection).</summary>
     public class PlotArea : DependencyObject
     {
-        public int Row { get; set; }
-        public int Column { get; set; }
-        public int RowSpan { get; set; } = 1;
-        public int ColumnSpan { get; set; } = 1;
-        public Brush Background { get; set; }
     }
 }

@@ -75,11 +75,6 @@ namespace C1.WPF.C1Chart
             return rend is BaseRenderer;
         }
 
-        internal bool IsCompatibleWith(IRenderer rend)
-        {
-            return IsCompatible(rend);
-        }
-
         /// <summary>The rectangle a label of the element is placed against.</summary>
         internal virtual Rect LabelRect
         {
@@ -94,11 +89,6 @@ namespace C1.WPF.C1Chart
         protected virtual Shape LegendShape
         {
             get { return DefaultLegendShape; }
-        }
-
-        internal Shape GetLegendShape()
-        {
-            return LegendShape;
         }
 
         /// <summary>A small rectangle with the element's fill and stroke.</summary>

@@ -136,12 +136,6 @@ namespace C1.WPF.C1Chart
             _baseValues[index] = value;
         }
 
-        /// <summary>Sets all previous stacked values.</summary>
-        internal void SetPreviousValues(double[] values)
-        {
-            _baseValues = values;
-        }
-
         ICoordConverter Converter
         {
             get
