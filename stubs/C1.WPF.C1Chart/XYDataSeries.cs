@@ -19,15 +19,7 @@ namespace C1.WPF.C1Chart
         public static readonly DependencyProperty XValuesSourceProperty = DependencyProperty.Register(
             "XValuesSource", typeof(IEnumerable), typeof(XYDataSeries), new PropertyMetadata(null, OnXChanged));
 
-        DoubleCollection _xvalues;
         BindingBase _xbinding;
-
-        /// <summary>The X values.</summary>
-        public DoubleCollection XValues
-        {
-            get { return _xvalues; }
-            set { _xvalues = value; AssignPropertyChanged("XValues"); }
-        }
 
         /// <summary>X values taken from any sequence of numbers or dates.</summary>
         public IEnumerable XValuesSource
@@ -56,7 +48,7 @@ namespace C1.WPF.C1Chart
         internal override IEnumerable GetDirectValues(int dim)
         {
             if (dim == 1)
-                return (IEnumerable)_xvalues ?? XValuesSource;
+                return XValuesSource;
             return base.GetDirectValues(dim);
         }
     }
