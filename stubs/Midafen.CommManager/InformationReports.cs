@@ -18,10 +18,7 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase.ProgramInvocations
 
     public class MmsSucceedUpdate : MmsInformationReport { }
 
-    public class MmsConnectUpdate : MmsInformationReport
-    {
-        public bool Connected { get; set; }
-    }
+    public class MmsConnectUpdate : MmsInformationReport { }
 
     public class MmsSecurityUpdate : MmsInformationReport
     {
