@@ -4,9 +4,6 @@ namespace C1.WPF.FlexGrid
     public enum CellType
     {
         None,
-        Cell,
-        ColumnHeader,
-        RowHeader,
-        TopLeft
+        Cell
     }
 }
