@@ -703,10 +703,6 @@ namespace WPF.PL.WPFMain.Windows.Main.DataLogging
                 }
                 reserve = br.ReadInt32();
                 int length = br.ReadInt32();
-                if (length <= 0 || length > reserve)
-                {
-                    throw new InvalidDataException(fileName + " has a damaged header.");
-                }
                 using (MemoryStream ms = new MemoryStream(br.ReadBytes(length)))
                 {
                     return (DataLoggingHeader)new BinaryFormatter().Deserialize(ms);
