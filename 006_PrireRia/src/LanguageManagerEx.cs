@@ -70,7 +70,7 @@ namespace PrireRia
             {
                 try
                 {
-                    var doc = new XmlDocument { XmlResolver = null };
+                    var doc = new XmlDocument();
                     doc.Load(file);
                     XmlNode name = doc.SelectSingleNode("//LanguageName/@Value");
                     names.Add(name != null ? name.Value : System.IO.Path.GetFileNameWithoutExtension(file));

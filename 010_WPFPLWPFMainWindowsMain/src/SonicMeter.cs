@@ -444,7 +444,7 @@ namespace WPF.PL.WPFMain.Windows.Main
             string table = Path.Combine(LocalAFBFolder, "UnitService", "PhyUnitConv.xml");
             if (File.Exists(table))
             {
-                XmlDocument doc = new XmlDocument { XmlResolver = null };
+                XmlDocument doc = new XmlDocument();
                 doc.Load(table);
                 foreach (XmlNode key in doc.GetElementsByTagName("Key"))
                 {
@@ -751,7 +751,7 @@ namespace WPF.PL.WPFMain.Windows.Main
             {
                 return tags;
             }
-            XmlDocument doc = new XmlDocument { XmlResolver = null };
+            XmlDocument doc = new XmlDocument();
             doc.Load(filepath);
             foreach (XmlElement element in doc.GetElementsByTagName("Tag"))
             {

@@ -30,7 +30,7 @@ namespace Midafen.Languages
         {
             if (Source == null)
                 return;
-            var doc = new XmlDocument { XmlResolver = null };
+            var doc = new XmlDocument();
             doc.Load(Source.LocalPath);
             mTexts = doc;
         }

@@ -84,7 +84,7 @@ namespace PrireRia.Parm
         /// <summary>Reads the unit choices of the UnitService .par file (its DUnits entries) into unitNames.</summary>
         private Hashtable LoadUnitServiceParFile(string parFile)
         {
-            var doc = new XmlDocument { XmlResolver = null };
+            var doc = new XmlDocument();
             doc.Load(parFile);
             if (unitNames == null)
                 unitNames = new Hashtable();
@@ -192,7 +192,7 @@ namespace PrireRia.Parm
         /// <summary>Loads the unit table (UnitService\PhyUnitConv.xml of the AFB folder) into unitDoc.</summary>
         public void LoadUnitNameTable()
         {
-            unitDoc = new XmlDocument { XmlResolver = null };
+            unitDoc = new XmlDocument();
             unitDoc.Load(ParmFilePath + @"\UnitService\PhyUnitConv.xml");
         }
 
