@@ -32,14 +32,7 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase.VMD
         /// <summary>The simulated meter for a device, or null when no folder is set or it does not exist.</summary>
         public static SimulatedMeter ForDevice(string deviceName)
         {
-            string folder = null;
-            try
-            {
-                folder = ConfigurationManager.AppSettings[FolderSetting];
-            }
-            catch (ConfigurationErrorsException)
-            {
-            }
+            string folder = ConfigurationManager.AppSettings[FolderSetting];
             if (string.IsNullOrEmpty(folder))
                 folder = Environment.GetEnvironmentVariable(FolderVariable);
             if (!string.IsNullOrEmpty(folder))
