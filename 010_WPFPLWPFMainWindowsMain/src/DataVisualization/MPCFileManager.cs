@@ -12,6 +12,7 @@ using Midafen.Languages;
 using System.IO;
 using System.Windows.Threading;
 using WPF.PL.WPFMain.Windows.Main.Graphing;
+using Utils = PrireRia.Utils;
 
 namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
 {
@@ -27,7 +28,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             this.Meter = meter;
             string sMPCFolder = this.Meter.Preferences.MPCFileFolder;
             mDispatcher = System.Windows.Application.Current.MainWindow.Dispatcher;
-            PrireRia.Utils.Utils.EnsureDirectoryExists(sMPCFolder);
+            Utils.Utils.EnsureDirectoryExists(sMPCFolder);
             this.MPCFiles = this.GetMPCFiles(sMPCFolder);
             this.BuildMPCFileViews();
             this.InitSignalDataMgr(meter);
@@ -60,7 +61,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                PrireRia.Utils.Utils.WriteException(ex);
+                Utils.Utils.WriteException(ex);
             }
             return mpcFile;
         }
@@ -141,7 +142,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                PrireRia.Utils.Utils.WriteException(ex);
+                Utils.Utils.WriteException(ex);
             }
         }
         #region Self Database
@@ -157,7 +158,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                PrireRia.Utils.Utils.WriteException(ex);
+                Utils.Utils.WriteException(ex);
             }
         }
         public ObservableCollection<MPCFile> GetMPCFiles(string pathname)
@@ -178,7 +179,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                         }
                         catch (Exception ex)
                         {
-                            PrireRia.Utils.Utils.WriteException(ex);
+                            Utils.Utils.WriteException(ex);
                         }
                     }
                 }
@@ -193,7 +194,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                PrireRia.Utils.Utils.WriteException(ex);
+                Utils.Utils.WriteException(ex);
             }
             return MPCFiles;
         }
@@ -211,7 +212,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                PrireRia.Utils.Utils.WriteException(ex);
+                Utils.Utils.WriteException(ex);
             }
         }
         #endregion
@@ -227,7 +228,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                PrireRia.Utils.Utils.WriteException(ex);
+                Utils.Utils.WriteException(ex);
             }
         }
         #endregion Signal Data Manager
@@ -260,7 +261,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                PrireRia.Utils.Utils.WriteException(ex);
+                Utils.Utils.WriteException(ex);
             }
         }
         /// <summary>
@@ -298,14 +299,14 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                PrireRia.Utils.Utils.WriteException(ex);
+                Utils.Utils.WriteException(ex);
             }
         }
         public void FileSysWatcher_Deleted(object sender, FileSystemEventArgs e)
         {
             try
             {
-                if (System.IO.File.Exists(e.FullPath) && PrireRia.Utils.Utils.IsFileOpen(e.FullPath) == false)
+                if (System.IO.File.Exists(e.FullPath) && Utils.Utils.IsFileOpen(e.FullPath) == false)
                 {
                     mDispatcher.Invoke(new Action(() =>
                     {
@@ -332,14 +333,14 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                         }
                         catch (Exception ex)
                         {
-                            PrireRia.Utils.Utils.WriteException(ex);
+                            Utils.Utils.WriteException(ex);
                         }
                     }));
                 }
             }
             catch (Exception ex)
             {
-                PrireRia.Utils.Utils.WriteException(ex);
+                Utils.Utils.WriteException(ex);
             }
         }
         public void FileSysWatcher_Renamed(object sender, RenamedEventArgs e)
@@ -368,7 +369,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                 }
                 catch (Exception ex)
                 {
-                    PrireRia.Utils.Utils.WriteException(ex);
+                    Utils.Utils.WriteException(ex);
                 }
             }));
 
