@@ -3,6 +3,7 @@ using System.Linq;
 using PrireRia.Utils;
 using System.IO;
 using System.Windows;
+using Utils = PrireRia.Utils;
 
 namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
 {
@@ -11,7 +12,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
         public MPCFileBuilder(string sOutputFile, string sInputFolder)
         {
             OutputFilePath = sOutputFile;
-            PrireRia.Utils.Utils.EnsureLastChar(ref sInputFolder,Path.DirectorySeparatorChar);
+            Utils.Utils.EnsureLastChar(ref sInputFolder,Path.DirectorySeparatorChar);
             InputFolder = sInputFolder;
         }
 
@@ -45,7 +46,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                PrireRia.Utils.Utils.WriteException(ex);
+                Utils.Utils.WriteException(ex);
             }
         }
 
@@ -200,7 +201,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             catch (Exception ex)
             {
-                PrireRia.Utils.Utils.WriteException(ex);
+                Utils.Utils.WriteException(ex);
             }
         }
 
