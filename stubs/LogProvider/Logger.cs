@@ -1,7 +1,8 @@
 // Stand-in for LogProvider.Logger: writes debug lines and exceptions to LogProvider.log in the program's
 // log folder (Midafen\SonicExplorer\Devices\Global\Configuration\Logs under the common application data,
-// beside the program's own daily log).
+// beside the program's own daily log); StartForms opens that file.
 using System;
+using System.Diagnostics;
 using System.IO;
 
 namespace LogProvider
@@ -32,10 +33,11 @@ namespace LogProvider
                 Write("Exception", ex.GetType().FullName + ": " + ex.Message + Environment.NewLine + ex.StackTrace);
         }
 
-        /// <summary>Marks in the log that the program's windows have started.</summary>
+        /// <summary>Opens the log file (LogProvider.log) in the viewer that the system has for it.</summary>
         public static void StartForms()
         {
-            Write("Debug", "Forms started");
+            Write("Debug", "Log opened");
+            Process.Start(Path.Combine(LogFolder, "LogProvider.log"));
         }
 
         private static void Write(string level, string message)

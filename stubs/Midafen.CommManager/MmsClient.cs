@@ -1,11 +1,14 @@
 // Stand-in for Midafen.CommManager's MmsClient: the calls and events the program uses, worked against the
 // simulated meter (see SimulatedMeter) instead of an MMS connection. Answers arrive through the events,
-// raised on the calling thread.
+// raised on the calling thread; once communication has started, the meter's tag values are re-read every
+// second and streamed to the client's tags through NewTagValue (on a timer thread), the data sequence
+// counting up each time.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using ISSLib.CommBlocks;
 using ISSLib.Config;
@@ -22,7 +25,7 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase
 {
     public class MmsClient : IDisposable
     {
-        private const string AfbFolder = "/SDCard/Current/AFB";
+        private const string AfbFolder = SimulatedMeter.AfbFolder;
 
         /// <summary>An AFB (function block) installed on the meter.</summary>
         public class AfbInfo
@@ -35,10 +38,12 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase
         private readonly Dictionary<string, SimulatedMeter> mDevices = new Dictionary<string, SimulatedMeter>();
         private DeviceDefinitionList mDeviceDefinitions = new DeviceDefinitionList();
         private bool mConnected;
+        private Timer mLiveTimer;
 
         public MmsClient()
         {
             Tags = new TagList();
+            MmsCommLayer.Clients.Add(this);
         }
 
         public TagList Tags { get; private set; }
@@ -85,7 +90,7 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase
         {
             foreach (DeviceDefinition def in mDeviceDefinitions)
             {
-                SimulatedMeter meter = SimulatedMeter.ForDevice(def.DeviceName);
+                SimulatedMeter meter = SimulatedMeter.ForDevice(def.DeviceName, def.Settings);
                 if (meter == null)
                     continue;
                 mDevices[def.DeviceName] = meter;
@@ -107,10 +112,13 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase
                     Raise(TagListReceived, null);
                 }
             }
+            StopLiveValues();
+            mLiveTimer = new Timer(LiveValues, null, 1000, 1000);
         }
 
         public void StopCommunication()
         {
+            StopLiveValues();
             foreach (string device in mDevices.Keys.ToList())
                 Raise(DeviceDisconnected, device);
             mDevices.Clear();
@@ -118,8 +126,60 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase
 
         public void Dispose()
         {
+            StopLiveValues();
             mDevices.Clear();
             mConnected = false;
+            MmsCommLayer.Clients.Remove(this);
+        }
+
+        /// <summary>The device definitions with the folder each device is served from (null when none) and
+        /// whether it is connected, for the communication details window.</summary>
+        public IEnumerable<Tuple<DeviceDefinition, string, bool>> DeviceStates()
+        {
+            return mDeviceDefinitions.Select(def =>
+            {
+                SimulatedMeter meter = SimulatedMeter.ForDevice(def.DeviceName, def.Settings);
+                return Tuple.Create(def, meter == null ? null : meter.Root, mDevices.ContainsKey(def.DeviceName));
+            }).ToList();
+        }
+
+        private void StopLiveValues()
+        {
+            if (mLiveTimer != null)
+                mLiveTimer.Dispose();
+            mLiveTimer = null;
+        }
+
+        /// <summary>One cycle of the live meter: counts each connected device's data sequence tag up, re-reads its
+        /// tag table and hands every tag of the client's list that the table holds its value through NewTagValue.
+        /// A cycle that fails (the table being edited, the tag list changing) is dropped, as a meter drops one.</summary>
+        private void LiveValues(object state)
+        {
+            try
+            {
+                foreach (KeyValuePair<string, SimulatedMeter> device in mDevices.ToList())
+                {
+                    string[] sequence = device.Value.ReadTagTable().FirstOrDefault(r => r[0].EndsWith("$DataSequence$Val"));
+                    if (sequence != null)
+                        device.Value.WriteTag(sequence[0], long.Parse(sequence[2], CultureInfo.InvariantCulture) + 1);
+                    var values = new Dictionary<string, string>();
+                    foreach (string[] row in device.Value.ReadTagTable())
+                        values[row[0]] = row[2];
+                    foreach (IssTag tag in Tags.ToList())
+                    {
+                        string value;
+                        string name = tag.Definition.TagAddress ?? tag.Name;
+                        if ((string.IsNullOrEmpty(tag.Definition.DeviceName) || tag.Definition.DeviceName == device.Key) && values.TryGetValue(name, out value))
+                        {
+                            tag.TagValue = ToValue(value, tag.Definition.DataType);
+                            Raise(NewTagValue, tag);
+                        }
+                    }
+                }
+            }
+            catch (Exception)
+            {
+            }
         }
         #endregion
 
@@ -134,6 +194,7 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase
         public void LogoutFromDevice(string device)
         {
             Raise(InformationReport, new MmsSecurityUpdate { DeviceName = device, LoggedIn = false, Message = "logout" });
+            Raise(InformationReport, new MmsInformationReportInfo { DeviceName = device, Message = "logout" });
         }
 
         /// <summary>Sets the meter clock: the simulated meter keeps it in the tag System$DateTime when it has one.</summary>
@@ -170,6 +231,7 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase
             {
                 string device = string.IsNullOrEmpty(tags[i].Definition.DeviceName) ? mDevices.Keys.FirstOrDefault() : tags[i].Definition.DeviceName;
                 bool ok = Device(device).WriteTag(tags[i].Definition.TagAddress ?? tags[i].Name, values[i]);
+                ok = Device(device).WriteParameter(tags[i].Definition.TagAddress ?? tags[i].Name, values[i]) || ok;
                 result[i] = ok ? EQuality.QUALITY_GOOD : EQuality.QUALITY_BAD;
                 if (ok)
                     tags[i].TagValue = values[i];
@@ -212,8 +274,8 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase
             UploadParameters(device, new List<string> { path, path2, path3 }, options, afbsToRemove);
         }
 
-        /// <summary>Copies each local upload folder's files into the meter's AFB folder and removes the given
-        /// AFB instances ("Name/I0x"); reports ParamSuccess or ParamError.</summary>
+        /// <summary>Copies each X.par of the k-th local upload folder (k from 0) to the meter's AFB/X/I0{k+1}/X.par
+        /// and removes the given AFB instances ("Name/I0x"); reports ParamSuccess or ParamError.</summary>
         public void UploadParameters(string device, List<string> afbLocations, object options, List<string> afbsToRemove)
         {
             try
@@ -222,13 +284,14 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase
                 if (afbsToRemove != null)
                     foreach (string afb in afbsToRemove)
                         meter.DeleteDirectory(AfbFolder + "/" + afb);
-                foreach (string location in afbLocations.Where(l => !string.IsNullOrEmpty(l) && Directory.Exists(l)))
+                for (int k = 0; k < afbLocations.Count; k++)
                 {
-                    string root = Path.GetFullPath(location).TrimEnd(Path.DirectorySeparatorChar);
-                    foreach (string file in Directory.GetFiles(root, "*", SearchOption.AllDirectories))
+                    if (string.IsNullOrEmpty(afbLocations[k]) || !Directory.Exists(afbLocations[k]))
+                        continue;
+                    foreach (string file in Directory.GetFiles(afbLocations[k], "*.par"))
                     {
-                        string relative = file.Substring(root.Length + 1).Replace(Path.DirectorySeparatorChar, '/');
-                        meter.WriteFile(AfbFolder + "/" + relative, File.ReadAllBytes(file));
+                        string afb = Path.GetFileNameWithoutExtension(file);
+                        meter.WriteFile(string.Format("{0}/{1}/I{2:00}/{1}.par", AfbFolder, afb, k + 1), File.ReadAllBytes(file));
                     }
                 }
                 Raise(ParamSuccess, afbLocations);
@@ -241,10 +304,67 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase
         #endregion
 
         #region Program invocations
+        /// <summary>Carries out a program of the meter from its argument "function(arguments)": Users changePwd(user,hash),
+        /// System GetNetInfo() / SetIPAddress(hex) / resetBattery() / reboot(), TimeCron setTime(yyMMddHHmmss...), DSP_DIAG
+        /// SampleDataStart / DetectionDataStart. The answer comes as an information report; any other program, or one
+        /// that fails, answers "illegal Request" with an error code.</summary>
         public void StartProgramInvocation(string device, string program, string argument)
         {
-            Device(device);
-            Raise(InformationReport, new MmsInformationReportStatus { DeviceName = device, Message = program + " started " + argument });
+            SimulatedMeter meter = Device(device);
+            Match call = Regex.Match(argument ?? string.Empty, @"^(\w+)(?:\((.*)\))?$");
+            string function = call.Groups[1].Value;
+            string[] args = call.Groups[2].Value.Split(',');
+            string answer = null;
+            bool info = false;
+            switch (program + "." + function)
+            {
+                case "Users_I01_PI_Users.changePwd":
+                    if (args.Length == 2 && meter.ChangePassword(args[0], args[1]))
+                        answer = "changePwd done";
+                    break;
+                case "System_I01_PI_System.GetNetInfo":
+                    answer = meter.NetInfo();
+                    info = true;
+                    break;
+                case "System_I01_PI_System.SetIPAddress":
+                    if (Regex.IsMatch(args[0], "^[0-9A-Fa-f]{8}$"))
+                    {
+                        meter.SetNetInfo("IP", args[0].ToUpperInvariant());
+                        answer = "SetIPAddress done";
+                    }
+                    break;
+                case "System_I01_PI_System.resetBattery":
+                    if (meter.WriteTag("System$I01$DevState$BattCap$Val", 100) | meter.WriteTag("System$I01$DevState$OpHCount$Val", 0))
+                        answer = "resetBattery done";
+                    break;
+                case "System_I01_PI_System.reboot":
+                    StopCommunication();
+                    StartCommunication(false, true, 0);
+                    answer = "reboot done";
+                    break;
+                case "TimeCron_I01_PI_TimeCron.setTime":
+                    DateTime time;
+                    if (args[0].Length >= 12 && DateTime.TryParseExact(args[0].Substring(0, 12), "yyMMddHHmmss", CultureInfo.InvariantCulture, DateTimeStyles.None, out time)
+                        && meter.WriteTag("System$DateTime", time.ToString("s", CultureInfo.InvariantCulture)))
+                        answer = "setTime done";
+                    break;
+                case "MeasAppl_I01_NGQ_PI_DSP_DIAG.SampleDataStart":
+                    meter.WriteSampleData();
+                    answer = "SampleDataDone";
+                    info = true;
+                    break;
+                case "MeasAppl_I01_NGQ_PI_DSP_DIAG.DetectionDataStart":
+                    meter.WriteDetectionData();
+                    answer = "DetectionDataDone";
+                    info = true;
+                    break;
+            }
+            if (answer == null)
+                Raise(InformationReport, new MmsInformationReportStatus { DeviceName = device, Message = "illegal Request", ErrCode = 1 });
+            else if (info)
+                Raise(InformationReport, new MmsInformationReportInfo { DeviceName = device, Message = answer });
+            else
+                Raise(InformationReport, new MmsInformationReportStatus { DeviceName = device, Message = answer });
         }
 
         public void StopProgramInvocation(string device, string program)
@@ -262,25 +382,26 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase
 
         public void ReadArchive(string device, string name, CancellationToken token)
         {
-            ReadArchive(device, name, (rows, i) => true, token);
+            ReadArchive(device, name, (columns, row, i) => true, token);
         }
 
         public void ReadArchive(string device, string name, uint first, uint last, CancellationToken token)
         {
-            ReadArchive(device, name, (rows, i) => i >= first && i < last, token);
+            ReadArchive(device, name, (columns, row, i) => i >= first && i < last, token);
         }
 
         /// <summary>Entries whose OccurrenceTime column lies between from and to.</summary>
         public void ReadArchive(string device, string name, DateTime from, DateTime to, CancellationToken token)
         {
-            ReadArchive(device, name, (row, i) =>
+            ReadArchive(device, name, (columns, row, i) =>
             {
                 DateTime t;
-                return row.Length > 0 && DateTime.TryParse(row[0], CultureInfo.InvariantCulture, DateTimeStyles.None, out t) && t >= from && t <= to;
+                int c = Array.IndexOf(columns, "OccurrenceTime");
+                return c >= 0 && c < row.Length && DateTime.TryParse(row[c], CultureInfo.InvariantCulture, DateTimeStyles.None, out t) && t >= from && t <= to;
             }, token);
         }
 
-        private void ReadArchive(string device, string name, Func<string[], uint, bool> take, CancellationToken token)
+        private void ReadArchive(string device, string name, Func<string[], string[], uint, bool> take, CancellationToken token)
         {
             try
             {
@@ -291,7 +412,7 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase
                 for (int i = 1; i < rows.Count; i++)
                 {
                     token.ThrowIfCancellationRequested();
-                    if (!take(rows[i], (uint)(i - 1)))
+                    if (!take(rows[0], rows[i], (uint)(i - 1)))
                         continue;
                     var entry = new MmsArchiveEntry();
                     for (int c = 0; c < rows[0].Length && c < rows[i].Length; c++)
@@ -313,7 +434,8 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase
             SimulatedMeter meter;
             if (device != null && mDevices.TryGetValue(device, out meter))
                 return meter;
-            meter = SimulatedMeter.ForDevice(device);
+            DeviceDefinition def = mDeviceDefinitions.FirstOrDefault(d => d.DeviceName == device);
+            meter = SimulatedMeter.ForDevice(device, def == null ? null : def.Settings);
             if (meter == null)
                 throw new IOException("No simulated meter for device '" + device + "': set " + SimulatedMeter.FolderSetting + " or " + SimulatedMeter.FolderVariable);
             if (device != null)

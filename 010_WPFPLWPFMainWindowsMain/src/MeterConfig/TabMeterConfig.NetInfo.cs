@@ -1,8 +1,8 @@
 /*
- * The meter's answer to the GetNetInfo() program invocation that InitIpAddress starts. The report
- * text holds "name=value" pairs separated by ';', ',' or line breaks: the IP address, net mask,
- * default gateway, DHCP, SNTP server, SNTP time zone and SNTP poll interval. Addresses may come as
- * eight hex digits (the form SetIPAddress takes) or dotted. Other reports are left alone.
+ * The meter's answer to the GetNetInfo() program invocation that InitIpAddress starts: an information
+ * report whose text holds "name=value" pairs separated by ';' (IP, NetMask, Gateway, DHCP, SNTPServer,
+ * SNTPTimeZone, SNTPPollInterval), the addresses as eight hex digits (the form SetIPAddress takes).
+ * Other reports are left alone.
  */
 using System;
 using Midafen.CommManager.Protocols.Mms.MMSBase.ProgramInvocations;
@@ -25,33 +25,25 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             try
             {
                 bool found = false;
-                string message = report.Message ?? string.Empty;
-                foreach (string pair in message.Split(new[] { ';', ',', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+                foreach (string pair in (report.Message ?? string.Empty).Split(';'))
                 {
-                    int eq = pair.IndexOf('=');
-                    if (eq < 1)
+                    string[] nameValue = pair.Split('=');
+                    if (nameValue.Length != 2)
                     {
                         continue;
                     }
-                    string key = pair.Substring(0, eq).Trim().ToUpper();
-                    string value = pair.Substring(eq + 1).Trim();
+                    switch (nameValue[0])
+                    {
+                        case "IP": MeterIPAddress = PrireRia.Utils.Utils.HexIpToIpString(nameValue[1]); break;
+                        case "NetMask": NetMask = PrireRia.Utils.Utils.HexIpToIpString(nameValue[1]); break;
+                        case "Gateway": DefaultGateway = PrireRia.Utils.Utils.HexIpToIpString(nameValue[1]); break;
+                        case "DHCP": DHCP = nameValue[1]; break;
+                        case "SNTPServer": SNTPServer = PrireRia.Utils.Utils.HexIpToIpString(nameValue[1]); break;
+                        case "SNTPTimeZone": SNTPTimeZone = nameValue[1]; break;
+                        case "SNTPPollInterval": SNTPPollInterval = nameValue[1]; break;
+                        default: continue;
+                    }
                     found = true;
-                    if (key.Contains("MASK"))
-                        NetMask = NetAddress(value);
-                    else if (key.Contains("GATEWAY"))
-                        DefaultGateway = NetAddress(value);
-                    else if (key.Contains("DHCP"))
-                        DHCP = value;
-                    else if (key.Contains("ZONE"))
-                        SNTPTimeZone = value;
-                    else if (key.Contains("POLL"))
-                        SNTPPollInterval = value;
-                    else if (key.Contains("SNTP"))
-                        SNTPServer = NetAddress(value);
-                    else if (key.Contains("IP"))
-                        MeterIPAddress = NetAddress(value);
-                    else
-                        found = false;
                 }
                 if (found)
                 {
@@ -62,15 +54,6 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             {
                 PrireRia.Utils.Utils.WriteException(ex, "");
             }
-        }
-
-        private static string NetAddress(string value)
-        {
-            if (value.Length == 8 && !value.Contains("."))
-            {
-                return PrireRia.Utils.Utils.HexIpToIpString(value);
-            }
-            return value;
         }
     }
 }
