@@ -176,10 +176,11 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase.VMD
         }
 
         /// <summary>The network settings of netinfo.txt ("name=value" lines) as the GetNetInfo() answer: the pairs
-        /// joined by ';'.</summary>
+        /// joined by ';'; null when the meter has no netinfo.txt.</summary>
         public string NetInfo()
         {
-            return string.Join(";", File.ReadAllLines(Path.Combine(Root, NetInfoName)).Where(l => l.Contains("=")));
+            string path = Path.Combine(Root, NetInfoName);
+            return File.Exists(path) ? string.Join(";", File.ReadAllLines(path).Where(l => l.Contains("="))) : null;
         }
 
         /// <summary>Sets one network setting in netinfo.txt (e.g. IP), adding the line when it is missing.</summary>
