@@ -157,7 +157,7 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase.VMD
             string path = Path.Combine(Root, "users.csv");
             if (!File.Exists(path))
                 return false;
-            return File.ReadAllLines(path).Select(l => l.Split(';')).Any(p => p.Length >= 2 && p[0] == user && p[1].Length > 2 && UnixCrypt.Crypt(p[1].Substring(0, 2), password) == p[1]);
+            return File.ReadAllLines(path).Select(l => l.Split(';')).Any(p => p.Length >= 2 && p[0] == user && p[1].Length > 2 && WPF.PL.WPFMain.Windows.Main.Security.UnixCrypt.Crypt(p[1].Substring(0, 2), password) == p[1]);
         }
 
         /// <summary>Stores a user's new password hash in users.csv; false when the meter has no such user.</summary>
