@@ -19,11 +19,6 @@ namespace C1.WPF.C1Chart
         public static readonly DependencyProperty SizeProperty = DependencyProperty.RegisterAttached(
             "Size", typeof(double), typeof(BarColumnOptions), new PropertyMetadata(0.7, C1Chart.OnPropertyChanged));
 
-        public static double GetSize(C1Chart chart)
-        {
-            return (double)chart.GetValue(SizeProperty);
-        }
-
         public static void SetSize(C1Chart chart, double value)
         {
             chart.SetValue(SizeProperty, value);

@@ -54,10 +54,10 @@ namespace C1.WPF.C1Chart
         {
         }
 
-        /// <summary>A value the value axis must include; NaN for none.</summary>
+        /// <summary>A value the value axis must include: 0, the base the 3D bars rise from (Renderer3D.Generate).</summary>
         internal double GetMinimum()
         {
-            return double.NaN;
+            return 0;
         }
 
         /// <summary>How many series are drawn side by side with the given clustered setting.</summary>

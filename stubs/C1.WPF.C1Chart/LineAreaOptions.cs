@@ -19,11 +19,6 @@ namespace C1.WPF.C1Chart
         public static readonly DependencyProperty OptimizationRadiusProperty = DependencyProperty.RegisterAttached(
             "OptimizationRadius", typeof(double), typeof(LineAreaOptions), new PropertyMetadata(double.NaN, C1Chart.OnPropertyChanged));
 
-        public static double GetOptimizationRadius(DependencyObject obj)
-        {
-            return (double)obj.GetValue(OptimizationRadiusProperty);
-        }
-
         public static void SetOptimizationRadius(DependencyObject obj, double value)
         {
             obj.SetValue(OptimizationRadiusProperty, value);

@@ -15,23 +15,9 @@ namespace C1.WPF.C1Chart
     /// <summary>Options of polar and radar charts, set on the chart.</summary>
     public static class PolarRadarOptions
     {
-        /// <summary>Angle of the first axis in degrees.</summary>
-        public static readonly DependencyProperty StartingAngleProperty = DependencyProperty.RegisterAttached(
-            "StartingAngle", typeof(double), typeof(PolarRadarOptions), new PropertyMetadata(0.0, C1Chart.OnPropertyChanged));
-
-        public static double GetStartingAngle(C1Chart chart)
-        {
-            return (double)chart.GetValue(StartingAngleProperty);
-        }
-
-        public static void SetStartingAngle(C1Chart chart, double value)
-        {
-            chart.SetValue(StartingAngleProperty, value);
-        }
-
+        /// <summary>Clears the options set on the chart; this program sets none.</summary>
         internal static void Reset(C1Chart chart)
         {
-            chart.ClearValue(StartingAngleProperty);
         }
     }
 }

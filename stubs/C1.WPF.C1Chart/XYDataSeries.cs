@@ -15,18 +15,7 @@ namespace C1.WPF.C1Chart
     /// <summary>A series of X and Y values.</summary>
     public class XYDataSeries : DataSeries
     {
-        /// <summary>Identifies the <see cref="XValuesSource"/> dependency property.</summary>
-        public static readonly DependencyProperty XValuesSourceProperty = DependencyProperty.Register(
-            "XValuesSource", typeof(IEnumerable), typeof(XYDataSeries), new PropertyMetadata(null, OnXChanged));
-
         BindingBase _xbinding;
-
-        /// <summary>X values taken from any sequence of numbers or dates.</summary>
-        public IEnumerable XValuesSource
-        {
-            get { return (IEnumerable)GetValue(XValuesSourceProperty); }
-            set { SetValue(XValuesSourceProperty, value); }
-        }
 
         /// <summary>Binding of the X value to an item.</summary>
         public BindingBase XValueBinding
@@ -35,21 +24,9 @@ namespace C1.WPF.C1Chart
             set { _xbinding = value; AssignPropertyChanged("XValueBinding"); }
         }
 
-        static void OnXChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            ((XYDataSeries)d).AssignPropertyChanged(e.Property.Name);
-        }
-
         internal override BindingBase[] GetBindings()
         {
             return new[] { ValueBinding, XValueBinding };
-        }
-
-        internal override IEnumerable GetDirectValues(int dim)
-        {
-            if (dim == 1)
-                return XValuesSource;
-            return base.GetDirectValues(dim);
         }
     }
 }
