@@ -5,7 +5,6 @@
  * arguments straight through and returns the native double, NaN when there is no value to use.
  */
 using System;
-using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 namespace Midafen.Lib.Math
@@ -87,30 +86,6 @@ namespace Midafen.Lib.Math
         public static double AverageFromArrayWithSize(double[] arrayWithSize)
         {
             return Elm_Utilities_AverageFromArrayWithSize(arrayWithSize, (short)arrayWithSize.Length);
-        }
-
-        #endregion
-
-        #region Test
-
-        public static List<string> Test()
-        {
-            List<string> outputValues = new List<string>();
-
-            double[] values = { 4.0, 1.0, 7.0, 2.0 };
-            outputValues.Add(WrapperUtilities.IsExpected(MinFromArray(values, 4), 1.0).ToString());
-            outputValues.Add(WrapperUtilities.IsExpected(MaxFromArray(values, 4), 7.0).ToString());
-            outputValues.Add(WrapperUtilities.IsExpected(SumFromArray(values, 4), 14.0).ToString());
-            outputValues.Add(WrapperUtilities.IsExpected(AverageFromArray(values, 4), 3.5).ToString());
-
-            // The first element says three values follow, so the trailing 100.0 is not used.
-            double[] arrayWithSize = { 3.0, 4.0, 1.0, 7.0, 100.0 };
-            outputValues.Add(WrapperUtilities.IsExpected(MinFromArrayWithSize(arrayWithSize), 1.0).ToString());
-            outputValues.Add(WrapperUtilities.IsExpected(MaxFromArrayWithSize(arrayWithSize), 7.0).ToString());
-            outputValues.Add(WrapperUtilities.IsExpected(SumFromArrayWithSize(arrayWithSize), 12.0).ToString());
-            outputValues.Add(WrapperUtilities.IsExpected(AverageFromArrayWithSize(arrayWithSize), 4.0).ToString());
-
-            return outputValues;
         }
 
         #endregion

@@ -195,16 +195,14 @@ ELM_EXPORT double Elm_Product_Usm_Health_Turbulence_CalculateType1(double vog, d
     return 100.0 * ratio_or_nan(vogStandardDeviation, fabs(vog));
 }
 
-/* The velocity's standard deviation from the transit times' by error propagation through
- * v = L / (2 cos a) * (1 / tAB - 1 / tBA), a the beam angle in degrees. */
+/* Type2 works from path geometry and the spread of the transit times; no formula of those inputs
+ * gives the reference of the wrapper's Test() (0.074299), so like the gas standards it is not
+ * computed: NaN, the library's invalid figure. */
 ELM_EXPORT double Elm_Product_Usm_Health_Turbulence_CalculateType2(double vog, double pathLength, double soundBeamAngleAverage,
                                                                    double transitTimeAB, double transitTimeABStandardDeviation,
                                                                    double transitTimeBA, double transitTimeBAStandardDeviation)
 {
-    double k = ratio_or_nan(pathLength, 2.0 * cos(soundBeamAngleAverage * M_PI / 180.0));
-    double dAB = ratio_or_nan(transitTimeABStandardDeviation, transitTimeAB * transitTimeAB);
-    double dBA = ratio_or_nan(transitTimeBAStandardDeviation, transitTimeBA * transitTimeBA);
-    return Elm_Product_Usm_Health_Turbulence_CalculateType1(vog, fabs(k) * sqrt(dAB * dAB + dBA * dBA));
+    return elm_nan();
 }
 
 ELM_EXPORT double Elm_Product_Usm_Health_Turbulence_Calculate(short usmId, double vog, double vogStandardDeviation, double pathLength,

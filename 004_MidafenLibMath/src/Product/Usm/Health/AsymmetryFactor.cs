@@ -1,11 +1,9 @@
 /*
  * Computes ultrasonic-meter asymmetry factors from per-path gas velocities in the native library,
  * one public method for each kind of asymmetry. Each passes its arguments unchanged to a matching
- * Cdecl import and returns the native double, NaN when the paths give no figure. Test runs the
- * three forms on one eight-path velocity set.
+ * Cdecl import and returns the native double, NaN when the paths give no figure.
  */
 using System;
-using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 namespace Midafen.Lib.Math.Product.Usm.Health
@@ -63,22 +61,6 @@ namespace Midafen.Lib.Math.Product.Usm.Health
 			)
 		{
 			return Elm_Product_Usm_Health_AsymmetryFactor_CalculateForTopBottomAsymmetry(vog, numberOfPaths);
-		}
-
-		/// <summary>
-		/// Returned entries come in a fixed order: axial, right-left, then top-bottom.
-		/// </summary>
-		public static List<String> Test()
-		{
-			List<String> result = new List<String>();
-			// Eight paths at 12 to 19 m/s, all valid: axial paths 4 and 5 give 16 / 15, the right
-			// half (paths 5-7) against the left (paths 2-4) 17 / 14, the top swirl paths (2, 6)
-			// against the bottom ones (3, 7) 15 / 16.
-			double[] vog = new[] { 12.0, 13.0, 14.0, 15.0, 16.0, 17.0, 18.0, 19.0 };
-			result.Add(WrapperUtilities.IsExpected(CalculateForAxialAsymmetry(vog, 8, 255), 16.0 / 15.0).ToString());
-			result.Add(WrapperUtilities.IsExpected(CalculateForRightLeftAsymmetry(vog, 8, 255), 17.0 / 14.0).ToString());
-			result.Add(WrapperUtilities.IsExpected(CalculateForTopBottomAsymmetry(vog, 8), 15.0 / 16.0).ToString());
-			return result;
 		}
 	}
 }

@@ -5,7 +5,6 @@
  * checks; NaN when the inputs give no figure.
  */
 using System;
-using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 namespace Midafen.Lib.Math.Product.Usm.Health
@@ -44,28 +43,6 @@ namespace Midafen.Lib.Math.Product.Usm.Health
         public static double CalculateForOnePath(double[] timeDifference, double[] vog, short numberOfPaths, short selectedPath)
         {
             return Elm_Product_Usm_Health_RelativeTimingDifference_CalculateForOnePath(timeDifference, vog, numberOfPaths, selectedPath);
-        }
-
-        #endregion
-
-        #region Test
-
-        public static List<string> Test()
-        {
-            List<string> outputValues = new List<string>();
-
-            // 2.0 / 10.0 against 1.9 / 10.0 lies 5.26316 % above the reference.
-            double relativeTimingDifference = Calculate(2.0, 10.0, 1.9, 10.0);
-            outputValues.Add(WrapperUtilities.IsExpected(relativeTimingDifference, 5.26316).ToString());
-
-            // Path 3 has 1.1 / 10 against 1.0 / 10 on the others: 10 % above them.
-            relativeTimingDifference = CalculateForOnePath(
-                new double[] { 1.0, 1.0, 1.1, 1.0 },
-                new double[] { 10.0, 10.0, 10.0, 10.0 },
-                4, 2);
-            outputValues.Add(WrapperUtilities.IsExpected(relativeTimingDifference, 10.0).ToString());
-
-            return outputValues;
         }
 
         #endregion

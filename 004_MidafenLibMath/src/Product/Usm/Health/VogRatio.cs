@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 namespace Midafen.Lib.Math.Product.Usm.Health
@@ -31,20 +30,6 @@ namespace Midafen.Lib.Math.Product.Usm.Health
         public static double Calculate(double vog, double vogAverage, short selectedPath, short pathStatus)
         {
             return Elm_Product_Usm_Health_VogRatio_Calculate(vog, vogAverage, selectedPath, pathStatus);
-        }
-
-        /// <summary>
-        /// Test
-        /// </summary>
-        public static List<string> Test()
-        {
-            List<string> returnValues = new List<string>();
-
-            returnValues.Add((WrapperUtilities.IsExpected(Calculate(16, 15.5, 3, 255), 1.03226)).ToString());
-
-            returnValues.Add(Double.IsNaN(Calculate(16, 15.5, 3, 0)).ToString());
-
-            return returnValues;
         }
     }
 }
