@@ -136,8 +136,7 @@ namespace EvdeNia
             {
                 if (mNextIndex < 2)
                     return 0.0;
-                double average = Average;
-                return Math.Sqrt(Accumulated().Sum(v => (v - average) * (v - average)) / (mNextIndex - 1));
+                return PrireRia.Utils.Utils.CalcStdDev(Accumulated());
             }
         }
 

@@ -6,15 +6,13 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
 {
     /// <summary>
     /// A calibration segment of a data log as the reference-case screen lists it. While the segment
-    /// is open, each logged gas velocity (MeasVLine) is added: VOG becomes their mean and StdDev
-    /// their standard deviation (Welford's running sums), both kept in the LogSegment so that they
-    /// are saved with the log header.
+    /// is open, each logged gas velocity (MeasVLine) is added: VOG becomes their running mean and
+    /// StdDev their running standard deviation (Utils.UpdateRunningAverage / UpdateRunningStdDev),
+    /// both kept in the LogSegment so that they are saved with the log header.
     /// </summary>
     public class CalibrationLogSegmentView : INotifyPropertyChanged
     {
         private int mCount;
-        private double mMean;
-        private double mM2;
 
         public CalibrationLogSegmentView(LogSegment segment)
         {
@@ -71,12 +69,8 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             {
                 return;
             }
-            mCount++;
-            double delta = vog - mMean;
-            mMean += delta / mCount;
-            mM2 += delta * (vog - mMean);
-            LogSegment.VOG = mMean;
-            LogSegment.StdDev = mCount > 1 ? Math.Sqrt(mM2 / (mCount - 1)) : 0;
+            LogSegment.VOG = PrireRia.Utils.Utils.UpdateRunningAverage(LogSegment.VOG, vog, mCount);
+            LogSegment.StdDev = PrireRia.Utils.Utils.UpdateRunningStdDev(LogSegment.VOG, LogSegment.StdDev, mCount++, vog);
         }
 
         private void LogSegment_PropertyChanged(object sender, PropertyChangedEventArgs e)
