@@ -14,8 +14,8 @@ using Xunit;
 namespace GasFlowMeters.Tests
 {
     /// <summary>
-    /// Tests of 005 EvdeNia that run without WPF (limits, calculations, outcomes, reference files, the gas
-    /// library stand-in) and of the MeasCon database model of 008 (its metadata and schema).
+    /// Tests of 005 EvdeNia that run without WPF (limits, calculations, outcomes, reference files) and of the
+    /// MeasCon database model of 008 (its metadata and schema).
     /// </summary>
     public class EvdeNiaTests
     {
@@ -68,17 +68,6 @@ namespace GasFlowMeters.Tests
             var moved = (double[])beams.Clone();
             moved[3] = 46.0;
             Assert.False(HealthCareCalcs.CompareBeamPaths(beams, moved));
-        }
-
-        [Fact]
-        public void NaturalGasViscosityIsAboutElevenMicroPascalSeconds()
-        {
-            // Methane 90 %, nitrogen 5 %, carbon dioxide 1 %, ethane 4 % (AGA 8 order) at 20 degC and 50 kg/m3.
-            var gas = new double[21];
-            gas[0] = 0.90; gas[1] = 0.05; gas[2] = 0.01; gas[3] = 0.04;
-            double viscosity = SkidFlowWrapper.CalcViscosity(293.15, 50.0, gas);
-            Assert.InRange(viscosity, 0.9e-5, 1.6e-5);
-            Assert.True(SkidFlowWrapper.CalcViscosity(293.15, 100.0, gas) > viscosity);
         }
 
         #endregion

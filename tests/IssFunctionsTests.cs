@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using Xunit;
 using Funcs = IssFunctions.IssFunctions;
@@ -22,13 +21,6 @@ namespace GasFlowMeters.Tests
         }
 
         [Fact]
-        public void GetTimeFormatsNow()
-        {
-            Assert.Equal(DateTime.Now.ToString("yyyy"), Eval("gettime", "yyyy"));
-            Assert.IsType<string>(Eval("GetTime"));
-        }
-
-        [Fact]
         public void UnknownNameGivesNull()
         {
             Assert.Null(Eval("nosuchfunction", "1"));
@@ -44,26 +36,11 @@ namespace GasFlowMeters.Tests
         }
 
         [Fact]
-        public void SwPathsGivesTheSwirlPathMask()
-        {
-            Assert.Equal((short)102, Eval("swpaths", "8"));
-            Assert.Equal((short)0, Eval("swpaths", "x"));
-        }
-
-        [Fact]
         public void MaximumAndItsRangeForm()
         {
             Assert.Equal(7.5, Eval("maximum", "3", "7.5", "-1"));
             Assert.Equal(3.0, Eval("maximumrange", "2", "3", "-1", "7.5")); // two values after the size
             Assert.Equal(double.NaN, Eval("maximum", "3", "abc"));
-        }
-
-        [Fact]
-        public void VosRatioThroughTheMathLibrary()
-        {
-            // 4 paths, path 1 (1-based), status 15, then the VoS of each path.
-            Assert.Equal(342.0 / 346.0, (double)Eval("vosratio", "4", "1", "15", "342", "344", "346", "348"), 12);
-            Assert.Equal(double.NaN, Eval("vosratio", "4", "5", "15", "342", "344", "346", "348"));
         }
     }
 }

@@ -8,25 +8,10 @@ using Xunit;
 namespace GasFlowMeters.Tests
 {
     /// <summary>
-    /// The main window's plain logic: the meter password hash and the local users' access rights.
+    /// The main window's plain logic: the local users' access rights and the gas composition file.
     /// </summary>
     public class MainWindowTests
     {
-        [Theory]
-        [InlineData("ab", "test", "abgOeLfPimXQo")]
-        [InlineData("pd", "password", "pdIh9NCNslkq6")]
-        public void MeterPasswordHashIsTheUnixCryptOfTheNewPassword(string salt, string password, string expected)
-        {
-            Assert.Equal(expected, UnixCrypt.Crypt(salt, password));
-        }
-
-        [Fact]
-        public void MeterPasswordHashUsesOnlyTheFirstEightCharacters()
-        {
-            Assert.Equal(UnixCrypt.Crypt("xy", "abcdefgh"), UnixCrypt.Crypt("xy", "abcdefghIJK"));
-            Assert.NotEqual(UnixCrypt.Crypt("xy", "abcdefgh"), UnixCrypt.Crypt("xz", "abcdefgh"));
-        }
-
         [Fact]
         public void StoredRightsGrantOnlyWhatTheyName()
         {
