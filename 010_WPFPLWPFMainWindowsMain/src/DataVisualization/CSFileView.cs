@@ -16,17 +16,11 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
         {
             File = file;
             Meter = meter;
-            ParentName = parentName;
         }
 
         public CSFile File { get; private set; }
 
         public SonicMeter Meter { get; private set; }
-
-        /// <summary>
-        /// The title of the tree group the file is listed under.
-        /// </summary>
-        public string ParentName { get; private set; }
 
         public string Name
         {
