@@ -20,22 +20,19 @@ namespace PrireRia.Utils
         private readonly List<MapiRecipDesc> mRecipients = new List<MapiRecipDesc>();
         private readonly List<string> mAttachments = new List<string>();
 
-        /// <summary>Result code of the last send (0 = success).</summary>
-        public int LastError { get; private set; }
-
-        public bool AddRecipientTo(string email)
+        public void AddRecipientTo(string email)
         {
-            return AddRecipient(email, MAPI_TO);
+            AddRecipient(email, MAPI_TO);
         }
 
-        public bool AddRecipientCC(string email)
+        public void AddRecipientCC(string email)
         {
-            return AddRecipient(email, MAPI_CC);
+            AddRecipient(email, MAPI_CC);
         }
 
-        public bool AddRecipientBCC(string email)
+        public void AddRecipientBCC(string email)
         {
-            return AddRecipient(email, MAPI_BCC);
+            AddRecipient(email, MAPI_BCC);
         }
 
         public void AddAttachment(string path)
@@ -49,12 +46,9 @@ namespace PrireRia.Utils
             return SendMail(subject, body, MAPI_LOGON_UI | MAPI_DIALOG);
         }
 
-        private bool AddRecipient(string email, int type)
+        private void AddRecipient(string email, int type)
         {
-            if (string.IsNullOrEmpty(email))
-                return false;
             mRecipients.Add(new MapiRecipDesc { recipClass = type, name = email });
-            return true;
         }
 
         private int SendMail(string subject, string body, int how)
@@ -68,22 +62,13 @@ namespace PrireRia.Utils
                 foreach (string path in mAttachments)
                     fileDescs.Add(new MapiFileDesc { position = -1, path = path, name = Path.GetFileName(path) });
                 msg.files = files = Alloc(fileDescs, out msg.fileCount);
-                LastError = MAPISendMail(IntPtr.Zero, IntPtr.Zero, msg, how, 0);
-            }
-            catch (DllNotFoundException)
-            {
-                LastError = -1;
-            }
-            catch (EntryPointNotFoundException)
-            {
-                LastError = -1;
+                return MAPISendMail(IntPtr.Zero, IntPtr.Zero, msg, how, 0);
             }
             finally
             {
                 Free<MapiRecipDesc>(recips, mRecipients.Count);
                 Free<MapiFileDesc>(files, mAttachments.Count);
             }
-            return LastError;
         }
 
         private static IntPtr Alloc<T>(List<T> items, out int count)
