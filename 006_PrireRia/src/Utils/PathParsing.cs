@@ -24,8 +24,6 @@ namespace PrireRia.Utils
         /// <summary>The instance name (I01 …) in a file path or tag name; I01 when there is none.</summary>
         public static string GetI0FromPath(string path)
         {
-            if (string.IsNullOrEmpty(path))
-                return "I01";
             Match m = Regex.Match(path, @"(?:^|[\\/$])(I0[0-9])(?=$|[\\/$])");
             return m.Success ? m.Groups[1].Value : "I01";
         }
@@ -33,7 +31,7 @@ namespace PrireRia.Utils
         /// <summary>The number of an instance name: I02 gives 2; 1 when it has none.</summary>
         public static int GetI0NumberFromPath(string i0)
         {
-            Match m = Regex.Match(i0 ?? string.Empty, @"I0?([0-9]+)");
+            Match m = Regex.Match(i0, @"I0?([0-9]+)");
             return m.Success ? int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) : 1;
         }
 
@@ -52,7 +50,7 @@ namespace PrireRia.Utils
         /// <summary>Puts another instance number into the instance names of a text: ("I01", 3) gives I03.</summary>
         public static string UpdateI0Number(string text, int instance)
         {
-            return InstanceRegex.Replace(text ?? string.Empty, GetI0String(instance));
+            return InstanceRegex.Replace(text, GetI0String(instance));
         }
 
         #endregion Instances
@@ -62,15 +60,13 @@ namespace PrireRia.Utils
         /// <summary>The number of a template (array) element at the end of an XPath: …/PathsPaired_3 gives 3; 0 when none.</summary>
         public static int GetTemplateNumber(string xpath)
         {
-            Match m = Regex.Match(xpath ?? string.Empty, @"_([0-9]+)(?:/[^/_]*)?$");
+            Match m = Regex.Match(xpath, @"_([0-9]+)(?:/[^/_]*)?$");
             return m.Success ? int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) : 0;
         }
 
         /// <summary>The XPath of a template element: the last step of the path replaced by the element's name.</summary>
         public static string CreatePath(string xpath, string template)
         {
-            if (string.IsNullOrEmpty(xpath))
-                return template;
             int i = xpath.LastIndexOf('/');
             return (i < 0 ? string.Empty : xpath.Substring(0, i + 1)) + template;
         }
@@ -89,16 +85,16 @@ namespace PrireRia.Utils
         /// <summary>A path in .par form (dots or $ between the names, with or without instance) as an XPath (names joined by /).</summary>
         public static string ConvertParPathToXPath(string parpath)
         {
-            string p = Regex.Replace(parpath ?? string.Empty, @"\$I0[0-9]", string.Empty);
+            string p = Regex.Replace(parpath, @"\$I0[0-9]", string.Empty);
             return p.Replace('$', '/').Replace('.', '/').Replace("//", "/").TrimStart('/');
         }
 
         /// <summary>An XPath as result path in dot form with the instance after the AFB name: MeasAppl/Results/VOS with I01 gives MeasAppl.I01.Results.VOS.</summary>
         public static string ConvertXPathToResultPath(string xpath, string instance)
         {
-            string[] parts = (xpath ?? string.Empty).Replace("//", "/").Trim('/').Split('/');
+            string[] parts = xpath.Replace("//", "/").Trim('/').Split('/');
             var list = new List<string>(parts);
-            if (!string.IsNullOrEmpty(instance) && list.Count > 0 && !InstanceRegex.IsMatch(list.Count > 1 ? list[1] : string.Empty))
+            if (!string.IsNullOrEmpty(instance) && !InstanceRegex.IsMatch(list.Count > 1 ? list[1] : string.Empty))
                 list.Insert(1, instance);
             return string.Join(".", list.ToArray());
         }
@@ -114,7 +110,7 @@ namespace PrireRia.Utils
         /// <summary>True for parameters of the Modbus register tables.</summary>
         public static bool IsModbusRegister(string xpath)
         {
-            return xpath != null && xpath.IndexOf("Modbus", StringComparison.OrdinalIgnoreCase) >= 0
+            return xpath.IndexOf("Modbus", StringComparison.OrdinalIgnoreCase) >= 0
                    && xpath.IndexOf("Register", StringComparison.OrdinalIgnoreCase) >= 0;
         }
 
@@ -125,7 +121,7 @@ namespace PrireRia.Utils
         /// <summary>Name of the AFB of a .par/.def file path (the file name without extension).</summary>
         public static string GetAFBNameFromFilePath(string filepath)
         {
-            return System.IO.Path.GetFileNameWithoutExtension((filepath ?? string.Empty).Replace('\\', '/').Split('/').Last());
+            return System.IO.Path.GetFileNameWithoutExtension(filepath.Replace('\\', '/').Split('/').Last());
         }
 
         /// <summary>Replaces the \uXXXX escapes of a .properties text by their characters.</summary>
@@ -137,31 +133,30 @@ namespace PrireRia.Utils
         /// <summary>True when the status list of a parameter (comma separated) holds the status.</summary>
         public static bool CheckStatus(string status, string statuses)
         {
-            return !string.IsNullOrEmpty(statuses) && statuses.Split(',').Any(s => s.Trim().Equals(status, StringComparison.OrdinalIgnoreCase));
+            return statuses.Split(',').Any(s => s.Trim().Equals(status, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>A comma (separator) list without the items to remove and with the items to add (once each).</summary>
         public static string RemoveItemFromCSV(string csv, string[] remove, string[] add, char separator)
         {
-            var items = (csv ?? string.Empty).Split(separator).Select(s => s.Trim()).Where(s => s.Length > 0).ToList();
-            items.RemoveAll(s => remove != null && remove.Contains(s));
-            if (add != null)
-                foreach (string a in add)
-                    if (!items.Contains(a))
-                        items.Add(a);
+            var items = csv.Split(separator).Select(s => s.Trim()).Where(s => s.Length > 0).ToList();
+            items.RemoveAll(s => remove.Contains(s));
+            foreach (string a in add)
+                if (!items.Contains(a))
+                    items.Add(a);
             return string.Join(separator.ToString(), items.ToArray());
         }
 
         /// <summary>The name of a weighting factor from its label: the label without a leading "Wf"/"WF " prefix.</summary>
         public static string GetWeightingFactorName(string label)
         {
-            return Regex.Replace(label ?? string.Empty, @"^\s*W[fF][_\s]*", string.Empty);
+            return Regex.Replace(label, @"^\s*W[fF][_\s]*", string.Empty);
         }
 
         /// <summary>A health care test name without the "_Test" ending and the separators: "VOS_Ratio_Test" gives "VOS Ratio".</summary>
         public static string CleanUpHealthcareTestName(string testName)
         {
-            string name = Regex.Replace(testName ?? string.Empty, @"_Test$", string.Empty);
+            string name = Regex.Replace(testName, @"_Test$", string.Empty);
             return name.Replace('_', ' ').Trim();
         }
 
@@ -171,10 +166,10 @@ namespace PrireRia.Utils
         /// </summary>
         public static string ConvertProfileFactorName(string testName, string displayName, PrireRia.Meters.eMeterType meterType)
         {
-            if (testName == null || testName.IndexOf("ProfileFactor", StringComparison.OrdinalIgnoreCase) < 0)
+            if (testName.IndexOf("ProfileFactor", StringComparison.OrdinalIgnoreCase) < 0)
                 return displayName;
             string typeName = PrireRia.Meters.MeterPathTypeConfigurations.GetMeterTypeName(meterType);
-            return displayName != null && displayName.StartsWith(typeName) ? displayName : typeName + " " + displayName;
+            return displayName.StartsWith(typeName) ? displayName : typeName + " " + displayName;
         }
 
         #endregion Files and names
