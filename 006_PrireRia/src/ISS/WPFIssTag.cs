@@ -194,15 +194,7 @@ namespace PrireRia.ISS
                 object value = mIssTag.TagValue;
                 if (value == null || value is string || value is bool)
                     return value;
-                double d;
-                try
-                {
-                    d = Convert.ToDouble(value, CultureInfo.InvariantCulture);
-                }
-                catch (Exception)
-                {
-                    return value;
-                }
+                double d = Convert.ToDouble(value, CultureInfo.InvariantCulture);
                 if (!double.IsNaN(Multiplier))
                     d = d * Multiplier;
                 else if (GlobalUnit == Utils.Utils.UnitsUS && !string.IsNullOrEmpty(MetricUnit))
