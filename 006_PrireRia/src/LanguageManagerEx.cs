@@ -35,7 +35,7 @@ namespace PrireRia
             get
             {
                 string dir = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                return System.IO.Path.Combine(dir ?? string.Empty, "Languages");
+                return System.IO.Path.Combine(dir, "Languages");
             }
         }
 
@@ -57,7 +57,7 @@ namespace PrireRia
 
         public override string FormatText(string key, params object[] args)
         {
-            return string.Format(Culture ?? CultureInfo.CurrentCulture, GetText(key), args);
+            return string.Format(Culture, GetText(key), args);
         }
 
         /// <summary>Names of the languages of all .lng files (their LanguageName), in file order.</summary>

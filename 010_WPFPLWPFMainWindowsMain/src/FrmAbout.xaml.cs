@@ -21,13 +21,10 @@ namespace WPF.PL.WPFMain.Windows.Main
             lblProduct.Content = product != null ? product.Product : assembly.GetName().Name;
             lblVersion.Content = assembly.GetName().Version.ToString();
             lblCopyright.Content = copyright != null ? copyright.Copyright : string.Empty;
-            string title = language != null ? language.GetText("About") : "About";
+            string title = language.GetText("About");
             WindowTitle = title;
             Title = title;
-            if (language != null)
-            {
-                btnOK.Content = language.GetText("ButtonOK");
-            }
+            btnOK.Content = language.GetText("ButtonOK");
         }
 
         private void btnOK_Click(object sender, RoutedEventArgs e)

@@ -405,10 +405,10 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
         }
 
-        private string Text(string key, string fallback)
+        /// <summary>The language's text under key (the key itself where the language has none); the second argument names the English wording.</summary>
+        private string Text(string key, string english)
         {
-            string text = mLanguage != null ? mLanguage.GetText(key) : null;
-            return string.IsNullOrEmpty(text) ? fallback : text;
+            return mLanguage.GetText(key);
         }
 
         private static void AddMenuItem(ContextMenu menu, string header, Action action)
