@@ -32,11 +32,6 @@ namespace WPF.PL.WPFMain.Windows.Main
 {
     public partial class MeterManager : UserControl, INotifyPropertyChanged
     {
-        /// <summary>
-        /// Used when FrmMain names no ISS engine: the engine runs on this machine.
-        /// </summary>
-        private const string LocalEngine = "localhost";
-
         private LanguageManagerEx mLanguage;
         private SonicMeter selectedmeter;
 
@@ -95,11 +90,7 @@ namespace WPF.PL.WPFMain.Windows.Main
 
         private string EngineAddress
         {
-            get
-            {
-                FrmMain main = MainForm;
-                return main != null && !string.IsNullOrEmpty(main.ISSEngineIPAddress) ? main.ISSEngineIPAddress : LocalEngine;
-            }
+            get { return MainForm.ISSEngineIPAddress; }
         }
 
         #region Meters
