@@ -23,7 +23,7 @@ namespace GasFlowMeters.Tests
         }
 
         [Fact]
-        public void ConversionsMatchTheirReferences()
+        public void CommonValuesAndConversionsMatchTheirReferences()
         {
             AllTrue(Common.Test, Length.Test, Mass.Test, MassTime.Test, VolumeTime.Test, Pressure.Test, Density.Test,
                     Energy.Test, EnergyVolume.Test);
