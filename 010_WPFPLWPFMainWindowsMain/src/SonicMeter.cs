@@ -7,9 +7,9 @@
  * log belong to each submeter, keyed by its I0 number. The meter's own windows (configuration,
  * preferences, configuration report) are opened from here, as are the saved tag configurations
  * (MeterConfig.xml and the user's exports), the tag writes and the background signal timer.
- * Life cycle: once the client has read the meter's tag list, the meter's AFB files
- * (/SDCard/Current/AFB) are copied into its configuration folder, the parameter tree is read from
- * them, one SubMeter is made for each measuring unit (MeasAppl$I0n) found in the tags, and the
+ * Life cycle: on connect the meter's AFB files (/SDCard/Current/AFB) are copied into its
+ * configuration folder (the tag list reads their .def files); once the client has read the meter's
+ * tag list, the parameter tree is read from them, one SubMeter is made for each measuring unit (MeasAppl$I0n) found in the tags, and the
  * meter reports MSTConnected; the main window's tiles follow these events.
  */
 using System;
@@ -192,15 +192,24 @@ namespace WPF.PL.WPFMain.Windows.Main
 
         public override void InitMeter(string issEngineAddress, WPFMMSClient client, bool connect)
         {
-            base.InitMeter(issEngineAddress, client, connect);
+            // The connection starts once this meter follows the client's events (it answers at once).
+            base.InitMeter(issEngineAddress, client, false);
             Client.TagListRead += Client_TagListRead;
             Client.DirectoryRead += Client_DirectoryRead;
             Client.FileRead += Client_FileRead;
+            // The tag list the client builds next reads the AFB .def files from the local AFB folder:
+            // they are downloaded on connect, before it.
+            Client.MeterConnect += (s, e) => DownloadMeterFiles();
             Client.MeterDisconnect += (s, e) =>
             {
                 StaticTagState = StaticTagStatus.NotRead;
                 Disconnected?.Invoke(this, null);
             };
+            if (connect)
+            {
+                CommStatus = CommunicationStatus.EstablishingCommunicationWithISSEngine;
+                Client.ConnectISS(issEngineAddress);
+            }
         }
 
         private void SonicMeter_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -227,13 +236,25 @@ namespace WPF.PL.WPFMain.Windows.Main
                     }
                     LogClient.UpdateTimer.Elapsed += (s, e) => NotifyPropertyChanged("CurrentLogRow");
                 }
-                InitMeterConfigFiles(false);
-                // A replayed log has no files on a meter: its parameters are the local copy.
-                RefreshParameters(!(Client is WPFLogFileClient) && Preferences.DownloadMeterFiles);
+                // The meter's files were downloaded on connect: the parameters are read from the local copy.
+                RefreshParameters(false);
             }
             catch (Exception ex)
             {
                 Utils.WriteException(ex, "");
+            }
+        }
+
+        /// <summary>
+        /// On connect: copies the meter's AFB files into the local AFB folder (a replayed log has no
+        /// files on a meter: its parameters are the local copy).
+        /// </summary>
+        private void DownloadMeterFiles()
+        {
+            InitMeterConfigFiles(false);
+            if (!(Client is WPFLogFileClient) && Preferences.DownloadMeterFiles)
+            {
+                RefreshParameters(true);
             }
         }
 
@@ -348,7 +369,11 @@ namespace WPF.PL.WPFMain.Windows.Main
             if (--pendingreads == 0)
             {
                 downloading = false;
-                ReadParameters();
+                // The download on connect comes before the tag list: TagListRead reads the parameters then.
+                if (StaticTagState != StaticTagStatus.NotRead)
+                {
+                    ReadParameters();
+                }
             }
         }
 
