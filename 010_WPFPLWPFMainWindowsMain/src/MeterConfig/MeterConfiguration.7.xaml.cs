@@ -417,7 +417,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                         importedfilename = status;
                         switch (ResultFile)
                         {
-                            case (ImportResponse.Success):
+                            case (ImportResponse.Failed):
                             case (ImportResponse.Canceled):
                                 break;
                             default:
