@@ -246,15 +246,20 @@ namespace PrireRia.Parm
 
         #region Import
 
-        /// <summary>Moves the imported .par files of a folder into AFB\parname\I0x\parname.par, using the par/def name relationship.</summary>
+        /// <summary>
+        /// Moves the imported parameter files of a folder - what export writes: X.xml for instance I01,
+        /// X_I0n.xml for the others - into parname\I0n\parname.par, the link table (parnames: file -> X or
+        /// X_I0n) naming the AFB.
+        /// </summary>
         private void MoveParFiles(Hashtable parnames, string foldername)
         {
             string folder = Utils.Utils.GetDevicesMeterConfigurationFolder(Meter.Name) + "\\" + foldername;
-            foreach (string file in Directory.GetFiles(folder, "*.par"))
+            foreach (string file in Directory.GetFiles(folder, "*.xml"))
             {
                 string key = Path.GetFileName(file);
-                string parname = parnames.ContainsKey(key) ? (string)parnames[key] : Path.GetFileNameWithoutExtension(file);
-                string io = PathParsing.GetI0FromPath(Path.GetFileNameWithoutExtension(file).Replace('_', '\\'));
+                string link = parnames.ContainsKey(key) ? (string)parnames[key] : Path.GetFileNameWithoutExtension(file);
+                string parname = System.Text.RegularExpressions.Regex.Replace(link, "_I0[0-9]$", string.Empty);
+                string io = PathParsing.GetI0FromPath(link.Replace('_', '\\'));
                 string dest = folder + "\\" + parname + "\\" + io + "\\" + parname + ".par";
                 Directory.CreateDirectory(Path.GetDirectoryName(dest));
                 if (File.Exists(dest))
