@@ -172,17 +172,23 @@ namespace PrireRia.Parm
             }
         }
 
-        /// <summary>Takes the security type of a parameter from the meter's FARC rights.</summary>
+        /// <summary>
+        /// Takes the security type (FAuT, SSw) and the users of a parameter from the UsR attribute of its
+        /// node in the meter's .par file (what SetUserAttribute and the FARC fix write), so that the FARC
+        /// check compares the meter's rights with the FARC.
+        /// </summary>
         private void LoadUserInfoParmItem(XmlNode node, ParmItem item, string user)
         {
-            if (Meter != null && !string.IsNullOrEmpty(item.XPath))
-                item.SecurityType = FarcManager.GetUsRByPath(item.XPath, Meter.Name);
+            bool hasuser;
+            item.SecurityType = Utils.Utils.GetSecurityTypes(LoadNodeAttribute(node, "UsR"));
+            item.Users = Utils.Utils.GetUsers(LoadNodeAttribute(node, "UsR"), ParmUsers, LoggedInSuperUser, out hasuser);
         }
 
         private void LoadUserInfoParmTreeItem(XmlNode node, ParmTreeItem item, string user)
         {
-            if (Meter != null && !string.IsNullOrEmpty(item.XPath))
-                item.SecurityType = FarcManager.GetUsRByPath(item.XPath, Meter.Name);
+            bool hasuser;
+            item.SecurityType = Utils.Utils.GetSecurityTypes(LoadNodeAttribute(node, "UsR"));
+            item.Users = Utils.Utils.GetUsers(LoadNodeAttribute(node, "UsR"), ParmUsers, LoggedInSuperUser, out hasuser);
         }
 
         #endregion Choices and users
