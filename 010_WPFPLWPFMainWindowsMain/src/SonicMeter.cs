@@ -192,8 +192,7 @@ namespace WPF.PL.WPFMain.Windows.Main
 
         public override void InitMeter(string issEngineAddress, WPFMMSClient client, bool connect)
         {
-            // The connection starts once this meter follows the client's events (it answers at once).
-            base.InitMeter(issEngineAddress, client, false);
+            base.InitMeter(issEngineAddress, client, connect);
             Client.TagListRead += Client_TagListRead;
             Client.DirectoryRead += Client_DirectoryRead;
             Client.FileRead += Client_FileRead;
@@ -205,11 +204,6 @@ namespace WPF.PL.WPFMain.Windows.Main
                 StaticTagState = StaticTagStatus.NotRead;
                 Disconnected?.Invoke(this, null);
             };
-            if (connect)
-            {
-                CommStatus = CommunicationStatus.EstablishingCommunicationWithISSEngine;
-                Client.ConnectISS(issEngineAddress);
-            }
         }
 
         private void SonicMeter_PropertyChanged(object sender, PropertyChangedEventArgs e)
