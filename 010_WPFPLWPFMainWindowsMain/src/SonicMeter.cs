@@ -10,7 +10,8 @@
  * Life cycle: on connect the meter's AFB files (/SDCard/Current/AFB) are copied into its
  * configuration folder (the tag list reads their .def files); once the client has read the meter's
  * tag list, the parameter tree is read from them, one SubMeter is made for each measuring unit
- * (MeasAppl$I0n) found in the tags, and the meter reports MSTConnected; the main window's tiles follow these events.
+ * (MeasAppl$I0n) found in the tags, and the meter reports MSTConnected; the main window's tiles
+ * follow these events.
  */
 using System;
 using System.Collections.Generic;
