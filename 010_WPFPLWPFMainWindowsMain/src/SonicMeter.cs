@@ -486,7 +486,7 @@ namespace WPF.PL.WPFMain.Windows.Main
             {
                 SubMeter submeter = new SubMeter(number);
                 submeter.MeterType = MeterType;
-                submeter.LiveValues = Tags.GetTagListByRegEx("^MeasAppl\\$I0" + number + "\\$");
+                submeter.LiveValues = Tags.GetTagListByRegEx("^MeasAppl\\$I0" + number + "\\$", true);
                 submeter.InitalizeOpStatus();
                 SubMeters.Add(submeter);
                 if (!TestManagers.ContainsKey(number))
