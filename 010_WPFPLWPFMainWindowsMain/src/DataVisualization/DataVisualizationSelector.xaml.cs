@@ -45,6 +45,9 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
         {
             InitializeComponent();
             Meters = new ObservableCollection<DataVisMeterView>();
+            // The tree is built here, not at Loaded: the window's Loaded (raised before its children's)
+            // shows the home screens of the meters listed by then.
+            UserControl_Loaded(this, null);
         }
 
         #region Events
@@ -459,6 +462,29 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                 AddMenuItem(menu, Text("NewReferenceCase", "New Reference Case"), () => Raise(NewReferenceCase, new object[] { parent, submeterView.SubMeter.ionumber }));
                 AddMenuItem(menu, Text("OpenCalibration", "Open Calibration"), () => Raise(OpenCalibration, new object[] { parent, submeterView }));
                 AddMenuItem(menu, Text("Archives", "Archives"), () => new frmArchives(submeterView.Meter).ShowDialog());
+            }
+
+            DataVisLogView logView = data as DataVisLogView;
+            DataVisSubMeterView logOwner = logView != null ? FindAncestorData<DataVisSubMeterView>(item) : null;
+            if (logOwner != null)
+            {
+                DataLoggingManager dlm = logOwner.Meter.DataLoggingManager;
+                DataLoggingSession dls = logView.DataLoggingSession;
+                if (dls.State != DataLoggingSession.LogState.STOPPED)
+                {
+                    AddMenuItem(menu, mLanguage.GetText("StopLog"), () => dls.Stop());
+                }
+                AddMenuItem(menu, mLanguage.GetText("ExportLog"), () => dlm.ExportLog(dls));
+                AddMenuItem(menu, mLanguage.GetText("DeleteLog"), () =>
+                {
+                    dlm.DeleteLogFromDisk(dls);
+                    if (!System.IO.File.Exists(dls.OutputFile))
+                    {
+                        dlm.Logs.Remove(dls);
+                        dlm.LogViews.Remove(logView);
+                        logOwner.LogList.Items.Remove(logView);
+                    }
+                });
             }
 
             DataVisReferenceCaseView caseView = data as DataVisReferenceCaseView;
