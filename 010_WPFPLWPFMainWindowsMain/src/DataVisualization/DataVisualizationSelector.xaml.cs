@@ -141,7 +141,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
         {
             TreeViewItem item = new TreeViewItem() { Header = GetName(data), Tag = data };
             IEnumerable children = GetChildren(data);
-            if (children != null)
+            if (children != null || data is ArchiveFileView)
             {
                 item.Items.Add(DummyChild);
                 item.Expanded += Node_Expanded;
@@ -163,7 +163,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             if (item.Items.Count == 1 && DummyChild.Equals(item.Items[0]))
             {
-                LoadLogIfShell(item.Tag);
+                LoadIfShell(item.Tag);
                 RefillNode(item);
             }
         }
@@ -190,14 +190,24 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
         }
 
         /// <summary>
-        /// A log listed as a shell reads its rows and value sets when first opened in the tree.
+        /// A log, archive or signal file listed as a shell reads its file when first opened in the tree.
         /// </summary>
-        private void LoadLogIfShell(object data)
+        private void LoadIfShell(object data)
         {
-            DataVisLogView dlv = data as DataVisLogView;
-            if (dlv != null && !dlv.Loaded)
+            try
             {
-                try
+                ArchiveFileView archiveView = data as ArchiveFileView;
+                if (archiveView != null)
+                {
+                    archiveView.LoadArchiveFile();
+                }
+                MPCFileView mpcView = data as MPCFileView;
+                if (mpcView != null && mpcView.mMPCFile.Count == 0)
+                {
+                    mpcView.LoadMPCFileView(new MPCFile(mpcView.FilePath));
+                }
+                DataVisLogView dlv = data as DataVisLogView;
+                if (dlv != null && !dlv.Loaded)
                 {
                     SonicMeter meter = dlv.Meter as SonicMeter;
                     dlv.DataLoggingSession.InitFromExistingFile(dlv.FilePath, meter, true);
@@ -205,10 +215,10 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                     dlv.Children.Clear();
                     dlv.InitVisLogViewLoaded(dlv.DataLoggingSession, dlv.Meter, true, instance);
                 }
-                catch (Exception ex)
-                {
-                    Utils.WriteException(ex, "");
-                }
+            }
+            catch (Exception ex)
+            {
+                Utils.WriteException(ex, "");
             }
         }
 
@@ -275,6 +285,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
         private CreateVisualizationEventArgs GetVisualization(TreeViewItem item)
         {
             object data = item.Tag;
+            LoadIfShell(data);
             ParmSetItem psi = data as ParmSetItem;
             if (psi != null)
             {
