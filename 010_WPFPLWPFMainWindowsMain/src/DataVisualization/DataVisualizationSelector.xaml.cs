@@ -190,7 +190,8 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
         }
 
         /// <summary>
-        /// A log, archive or signal file listed as a shell reads its file when first opened in the tree.
+        /// A log, archive, signal file or customer-service package listed as a shell reads its file
+        /// when first opened in the tree.
         /// </summary>
         private void LoadIfShell(object data)
         {
@@ -200,6 +201,11 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                 if (archiveView != null)
                 {
                     archiveView.LoadArchiveFile();
+                }
+                CSFileView packageView = data as CSFileView;
+                if (packageView != null)
+                {
+                    packageView.LoadEntries();
                 }
                 MPCFileView mpcView = data as MPCFileView;
                 if (mpcView != null && mpcView.mMPCFile.Count == 0)
