@@ -226,6 +226,8 @@ namespace WPF.PL.WPFMain.Windows.Main
                         logdata.DataItems.Add(row.ItemArray);
                     }
                     LogClient.UpdateTimer.Elapsed += (s, e) => NotifyPropertyChanged("CurrentLogRow");
+                    // A replayed log plays back only the tags subscribed to its client: all of the meter's.
+                    LogClient.SubscribeTagList(tags.GetNames());
                 }
                 InitMeterConfigFiles(false);
                 // A replayed log has no files on a meter: its parameters are the local copy.

@@ -206,6 +206,11 @@ namespace WPF.PL.WPFMain.Windows.Main.DataLogging
         {
             foreach (WPFIssTag tag in Tags)
             {
+                KeyValuePair<string, TagName> entry = Tags.TagMap.FirstOrDefault(e => e.Value.Value == tag.GenericName);
+                if (entry.Key != null)
+                {
+                    tag.Name = entry.Key;
+                }
             }
         }
 
