@@ -13,8 +13,8 @@ namespace AForge.Math
         }
 
         /// <summary>
-        /// Transforms data in place; its length must be a power of 2. The forward transform is unscaled,
-        /// the backward one divides by the length.
+        /// Transforms data in place; its length must be a power of 2. As AForge, the forward transform
+        /// divides by the length, the backward one is unscaled.
         /// </summary>
         public static void FFT(Complex[] data, Direction direction)
         {
@@ -26,11 +26,15 @@ namespace AForge.Math
             }
             if (direction == Direction.Forward)
             {
-                Fourier.Forward(work, FourierOptions.Matlab);
+                Fourier.Forward(work, FourierOptions.NoScaling);
+                for (int i = 0; i < n; i++)
+                {
+                    work[i] /= n;
+                }
             }
             else
             {
-                Fourier.Inverse(work, FourierOptions.Matlab);
+                Fourier.Inverse(work, FourierOptions.NoScaling);
             }
             for (int i = 0; i < n; i++)
             {
