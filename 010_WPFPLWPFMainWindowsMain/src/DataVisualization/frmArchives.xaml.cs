@@ -694,7 +694,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                 }
                 // The view links the rows to a meter and receives the archive name used in the
                 // file name.
-                ArchiveFileView afv = new ArchiveFileView(csvfile, Meter);
+                ArchiveFileView afv = new ArchiveFileView(csvfile, ArchiveMeter);
                 afv.ArchiveName = adi.Name;
                 SaveArchiveFileView(afv);
             }
