@@ -230,6 +230,8 @@ namespace WPF.PL.WPFMain.Windows.Main
                         logdata.DataItems.Add(row.ItemArray);
                     }
                     LogClient.UpdateTimer.Elapsed += (s, e) => NotifyPropertyChanged("CurrentLogRow");
+                    // A replayed log plays back only the tags subscribed to its client: all of the meter's.
+                    LogClient.SubscribeTagList(tags.GetNames());
                 }
                 // The meter's files were downloaded on connect: the parameters are read from the local copy.
                 RefreshParameters(false);
@@ -506,7 +508,7 @@ namespace WPF.PL.WPFMain.Windows.Main
             {
                 SubMeter submeter = new SubMeter(number);
                 submeter.MeterType = MeterType;
-                submeter.LiveValues = Tags.GetTagListByRegEx("^MeasAppl\\$I0" + number + "\\$");
+                submeter.LiveValues = Tags.GetTagListByRegEx("^MeasAppl\\$I0" + number + "\\$", true);
                 submeter.InitalizeOpStatus();
                 SubMeters.Add(submeter);
                 if (!TestManagers.ContainsKey(number))

@@ -45,6 +45,9 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
         {
             InitializeComponent();
             Meters = new ObservableCollection<DataVisMeterView>();
+            // The tree is built here, not at Loaded: the window's Loaded (raised before its children's)
+            // shows the home screens of the meters listed by then.
+            UserControl_Loaded(this, null);
         }
 
         #region Events
@@ -138,7 +141,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
         {
             TreeViewItem item = new TreeViewItem() { Header = GetName(data), Tag = data };
             IEnumerable children = GetChildren(data);
-            if (children != null)
+            if (children != null || data is ArchiveFileView)
             {
                 item.Items.Add(DummyChild);
                 item.Expanded += Node_Expanded;
@@ -160,7 +163,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             if (item.Items.Count == 1 && DummyChild.Equals(item.Items[0]))
             {
-                LoadLogIfShell(item.Tag);
+                LoadIfShell(item.Tag);
                 RefillNode(item);
             }
         }
@@ -187,14 +190,30 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
         }
 
         /// <summary>
-        /// A log listed as a shell reads its rows and value sets when first opened in the tree.
+        /// A log, archive, signal file or customer-service package listed as a shell reads its file
+        /// when first opened in the tree.
         /// </summary>
-        private void LoadLogIfShell(object data)
+        private void LoadIfShell(object data)
         {
-            DataVisLogView dlv = data as DataVisLogView;
-            if (dlv != null && !dlv.Loaded)
+            try
             {
-                try
+                ArchiveFileView archiveView = data as ArchiveFileView;
+                if (archiveView != null)
+                {
+                    archiveView.LoadArchiveFile();
+                }
+                CSFileView packageView = data as CSFileView;
+                if (packageView != null)
+                {
+                    packageView.LoadEntries();
+                }
+                MPCFileView mpcView = data as MPCFileView;
+                if (mpcView != null && mpcView.mMPCFile.Count == 0)
+                {
+                    mpcView.LoadMPCFileView(new MPCFile(mpcView.FilePath));
+                }
+                DataVisLogView dlv = data as DataVisLogView;
+                if (dlv != null && !dlv.Loaded)
                 {
                     SonicMeter meter = dlv.Meter as SonicMeter;
                     dlv.DataLoggingSession.InitFromExistingFile(dlv.FilePath, meter, true);
@@ -202,10 +221,10 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                     dlv.Children.Clear();
                     dlv.InitVisLogViewLoaded(dlv.DataLoggingSession, dlv.Meter, true, instance);
                 }
-                catch (Exception ex)
-                {
-                    Utils.WriteException(ex, "");
-                }
+            }
+            catch (Exception ex)
+            {
+                Utils.WriteException(ex, "");
             }
         }
 
@@ -272,6 +291,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
         private CreateVisualizationEventArgs GetVisualization(TreeViewItem item)
         {
             object data = item.Tag;
+            LoadIfShell(data);
             ParmSetItem psi = data as ParmSetItem;
             if (psi != null)
             {
@@ -459,6 +479,29 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                 AddMenuItem(menu, Text("NewReferenceCase", "New Reference Case"), () => Raise(NewReferenceCase, new object[] { parent, submeterView.SubMeter.ionumber }));
                 AddMenuItem(menu, Text("OpenCalibration", "Open Calibration"), () => Raise(OpenCalibration, new object[] { parent, submeterView }));
                 AddMenuItem(menu, Text("Archives", "Archives"), () => new frmArchives(submeterView.Meter).ShowDialog());
+            }
+
+            DataVisLogView logView = data as DataVisLogView;
+            DataVisSubMeterView logOwner = logView != null ? FindAncestorData<DataVisSubMeterView>(item) : null;
+            if (logOwner != null)
+            {
+                DataLoggingManager dlm = logOwner.Meter.DataLoggingManager;
+                DataLoggingSession dls = logView.DataLoggingSession;
+                if (dls.State != DataLoggingSession.LogState.STOPPED)
+                {
+                    AddMenuItem(menu, mLanguage.GetText("StopLog"), () => dls.Stop());
+                }
+                AddMenuItem(menu, mLanguage.GetText("ExportLog"), () => dlm.ExportLog(dls));
+                AddMenuItem(menu, mLanguage.GetText("DeleteLog"), () =>
+                {
+                    dlm.DeleteLogFromDisk(dls);
+                    if (!System.IO.File.Exists(dls.OutputFile))
+                    {
+                        dlm.Logs.Remove(dls);
+                        dlm.LogViews.Remove(logView);
+                        logOwner.LogList.Items.Remove(logView);
+                    }
+                });
             }
 
             DataVisReferenceCaseView caseView = data as DataVisReferenceCaseView;
