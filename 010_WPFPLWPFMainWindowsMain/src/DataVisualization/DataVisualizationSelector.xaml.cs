@@ -425,12 +425,6 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
         }
 
-        /// <summary>The language's text under key (the key itself where the language has none); the second argument names the English wording.</summary>
-        private string Text(string key, string english)
-        {
-            return mLanguage.GetText(key);
-        }
-
         private static void AddMenuItem(ContextMenu menu, string header, Action action)
         {
             MenuItem mi = new MenuItem() { Header = header };
@@ -458,27 +452,27 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             {
                 if (v.Format != "CSVFile_Format")
                 {
-                    AddMenuItem(menu, Text("Chart", "Chart"), () => RaiseVisualization(CreateChart, v));
+                    AddMenuItem(menu, mLanguage.GetText("Chart"), () => RaiseVisualization(CreateChart, v));
                 }
-                AddMenuItem(menu, Text("Grid", "Grid"), () => RaiseVisualization(CreateGrid, v));
+                AddMenuItem(menu, mLanguage.GetText("Grid"), () => RaiseVisualization(CreateGrid, v));
             }
 
             DataVisMeterView meterView = data as DataVisMeterView;
             if (meterView != null)
             {
-                AddMenuItem(menu, Text("HomeScreen", "Home Screen"), () => Raise(ShowMeterHomeScreen, meterView));
-                AddMenuItem(menu, Text("ImportReferenceCase", "Import Reference Case"), () => Raise(ImportReferenceCase, new object[] { meterView }));
+                AddMenuItem(menu, mLanguage.GetText("HomeScreen"), () => Raise(ShowMeterHomeScreen, meterView));
+                AddMenuItem(menu, mLanguage.GetText("ImportReferenceCase"), () => Raise(ImportReferenceCase, new object[] { meterView }));
             }
 
             DataVisSubMeterView submeterView = data as DataVisSubMeterView;
             if (submeterView != null)
             {
                 DataVisMeterView parent = GetMeterView(submeterView);
-                AddMenuItem(menu, Text("HomeScreen", "Home Screen"), () => Raise(ShowMeterHomeScreen, Tuple.Create(parent, submeterView)));
-                AddMenuItem(menu, Text("NewDataLog", "New Data Log"), () => Raise(CreateLog, submeterView));
-                AddMenuItem(menu, Text("NewReferenceCase", "New Reference Case"), () => Raise(NewReferenceCase, new object[] { parent, submeterView.SubMeter.ionumber }));
-                AddMenuItem(menu, Text("OpenCalibration", "Open Calibration"), () => Raise(OpenCalibration, new object[] { parent, submeterView }));
-                AddMenuItem(menu, Text("Archives", "Archives"), () => new frmArchives(submeterView.Meter).ShowDialog());
+                AddMenuItem(menu, mLanguage.GetText("HomeScreen"), () => Raise(ShowMeterHomeScreen, Tuple.Create(parent, submeterView)));
+                AddMenuItem(menu, mLanguage.GetText("NewDataLog"), () => Raise(CreateLog, submeterView));
+                AddMenuItem(menu, mLanguage.GetText("NewReferenceCase"), () => Raise(NewReferenceCase, new object[] { parent, submeterView.SubMeter.ionumber }));
+                AddMenuItem(menu, mLanguage.GetText("OpenCalibration"), () => Raise(OpenCalibration, new object[] { parent, submeterView }));
+                AddMenuItem(menu, mLanguage.GetText("Archives"), () => new frmArchives(submeterView.Meter).ShowDialog());
             }
 
             DataVisLogView logView = data as DataVisLogView;
@@ -511,14 +505,14 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                 if (owner != null)
                 {
                     DataVisMeterView parent = GetMeterView(owner);
-                    AddMenuItem(menu, Text("EditReferenceCase", "Edit Reference Case"), () => RaiseVisualization(EditReferenceCase, new CreateVisualizationEventArgs() { Data = new object[] { parent, caseView, owner.SubMeter.ionumber } }));
-                    AddMenuItem(menu, Text("ExportReferenceCase", "Export Reference Case"), () => Raise(ExportReferenceCase, new object[] { parent, caseView }));
+                    AddMenuItem(menu, mLanguage.GetText("EditReferenceCase"), () => RaiseVisualization(EditReferenceCase, new CreateVisualizationEventArgs() { Data = new object[] { parent, caseView, owner.SubMeter.ionumber } }));
+                    AddMenuItem(menu, mLanguage.GetText("ExportReferenceCase"), () => Raise(ExportReferenceCase, new object[] { parent, caseView }));
                 }
             }
 
             if (OverallView != null && data == OverallView.FileSystemLogs)
             {
-                AddMenuItem(menu, Text("OpenDataLog", "Open Data Log..."), () => OpenFile("*.dat|*.dat", path =>
+                AddMenuItem(menu, mLanguage.GetText("OpenDataLog"), () => OpenFile("*.dat|*.dat", path =>
                 {
                     DataLoggingSession dls = new DataLoggingSession();
                     dls.InitFromExistingFile(path, null, true);
@@ -527,14 +521,14 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             if (OverallView != null && data == OverallView.FileSystemMPCFiles)
             {
-                AddMenuItem(menu, Text("OpenSignalFile", "Open Signal File..."), () => OpenFile("*.mpc|*.mpc|*.*|*.*", path =>
+                AddMenuItem(menu, mLanguage.GetText("OpenSignalFile"), () => OpenFile("*.mpc|*.mpc|*.*|*.*", path =>
                     OverallView.FileSystemMPCFiles.Items.Add(new MPCFileView(new MPCFile(path), null))));
             }
 
             DataVisHealthCareReportView reportView = data as DataVisHealthCareReportView;
             if (reportView != null)
             {
-                AddMenuItem(menu, Text("Report", "Report"), () => RaiseVisualization(CreateHealthCareReport, new CreateVisualizationEventArgs() { Data = new object[] { reportView.TestRun.ID, reportView.TestRun, reportView.MeterName } }));
+                AddMenuItem(menu, mLanguage.GetText("Report"), () => RaiseVisualization(CreateHealthCareReport, new CreateVisualizationEventArgs() { Data = new object[] { reportView.TestRun.ID, reportView.TestRun, reportView.MeterName } }));
             }
 
             return menu;
@@ -583,7 +577,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
         {
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                MidafenMessageBox.ShowDialog(Text(sMsg, sMsg), Text("MPCFiles", "Signals"), MessageBoxButton.OK);
+                MidafenMessageBox.ShowDialog(mLanguage.GetText(sMsg), mLanguage.GetText("MPCFiles"), MessageBoxButton.OK);
             }));
         }
 
