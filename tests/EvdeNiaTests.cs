@@ -147,6 +147,15 @@ namespace GasFlowMeters.Tests
             var relationships = model.GetCustomAttributes<EdmRelationshipAttribute>().Select(r => r.RelationshipName).OrderBy(n => n).ToList();
             Assert.Equal(12, relationships.Count);
             Assert.Equal(relationships, csdl.Elements(ns + "Association").Select(a => (string)a.Attribute("Name")).OrderBy(n => n));
+            // EF's object mapping refuses an association whose ends differ in multiplicity from the attribute's.
+            string[] multiplicity = { "0..1", "1", "*" }; // RelationshipMultiplicity ZeroOrOne, One, Many
+            foreach (EdmRelationshipAttribute r in model.GetCustomAttributes<EdmRelationshipAttribute>())
+            {
+                var ends = csdl.Elements(ns + "Association").Single(a => (string)a.Attribute("Name") == r.RelationshipName)
+                    .Elements(ns + "End").ToDictionary(e => (string)e.Attribute("Role"), e => (string)e.Attribute("Multiplicity"));
+                Assert.Equal(multiplicity[(int)r.Role1Multiplicity], ends[r.Role1Name]);
+                Assert.Equal(multiplicity[(int)r.Role2Multiplicity], ends[r.Role2Name]);
+            }
         }
 
         [Fact]
