@@ -60,14 +60,11 @@ namespace EvdeNia
 
         #region Events
 
-        /// <summary>Raised when NumDataPointsNeeded samples are collected.</summary>
+        /// <summary>Raised on every sample from the NumDataPointsNeeded-th on (the results re-run the tests on each).</summary>
         public event Action DataCollectionComplete;
 
         /// <summary>Raised when the number of good paths changes; the data is the new count.</summary>
         public event ISSLib.Delegates.DataEventHandler NumGoodPathsChanged;
-
-        /// <summary>Raised after each sample is accumulated.</summary>
-        public event EventHandler TestValuesUpdated;
 
         #endregion
 
@@ -188,10 +185,11 @@ namespace EvdeNia
                 }
                 NumUpdates++;
             }
-            RaiseTestValuesUpdated();
-            if (NumUpdates == NumDataPointsNeeded)
+            if (NumUpdates >= NumDataPointsNeeded)
             {
-                InitLimitsAndResults();
+                // The samples are frozen and the limits loaded once, at the N-th sample.
+                if (NumUpdates == NumDataPointsNeeded)
+                    InitLimitsAndResults();
                 RaiseDataCollectionCompleteEvent();
             }
         }
@@ -297,13 +295,6 @@ namespace EvdeNia
                 Math.Max(1, NumDataPointsNeeded), multiplier)).ToList();
         }
 
-        protected void RaiseTestValuesUpdated()
-        {
-            var handler = TestValuesUpdated;
-            if (handler != null)
-                handler(this, EventArgs.Empty);
-        }
-
         protected void RaiseDataCollectionCompleteEvent()
         {
             var handler = DataCollectionComplete;
@@ -352,7 +343,7 @@ namespace EvdeNia
                 MeterName = Meter != null ? Meter.Name : string.Empty,
                 InstrumentType = SubMeterType.ToString(),
                 Accumulators = CompletedAccumulators,
-                Configuration = configurationtags
+                Configuration = GetConfiguration()
             };
             var vog = CompletedAccumulators["VOG"] as List<WPFIssTagAccumulator>;
             if (vog != null && vog.Count > 0 && vog[0].NumValuesAccumulated > 0)
@@ -363,10 +354,10 @@ namespace EvdeNia
             InitLimits(saveLimitsToDatabase);
         }
 
-        /// <summary>The meter configuration to store with the results.</summary>
+        /// <summary>The meter configuration to store with the results: the live meter's tags.</summary>
         public virtual WPFIssTagList GetConfiguration()
         {
-            return configurationtags;
+            return Tags;
         }
 
         #endregion
@@ -433,7 +424,7 @@ namespace EvdeNia
         /// Runs the health-care tests of this sub-meter on the completed samples. The calculated VOS
         /// comes from the gas composition at the line pressure and temperature (in the user's units), or
         /// is the manual VOS when that is on. restrictAVGToNValues &gt; 0 averages only the last N samples.
-        /// Returns whether all tests passed without failure.
+        /// Returns whether any test could be performed (passed, warned or failed).
         /// </summary>
         public virtual bool ExecuteTests(double[] gasComp, double press, double temp, int restrictAVGToNValues,
             double manualvos, bool manualvosonoff)
@@ -461,7 +452,7 @@ namespace EvdeNia
             tests.Add(Entry("AGCElevated_Level_Test", new ElevatedAGCTest(this)));
             tests.Add(Entry("AGCRatioAvsB_Test", new AGCRatioAvsBTest(this)));
             foreach (ePathType pathType in new[] { ePathType.Swirl, ePathType.Direct, ePathType.Axial, ePathType.HalfSquare })
-                if (PathConfigurations.GetPathsByType(pathType).Length > 1)
+                if (PathConfigurations.GetPathsByType(pathType).Length > 0)
                     tests.Add(Entry(string.Format("AGCLevel_{0}Comparison_Test", PathConfigurations.GetLabelPathTypeString(pathType)),
                         new PathTypeAGCLevelComparisonTest(this, pathType)));
             tests.Add(Entry("VelocityPathRatio_Test", new VelocityPathRatioTest(this)));
@@ -480,6 +471,7 @@ namespace EvdeNia
 
             Results.Tests = new Hashtable();
             Results.Outcome = EHealthcareTestOutcome.NotPerformed;
+            bool performed = false;
             foreach (var test in tests)
             {
                 EHealthcareTestOutcome outcome = test.Key == "VOS_Test"
@@ -488,8 +480,9 @@ namespace EvdeNia
                     : test.Value.Execute();
                 Results.Tests[test.Key] = test.Value;
                 Results.UpdateOutcome(outcome);
+                performed |= outcome != EHealthcareTestOutcome.NotPerformed;
             }
-            return Results.Outcome != EHealthcareTestOutcome.FAILED;
+            return performed;
         }
 
         private static KeyValuePair<string, HealthCareTest> Entry(string key, HealthCareTest test)

@@ -503,12 +503,12 @@ namespace WPF.PL.WPFMain.Windows.Main
                     try
                     {
                         manager.InitLimits(false);
-                        manager.Start();
                     }
                     catch (Exception ex)
                     {
                         Utils.WriteException(ex, "");
                     }
+                    manager.Start();
                 }
                 // A live meter records each unit in its system log (the health-care screen and the
                 // customer-service package read it); a replayed log is its own record.

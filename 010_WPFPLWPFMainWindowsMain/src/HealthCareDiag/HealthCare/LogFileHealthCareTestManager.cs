@@ -67,7 +67,6 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
                         NumUpdates++;
                         UpdateAccumulatorsFromRunningLog();
                     }
-                    RaiseTestValuesUpdated();
 
                     if (NumUpdates >= NumDataPointsNeeded)
                     {
