@@ -766,7 +766,7 @@ namespace EvdeNia
             WriteVOGUnit(mMCE, testRun.ID, LastRunID, ((List<WPFIssTagAccumulator>)Accumulators["VOG"])[0].Tag, ((List<WPFIssTagAccumulator>)Accumulators["VOG"])[0].Average, meter);
 
             Configuration.Preferences = meter.Preferences;
-           
+            WriteResultsToDatabase(testRun.ID);
             Utils.WriteDebug($"Wrote Results record. ID = {testRun.ID}\r\n");
 
             if (!string.IsNullOrEmpty(reportFolder))

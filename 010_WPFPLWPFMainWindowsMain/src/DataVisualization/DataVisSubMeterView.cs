@@ -178,6 +178,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             this.InitCustomerServicePackageViews();
             this.InitArchiveGroups();
             this.InitHealthCarePDFReportViews();
+            this.InitHealthCareReportViews();
             this.InitMPCFileViews();
             this.InitReferenceCases();
         }
@@ -695,6 +696,24 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                 }
             }
             Children.Add(this.HCRPDFList);
+        }
+
+        /// <summary>
+        /// Lists the health-care runs of this section stored in the database (one view a run, with its
+        /// limits, samples and configuration values); the view's Report entry opens it in the report viewer.
+        /// </summary>
+        private void InitHealthCareReportViews()
+        {
+            string hcrHeader = mLanguage.GetText("HealthCareResults");
+            this.HCRList = new DataVisItemList<DataVisHealthCareReportView>(this, null, hcrHeader);
+            string instrumentType = this.SubMeter.MeterType.ToString();
+            foreach (HealthCareDataModel.TestRun testRun in this.MCE.TestRuns.Where(tr => tr.MeterName == this.Meter.Name && tr.InstrumentType == instrumentType).ToList())
+            {
+                this.HCRList.Items.Add(new DataVisHealthCareReportView(testRun,
+                    this.MCE.TestLimits.Where(tl => tl.TestLimits_ID == testRun.TestLimits_ID).ToList(),
+                    testRun.TestParameters.ToList(), testRun.TestConfigurationValues.ToList()));
+            }
+            Children.Add(this.HCRList);
         }
 
         /// <summary>

@@ -563,6 +563,9 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
             ProcessConditionsCalcResults procCondCalcResults = mHealthCare_ProcessConditions.CalculateSkidFlowResults();
             mHealthCare_Results.RenderCharts(string.Empty);
             TestManager.Results.ChartBitmaps = mHealthCare_Results.ChartBitmaps;
+            // The run is stored with its results; the data visualization lists the meter's stored runs.
+            TestManager.Results.Engineer = Environment.UserName;
+            mTestRunID = TestManager.Results.WriteToDatabase(Meter.MCE, procCond, TestManager.CompletedAccumulators, Meter.Units, ReportFolder, Meter);
             ReportManager.BuildHealthCareReport(reportPath, mHealthCare_Results.TestManager,
                                            SubMeter.ionumber, TestManager.Results.ChartBitmaps,
                                            procCond, procCondCalcResults);
