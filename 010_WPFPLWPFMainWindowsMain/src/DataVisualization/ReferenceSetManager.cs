@@ -126,7 +126,6 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                 rc.SubMeterActive = 0;
                 mce.ReferenceCases.AddObject(rc);
 
-                long limitParentId = mce.TestLimits1.Any() ? mce.TestLimits1.Max(i => i.ID) : 0;
                 foreach (XElement set in root.Elements("ReferenceSet"))
                 {
                     ReferenceSet rs = mce.CreateObject<ReferenceSet>();
@@ -134,11 +133,11 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                     rs.VOGStdDev = (double?)set.Attribute("VOGStdDev");
 
                     TestLimit1 parent = mce.CreateObject<TestLimit1>();
-                    parent.ID = ++limitParentId;
                     parent.Date = DateTime.Now;
                     parent.Engineer = "Calibration";
                     parent.Comment = "Imported from " + Path.GetFileName(fileName);
                     mce.AddToTestLimits1(parent);
+                    mce.SaveChanges(); // the database gives the limit set its ID
                     rs.TestLimits_ID = parent.ID;
 
                     foreach (XElement f in set.Elements("LimitFactor"))

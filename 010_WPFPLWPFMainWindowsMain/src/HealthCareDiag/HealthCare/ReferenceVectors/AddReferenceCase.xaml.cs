@@ -7,7 +7,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.ReferenceVectors
 
     /// <summary>
     /// Asks for the name, calibration type and notes of a new reference case of a meter. The types
-    /// offered are those of the default cases (meter "(default)") in the database; a name that the
+    /// offered are the calibration types of the database (ReferenceCalibrationType); a name that the
     /// meter already uses is refused.
     /// </summary>
     public partial class AddReferenceCase : Window
@@ -23,7 +23,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.ReferenceVectors
 
             if (mMce != null)
             {
-                foreach (string caseType in mMce.ReferenceCases.Where(rc => rc.Meter == "(default)").Select(rc => rc.CaseType).Distinct())
+                foreach (string caseType in mMce.ReferenceCalibrationTypes.Select(t => t.Name))
                 {
                     cmbCalType.Items.Add(caseType);
                 }
