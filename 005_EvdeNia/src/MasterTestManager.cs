@@ -354,10 +354,10 @@ namespace EvdeNia
             InitLimits(saveLimitsToDatabase);
         }
 
-        /// <summary>The meter configuration to store with the results: the live meter's tags.</summary>
+        /// <summary>The meter configuration to store with the results: the meter's parameter tags.</summary>
         public virtual WPFIssTagList GetConfiguration()
         {
-            return Tags;
+            return Meter.ParameterTags;
         }
 
         #endregion
