@@ -1512,6 +1512,7 @@ namespace WPF.PL.WPFMain.Windows.Main
                         CleanUpOldFiles();
                         UpdateDirectoryConfigFiles();
                         UpdateDataBase();
+                        Directory.CreateDirectory(datafolder + "\\Configuration");
                         File.Create(datafolder + "\\Configuration\\InstallUpdated.txt");
                         updatingindicator.Close();
                     }
@@ -2486,6 +2487,7 @@ namespace WPF.PL.WPFMain.Windows.Main
         {
             string datafolder = Utils.COMMON_APPLICATION_FILES;
             string devicefolder = Utils.COMMON_APPLICATION_FILES + "\\Devices";
+            if (!Directory.Exists(datafolder + "\\Configuration")) datafolder = Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
             if (Preferences.RuntimePrefs())
             {
                 foreach (var temppath in Directory.GetDirectories(devicefolder))
@@ -2747,6 +2749,8 @@ namespace WPF.PL.WPFMain.Windows.Main
                 if (Preferences.RuntimePrefs())
                 {
                     sourcemeterpath = Utils.COMMON_APPLICATION_FILES;
+                    //Without an installation the Configuration folder ships in the program's folder
+                    if (!Directory.Exists(sourcemeterpath + "\\Configuration")) sourcemeterpath = Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
                 }
                 else
                 {
