@@ -171,13 +171,14 @@ namespace WPF.PL.WPFMain.Windows.Main
 
         /// <summary>
         /// Adds a meter made in FrmNewMeter or for a replayed log: its configuration folder,
-        /// its connection set-up, its row in the meter table and its tile.
+        /// its connection set-up, its row in the meter table and its tile. Like the meters read
+        /// at start, it connects when it is selected, once its tile follows its events.
         /// </summary>
-        private void AddMeter(SonicMeter meter, WPF.PL.WPFMain.Windows.Main.DataLogging.WPFLogFileClient logclient, bool newmeter)
+        private void AddMeter(SonicMeter meter, WPF.PL.WPFMain.Windows.Main.DataLogging.WPFLogFileClient logclient)
         {
             FrmMain main = MainForm;
             Directory.CreateDirectory(Utils.GetDevicesMeterConfigurationFolder(meter.Name));
-            meter.InitMeter(EngineAddress, logclient, newmeter);
+            meter.InitMeter(EngineAddress, logclient, false);
             meter.Units = main.Unit;
             Meters.Add(meter);
             Meters.ListofMeters[meter.Name] = meter;
@@ -214,7 +215,7 @@ namespace WPF.PL.WPFMain.Windows.Main
             if (frmnewmeter.ShowDialog() == true && frmnewmeter.Meter != null)
             {
                 meter.SimulationMode = meter.IPAddress.ToUpper().Contains("SIMDEVICE");
-                AddMeter(meter, null, true);
+                AddMeter(meter, null);
             }
         }
 
@@ -295,7 +296,7 @@ namespace WPF.PL.WPFMain.Windows.Main
                 meter.IPAddress = dialog.FileName;
                 meter.SimulationMode = true;
                 WPFLogFileClient logclient = new WPFLogFileClient(unique, dialog.FileName, new TagNameMap(true), mLanguage);
-                AddMeter(meter, logclient, false);
+                AddMeter(meter, logclient);
 
                 DataLoggingSession dls = new DataLoggingSession();
                 dls.InitFromExistingFile(dialog.FileName, meter, false);
