@@ -357,6 +357,11 @@ namespace WPF.PL.WPFMain.Windows.Main
             try
             {
                 CommStatus = CommunicationStatus.ReadingMeterParameters;
+                // The AFBs installed on the meter with their versions (Utils.GetVersion); a replayed log has no meter.
+                if (!(Client is WPFLogFileClient))
+                {
+                    AFBs = Client.GetAFBs(Name).GroupBy(afb => afb.Name).Select(g => new AFBFile { Name = g.Key, Version = g.First().Version, Instances = g.Select(afb => afb.Instance).ToList() }).ToList();
+                }
                 ParmTreeManager = new ParmTreeManager(this, LocalAFBFolder);
                 // The meter's tag list holds its parameter tags along with the results.
                 ParameterTags = Tags;
@@ -463,7 +468,7 @@ namespace WPF.PL.WPFMain.Windows.Main
 
         /// <summary>
         /// Makes one SubMeter for each measuring unit (MeasAppl$I0n) in the meter's tags, with
-        /// its live tags, paths and status, its test manager and (live meter) its system log;
+        /// its type (the unit's instrument type, else the meter's), live tags, paths and status, its test manager and (live meter) its system log;
         /// notify=true raises SubMetersAdded for the tiles.
         /// </summary>
         public void CreateSubMeters(bool notify)
@@ -485,7 +490,8 @@ namespace WPF.PL.WPFMain.Windows.Main
             foreach (int number in units)
             {
                 SubMeter submeter = new SubMeter(number);
-                submeter.MeterType = MeterType;
+                WPFIssTag instrumenttype = Tags["MeasAppl$I0" + number + "$Parameter$General$InstrumentType$Val"];
+                submeter.MeterType = instrumenttype != null && instrumenttype.TagValue != null ? (eMeterType)Convert.ToInt32(instrumenttype.TagValue) : MeterType;
                 submeter.LiveValues = Tags.GetTagListByRegEx("^MeasAppl\\$I0" + number + "\\$");
                 submeter.InitalizeOpStatus();
                 SubMeters.Add(submeter);
