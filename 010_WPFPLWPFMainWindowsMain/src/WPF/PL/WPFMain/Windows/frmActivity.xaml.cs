@@ -34,10 +34,10 @@ namespace WPF.PL.WPFMain.Windows
         public frmActivity(MeasConEntities2 MCE)
         {
             InitializeComponent();
-            this.activityview.DataContext = this;
             // ToList runs the query once, so the window shows a snapshot of the rows at
             // construction.
             ActivityEntrys = new ObservableCollection<Activity>(MCE.Activities.ToList());
+            this.activityview.DataContext = this;
         }
 
         //This is the override of the INotifyPropertyChanged interface
