@@ -24,8 +24,7 @@ namespace C1.C1Zip
         public void Create(string fileName)
         {
             Close();
-            mArchive = ZipFile.Open(fileName, ZipArchiveMode.Create);
-            mArchive.Dispose();
+            File.Delete(fileName);
             mArchive = ZipFile.Open(fileName, ZipArchiveMode.Update);
         }
 
