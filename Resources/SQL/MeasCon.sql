@@ -1,9 +1,10 @@
 -- MeasCon.db: the SQLite database of the health-care tests, reference cases, limits, meters and activity log.
 -- One table per entity set of HealthCareDataModel (HealthCareTests.ssdl). The tables the program itself creates or
--- rebuilds on upgrade (frmmain) are written here as that code writes them. Build: sqlite3 MeasCon.db < MeasCon.sql
+-- rebuilds on upgrade (frmmain) are written here as that code writes them; ChartLimit keeps Meter last, the column order
+-- of the upgrade's ChartLimit INSERT. Build: sqlite3 MeasCon.db < MeasCon.sql
 
 CREATE TABLE Activity(ID integer NOT NULL PRIMARY KEY, User NVARCHAR(50), Data Text(2147483647), Date  DATETIME NOT NULL, Meter NVARCHAR(50));
-CREATE TABLE ChartLimit(ChartName VARCHAR(50),Meter VARCHAR(50), Minimum float, Maximum float, Origin float, PRIMARY KEY(ChartName, Meter));
+CREATE TABLE ChartLimit(ChartName VARCHAR(50), Minimum float, Maximum float, Origin float, Meter VARCHAR(50), PRIMARY KEY(ChartName, Meter));
 CREATE TABLE ConfigurationReportInfo(MeterName NVARCHAR(50) NOT NULL, MeterType NVARCHAR(50) NOT NULL, MeterIPAddress NVARCHAR(50) NOT NULL, MeterSerialNumber NVARCHAR(50) NOT NULL, CustomerID NVARCHAR(50) NOT NULL, RunDate DATETIME NOT NULL, EngineerName NVARCHAR(50) NOT NULL);
 CREATE TABLE GasComponent(TestRun_ID integer NOT NULL, SequenceNumber integer NOT NULL, Name nvarchar(50) NOT NULL, Acronym nvarchar(50) NOT NULL, MolPercent float NOT NULL, PRIMARY KEY(TestRun_ID, SequenceNumber));
 CREATE TABLE HealthCareTests(ID integer NOT NULL, TestName nvarchar(50) NOT NULL, IsReferenceTest tinyint, DefaultValue float NOT NULL, IsCalculated tinyint, IsPathSpecific tinyint, IsPercentage tinyint, DefaultAlarmHigh float, DefaultAlarmLow float, DefaultWarnHigh float, DefaultWarnLow float, DisplayName nvarchar(50), PRIMARY KEY(ID));
