@@ -468,7 +468,7 @@ namespace WPF.PL.WPFMain.Windows.Main
 
         /// <summary>
         /// Makes one SubMeter for each measuring unit (MeasAppl$I0n) in the meter's tags, with
-        /// its type (the unit's instrument type, else the meter's), live tags, paths and status, its test manager and (live meter) its system log;
+        /// its live tags, paths and status, its test manager and (live meter) its system log;
         /// notify=true raises SubMetersAdded for the tiles.
         /// </summary>
         public void CreateSubMeters(bool notify)
@@ -490,6 +490,7 @@ namespace WPF.PL.WPFMain.Windows.Main
             foreach (int number in units)
             {
                 SubMeter submeter = new SubMeter(number);
+                // The unit's type is its instrument type parameter, else the meter's.
                 WPFIssTag instrumenttype = Tags["MeasAppl$I0" + number + "$Parameter$General$InstrumentType$Val"];
                 submeter.MeterType = instrumenttype != null && instrumenttype.TagValue != null ? (eMeterType)Convert.ToInt32(instrumenttype.TagValue) : MeterType;
                 submeter.LiveValues = Tags.GetTagListByRegEx("^MeasAppl\\$I0" + number + "\\$");
