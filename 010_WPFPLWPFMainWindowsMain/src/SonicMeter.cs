@@ -379,6 +379,11 @@ namespace WPF.PL.WPFMain.Windows.Main
             try
             {
                 CommStatus = CommunicationStatus.ReadingMeterParameters;
+                // The AFBs installed on the meter with their versions (Utils.GetVersion); a replayed log has no meter.
+                if (!(Client is WPFLogFileClient))
+                {
+                    AFBs = Client.GetAFBs(Name).GroupBy(afb => afb.Name).Select(g => new AFBFile { Name = g.Key, Version = g.First().Version, Instances = g.Select(afb => afb.Instance).ToList() }).ToList();
+                }
                 ParmTreeManager = new ParmTreeManager(this, LocalAFBFolder);
                 // The meter's tag list holds its parameter tags along with the results.
                 ParameterTags = Tags;
@@ -507,7 +512,9 @@ namespace WPF.PL.WPFMain.Windows.Main
             foreach (int number in units)
             {
                 SubMeter submeter = new SubMeter(number);
-                submeter.MeterType = MeterType;
+                // The unit's type is its instrument type parameter, else the meter's.
+                WPFIssTag instrumenttype = Tags["MeasAppl$I0" + number + "$Parameter$General$InstrumentType$Val"];
+                submeter.MeterType = instrumenttype != null && instrumenttype.TagValue != null ? (eMeterType)Convert.ToInt32(instrumenttype.TagValue) : MeterType;
                 submeter.LiveValues = Tags.GetTagListByRegEx("^MeasAppl\\$I0" + number + "\\$", true);
                 submeter.InitalizeOpStatus();
                 SubMeters.Add(submeter);
