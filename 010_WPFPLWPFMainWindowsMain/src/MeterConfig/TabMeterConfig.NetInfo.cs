@@ -25,7 +25,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             try
             {
                 bool found = false;
-                foreach (string pair in (report.Message ?? string.Empty).Split(';'))
+                foreach (string pair in report.Message.Split(';'))
                 {
                     string[] nameValue = pair.Split('=');
                     if (nameValue.Length != 2)
