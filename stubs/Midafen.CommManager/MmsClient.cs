@@ -311,7 +311,7 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase
         public void StartProgramInvocation(string device, string program, string argument)
         {
             SimulatedMeter meter = Device(device);
-            Match call = Regex.Match(argument ?? string.Empty, @"^(\w+)(?:\((.*)\))?$");
+            Match call = Regex.Match(argument, @"^(\w+)(?:\((.*)\))?$");
             string function = call.Groups[1].Value;
             string[] args = call.Groups[2].Value.Split(',');
             string answer = null;
