@@ -183,16 +183,12 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase.VMD
             return File.Exists(path) ? string.Join(";", File.ReadAllLines(path).Where(l => l.Contains("="))) : null;
         }
 
-        /// <summary>Sets one network setting in netinfo.txt (e.g. IP), adding the line when it is missing.</summary>
+        /// <summary>Sets one network setting (a "name=" line) in netinfo.txt, e.g. IP.</summary>
         public void SetNetInfo(string name, string value)
         {
             string path = Path.Combine(Root, NetInfoName);
-            List<string> lines = File.Exists(path) ? File.ReadAllLines(path).ToList() : new List<string>();
-            int i = lines.FindIndex(l => l.StartsWith(name + "="));
-            if (i < 0)
-                lines.Add(name + "=" + value);
-            else
-                lines[i] = name + "=" + value;
+            string[] lines = File.ReadAllLines(path);
+            lines[Array.FindIndex(lines, l => l.StartsWith(name + "="))] = name + "=" + value;
             File.WriteAllLines(path, lines);
         }
 
