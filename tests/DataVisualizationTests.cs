@@ -8,8 +8,8 @@ namespace GasFlowMeters.Tests
 {
     /// <summary>
     /// Data visualization and data logging (010 DataVisualization, Graphing, DataLogging): the parts
-    /// that run without WPF (the signal-file builder, archive files, the data log itself and its
-    /// calibration segments reach PrireRia.Utils, whose static brushes need WPF, so they do not load under Mono).
+    /// that run without WPF (the signal-file builder, the data log itself and its calibration segments
+    /// reach PrireRia.Utils, whose static brushes need WPF, so they do not load under Mono).
     /// </summary>
     public class DataVisualizationTests
     {
