@@ -43,12 +43,20 @@ namespace PrireRia.Parm
 
         #region Par file
 
-        /// <summary>Loads the node nodeName under the AFB root of a .par file into the tree.</summary>
+        /// <summary>
+        /// Loads the node nodeName under the AFB root of a .par file into the tree. "Parameter" brings the AFB's
+        /// other root groups along (e.g. NGQIO's IOC, which the IO tab and reports read as NGQIO/IOC/...), all
+        /// but the optional nodes LoadPar loads by name (PP, Communication, Input).
+        /// </summary>
         private void LoadParmTreeItemFromParFile(XmlDocument parDoc, string parFile, string nodeName)
         {
             XmlElement root = parDoc.DocumentElement;
             if (root == null)
                 return;
+            if (nodeName == "Parameter")
+                foreach (XmlNode group in root.ChildNodes)
+                    if (group.NodeType == XmlNodeType.Element && !new[] { "Parameter", "PP", "Communication", "Input" }.Contains(group.Name))
+                        LoadParmTreeItemFromParFile(parDoc, parFile, group.Name);
             XmlNode parmNode = root.SelectSingleNode(nodeName);
             if (parmNode == null)
                 return;
