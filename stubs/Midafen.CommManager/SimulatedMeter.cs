@@ -254,8 +254,9 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase.VMD
         }
 
         /// <summary>Detects the arrivals in the captured samples into SignalData/detectiondata.bin: per path and
-        /// transducer the DC offset (mean of the baseline samples) and the detection point (index in the block of
-        /// the first window sample more than 1000 off the DC offset, -1 when none), each a 16-bit value.</summary>
+        /// transducer the detection point (index in the block of the first window sample more than 1000 off the DC
+        /// offset, -1 when none), then the DC offset (mean of the baseline samples), each a 16-bit value: the order
+        /// in which MPCFileBuilder writes them to the MPC row's detection point and DC offset columns.</summary>
         public void WriteDetectionData()
         {
             string folder = Path.Combine(Root, "SignalData");
@@ -270,8 +271,8 @@ namespace Midafen.CommManager.Protocols.Mms.MMSBase.VMD
                     {
                         int dc = (int)Math.Round(samples.Skip(start + 1).Take(20).Average(x => (double)x));
                         int detection = Enumerable.Range(21, samples[start] - 22).FirstOrDefault(i => Math.Abs(samples[start + i] - dc) > 1000);
-                        writer.Write((short)dc);
                         writer.Write((short)(detection == 0 ? -1 : detection));
+                        writer.Write((short)dc);
                     }
                 }
             }
