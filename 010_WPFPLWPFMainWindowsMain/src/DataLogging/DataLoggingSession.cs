@@ -26,6 +26,7 @@ using PrireRia;
 using PrireRia.ISS;
 using PrireRia.Meters;
 using PrireRia.Utils;
+using SonicExplorerUtils.TagMap;
 using Path = System.IO.Path;
 
 namespace WPF.PL.WPFMain.Windows.Main.DataLogging
@@ -214,10 +215,13 @@ namespace WPF.PL.WPFMain.Windows.Main.DataLogging
                 }
 
                 Tags = new WPFIssTagList(mLanguage);
+                TagNameMap tagMap = new TagNameMap(true);
                 foreach (DataLoggingHeaderItem item in Header.Items)
                 {
-                    ISSLib.Tag.IssTag issTag = new ISSLib.Tag.IssTag(item.TagName);
-                    WPFIssTag tag = new WPFIssTag(mLanguage) { Name = item.TagName, GenericName = item.TagName, Label = item.Label, Unit = item.Unit, mIssTag = issTag };
+                    // The header holds generic names; the tag is named by the TagMap key (DOM name) whose value it is.
+                    string name = tagMap.Where(e => e.Value.Value == item.TagName).Select(e => e.Key).FirstOrDefault() ?? item.TagName;
+                    ISSLib.Tag.IssTag issTag = new ISSLib.Tag.IssTag(name);
+                    WPFIssTag tag = new WPFIssTag(mLanguage) { Name = name, GenericName = item.TagName, Label = item.Label, Unit = item.Unit, mIssTag = issTag };
                     Tags.Add(tag, false);
                 }
                 Tags.MeterName = Header.MeterName;
