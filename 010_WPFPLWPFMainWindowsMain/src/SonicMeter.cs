@@ -230,8 +230,9 @@ namespace WPF.PL.WPFMain.Windows.Main
                         logdata.DataItems.Add(row.ItemArray);
                     }
                     LogClient.UpdateTimer.Elapsed += (s, e) => NotifyPropertyChanged("CurrentLogRow");
-                    // A replayed log plays back only the tags subscribed to its client: all of the meter's.
-                    LogClient.SubscribeTagList(tags.GetNames());
+                    // A replayed log plays back only the tags subscribed to its client: those the log holds a
+                    // column for (the header's configuration tags have none, TagId -1, and keep their values).
+                    LogClient.SubscribeTagList(tags.Cast<WPFIssTag>().Where(t => t.TagId >= 0).Select(t => t.GenericName).ToList());
                 }
                 // The meter's files were downloaded on connect: the parameters are read from the local copy.
                 RefreshParameters(false);
