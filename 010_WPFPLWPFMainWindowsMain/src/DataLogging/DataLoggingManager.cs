@@ -97,6 +97,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataLogging
 			{
 				if (MidafenMessageBox.ShowDialog(string.Format(mLanguage.GetText("ThelogisnotstoppedDoyouwishtostopitanddeleteitfromdisk"), Path.GetFileNameWithoutExtension(dls.OutputFile)), mLanguage.GetText("ConfirmDeleteLogActive"), MessageBoxButton.YesNo) == MessageBoxResult.Yes)
 				{
+					dls.Stop();
 					delete = true;
 				}
 			}
