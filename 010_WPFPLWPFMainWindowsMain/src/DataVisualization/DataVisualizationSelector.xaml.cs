@@ -521,7 +521,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
             if (OverallView != null && data == OverallView.FileSystemMPCFiles)
             {
-                AddMenuItem(menu, mLanguage.GetText("OpenSignalFile"), () => OpenFile("*.mpc|*.mpc|*.*|*.*", path =>
+                AddMenuItem(menu, mLanguage.GetText("OpenSignalFile"), () => OpenFile(mLanguage.GetText("MPCFilesFormat"), path =>
                     OverallView.FileSystemMPCFiles.Items.Add(new MPCFileView(new MPCFile(path), null))));
             }
 
