@@ -151,7 +151,8 @@ namespace WPF.PL.WPFMain.Windows.Main.DataLogging
             OutputFile = outputFileName;
 
             Header = new DataLoggingHeader(meter.Units, meter.Name, SubMeter.MeterType, SubMeter.PathConfigurations.Paths.Count, isSystemLog);
-            Header.ParameterTags = meter.ParameterTags;
+            // The header's configuration is the meter's parameter tags (each has a TagMap entry, which a replay reads).
+            Header.ParameterTags = meter.ParameterTags == null ? null : meter.ParameterTags.GetTagListByRegEx(@"\$Parameter\$", true);
             if (Header.ParameterTags != null)
             {
                 Header.InitConfigurationParameters(SubMeter.ionumber);
