@@ -39,7 +39,6 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
 
         private Midafen.Languages.LanguageManager mLanguage;
         private Point mDragStart;
-        private bool mInitialized;
 
         public DataVisualizationSelector()
         {
@@ -76,11 +75,6 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            if (mInitialized)
-            {
-                return;
-            }
-            mInitialized = true;
             try
             {
                 mLanguage = Application.Current.Resources["LangNew"] as LanguageManagerEx;
