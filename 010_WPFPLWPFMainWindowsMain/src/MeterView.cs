@@ -1111,8 +1111,8 @@ namespace WPF.PL.WPFMain.Windows.Main
         /// <summary>
         /// Builds one SubMeterView for each entry in Meter.SubMeters and gives each one this view
         /// as its parent. SubMeterViews is a binding source, so it is changed inside Invoke on the
-        /// meter's dispatcher. Each raise appends views for the whole current list without clearing
-        /// SubMeterViews first. Failures are logged.
+        /// meter's dispatcher. Each raise (a reconnect, a parameter refresh) replaces the views with
+        /// ones for the whole current list. Failures are logged.
         /// </summary>
         private void Meter_SubMetersAdded(object sender, object data)
         {
@@ -1120,6 +1120,7 @@ namespace WPF.PL.WPFMain.Windows.Main
             {
                 Action action = new Action(() =>
                 {
+                    this.SubMeterViews.Clear();
                     foreach (SubMeter meter in this.Meter.SubMeters)
                     {
                         SubMeterView view = new SubMeterView(meter,this);
