@@ -284,7 +284,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
                 else
                 {
                     double[] AGCA = GetTagValuesFromDataLog(string.Format("MeasAGCLevel_{0}_A", (i - 1)));
-                    double[] AGCB = GetTagValuesFromDataLog(string.Format("MeasAGCLevel_{0}_A", (i - 1)));
+                    double[] AGCB = GetTagValuesFromDataLog(string.Format("MeasAGCLevel_{0}_B", (i - 1)));
                     ctagA = new WPFIssTagAccumulator( tagAname, AGCA, mTagReadTimes);
                     ctagB = new WPFIssTagAccumulator(tagBname, AGCB, mTagReadTimes);
                 }
@@ -319,7 +319,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
                 else
                 {
                     double[] SNRA = GetTagValuesFromDataLog(string.Format("SNR_{0}_A", (i - 1)));
-                    double[] SNRB = GetTagValuesFromDataLog(string.Format("SNR_{0}_A", (i - 1)));
+                    double[] SNRB = GetTagValuesFromDataLog(string.Format("SNR_{0}_B", (i - 1)));
                     ctagA = new WPFIssTagAccumulator(tagAname, SNRA, mTagReadTimes);
                     ctagB = new WPFIssTagAccumulator(tagBname, SNRB, mTagReadTimes);
                 }
