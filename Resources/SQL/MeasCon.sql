@@ -31,7 +31,8 @@ CREATE TABLE Users(User VARCHAR, Password VARCHAR, Hint VARCHAR, AccessRights VA
 -- meter types, path layouts and value-name map, health-care tests 21 and 22 with their limits and factors, and the
 -- Turbulence/Performance adjustments. Health-care tests 1..20 (display names as the upgrade writes them); the default
 -- test limits 30 (one limit a test: the test's defaults, offsets from its default value where it is calculated); the wet
--- '(default)' reference case 1 with its reference set 1 and limit factors; calibration type 'Wet'.
+-- '(default)' reference case 1 with its reference set 1 and limit factors; calibration type 'Wet'; the '(default)' chart
+-- scales (ChartLimit) of the health-care result charts (HealthCare_Results.GetChartLimits), plain placeholders around the limits.
 INSERT INTO ReferenceCalibrationType VALUES ('Wet');
 INSERT INTO HealthCareTests VALUES (1, 'VOS_Test', 1, 0.0, 0, 1, 1, 0.3, -0.3, 0.2, -0.2, 'Velocity of Sound check');
 INSERT INTO HealthCareTests VALUES (2, 'Performance_Test', 1, 1.0, 0, 1, 0, 1.0, 0.2, 1.0, 0.5, 'Path Performance');
@@ -96,3 +97,20 @@ INSERT INTO ReferenceSetLimitFactors VALUES (17, 1, 'SNR_Test', 100.0, 10.0, 100
 INSERT INTO ReferenceSetLimitFactors VALUES (18, 1, 'PeakSkipTransitTime_Test', 1.0, -1.0, 0.5, -0.5, 0.0, 0);
 INSERT INTO ReferenceSetLimitFactors VALUES (19, 1, 'Turbulence_Test', 2.0, -2.0, 1.0, -1.0, 0.0, 0);
 INSERT INTO ReferenceSetLimitFactors VALUES (20, 1, 'AGCRatioAvsB_Test', 1.5, 0.66, 1.3, 0.77, 1.0, 0);
+INSERT INTO ChartLimit VALUES ('VOS_Test', -0.5, 0.5, 0.0, '(default)');
+INSERT INTO ChartLimit VALUES ('Performance_Test', 0.0, 1.1, 0.0, '(default)');
+INSERT INTO ChartLimit VALUES ('VOSRatio_Test', 0.995, 1.005, 1.0, '(default)');
+INSERT INTO ChartLimit VALUES ('VelocityPathRatio_Test', 0.95, 1.05, 1.0, '(default)');
+INSERT INTO ChartLimit VALUES ('ProfileFactor_Axial_Swirl_Test', 0.9, 1.1, 1.0, '(default)');
+INSERT INTO ChartLimit VALUES ('ProfileFactor_Swirl_Axial_Test', 0.9, 1.1, 1.0, '(default)');
+INSERT INTO ChartLimit VALUES ('ProfileFactor_Swirl_HalfSquare_Test', 0.9, 1.1, 1.0, '(default)');
+INSERT INTO ChartLimit VALUES ('SwirlAngle_Test', -10.0, 10.0, 0.0, '(default)');
+INSERT INTO ChartLimit VALUES ('Asymmetry_Test', 0.95, 1.05, 1.0, '(default)');
+INSERT INTO ChartLimit VALUES ('AGCLevel_AxialComparison_Test', 0.0, 2.5, 1.0, '(default)');
+INSERT INTO ChartLimit VALUES ('AGCLevel_SwirlComparison_Test', 0.0, 2.5, 1.0, '(default)');
+INSERT INTO ChartLimit VALUES ('AGCLevel_HalfSquareComparison_Test', 0.0, 2.5, 1.0, '(default)');
+INSERT INTO ChartLimit VALUES ('AGCElevated_Level_Test', 0.0, 100.0, 0.0, '(default)');
+INSERT INTO ChartLimit VALUES ('SNR_Test', 0.0, 110.0, 0.0, '(default)');
+INSERT INTO ChartLimit VALUES ('AGCRatioAvsB_Test', 0.0, 2.0, 1.0, '(default)');
+INSERT INTO ChartLimit VALUES ('PeakSkipTransitTime_Test', -1.5, 1.5, 0.0, '(default)');
+INSERT INTO ChartLimit VALUES ('Turbulence_Test', 0.0, 4.0, 0.0, '(default)');
