@@ -156,7 +156,8 @@ namespace GasFlowMeters.Tests
             {
                 conn.Open();
                 new SQLiteCommand(File.ReadAllText(Path.Combine(DataFolder, "MeasCon.sql")), conn).ExecuteNonQuery();
-                foreach (XElement table in ssdl.Elements(ns + "EntityType"))
+                // Users is made by the first start's upgrade (frmmain), with its ADMIN row.
+                foreach (XElement table in ssdl.Elements(ns + "EntityType").Where(t => (string)t.Attribute("Name") != "Users"))
                 {
                     var columns = new List<string>();
                     using (var reader = new SQLiteCommand("PRAGMA table_info(" + (string)table.Attribute("Name") + ")", conn).ExecuteReader())

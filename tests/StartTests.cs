@@ -33,8 +33,10 @@ namespace GasFlowMeters.Tests
             using (var conn = new SQLiteConnection("Data Source=" + ProgramConfiguration("MeasCon.db") + ";FailIfMissing=True;Read Only=True"))
             {
                 conn.Open();
-                foreach (string table in new[] { "Meters", "MeterTypes", "PathConfiguration", "Activity", "Users", "TestRun" })
+                foreach (string table in new[] { "Meters", "MeterTypes", "PathConfiguration", "Activity", "TestRun" })
                     Assert.Equal(1, Scalar(conn, "SELECT COUNT(*) FROM sqlite_master WHERE type = 'table' AND name = '" + table + "'"));
+                // Users is left to the first start's upgrade, which creates it only when it is missing, with its ADMIN row.
+                Assert.Equal(0, Scalar(conn, "SELECT COUNT(*) FROM sqlite_master WHERE type = 'table' AND name = 'Users'"));
                 Assert.Equal(20, Scalar(conn, "SELECT COUNT(*) FROM HealthCareTests"));
                 // The wet '(default)' case: every test has a limit in its set's test limits and a limit factor.
                 long limitsid = Scalar(conn, "SELECT rs.TestLimits_ID FROM ReferenceCase rc JOIN ReferenceSet rs ON rs.ReferenceCase_ID = rc.ID " +

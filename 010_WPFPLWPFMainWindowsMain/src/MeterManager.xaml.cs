@@ -224,6 +224,17 @@ namespace WPF.PL.WPFMain.Windows.Main
                     SelectedMeter.SimulationMode = SelectedMeter.IPAddress.ToUpper().Contains("SIMDEVICE");
                     Meters.Save();
                     DataBaseUtils.WriteToActivity(MainForm.MCE, "", "Edited meter", SelectedMeter.Name);
+                    if (SelectedMeter.Client != null && !(SelectedMeter.Client is WPFLogFileClient) && SelectedMeter.Client.DeviceAddress != SelectedMeter.IPAddress)
+                    {
+                        // The client takes the new address (a replayed log keeps its file); once the engine is reached the meter reconnects to it at once.
+                        SelectedMeter.Client.DeviceAddress = SelectedMeter.IPAddress;
+                        SelectedMeter.Client.SimulationMode = SelectedMeter.SimulationMode;
+                        if (SelectedMeter.Client.IsConnectedToISS)
+                        {
+                            SelectedMeter.Client.Disconnect();
+                            SelectedMeter.ConnectToMeter();
+                        }
+                    }
                 }
             }
             catch (Exception ex)

@@ -1,7 +1,8 @@
 -- MeasCon.db: the SQLite database of the health-care tests, reference cases, limits, meters and activity log.
 -- One table per entity set of HealthCareDataModel (HealthCareTests.ssdl). The tables the program itself creates or
 -- rebuilds on upgrade (frmmain) are written here as that code writes them; ChartLimit keeps Meter last, the column order
--- of the upgrade's ChartLimit INSERT. Build: sqlite3 MeasCon.db < MeasCon.sql
+-- of the upgrade's ChartLimit INSERT. Users is left to the first start's upgrade, which creates it with its ADMIN row.
+-- Build: sqlite3 MeasCon.db < MeasCon.sql
 
 CREATE TABLE Activity(ID integer NOT NULL PRIMARY KEY, User NVARCHAR(50), Data Text(2147483647), Date  DATETIME NOT NULL, Meter NVARCHAR(50));
 CREATE TABLE ChartLimit(ChartName VARCHAR(50), Minimum float, Maximum float, Origin float, Meter VARCHAR(50), PRIMARY KEY(ChartName, Meter));
@@ -25,7 +26,6 @@ CREATE TABLE TestResult(TestRun_ID integer NOT NULL, TestName nvarchar(50) NOT N
 CREATE TABLE TestResultsChart(TestRun_ID integer NOT NULL, ChartName nvarchar(50) NOT NULL, Data blob NOT NULL, ImageType nvarchar(50) NOT NULL, ImagePath nvarchar(50) NOT NULL, PRIMARY KEY(TestRun_ID, ChartName));
 CREATE TABLE TestRun(ID integer NOT NULL, TestLimits_ID integer NOT NULL, MeterName nvarchar(50) NOT NULL, InstrumentType nvarchar(50) NOT NULL, RunDate datetime NOT NULL, EngineerName nvarchar(50) NOT NULL, Units nvarchar(50) NOT NULL, VOG float, SonicExplorerVersion nvarchar(50), MeterSoftwareVersion nvarchar(50), PRIMARY KEY(ID));
 CREATE TABLE TestRunProcessConditions(ProcessConditions_TestRun_ID integer NOT NULL, TestRun_ID integer NOT NULL, PRIMARY KEY(ProcessConditions_TestRun_ID));
-CREATE TABLE Users(User VARCHAR, Password VARCHAR, Hint VARCHAR, AccessRights VARCHAR, PRIMARY KEY(User));
 
 -- Seed rows: only the rows that no code writes. The first start's upgrade (frmmain UpdateDataBase) adds the rest: the
 -- meter types, path layouts and value-name map, health-care tests 21 and 22 with their limits and factors, and the

@@ -1,8 +1,8 @@
 /*
  * The meter's answer to the GetNetInfo() program invocation that InitIpAddress starts: an information
  * report whose text holds "name=value" pairs separated by ';' (IP, NetMask, Gateway, DHCP, SNTPServer,
- * SNTPTimeZone, SNTPPollInterval), the addresses as eight hex digits (the form SetIPAddress takes).
- * Other reports are left alone.
+ * SNTPTimeZone, SNTPPollInterval), the addresses as eight hex digits (the form SetIPAddress takes);
+ * and its answer to the resetBattery() that ResetBatter_Click starts. Other reports are left alone.
  */
 using System;
 using Midafen.CommManager.Protocols.Mms.MMSBase.ProgramInvocations;
@@ -24,6 +24,12 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             }
             try
             {
+                // The meter's answer to resetBattery() (ResetBatter_Click sets the flag).
+                if (resetbuttonclicked)
+                {
+                    resetbuttonclicked = false;
+                    Dispatcher.BeginInvoke(new Action(ShowResetBatteryMessage));
+                }
                 bool found = false;
                 foreach (string pair in report.Message.Split(';'))
                 {
