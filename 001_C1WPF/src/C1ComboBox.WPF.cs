@@ -191,7 +191,7 @@ using System.Windows.Controls;
                 {
                     VisualStateHelper.GoToState(this, "Disabled", useTransitions);
                 }
-                if (this.IsEnabled)
+                if (this.IsEnabled && (this.IsMouseOver || ForceMouseOver))
                 {
                     VisualStateHelper.GoToState(this, "MouseOver", useTransitions);
                 }
