@@ -897,7 +897,8 @@ namespace C1.WPF
 			if (string.IsNullOrEmpty(newValue))
 			{
 				// Set selectiontTextBox to nothing 
-				SelectedItem = null;
+				if (!IsEditable)
+					SelectedItem = null;
 				return;
 			}
 
