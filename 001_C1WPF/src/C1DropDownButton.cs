@@ -95,6 +95,8 @@ namespace C1.WPF
             var oldValue = (bool)e.OldValue;
 
             dropDownButton.OnIsDropDownOpenChanged(oldValue);
+            if (dropDownButton.IsDropDownOpen != (bool)e.NewValue)
+                return;
 
 
             if (dropDownButton.IsDropDownOpenChanged != null && dropDownButton._throwIsDropDownOpenChanged)
