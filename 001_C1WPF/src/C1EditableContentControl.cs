@@ -68,6 +68,10 @@ namespace C1.WPF
 			{
 				IsInEditMode = false;
 			}
+			else
+			{
+				UpdateVisualState();
+			}
 
 
 		}
