@@ -206,6 +206,7 @@ namespace C1.WPF
 			_hasSelectedFiles = false;
 			this.SelectedFile = null;
 			_selectedFiles = null;
+			_fileDialog.FileName = string.Empty;
 			_elementText.Text = string.Empty;
 			OnSelectedFilesChanged(new EventArgs());
 		}
@@ -445,7 +446,7 @@ namespace C1.WPF
 		public IEnumerable<FileInfo> SelectedFiles
 		{
 			get { return GetSelectedFilesValue(); }
-			set { SetValue(SelectedFilesProperty, value); }
+			set { _selectedFiles = value; SetValue(SelectedFilesProperty, value); }
 		}
 
 		#endregion //public properties
