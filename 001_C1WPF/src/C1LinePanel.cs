@@ -67,7 +67,7 @@ namespace C1.WPF
 			Trace.Assert(!_lineDefinitions.Any(x => x.Length.IsAbsolute));
 			var pairs = new List<ChildLength>();
 			for (int i = 0; i < Children.Count; i++)
-				pairs.Add(new ChildLength { Child = Children[i], Length = _lineDefinitions[i].Length });
+				pairs.Add(new ChildLength { Child = Children[i], Length = i < _lineDefinitions.Count ? _lineDefinitions[i].Length : GridLength.Auto });
 			if (Reverse)
 				pairs.Reverse();
 			return pairs;
