@@ -446,17 +446,16 @@ namespace C1.WPF
         /// <param name="oldValue">The old value.</param>
         private void OnIsCheckedChanged(bool oldValue)
         {
-            if (IsCheckable && _elementCheckIcon != null)
+            if (IsCheckable)
             {
-                if (IsChecked)
+                if (_elementCheckIcon != null)
+                    _elementCheckIcon.Visibility = IsChecked ? Visibility.Visible : Visibility.Collapsed;
+                if (RootPresenter is C1Menu)
                 {
-                    _elementCheckIcon.Visibility = Visibility.Visible;
-                    OnChecked(new SourcedEventArgs() { Source = this });
-                }
-                else
-                {
-                    _elementCheckIcon.Visibility = Visibility.Collapsed;
-                    OnUnchecked(new SourcedEventArgs() { Source = this });
+                    if (IsChecked)
+                        OnChecked(new SourcedEventArgs() { Source = this });
+                    else
+                        OnUnchecked(new SourcedEventArgs() { Source = this });
                 }
             }
             if (RootPresenter is C1Menu)
@@ -1272,6 +1271,18 @@ namespace C1.WPF
             {
                 ChangeVisualStateOpened(false);
                 ChangeVisualStateHighlighted(false);
+                if (Command != null)
+                {
+                    Command.CanExecuteChanged -= RefreshCommandCanExecute;
+                    Command.CanExecuteChanged += RefreshCommandCanExecute;
+                    RefreshCommandCanExecute(this, EventArgs.Empty);
+                }
+            };
+
+            this.Unloaded += (a, b) =>
+            {
+                if (Command != null)
+                    Command.CanExecuteChanged -= RefreshCommandCanExecute;
             };
             
             SetCustomDefaultValues();
