@@ -58,6 +58,7 @@ namespace C1.WPF
 		private int _textUpdateCounter;
 
 		private bool _isHex;
+		private bool _isIntegerFormat;
 
 		private IList<string> _lastCorrectSymbols;
 		private Key _lastInputKey;
@@ -490,7 +491,7 @@ namespace C1.WPF
 					}
 					else
 					{
-						if (this._isHex)
+						if (this._isIntegerFormat)
 						{
 							value = ((int)Value).ToString(format, Culture.NumberFormat);
 						}
@@ -526,6 +527,7 @@ namespace C1.WPF
 		{
 			_format = "0";
 			_isHex = false;
+			_isIntegerFormat = false;
 
 			int percentIndex = 0;
 			int perMilleIndex = 0;
@@ -537,7 +539,7 @@ namespace C1.WPF
 				_decimals = 0;
 				_format = string.Empty;
 			}
-			else if (Regex.IsMatch(format, @"^(F|N|C|P|D|E|G|R|X)\d?$", RegexOptions.IgnoreCase))
+			else if (Regex.IsMatch(format, @"^(F|N|C|P|D|E|G|R|X)\d{0,2}$", RegexOptions.IgnoreCase))
 			{
 				char formatChar = char.ToUpper(format[0]);
 				switch (formatChar)
@@ -569,6 +571,7 @@ namespace C1.WPF
 				}
 
 				_isHex = (formatChar == 'X');
+				_isIntegerFormat = (formatChar == 'X' || formatChar == 'D');
 				_format = format;
 			}
 			else
