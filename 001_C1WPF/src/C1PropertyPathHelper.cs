@@ -34,6 +34,7 @@ namespace C1.WPF
             ParameterExpression param = Expression.Parameter(typeof(T), "i");
             Expression nullCheck = Expression.Constant(true, typeof(bool));
             Expression body = MakePropertyAccess(typeof(T), param, path, ref nullCheck);
+            body = Expression.Condition(nullCheck, Expression.Convert(body, typeof(X)), Expression.Default(typeof(X)));
             return Expression.Lambda<Func<T, X>>(body, param).Compile();
         }
 
@@ -52,6 +53,7 @@ namespace C1.WPF
                     }
 
                     propertyAccess = indexPropertyAccess;
+                    type = propertyAccess.Type;
                 }
                 else if (type.GetInterfaces().Contains(typeof(ICustomTypeDescriptor)))
                 {
@@ -64,6 +66,7 @@ namespace C1.WPF
                 else
                 {
                     propertyAccess = Expression.Property(propertyAccess, propertyArray[i]);
+                    type = propertyAccess.Type;
                 }
 
                 if (!propertyAccess.Type.IsValueType)
