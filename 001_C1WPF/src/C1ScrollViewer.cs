@@ -632,7 +632,7 @@ namespace C1.WPF
         public Visibility VerticalScrollBarVisibility
         {
             // Registered with no metadata, so the default is Visibility.Visible; the layout
-            // handler combines it with the part's computed visibility.
+            // handler uses it to gate vertical scrolling.
             get
             {
                 return (Visibility)this.GetValue(VerticalScrollBarVisibilityProperty);
@@ -648,8 +648,8 @@ namespace C1.WPF
         /// </summary>
         public Visibility HorizontalScrollBarVisibility
         {
-            // Default is Visibility.Visible; combined with the part's computed horizontal
-            // visibility in the layout handler.
+            // Default is Visibility.Visible; the layout handler uses it to gate horizontal
+            // scrolling.
             get
             {
                 return (Visibility)this.GetValue(HorizontalScrollBarVisibilityProperty);
@@ -779,18 +779,17 @@ namespace C1.WPF
         /// </summary>
         private void _elementScrollViewer_LayoutUpdated(object sender, EventArgs e)
         {
-            // Vertical scrolling is reported only when both this control's
-            // VerticalScrollBarVisibility and the part's computed vertical visibility pass
-            // Extensions.ToBool.
-            bool verticalScrollBarVisibility = (Extensions.ToBool(this.VerticalScrollBarVisibility) && Extensions.ToBool(_elementScrollViewer.ComputedVerticalScrollBarVisibility));
+            // Vertical scrolling is reported only when this control's VerticalScrollBarVisibility
+            // passes Extensions.ToBool; the part's own bars are hidden, so their computed
+            // visibility is not consulted.
+            bool verticalScrollBarVisibility = Extensions.ToBool(this.VerticalScrollBarVisibility);
             CanScrollUp = verticalScrollBarVisibility && this.VerticalOffset > 0 && this.ScrollableHeight > 0;
             // The bottom limit is ExtentHeight minus ViewportHeight, the same value ScrollToBottom
             // jumps to, so after that jump this flag turns false.
             CanScrollDown = verticalScrollBarVisibility && this.VerticalOffset < (this.ExtentHeight - this.ViewportHeight) && this.ScrollableHeight > 0;
 
-            // Horizontal check mirrors the vertical one, combining this control's setting with the
-            // part's computed horizontal visibility.
-            bool horizontalScrollBarVisibility = (Extensions.ToBool(this.HorizontalScrollBarVisibility) && Extensions.ToBool(_elementScrollViewer.ComputedHorizontalScrollBarVisibility));
+            // Horizontal check mirrors the vertical one, using this control's setting.
+            bool horizontalScrollBarVisibility = Extensions.ToBool(this.HorizontalScrollBarVisibility);
             CanScrollLeft = horizontalScrollBarVisibility && this.HorizontalOffset > 0 && this.ScrollableWidth > 0;
             // The right limit is ExtentWidth minus ViewportWidth, matching ScrollToRightEnd.
             CanScrollRight = horizontalScrollBarVisibility && this.HorizontalOffset < (this.ExtentWidth - this.ViewportWidth) && this.ScrollableWidth > 0;
