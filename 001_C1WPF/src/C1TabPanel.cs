@@ -235,6 +235,11 @@ namespace C1.WPF
         {
             ArrangementInfo arrangementInfo = new ArrangementInfo(this.Children.Count);
 
+            if (this._startIndex >= this.Children.Count)
+            {
+                this._startIndex = Math.Max(0, this.Children.Count - 1);
+            }
+
             if (finalSize.Width > 0 && finalSize.Height > 0)
             {
                 bool isAgain = true;
@@ -250,7 +255,7 @@ namespace C1.WPF
                         Size prevItemDesSize = this.Children[this.StartIndex - 1].DesiredSize;
                         bool isLastItemsVisible = this._startIndex + arrangementInfo.ArrangedItems == this.Children.Count;
                         if ((isLastItemsVisible && this.Orientation == Orientation.Horizontal && finalSize.Width >= arrangementInfo.UsedWidth + prevItemDesSize.Width - safeOverlap) ||
-                            (this.Orientation == Orientation.Vertical && finalSize.Height >= arrangementInfo.UsedHeight + prevItemDesSize.Height - safeOverlap))
+                            (isLastItemsVisible && this.Orientation == Orientation.Vertical && finalSize.Height >= arrangementInfo.UsedHeight + prevItemDesSize.Height - safeOverlap))
                         {
                             this._startIndex--;
                             isAgain = true;
