@@ -490,7 +490,7 @@ namespace Xceed.Wpf.Toolkit
 		{
 			get
 			{
-				return _elementEditControl.Text != _textBeforeEditing;
+				return _elementEditControl != null && _elementEditControl.Text != _textBeforeEditing;
 			}
 			set
 			{
@@ -530,6 +530,7 @@ namespace Xceed.Wpf.Toolkit
 			{
 				string val = ConvertToString( content ) ?? "";
 				_oldText = val;
+				_lastKey = null;
 				_elementEditControl.Text = val;
 				try
 				{
