@@ -51,7 +51,7 @@ namespace C1.WPF {
             }
 
             TextChangeInfo change = new TextChangeInfo();
-            if (offsetFromEnd == 0 && oldText.Count < newText.Count && position > offsetFromStart) {
+            if (offsetFromEnd == 0 && oldText.Count < newText.Count && position > offsetFromStart && offsetFromStart < oldText.Count) {
                 change.Offset = offsetFromStart + 1;
             } else {
                 change.Offset = offsetFromStart;
