@@ -366,6 +366,11 @@ namespace C1.WPF
 					if ( string.IsNullOrEmpty( prop ) )
 					{
 						pi = target.GetType().GetProperty( "Item", null, new Type[] { typeof( int ) } );
+						if ( pi == null )
+						{
+							var list = target as System.Collections.IList;
+							return list != null ? list[index] : null;
+						}
 						return pi.GetValue( target, new object[] { index } );
 					}
 					else
