@@ -114,7 +114,9 @@ namespace C1.WPF
             // The thresholds are tested from the highest down so each key takes exactly one
             // offset; keys below D0 other than Space keep their raw Key value, and Space is forced
             // to 9.
-            if (e.Key >= Key.Subtract)
+            if (e.Key >= Key.OemSemicolon)
+                key = 255;
+            else if (e.Key >= Key.Subtract)
                 key -= 7;
             else if (e.Key >= Key.NumPad0)
                 key -= 6;
