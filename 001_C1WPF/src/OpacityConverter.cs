@@ -23,8 +23,8 @@ namespace C1.WPF
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             // The value is unboxed directly, so null or a non-bool throws; true yields 1 and false
-            // yields 0, returned as boxed ints.
-            return (bool)value ? 1 : 0;
+            // yields 0, returned as boxed doubles.
+            return (bool)value ? 1.0 : 0.0;
         }
 
         /// <summary>
