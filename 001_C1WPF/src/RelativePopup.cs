@@ -120,6 +120,7 @@ namespace C1.WPF
                 {
                     _popup.IsOpen = false;
                     _popup.IsOpen = true;
+                    return;
                 }
 
                 AttachEvents();
