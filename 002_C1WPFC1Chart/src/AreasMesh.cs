@@ -56,7 +56,7 @@ namespace C1.WPF.C1Chart
 			if (pts == null || numArray == null || pts.Length != numArray.Length)
 				return MeshInfo.Empty;
 			double textureX = 0.0;
-			double textureDelta = 1.0 / (length - 1);
+			double textureDelta = 1.0 / length;
 			for (int i = 0; i < length; i++)
 			{
 				Point3D startPoint = pts[i * 2];
@@ -87,7 +87,7 @@ namespace C1.WPF.C1Chart
 			if (length < 1)
 				return MeshInfo.Empty;
 			double textureX = 0.0;
-			double textureDelta = 1.0 / (length - 1);
+			double textureDelta = 1.0 / length;
 			for (int i = 0; i < length; i++)
 			{
 				var p1 = points[i * 4];
