@@ -1276,6 +1276,10 @@ namespace C1.WPF.C1Chart
                     }
                     chart.StyleGenerator.CustomBrushes = newBrushes;
                 }
+                else
+                {
+                    chart.StyleGenerator.CustomBrushes = null;
+                }
             }
             else
             {
