@@ -93,6 +93,7 @@ namespace C1.WPF.C1Chart
 
         void C1ChartLegend_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+			_dcIsAutoSet = false;
 			C1Chart chart = e.NewValue as C1Chart;
 			if (chart != null)
 			{
@@ -146,8 +147,8 @@ namespace C1.WPF.C1Chart
                 // a chart the user assigned is left alone.
                 if (!(DataContext is C1Chart) || _dcIsAutoSet)
                 {
-                    _dcIsAutoSet = true;
                     DataContext = chart;
+                    _dcIsAutoSet = true;
                     chart.Legend = this;
                 }
             }
