@@ -121,9 +121,14 @@ namespace C1.WPF.C1Chart
             InitializeCamera();
             Children.Clear();
             Model.Children.Clear();
-            C1Chart chart = (this.Parent as C1Chart);
-            chart._resetCameraTransform = true;
-            chart.InvalidateVisual();
+            C1Chart chart = null;
+            for (FrameworkElement fe = this.Parent as FrameworkElement; fe != null && chart == null; fe = fe.Parent as FrameworkElement)
+                chart = fe as C1Chart;
+            if (chart != null)
+            {
+                chart._resetCameraTransform = true;
+                chart.InvalidateVisual();
+            }
         }
 
         
