@@ -51,7 +51,7 @@ namespace C1.WPF.C1Chart
 			double x, y, sn, k;
 			for (int i = 0; i < steps; i++)
 			{
-				double angle = (a0 + i * (a1 - a0) / (steps - 1)) * Math.PI / 180.0;
+				double angle = (a0 + i * (a1 - a0) / Math.Max(steps - 1, 1)) * Math.PI / 180.0;
 				x = center.X + rad_x * Math.Cos(angle);
 				y = center.Z + rad_z * Math.Sin(angle);
 				double dx = x - center.X;
