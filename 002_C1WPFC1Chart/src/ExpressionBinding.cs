@@ -74,6 +74,11 @@ namespace C1.WPF.C1Chart
 			object value = EvaluateExpression(context);
 			if (!String.IsNullOrEmpty(TargetPath))
 			{
+				if (target == null)
+				{
+					if (strict) throw new ArgumentException("TargetName");
+					return;
+				}
 				PropertyInfo pInfo = FindProperty(target, TargetPath);
 				if (pInfo != null)
 				{
@@ -146,6 +151,10 @@ namespace C1.WPF.C1Chart
 					else if (s.StartsWith("Path="))
 					{
 						path = s.Substring(5);
+					}
+					else
+					{
+						expr += "," + parts[i];
 					}
 				}
 				result = new ExpressionBinding(expr, target, path);
