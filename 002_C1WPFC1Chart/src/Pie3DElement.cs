@@ -94,7 +94,7 @@ namespace C1.WPF.C1Chart
                     meshGeometry.Positions.Add(new Point3D(center.X, center.Y, center.Z + num3));
                     meshGeometry.Positions.Add(new Point3D(center.X, center.Y, center.Z - num3));
                 }
-                else if (i == num - 2)
+                if (i == num - 2)
                 {
                     meshGeometry.Positions.Add(new Point3D(x2, y2, center.Z - num3));
                     meshGeometry.Positions.Add(new Point3D(center.X, center.Y, center.Z - num3));
