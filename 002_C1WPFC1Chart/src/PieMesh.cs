@@ -72,7 +72,7 @@ namespace C1.WPF.C1Chart
 					normals[index2++] = new Point3D(center.X, center.Y, center.Z - halfHeight);
 					normals[index2++] = new Point3D(center.X, center.Y, center.Z + halfHeight);
 				}
-				else if (i == sliceCount - 2)
+				if (i == sliceCount - 2)
 				{
 					normals[index2++] = points[index1++] = new Point3D(x2, y2, center.Z - halfHeight);
 					normals[index2++] = points[index1++] = new Point3D(center.X, center.Y, center.Z - halfHeight);
@@ -220,7 +220,7 @@ namespace C1.WPF.C1Chart
 						points[index1++] = new Point3D(center.X + rr1 * Math.Cos(rad), center.Y + rr1 * Math.Sin(rad), zr1);
 					}
 				}
-				else if (i == resolution - 2)
+				if (i == resolution - 2)
 				{
 					points[index1++] = new Point3D(xr1, yr1, center.Z - halfHeight + zc);
 					points[index1++] = new Point3D(center.X, center.Y, center.Z - halfHeight + zc);
