@@ -218,7 +218,7 @@ namespace C1.WPF.C1Chart
 					Point center = p;
 
 					// offset
-					if (offset > 0 && sweep != 360)
+					if (offset > 0 && Math.Abs(sweep) != 360)
 					{
 						double ofsAngle = (Math.PI / 180) * (angle + 0.5 * sweep);
 						center.X += offset * Math.Cos(ofsAngle);
