@@ -194,7 +194,7 @@ namespace C1.WPF.C1Chart
 
                 if (offset > 0)
                 {
-                    radiusXAux = 0.5 * Radius * (1 - offset);
+                    radiusXAux = 0.5 * Radius * (1 - Offset);
                     offset = Offset * 0.5;
                 }
                 int nsts = vls != null ? vls.GetLength(1) : 0;
