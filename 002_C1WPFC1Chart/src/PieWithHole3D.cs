@@ -28,7 +28,7 @@ namespace C1.WPF.C1Chart
         {
             Transform3DGroup transform3DGroup = new Transform3DGroup();
             transform3DGroup.Children.Add(_rotationBack);
-            transform3DGroup.Children.Add(base.TransformCenter(x, y, z));
+            transform3DGroup.Children.Add(base.TransformCenterBack(x, y, z));
             return transform3DGroup;
         }
 
@@ -111,7 +111,7 @@ namespace C1.WPF.C1Chart
                     meshGeometry.Positions.Add(new Point3D(x2, y2, center.Z + num3));
                     meshGeometry.Positions.Add(new Point3D(x2, y2, center.Z - num3));
                 }
-                else if (i == num - 2)
+                if (i == num - 2)
                 {
                     meshGeometry.Positions.Add(new Point3D(x3, y3, center.Z - num3));
                     meshGeometry.Positions.Add(new Point3D(x4, y4, center.Z - num3));
