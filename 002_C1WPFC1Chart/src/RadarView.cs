@@ -25,7 +25,7 @@ namespace C1.WPF.C1Chart
 		}
 		public Rect GetPlotRect(double len)
 		{
-			return new Rect(ViewCenter.X - len, ViewCenter.Y - Radius, Radius, len);
+			return new Rect(ViewCenter.X - len, ViewCenter.Y - len, 2 * len, 2 * len);
 		}
 		public double GetAngle(double angle)
 		{
