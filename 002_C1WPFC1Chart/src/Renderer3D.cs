@@ -148,7 +148,7 @@ namespace C1.WPF.C1Chart
                 if (numRows < numCols)
                     return new Size3D(Math.Min(maxRatio, numCols / numRows), 1, 1);
                 else
-                    return new Size3D(1, 1, Math.Min(maxRatio, numCols / numRows));
+                    return new Size3D(1, 1, Math.Min(maxRatio, numRows / numCols));
             }
             else
                 return base.GetRatio();
@@ -445,8 +445,8 @@ namespace C1.WPF.C1Chart
                         if (IsStacked)
                         {
                             double value = v[0, i];
-                            if (double.IsNaN(uyvalue))
-                                uyvalue = 0;
+                            if (double.IsNaN(value))
+                                value = 0;
                             var bottom = value >= 0 ? posvals[i] : negvals[i];
                             var top = value >= 0 ? posvals[i] + value : negvals[i] + value;
                             if (IsStacked100)
@@ -465,9 +465,9 @@ namespace C1.WPF.C1Chart
                                 uz = CoordConverter.ConvertY(top) - y;
                             }
                             if (value >= 0)
-                                posvals[i] += v[0, i];
+                                posvals[i] += value;
                             else
-                                negvals[i] += v[0, i];
+                                negvals[i] += value;
                         }
 
                         //set the bounds
