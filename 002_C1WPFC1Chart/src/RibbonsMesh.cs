@@ -46,7 +46,7 @@ namespace C1.WPF.C1Chart
 			MeshInfo meshBuild = new MeshInfo();
 			int length = ribbons.Length / 2;
 			double textureX = 0.0;
-			double textureDelta = 1.0 / (length - 1);
+			double textureDelta = 1.0 / length;
 			for (int i = 0; i < length; i++)
 			{
 				Point3D point3D1 = ribbons[2 * i];
