@@ -112,9 +112,9 @@ namespace C1.WPF.C1Chart
                     {
                         if (rd.Inverted)
                         {
-                            if (_loc.X + _sz.X >= loc.Y && _loc.X < loc.Y + sc.Y)
+                            if (_loc.X + _sz.X >= loc.X && _loc.X < loc.X + sc.X)
                             {
-                                ctr.X = loc.Y + 0.5 * sc.Y;
+                                ctr.X = loc.X + 0.5 * sc.X;
                             }
                         }
                         else if (_loc.Y + _sz.Y >= loc.Y && _loc.Y < loc.Y + sc.Y)
