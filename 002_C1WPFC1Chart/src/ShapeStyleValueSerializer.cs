@@ -23,7 +23,7 @@ namespace C1.WPF.C1Chart
             if (value is ShapeStyle)
             {
                 return ((ShapeStyle)value).NotChart();
-            } else throw new ArgumentException();
+            } else return false;
         }
         /// <summary>
         /// Determines whether a string can be converted to a specified object.
