@@ -524,6 +524,17 @@ namespace C1.WPF.C1Chart
             }
             Circle.GenerateX(mesh, new Point3D(_center.X, _center.Y - delta_height, _center.Z), _radius1, _edges);
             Circle.GenerateX(mesh, new Point3D(_center.X, _center.Y + delta_height, _center.Z), _radius2, _edges);
+            if (_axis.X != 0.0 || _axis.Y != 0.0 || _axis.Z != 0.0)
+            {
+                var v0 = new Vector3D(0.0, 1.0, 0.0);
+                var angle = Vector3D.AngleBetween(v0, _axis);
+                var temp = Vector3D.CrossProduct(v0, _axis);
+                if (temp.LengthSquared == 0.0)
+                    temp = new Vector3D(1.0, 0.0, 0.0);
+                var transform = new RotateTransform3D(new AxisAngleRotation3D(temp, angle), _center);
+                for (int i = 0; i < mesh.Positions.Count; i++)
+                    mesh.Positions[i] = transform.Transform(mesh.Positions[i]);
+            }
 
             return new GeometryModel3D(mesh, Material)
             {
