@@ -121,8 +121,8 @@ namespace C1.WPF.C1Chart
 			inds[28] = 18;
 			inds[29] = 19;
 			coords[16] = new System.Windows.Point(f1, f5);
-			coords[17] = new System.Windows.Point(f1, 0.0);
-			coords[18] = new System.Windows.Point(f2, 0.0);
+			coords[17] = new System.Windows.Point(f1, 1.0);
+			coords[18] = new System.Windows.Point(f2, 1.0);
 			coords[19] = new System.Windows.Point(f2, f5);
 			normals[16] =
 				normals[17] =
