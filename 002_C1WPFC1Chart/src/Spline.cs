@@ -30,7 +30,7 @@ namespace C1.WPF.C1Chart
                 if (k == 0)
                 {
                     ysw[k] = (y[k + 1] - y[k]) / (x[k + 1] - x[k]);
-                    ydw[k] = 0.5 * ((y[k + 2] - y[k + 1]) / (x[k + 2] - x[k + 1]) + (y[k + 1] - y[k]) / (x[k + 1] - x[k]));
+                    ydw[k] = number == 2 ? ysw[k] : 0.5 * ((y[k + 2] - y[k + 1]) / (x[k + 2] - x[k + 1]) + (y[k + 1] - y[k]) / (x[k + 1] - x[k]));
                 }
                 else if (k == number - 2)
                 {
@@ -63,7 +63,8 @@ namespace C1.WPF.C1Chart
             double h3 = -2 * t * t * t + 3 * t * t;
             double h4 = t * t * t - t * t;
 
-            double result = h1 * this.y[k] + h2 * this.ysw[k] + h3 * this.y[k + 1] + h4 * this.ydw[k];
+            double dx = this.x[k + 1] - this.x[k];
+            double result = h1 * this.y[k] + h2 * this.ysw[k] * dx + h3 * this.y[k + 1] + h4 * this.ydw[k] * dx;
 
             return result;
         }
@@ -88,7 +89,8 @@ namespace C1.WPF.C1Chart
             double h3 = -2 * t * t * t + 3 * t * t;
             double h4 = t * t * t - t * t;
 
-            double result = h1 * this.y[i] + h2 * this.ysw[i] + h3 * this.y[i + 1] + h4 * this.ydw[i];
+            double dx = this.x[i + 1] - this.x[i];
+            double result = h1 * this.y[i] + h2 * this.ysw[i] * dx + h3 * this.y[i + 1] + h4 * this.ydw[i] * dx;
 
             return result;
         }
