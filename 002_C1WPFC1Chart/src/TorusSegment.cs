@@ -27,7 +27,7 @@ namespace C1.WPF.C1Chart
         {
             Transform3DGroup transform3DGroup = new Transform3DGroup();
             transform3DGroup.Children.Add(_rotationBack);
-            transform3DGroup.Children.Add(base.TransformCenter(x, y, z));
+            transform3DGroup.Children.Add(base.TransformCenterBack(x, y, z));
             return transform3DGroup;
         }
 
@@ -114,7 +114,7 @@ namespace C1.WPF.C1Chart
                         meshGeometry.Normals.Add(item);
                         meshGeometry.Normals.Add(item);
                     }
-                    else if (i == num - 2)
+                    if (i == num - 2)
                     {
                         Point3D point3D5 = new Point3D(num16, num17, num18);
                         Point3D point3D6 = new Point3D(num19, num20, num21);
