@@ -268,6 +268,7 @@ namespace C1.WPF.C1Chart
 			if (this.rotate)
 			{
 				this.trackSphere = this.current * this.trackSphere;
+				this.current = Quaternion.Identity;
 			}
 			else
 			{
