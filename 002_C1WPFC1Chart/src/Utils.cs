@@ -429,7 +429,7 @@ namespace C1.WPF.C1Chart
 				Visual v = vbrush.Visual;
 				if (v is Shape)
 				{
-					return ((Shape)v).Fill;
+					brush = ((Shape)v).Fill;
 				}
 				else
 				{
