@@ -38,9 +38,9 @@ namespace Midafen.Lib.Math
         {
             double retVal;
 
-            // Scales, adds 0.5 and casts to int, which truncates toward zero: 0.009384 at 5 places
+            // Scales, adds 0.5 and takes the floor: 0.009384 at 5 places
             // becomes 938.4, then 938.9, then 938, then 0.00938.
-            retVal = (int)((value * System.Math.Pow(10, precision)) + 0.5) / System.Math.Pow(10, precision);
+            retVal = System.Math.Floor((value * System.Math.Pow(10, precision)) + 0.5) / System.Math.Pow(10, precision);
 
             return retVal;
         }    
