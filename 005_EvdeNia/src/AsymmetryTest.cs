@@ -107,13 +107,13 @@ namespace EvdeNia
       MinVelocity = HealthCareUtils.ReturnMinVelocity(TestManager);
       double asymmetryvalue = HealthCareCalcs.QSonicAsymmetryCompare(new[] { directlefttop, directleftbottom },
         new[] { directrighttop, directrightbottom }, MinVelocity);
-      AddToResults("topvsbottom", results, resultnames, asymmetryvalue);
+      AddToResults("leftvsright", results, resultnames, asymmetryvalue);
       double asymmetryaxialvalue = HealthCareCalcs.AxialAsymmetry(new[] { axialleft, axialright }, MinVelocity);
       AddToResults("Axial", results, resultnames, asymmetryaxialvalue);
       double asymmetryfourvalue = HealthCareCalcs.QSonicAsymmetryCompare(new[] { directlefttop, axialleft, directrighttop },
                                                                          new[] { directleftbottom, axialright, directrightbottom },
                                                                          MinVelocity);
-      SetResults("leftvsright", results, resultnames, asymmetryfourvalue);
+      SetResults("topvsbottom", results, resultnames, asymmetryfourvalue);
     }
 
     private void CheckSonicVX3AsymmetryExecute(List<WPFIssTagAccumulator> vogaccumulator)
