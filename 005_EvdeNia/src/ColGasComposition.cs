@@ -13,6 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -330,7 +331,10 @@ namespace EvdeNia
                         // dbValue at 0, and negative values are clamped to 0.
                         values[1] = ConvertPPM(values[1]);
                         double dbValue;
-                        double.TryParse(values[1], out dbValue);
+                        if (!double.TryParse(values[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dbValue))
+                        {
+                            double.TryParse(values[1], out dbValue);
+                        }
                         if (dbValue < 0)
                         {
                             dbValue = 0;
@@ -385,7 +389,7 @@ namespace EvdeNia
             catch (Exception)
             {
                 Utils.WriteDebug("Problem writing to " + filename);
-                MessageBox.Show(mLanguage.GetText("ErrorOpeningFile"), mLanguage.GetText("ErrorOpeningFile"),
+                MessageBox.Show(mLanguage?.GetText("ErrorOpeningFile"), mLanguage?.GetText("ErrorOpeningFile"),
                                         MessageBoxButtons.OK);
             }
             finally
@@ -453,7 +457,7 @@ namespace EvdeNia
             var savedToFile = false;
             try
             {
-                fileOut = new FileStream(filename, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+                fileOut = new FileStream(filename, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
 
                 mySW = new StreamWriter(fileOut);
 
@@ -469,7 +473,7 @@ namespace EvdeNia
                     // Names that ConvertFromNumberToName knows are written in readable form, and
                     // others are written unchanged. On load, FindClsGasByName trims the spaces
                     // around the comma, and TryParse accepts the leading space before the number.
-                    var outputString = ConvertFromNumberToName(aGasComponent.ComponentName) + " , " + aGasComponent.MolPercent;
+                    var outputString = ConvertFromNumberToName(aGasComponent.ComponentName) + " , " + aGasComponent.MolPercent.ToString(CultureInfo.InvariantCulture);
                     mySW.WriteLine(outputString);
                     total += aGasComponent.MolPercent;
                 }
@@ -483,7 +487,7 @@ namespace EvdeNia
             catch (Exception)
             {
                 Utils.WriteDebug("Problem writing to " + filename);
-                MessageBox.Show(mLanguage.GetText("Errorsavingfile"), mLanguage.GetText("Errorsavingfile"),
+                MessageBox.Show(mLanguage?.GetText("Errorsavingfile"), mLanguage?.GetText("Errorsavingfile"),
                                         MessageBoxButtons.OK);
             }
             finally
@@ -555,6 +559,11 @@ namespace EvdeNia
                     }
                     numSpaces = 0;
                 }
+            }
+
+            if (strAdd.Length > 0)
+            {
+                retArray.Add(strAdd);
             }
 
             return retArray.ToArray();
@@ -1049,8 +1058,8 @@ namespace EvdeNia
                 if (gc.ComponentAcronym == ConvertNameToNumber(values[nameIndex]))
                 {
                     // Applies the same conversion as the comma-separated loader: ppm becomes
-                    // percent, unparseable text becomes 0 and negatives are clamped to 0. Unlike
-                    // that loader, the parameter item's change flag is not set here.
+                    // percent, unparseable text becomes 0 and negatives are clamped to 0. As in
+                    // that loader, the parameter item's change flag is set here.
                     values[valueIndex] = ConvertPPM(values[valueIndex]);
                     double dbValue;
                     double.TryParse(values[valueIndex], out dbValue);
@@ -1059,6 +1068,7 @@ namespace EvdeNia
                         dbValue = 0;
                     }
                     gc.MolPercent = dbValue;
+                    gc.MolPercentParmItem.ValueChanged = true;
                     updatedName = gc.ComponentName;
                     break;
                 }
