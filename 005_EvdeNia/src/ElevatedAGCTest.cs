@@ -49,7 +49,7 @@ namespace EvdeNia
                             string tag = string.Format("MeasAppl$I0{0}$Diagnostics$DSP_TrSNRGain$Path_{1}$GainTr{2}$Val",TestManager.IONumber, pathnumber + 1,transducer);
                             CalculatedResults[resultindex++] = agclevelsacc.Find(p => p.Name == tag).Average;
 
-                            string teststepname = string.Format("Path {0} Transducer {1}", pathnumber, transducer);
+                            string teststepname = string.Format("Path {0} Transducer {1}", pathnumber + 1, transducer);
 
                             BuildOutcome(teststepname, CalculatedResults[resultindex - 1], Limits[0], resultindex - 1, false);
                         }
