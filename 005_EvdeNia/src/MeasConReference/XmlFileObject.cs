@@ -33,11 +33,13 @@ namespace EvdeNia.MeasConReference
         
         public static T ReadNoEncoding<T>(string path)
         {
-            var fs = new FileStream(path, FileMode.Open, FileAccess.Read);
-            var serializer = new XmlSerializer(typeof(T));
-            var o = serializer.Deserialize(fs);
-            fs.Close();
-            return (T)o;
+            using (var fs = new FileStream(path, FileMode.Open, FileAccess.Read))
+            {
+                var serializer = new XmlSerializer(typeof(T));
+                var o = serializer.Deserialize(fs);
+                fs.Close();
+                return (T)o;
+            }
         }
 
         public static void WriteNoEncoding<T>(string path, T o)
