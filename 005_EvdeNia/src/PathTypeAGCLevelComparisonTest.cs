@@ -41,7 +41,7 @@ namespace EvdeNia
         public static int GetNumOutcomesForPathType(MasterTestManager mtm, ePathType pathType)
         {
             int numPaths = mtm.PathConfigurations.GetPathsByType(pathType).Length;
-            int numOutcomes = numPaths * numPaths * 2 - numPaths * 2;
+            int numOutcomes = numPaths * (numPaths - 1) / 2;
 
             if (numPaths == 2)
             {
