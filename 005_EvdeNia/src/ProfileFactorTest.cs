@@ -132,7 +132,7 @@ namespace EvdeNia
             this.GetPathsVOGAverage(vaPaths);
 
             double dResult;
-            if (vaPaths.Count() > 0)
+            if (vaPaths.Count() > 0 && axpaths.Count() > 0)
             {
                 dResult = this.CalculateProfileFactor(axpaths, vaPaths, "ProfileFactor_Axial_Swirl_Test");
                 resultslist.Add(dResult);
@@ -146,7 +146,7 @@ namespace EvdeNia
                 resultnames.Add(ProfileNames[5]);
             }
 
-            if (axpaths.Count() > 0)
+            if (axpaths.Count() > 0 && vaPaths.Count() > 0)
             {
                 dResult = this.CalculateProfileFactor(vaPaths, axpaths, "ProfileFactor_Swirl_Axial_Test");
                 resultslist.Add(dResult);
@@ -217,7 +217,7 @@ namespace EvdeNia
                 resultnames.Add(ProfileNames[0]);
             }
 
-            if (axpaths.Count() > 0)
+            if (axpaths.Count() > 0 && swpaths.Count() > 0)
             {
                 dResult = this.CalculateProfileFactor(swpaths, axpaths, "ProfileFactor_Swirl_Axial_Test");
                 resultslist.Add(dResult);
@@ -245,12 +245,12 @@ namespace EvdeNia
 
             this.CalculatedResults = resultslist.ToArray();
 
-            if (!resultnames.Contains(ProfileNames[0]) && numswpaths > 0 && numaxpaths > 0)
+            if (!resultnames.Contains(ProfileNames[0]) && numswpaths > 0 && numaxpaths > 0 && TestManager.SubMeterType != eMeterType.ChkSonicOrificeMTRcf2)
             {
                 resultnames.Add(ProfileNames[0]);
             }
 
-            if (!resultnames.Contains(ProfileNames[3]) && numaxpaths > 0 && numswpaths > 0)
+            if (!resultnames.Contains(ProfileNames[3]) && numaxpaths > 0 && numswpaths > 0 && TestManager.SubMeterType != eMeterType.ChkSonicOrificeMTRcf2)
             {
                 resultnames.Add(ProfileNames[3]);
             }
