@@ -108,6 +108,7 @@ namespace EvdeNia
 
             if (TestManager.IsGoodPath(0) && TestManager.IsGoodPath(2))
             {
+                minVelocity = HealthCareUtils.ReturnMinVelocity(TestManager);
                 ExecuteDirectPathSwirls(resultNames, new[] { 0 }, new[] { 2 }, 0);
             }
             else
@@ -129,8 +130,9 @@ namespace EvdeNia
 
             Limits = new List<HealthCareLimits>() { TestManager.TestLimits["SwirlAngle_Test"] };
 
-            if (TestManager.IsGoodPath(0) && TestManager.IsGoodPath(2))
+            if (TestManager.IsGoodPath(0) && TestManager.IsGoodPath(2) && TestManager.IsGoodPath(1) && TestManager.IsGoodPath(4) && TestManager.IsGoodPath(5))
             {
+                minVelocity = HealthCareUtils.ReturnMinVelocity(TestManager);
                 ExecuteDirectPathSwirls(resultNames, new[] { 0, 5 }, new[] { 1, 4 }, 0);
             }
             else
@@ -156,7 +158,7 @@ namespace EvdeNia
             List<WPFIssTagAccumulator> accsCross = (List<WPFIssTagAccumulator>)TestManager.CompletedAccumulators["SwirlAngle_SwirlPaths"];
             Outcome = EHealthcareTestOutcome.PASSED;
 
-            if (TestManager.IsGoodPath(0) && TestManager.IsGoodPath(1) && TestManager.IsGoodPath(4) && TestManager.IsGoodPath(5))
+            if (TestManager.IsGoodPath(1) && TestManager.IsGoodPath(2) && TestManager.IsGoodPath(5) && TestManager.IsGoodPath(6))
             {
                 minVelocity = HealthCareUtils.ReturnMinVelocity(TestManager);               
 
