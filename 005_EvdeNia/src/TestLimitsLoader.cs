@@ -117,11 +117,12 @@ namespace EvdeNia
                 //two limit sets
                 long limitIDOne = limitIDs[0];
                 long limitIDTwo = limitIDs[1];
-                VOGStdDevLimit = vogsOut.Average();
                 if (limitIDTwo == -1)
                 {
                     limitIDTwo = limitIDOne;
+                    vogsOut[1] = vogsOut[0];
                 }
+                VOGStdDevLimit = vogsOut.Average();
 
                 SerializableHashtable<String, HealthCareLimits> defaultLimits = GetDefaultLimits(mce, refCase.CaseType, meter);
                 List<TestLimit> limits1 = mce.TestLimits.Where(tl => tl.TestLimits_ID == limitIDOne).ToList();
@@ -151,6 +152,7 @@ namespace EvdeNia
                 for (int i = 0; i < limits1.Count; i++)
                 {
                     String sTestName = limits1[i].TestName.Trim();
+                    TestLimit limit2 = limits2.FirstOrDefault(tl => tl.TestName.Trim() == sTestName) ?? limits1[i];
                     Double lowLimit;
                     Double lowWarn;
                     Double highLimit;
@@ -160,10 +162,10 @@ namespace EvdeNia
                         mce.HealthCareTests.Single(hct => hct.TestName.Trim() == sTestName).IsReferenceTest == 0))
                     {
 
-                        lowLimit = GetInterpolatedLimit(vogsOut1[0], vogsOut1[1], limits1[i].AlarmLow, limits2[i].AlarmLow, vog);
-                        lowWarn = GetInterpolatedLimit(vogsOut1[0], vogsOut1[1], limits1[i].WarnLow, limits2[i].WarnLow, vog);
-                        highLimit = GetInterpolatedLimit(vogsOut1[0], vogsOut1[1], limits1[i].AlarmHigh, limits2[i].AlarmHigh, vog);
-                        highWarn = GetInterpolatedLimit(vogsOut1[0], vogsOut1[1], limits1[i].WarnHigh, limits2[i].WarnHigh, vog);
+                        lowLimit = GetInterpolatedLimit(vogsOut1[0], vogsOut1[1], limits1[i].AlarmLow, limit2.AlarmLow, vog);
+                        lowWarn = GetInterpolatedLimit(vogsOut1[0], vogsOut1[1], limits1[i].WarnLow, limit2.WarnLow, vog);
+                        highLimit = GetInterpolatedLimit(vogsOut1[0], vogsOut1[1], limits1[i].AlarmHigh, limit2.AlarmHigh, vog);
+                        highWarn = GetInterpolatedLimit(vogsOut1[0], vogsOut1[1], limits1[i].WarnHigh, limit2.WarnHigh, vog);
                     }
                     else
                     {
