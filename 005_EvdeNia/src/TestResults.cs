@@ -75,6 +75,7 @@ namespace EvdeNia
             Tests = rhs.Tests;
             Accumulators = rhs.Accumulators;
             MeterName = rhs.MeterName;
+            InstrumentType = rhs.InstrumentType;
 
             mLanguage = languageManager;
         }
@@ -471,13 +472,15 @@ namespace EvdeNia
                         displayunit = "°F";
                         break;
                     case "UnGradKelvin":
+                        displayunit = "K";
+                        break;
                     case "UnVolt":
                         displayunit = "v";
                         break;
                     case "UnKilogramPerCbm":
                     case "UnLbPerCbm":
                     case "UnLbPerCft":
-                        displayunit = "kg/m²";
+                        displayunit = "kg/m³";
                         break;
                     case "UnCentipoise":
                     case "UnLbForceSecondPerSft":
@@ -577,6 +580,8 @@ namespace EvdeNia
                     case "UnGradCelsius":
                     case "UnGradFahrenheit":
                     case "UnGradKelvin":
+                        displayunit = "°F";
+                        break;
                     case "UnVolt":
                         displayunit = "v";
                         break;
@@ -690,8 +695,11 @@ namespace EvdeNia
                 // if the current outcome hasn't been updated
                 // just set it to the test outcome
                 case EHealthcareTestOutcome.NotPerformed:
-                case EHealthcareTestOutcome.PASSED:
                     newOutcome = testOutcome;
+                    break;
+                case EHealthcareTestOutcome.PASSED:
+                    if (testOutcome != EHealthcareTestOutcome.NotPerformed)
+                        newOutcome = testOutcome;
                     break;
 
                     // the failed outcome overrides all
