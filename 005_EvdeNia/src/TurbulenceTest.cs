@@ -103,7 +103,7 @@ namespace EvdeNia
 
             // get the velocity profile as an array of doubles
             var velocityprofiletemp = new double[5];
-            Array.Copy(acc.Values, acc.Values.Count() - 6, velocityprofiletemp, 0, 5);
+            Array.Copy(acc.Values, acc.Values.Count() - 5, velocityprofiletemp, 0, 5);
             var averagevelocity = velocityprofiletemp.Average();
             MinVelocity = HealthCareUtils.ReturnMinVelocity(TestManager);
 
