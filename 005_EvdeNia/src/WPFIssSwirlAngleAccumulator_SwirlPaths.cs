@@ -71,19 +71,22 @@ namespace EvdeNia
             CWAverageVOGLimit = 0.3;
             if (ConfigurationManager.AppSettings["MinSwirlAverageCWVOG"] != null)
             {
-                double.TryParse(ConfigurationManager.AppSettings["MinSwirlAverageCWVOG"], out cwaveragevoglimit);
+                double parsed;
+                if (double.TryParse(ConfigurationManager.AppSettings["MinSwirlAverageCWVOG"], out parsed)) cwaveragevoglimit = parsed;
             }
 
             CCWAverageVOGLimit = 0.3;
             if (ConfigurationManager.AppSettings["MinSwirlAverageCCWVOG"] != null)
             {
-                double.TryParse(ConfigurationManager.AppSettings["MinSwirlAverageCCWVOG"], out ccwaveragevoglimit);
+                double parsed;
+                if (double.TryParse(ConfigurationManager.AppSettings["MinSwirlAverageCCWVOG"], out parsed)) ccwaveragevoglimit = parsed;
             }
 
             ALLAverageVOGLimit = 0.3;
             if (ConfigurationManager.AppSettings["MinSwirlAverageAllVOG"] != null)
             {
-                double.TryParse(ConfigurationManager.AppSettings["MinSwirlAverageAllVOG"], out allaveragevoglimit);
+                double parsed;
+                if (double.TryParse(ConfigurationManager.AppSettings["MinSwirlAverageAllVOG"], out parsed)) allaveragevoglimit = parsed;
             }
         }
 
