@@ -21,6 +21,14 @@ namespace PrireRia.Converters
                 {
                     retval = null;
                 }
+                else
+                {
+                    double doubleValue;
+                    if (Double.TryParse(strValue, out doubleValue))
+                    {
+                        retval = doubleValue;
+                    }
+                }
             }
             return retval;
         }
