@@ -13,7 +13,7 @@ namespace PrireRia.Converters
             CultureInfo culture)
         {
             Brush rv = defaultBrush;
-            if (value.GetType() == typeof(double))
+            if (value is double)
             {
                 double molsum = (double)value;
                 if (molsum >= 100.5 || molsum <= 99.5)
@@ -21,7 +21,7 @@ namespace PrireRia.Converters
                     rv = Brushes.Red;
                 }
             }
-            else if (value.GetType() == typeof(string))
+            else if (value is string)
             {
                 double molsum;
                 string val = (string)value;
