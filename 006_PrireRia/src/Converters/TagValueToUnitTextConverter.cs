@@ -17,7 +17,7 @@ namespace PrireRia.Converters
                 string unit = value as string;
             }
             int badInt;
-            if (parameter is int && int.TryParse(value.ToString(), out badInt))
+            if (parameter is int && int.TryParse(parameter.ToString(), out badInt))
             {
                 string unit = value as string;
             }
