@@ -153,7 +153,7 @@ namespace PrireRia
         {
             // Accepts the comma format, e.g. "1.234,5" parses to 1234.5. On failure TryParse
             // writes 0 into the value and no error is reported.
-            double.TryParse(value, NumberStyles.Any, mConvertInfo, out mValue);
+            double.TryParse(value, NumberStyles.Any & ~NumberStyles.AllowCurrencySymbol, mConvertInfo, out mValue);
         }
 
         public override string ToString()
