@@ -80,7 +80,6 @@ namespace PrireRia.ISS
             : this(languageManager)
         {
             mLanguage = languageManager;
-            NumInstanciations++;
             TagMap = tagMap;
             MeterName = metername;
         }
@@ -120,7 +119,7 @@ namespace PrireRia.ISS
             foreach (WPFIssTag tag in tags)
             {
                 if (tag != null)
-                    Add(tag);
+                    Add(tag, dodMgr == null);
             }
         }
 
@@ -308,7 +307,7 @@ namespace PrireRia.ISS
         public void AddConstantTags()
         {
             WPFIssTag wpfTag = new WPFIssTag(mLanguage);
-            int tagid = this.Max(t => t.TagId) + 1;
+            int tagid = this.Select(t => t.TagId).DefaultIfEmpty(0).Max() + 1;
             if (this.Where(t => t.GenericName == ("MeasQBase")).Count() == 0)
             {
                 wpfTag.TagValue = 0.0;
@@ -339,21 +338,29 @@ namespace PrireRia.ISS
         public void SetFromTagBase(string tagbase)
         {
             this.Clear();
+            lock (mNameDic)
+                mNameDic.Clear();
+            lock (mGenericNameDic)
+                mGenericNameDic.Clear();
+            lock (mIdDic)
+                mIdDic.Clear();
             if (Utils.Utils.WaitForFileClosed(tagbase, 1000))
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(TagList));
-                FileStream fs = new FileStream(tagbase, FileMode.Open);
-                TagList list = (TagList)serializer.Deserialize(fs);
-                foreach (ISSLib.Tag.IssTag tag in list)
+                using (FileStream fs = new FileStream(tagbase, FileMode.Open))
                 {
-                    string name = TagMap[tag.Name].Value;
-                    if (name == null)
-                        name = tag.Name;
+                    TagList list = (TagList)serializer.Deserialize(fs);
+                    foreach (ISSLib.Tag.IssTag tag in list)
+                    {
+                        string name = TagMap[tag.Name].Value;
+                        if (name == null)
+                            name = tag.Name;
 
-                    WPFIssTag item_pwpftag = new WPFIssTag(tag,name,mMeterName,mLanguage);
-                    Add(item_pwpftag);
+                        WPFIssTag item_pwpftag = new WPFIssTag(tag,name,mMeterName,mLanguage);
+                        Add(item_pwpftag);
+                    }
+                    fs.Close();
                 }
-                fs.Close();
             }
             else
                 throw new IOException();
@@ -456,7 +463,8 @@ namespace PrireRia.ISS
                 }
             }
 
-            index = FindIndexByName(unitTagKey);
+            if (!mGenericNameDic.ContainsKey(unitTagKey))
+                index = FindIndexByName(unitTagKey);
 
             if (index != -1 && index <= this.Count && this[index].Value != null && tag.Value != null)
             {
