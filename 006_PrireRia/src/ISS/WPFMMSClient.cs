@@ -185,10 +185,13 @@ namespace PrireRia.ISS {
             devicename = metername;
             int devaddr      = 102;
             var regexFetchIp = new Regex(@"(.*):(.*)");
+            var host         = DeviceAddress;
             if (regexFetchIp.IsMatch(DeviceAddress)) {
                 var match = regexFetchIp.Match(DeviceAddress);
                 if (!int.TryParse(match.Groups[2].ToString(), out devaddr)) {
                     devaddr = 102;
+                } else {
+                    host = match.Groups[1].ToString();
                 }
             }
 
@@ -197,7 +200,7 @@ namespace PrireRia.ISS {
                                  {
                                      DeviceName = devicename,
                                      Description = "Device for MMS TestClient",
-                                     Settings = string.Format("TCPIP:{0}:{1}", DeviceAddress, devaddr),
+                                     Settings = string.Format("TCPIP:{0}:{1}", host, devaddr),
                                      Protocol = "MMS"
                                  };
             deflist.Add(def);
@@ -366,7 +369,7 @@ namespace PrireRia.ISS {
         /// <param name="sender"></param>
         /// <param name="data"></param>
         protected void MMSClientInformationReport(object sender, object data) {
-            if (data != null && InformationReportReceived != null) {
+            if (data != null) {
                 var updtSec = data as MmsSecurityUpdate;
                 if (updtSec != null) {
                     Utils.Utils.WriteDebug(string.Format("Information Security Update: Logged In: {0} Maint: {1}", updtSec.LoggedIn, updtSec.InMaintenance));
@@ -378,6 +381,9 @@ namespace PrireRia.ISS {
                     return;
                 }
 
+                if (InformationReportReceived == null) {
+                    return;
+                }
                 var updtInfoRep = data as MmsInformationReportInfo;
                 if (updtInfoRep != null) {
                     Utils.Utils.WriteDebug("Information Report Info: " + updtInfoRep.Message);
