@@ -253,8 +253,8 @@ namespace PrireRia.Meters
                     var OPERATIONAL_SENDING_DIAGNOSTICS = Convert.ToUInt32("256");
 
                     // Bits are tested from lowest to highest, so the first set bit wins. For
-                    // example, 6 (bits 2 and 4) gives ERROR_NON_FISCAL, while 16 or 0 sets none of
-                    // the tested bits and ends as OK.
+                    // example, 6 (bits 2 and 4) gives ERROR_NON_FISCAL, 16 ends as OK, and 0 sets
+                    // none of the tested bits and ends as UNKNOWN_STATUS.
                     if ((statuscode & REDUCED_ACCURACY) != 0)
                         Status = Meter.MeterStatus.REDUCED_ACCURACY;
                     else if ((statuscode & ERROR_NON_FISCAL) != 0)
@@ -271,7 +271,7 @@ namespace PrireRia.Meters
                         Status = Meter.MeterStatus.OPERATIONAL_PARMETERIZING;
                     else if ((statuscode & OPERATIONAL_SENDING_DIAGNOSTICS) != 0)
                         Status = Meter.MeterStatus.OPERATIONAL_SENDING_DIAGNOSTICS;
-                    else if ((statuscode & REDUCED_ACCURACY) == 0)
+                    else if ((statuscode & OPERATIONAL_OK) != 0)
                         Status = Meter.MeterStatus.OK;
                     else
                         Status = Meter.MeterStatus.UNKNOWN_STATUS;
