@@ -140,7 +140,7 @@ namespace PrireRia.Parm
         public bool CheckIfUserValid(FarcNode node, string value)
         {
             bool isvalid = false;
-            if (node.Rn.Contains("+"))
+            if (node.Rn != null && node.Rn.Contains("+"))
             {
                 string addnode = node.Rn.Replace("+", string.Empty);
                 if (value.Contains(addnode))
@@ -148,7 +148,7 @@ namespace PrireRia.Parm
                 else
                     isvalid = false;
             }
-            if (node.Rn.Contains("-"))
+            if (node.Rn != null && node.Rn.Contains("-"))
             {
                 string removenode = node.Rn.Replace("-", string.Empty);
                 if (value.Contains(removenode))
@@ -165,7 +165,7 @@ namespace PrireRia.Parm
             securitytype = securitytype.Replace(",", string.Empty); 
             if (Mode.ToUpper() == "MINIMUM")
             {
-                if (node.UsR == string.Empty)
+                if (string.IsNullOrEmpty(node.UsR))
                     isvalid = true;
                 else if (node.UsR.ToUpper().Contains("FAUT"))
                 {
@@ -326,7 +326,7 @@ namespace PrireRia.Parm
                                     {
                                         XmlNode valuenode = node.SelectSingleNode("Val");
                                         string newvaluestring = addstring.Replace("+", string.Empty);
-                                        if (string.IsNullOrEmpty(node.InnerText))
+                                        if (string.IsNullOrEmpty(valuenode.InnerText))
                                             valuenode.InnerText = newvaluestring;
                                         else
                                             valuenode.InnerText = newvaluestring + ',' + valuenode.InnerText; 
@@ -352,7 +352,7 @@ namespace PrireRia.Parm
                                 }
                                 else
                                 {
-                                    if (node.Attributes.Count > 0)
+                                    if (node.Attributes["UsR"] != null)
                                     {
                                         string uservalue = node.Attributes["UsR"].Value;
                                         if (addstring != string.Empty)
@@ -384,7 +384,7 @@ namespace PrireRia.Parm
                                 }
                                 string removename = "/" + pv.Name.Remove(0, pv.Name.IndexOf('/'));
                                 XmlNode node = doc.DocumentElement.SelectSingleNode(removename);
-                                if (node.Attributes.Count > 0)
+                                if (node.Attributes["UsR"] != null)
                                 {
                                     string uservalue = node.Attributes["UsR"].Value;
                                     if (concatstring != string.Empty)
