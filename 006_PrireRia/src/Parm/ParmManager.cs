@@ -192,7 +192,7 @@ namespace PrireRia.Parm
             UnitTypes["PhEnergyFlowrate"].DefaultUnit = SetUnitClass("UnBtuPerHour", "UnMegajoulePerHour", type);
             
             UnitTypes["PhVolCalorificVal"].DefaultUnit = SetUnitClass("UnBtuPerCft", "UnMegajoulePerCbm", type);
-            UnitTypes["PhDensity"].DefaultUnit = SetUnitClass("UnLbPerCft", "UnPascalSecond", type);
+            UnitTypes["PhDensity"].DefaultUnit = SetUnitClass("UnLbPerCft", "UnKilogramPerCbm", type);
             UnitTypes["PhMassConvFact"].DefaultUnit = SetUnitClass("UnImpPerLb", "UnImpPerKilogram", type);
         }
 
