@@ -164,15 +164,13 @@ namespace PrireRia.Parm
                 int numpitems = ParmItems.Count(p => p.Usage != "Livevalue");
 
                 // Collapses only when every test holds: non-null Usage, Children and ParXPath;
-                // Type not "Choice" (case-sensitive here); not TemplateParent; no counted items;
+                // Type not "Choice" in any case; not TemplateParent; no counted items;
                 // no children; ParXPath not "UnitService"; parent Type not "Choice"; and Usage not
-                // "OFF" in any case. Parent is dereferenced only after the earlier tests pass, so
-                // a root node with a null Parent that reaches that test throws
-                // NullReferenceException.
-                if (Usage != null && Children != null && ParXPath != null && Type != "Choice" && 
+                // "OFF" in any case. A root node with a null Parent passes the parent test.
+                if (Usage != null && Children != null && ParXPath != null && Type.ToUpper() != "CHOICE" && 
                    !TemplateParent && numpitems == 0 && 
                     Children.Count == 0 && ParXPath != "UnitService" && 
-                    Parent.Type != "Choice" && Usage.ToUpper() != "OFF")
+                    (Parent == null || Parent.Type != "Choice") && Usage.ToUpper() != "OFF")
                 {
                     emptyparent = Visibility.Collapsed;
                 }
