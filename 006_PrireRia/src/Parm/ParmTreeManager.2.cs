@@ -442,7 +442,7 @@ namespace PrireRia.Parm
                             if (currentnode == (arrayofnodes.Length - 1))
                             {
                                 doneloop = true;
-                                RetPTI.Name = "FOUND";
+                                RetPTI = pti;
                                 break;
                             }
                             break;
@@ -670,6 +670,7 @@ namespace PrireRia.Parm
                 }
                 catch (Exception ex)
                 {
+                    result = false;
                     Utils.Utils.WriteException(ex, "");
                 }
 
@@ -805,38 +806,40 @@ namespace PrireRia.Parm
 
                 string filepath = this.ParmFilePath + "\\Users\\UserConf.xml";
                 xDoc.Load(filepath);
-                XmlReader reader = XmlReader.Create(filepath);
-                reader.ReadToFollowing("Users");
-                reader.ReadToFollowing("User");
-
-                while (reader.Read())
+                using (XmlReader reader = XmlReader.Create(filepath))
                 {
-                    if (reader.IsStartElement() && reader.Name == "User")
-                    {
-                        searchkey = string.Empty;
-                    }
+                    reader.ReadToFollowing("Users");
+                    reader.ReadToFollowing("User");
 
-                    if (reader.NodeType == XmlNodeType.Element)
+                    while (reader.Read())
                     {
-                        if (reader.Name == "Key")
+                        if (reader.IsStartElement() && reader.Name == "User")
                         {
-                            reader.Read();
-                            searchkey = reader.Value;
+                            searchkey = string.Empty;
                         }
-                        //get the adminkey
-                        else if (reader.Name == "IsAdmin")
+
+                        if (reader.NodeType == XmlNodeType.Element)
                         {
-                            reader.Read();
-                            if (reader.Value == "true")
+                            if (reader.Name == "Key")
                             {
-                                adminname = searchkey;
+                                reader.Read();
+                                searchkey = reader.Value;
+                            }
+                            //get the adminkey
+                            else if (reader.Name == "IsAdmin")
+                            {
+                                reader.Read();
+                                if (reader.Value == "true")
+                                {
+                                    adminname = searchkey;
+                                }
                             }
                         }
-                    }
 
-                    if (reader.NodeType == XmlNodeType.EndElement && reader.Name == "Users")
-                    {
-                        break;
+                        if (reader.NodeType == XmlNodeType.EndElement && reader.Name == "Users")
+                        {
+                            break;
+                        }
                     }
                 }
             }
@@ -931,28 +934,29 @@ namespace PrireRia.Parm
                         this.LoggedInSuperUser = adminpsu;
                     }
 
-                    XmlReader reader = XmlReader.Create(filepath);
-
-                    ParmSuperUser U1 = new ParmSuperUser();
-                    U1.Key = "U1";
-                    U1.User = this.GetSuperUserName(reader, "U1");
-                    this.ParmUsers.Add("U1", U1);
-
-
-                    if (username.ToUpper() == U1.Key.ToUpper() || username.ToUpper() == U1.User.ToUpper())
+                    using (XmlReader reader = XmlReader.Create(filepath))
                     {
-                        this.LoggedInSuperUser = U1;
-                    }
-
-                    ParmSuperUser U2 = new ParmSuperUser();
-                    U2.Key = "U2";
-                    U2.User = this.GetSuperUserName(reader, "U2");
-                    this.ParmUsers.Add("U2", U2);
+                        ParmSuperUser U1 = new ParmSuperUser();
+                        U1.Key = "U1";
+                        U1.User = this.GetSuperUserName(reader, "U1");
+                        this.ParmUsers.Add("U1", U1);
 
 
-                    if (username.ToUpper() == U2.Key.ToUpper() || username.ToUpper() == U2.User.ToUpper())
-                    {
-                        this.LoggedInSuperUser = U2;
+                        if (username.ToUpper() == U1.Key.ToUpper() || username.ToUpper() == U1.User.ToUpper())
+                        {
+                            this.LoggedInSuperUser = U1;
+                        }
+
+                        ParmSuperUser U2 = new ParmSuperUser();
+                        U2.Key = "U2";
+                        U2.User = this.GetSuperUserName(reader, "U2");
+                        this.ParmUsers.Add("U2", U2);
+
+
+                        if (username.ToUpper() == U2.Key.ToUpper() || username.ToUpper() == U2.User.ToUpper())
+                        {
+                            this.LoggedInSuperUser = U2;
+                        }
                     }
                 }
             }
