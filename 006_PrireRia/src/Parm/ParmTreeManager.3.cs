@@ -112,7 +112,10 @@ namespace PrireRia.Parm
                                         }
                                     }
                                 }
-                                catch (Exception) { }
+                                catch (Exception instex)
+                                {
+                                    Utils.Utils.WriteException(instex, "");
+                                }
                             }
                         }
                     }
@@ -135,8 +138,8 @@ namespace PrireRia.Parm
         /// </summary>        
         public void LoadPar(string parFile, string defFile, string afbName)
         {
-            var defFileStream = new FileStream(defFile, FileMode.Open, FileAccess.Read, FileShare.Read);
-            XmlTextReader defxmlreader = new XmlTextReader(defFile, defFileStream);
+            using (var defFileStream = new FileStream(defFile, FileMode.Open, FileAccess.Read, FileShare.Read))
+            using (XmlTextReader defxmlreader = new XmlTextReader(defFile, defFileStream))
             try
             {
                 DefFile.Load(defFile);
