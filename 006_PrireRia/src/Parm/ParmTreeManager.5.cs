@@ -61,9 +61,11 @@ namespace PrireRia.Parm
                             }
 
                             string defpath = pars[0].DefPath;
-                            FileStream fs = new FileStream(defpath, FileMode.Open, FileAccess.Read, FileShare.Read);
-                            System.Xml.XmlTextReader defreader = new System.Xml.XmlTextReader(defpath, fs);
-                            DefFile.Load(defreader);
+                            using (FileStream fs = new FileStream(defpath, FileMode.Open, FileAccess.Read, FileShare.Read))
+                            {
+                                System.Xml.XmlTextReader defreader = new System.Xml.XmlTextReader(defpath, fs);
+                                DefFile.Load(defreader);
+                            }
 
                             //Loop through all of the parmitems we found for this parpath
                             foreach (ParmItem pi in pars)
@@ -516,7 +518,8 @@ namespace PrireRia.Parm
 			foreach (ResultItem ri in ResultItems.Values)
 			{
 				//Get the Parent xpath
-				ri.RootNode = ri.XPath.Remove(ri.XPath.IndexOf('/'));
+				int slash = ri.XPath.IndexOf('/');
+				ri.RootNode = slash >= 0 ? ri.XPath.Remove(slash) : ri.XPath;
 
                 ri.DisplayRootNode = LoadNameLR(ri.RootNode, ri.RootNode);
 				//Add it to the list if it is unique
@@ -767,7 +770,7 @@ namespace PrireRia.Parm
 
 					if (rx.IsMatch(ln))
 					{
-						Regex pnumbers = new Regex(@"[0-9]*$");
+						Regex pnumbers = new Regex(@"[0-9]+$");
 						Match match = pnumbers.Match(parxpath);
 						
 						string parnum = "0";
@@ -914,7 +917,11 @@ namespace PrireRia.Parm
 											}
 										}
 
-										//Add the data to the hash table
+										//Add the data to the hash table, keeping the first link for a path
+										if (table.ContainsKey(parxml))
+										{
+											continue;
+										}
 										if (instanceNumber == "1")
 										{
 											table.Add(parxml, afbname);
