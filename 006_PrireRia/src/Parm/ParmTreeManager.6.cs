@@ -37,7 +37,7 @@ namespace PrireRia.Parm {
                                 newpath = oldXpath + childnode.Name;
                             }
 
-                            for (int j = minindex; j < minoccurs; j++) {
+                            for (int j = minindex; j <= minoccurs; j++) {
                                 EventItem ei = new EventItem();
                                 ei.At = LoadXMLElement(newpath, "At");
                                 ei.Ph = LoadXMLElement(newpath, "Ph");
@@ -54,7 +54,7 @@ namespace PrireRia.Parm {
                                     ei.PathName = ei.PathName.Insert(firstfullstop, ".I01");
 
                                     if (ei.PathName.EndsWith("_x")) {
-                                        Regex arrayregex = new Regex("([0-9])+");
+                                        Regex arrayregex = new Regex("([0-9]+)");
                                         string arraynumber = arrayregex.Match(ei.Name).Groups[1].Value;
                                         ei.PathName = ei.PathName.Replace("_x", "_" + arraynumber);
                                     }
@@ -144,7 +144,7 @@ namespace PrireRia.Parm {
                                     newpath = oldXpath + node.Name;
                                 }
 
-                                string afbName = Utils.Utils.GetAFBNameByModule(ri.XPath, Meter.AFBs, Meter.SFBs);
+                                string afbName = Utils.Utils.GetAFBNameByModule(newpath, Meter.AFBs, Meter.SFBs);
                                 ri.AFBName = afbName;
                                 ri.Name = LoadNameLR(newpath, ri.Lr);
                                 ri.FullName = fullname + ri.Name;
@@ -286,7 +286,7 @@ namespace PrireRia.Parm {
                         }
                     } else {
                         fullname = fullname + LoadNameLR(rootname, node.Attributes["LabelRef"].Value) + ".";
-                        string newrootname = rootname + "//" + nodepath + "//" + node.Name + "//";
+                        string newrootname = useRootName ? oldXpath + node.Name + "//" : rootname + "//" + nodepath + "//" + node.Name + "//";
                         LoadResultEventNodes(node, fullname, true, nodepath, newrootname, curnumber, io);
                     }
                 }
@@ -337,6 +337,9 @@ namespace PrireRia.Parm {
 
                     // add to the result item list as a child of a parmtreeitem
                     // get the correct parmtreeitem to add to
+                    if (ri.PathName.LastIndexOf('.') < 0) {
+                        continue;
+                    }
                     string tagname = Utils.Utils.ConvertParNameToTagName(ri.PathName.Remove(ri.PathName.LastIndexOf('.')), io);
                     tagname = tagname.Replace(".", "$");
                     var currentItem = (ParmTreeItem)Listofparmtreeitems[tagname];
@@ -462,7 +465,7 @@ namespace PrireRia.Parm {
             this.DefFile.Load(parent.DefPath);
 
             foreach (XmlNode node in this.DefFile.SelectSingleNode(parent.XPath).ChildNodes) {
-                string template = node.Attributes?["Template"].Value;
+                string template = node.Attributes?["Template"]?.Value;
                 string usage = node.Attributes?["Usage"]?.Value;
                 string type = node.Attributes?["Type"]?.Value;
                 string appUnit = node.Attributes?["AppUnit"]?.Value;
@@ -564,7 +567,7 @@ namespace PrireRia.Parm {
             bool arechildrenenabled = true;
             string str = path;
             bool breakout = true;
-            if (Regex.IsMatch(str, @"\$I[0-9][0-9]/$[Results|$Diagnostics|Output|Input]")) {
+            if (Regex.IsMatch(str, @"\$I[0-9][0-9]\$(Results|Diagnostics|Output|Input)")) {
                 breakout = false;
             }
 
@@ -814,6 +817,13 @@ namespace PrireRia.Parm {
                 writer.Close();
             } catch (Exception ex) {
                 Utils.Utils.WriteException(ex, string.Empty);
+            } finally {
+                if (writer != null && writer.WriteState != WriteState.Closed) {
+                    writer.Close();
+                }
+                if (reader != null) {
+                    reader.Close();
+                }
             }
 
             return parfile;
