@@ -157,11 +157,19 @@ namespace PrireRia.Parm
                     else
                     {
                         writer.WriteStartElement(reader.Name);
-                        if (noendelement)
+                        if (noendelement || reader.IsEmptyElement)
                         {
                             writer.WriteEndElement();
                         }
                     }
+                }
+            }
+            else
+            {
+                writer.WriteStartElement(reader.Name);
+                if (reader.IsEmptyElement)
+                {
+                    writer.WriteEndElement();
                 }
             }
             return notexportupdateable;  
@@ -231,6 +239,7 @@ namespace PrireRia.Parm
                                     BadDRItems.Add(pi);
                                     pi.Dr = string.Empty;
                                     pi.FontColor = Utils.Utils.removedDRBrush;
+                                    UpdateParmTreeBadDRLink(pi);
                                 }
                             }
                         }
@@ -457,7 +466,8 @@ namespace PrireRia.Parm
                     typestr = reader["Type"];
                 }
 
-                while (!(reader.NodeType == XmlNodeType.EndElement && reader.Name == startnode))
+                bool isempty = reader.IsEmptyElement;
+                while (!isempty && !(reader.NodeType == XmlNodeType.EndElement && reader.Name == startnode))
                 {
                     reader.Read();
                     string name = reader.Name;
@@ -510,7 +520,8 @@ namespace PrireRia.Parm
         {
             try
             {
-                while (!(reader.NodeType == XmlNodeType.EndElement && reader.Name == startnode))
+                bool isempty = reader.IsEmptyElement;
+                while (!isempty && !(reader.NodeType == XmlNodeType.EndElement && reader.Name == startnode))
                 {
                     reader.Read();
                 }
@@ -566,7 +577,7 @@ namespace PrireRia.Parm
                 {
                     if (lv.XPath == xpath)
                     {
-                        dellist.Add(lv.ParXPath);
+                        dellist.Add(io + "." + lv.ParXPath);
                     }
                     else if (lv.ParXPath.Contains(parparth + "/") && lv.Instance == io)
                     {
