@@ -299,10 +299,6 @@ namespace PrireRia.Parm
 						ptichild.XPath];
 					if (fn != null && fn.UsR != null && !farcman.CheckIfValid(fn, ptichild.SecurityType))
 					{
-						if (update)
-						{
-							ptichild.SecurityType = fn.UsR;
-						}
 						values.Add(new ParmValue
 						{
 							Name = ptichild.ParXPath,
@@ -311,6 +307,10 @@ namespace PrireRia.Parm
 							DefPath = ptichild.DefPath,
 							ParPath = ptichild.ParPath
 						});
+						if (update)
+						{
+							ptichild.SecurityType = fn.UsR;
+						}
 					}
 				}
 
@@ -331,10 +331,6 @@ namespace PrireRia.Parm
 						{
 							if (string.IsNullOrEmpty(fn.Rn))
 							{
-								if (update)
-								{
-									pi.SecurityType = fn.UsR;
-								}
 								values.Add(new ParmValue
 								{
 									Name = pi.ParXPath,
@@ -343,13 +339,13 @@ namespace PrireRia.Parm
 									DefPath = pi.DefPath,
 									ParPath = pi.ParPath
 								});
-							}
-							else
-							{
 								if (update)
 								{
 									pi.SecurityType = fn.UsR;
 								}
+							}
+							else
+							{
 								values.Add(new ParmValue
 								{
 									Name = pi.ParXPath,
@@ -358,6 +354,10 @@ namespace PrireRia.Parm
 									DefPath = pi.DefPath,
 									ParPath = pi.ParPath
 								});
+								if (update)
+								{
+									pi.SecurityType = fn.UsR;
+								}
 							}
 						}
 					}
@@ -501,7 +501,7 @@ namespace PrireRia.Parm
 				{
 					AddToParmTreeItems(pti);
 
-					foreach (ParmItem pt in p.ParmItems)
+					foreach (ParmItem pt in pti.ParmItems)
 					{
 						AddToParmItems(pt);
 					}
@@ -658,20 +658,28 @@ namespace PrireRia.Parm
 								&& (node.Attributes.Count > 0 && node.Attributes != null)
 								&& node.Attributes["Type"] != null && node.Attributes["Type"].InnerText == "EventMessage")
 							{
+								var pi = new ParmItem();
 								foreach (XmlNode n in node.ChildNodes)
 								{
-									var pi = new ParmItem();
 									switch (n.Name)
 									{
 										case "Lr":
 											pi.Lr = n.InnerXml;
-											pi.Name = LoadNameLR(p.XPath, p.Lr);
+											pi.Name = LoadNameLR(p.XPath, pi.Lr);
 											break;
 										case "Ph":
 											pi.Ph = n.InnerXml;
 											break;
 									}
 								}
+								string eventxpath = p.XPath + "/" + node.Name;
+								AddToEventMessages(new EventItem
+								{
+									Name = pi.Name,
+									XPath = eventxpath,
+									PathName = PathParsing.ConvertXPathToResultPath(eventxpath, PathParsing.GetI0FromPath(p.ParPath)),
+									FullName = GetFullNameFromParmItem(p, pi.Name)
+								});
 							}
 						}
 					}
@@ -969,7 +977,7 @@ namespace PrireRia.Parm
 													pipaired.Un = updatedpi.Un;
 													pipaired.ValueChanged = true;
 													templist.Add(pipaired);
-													pipaired.NotifyUpdate = false;
+													pipaired.NotifyUpdate = true;
 												}
 											}
 										}
@@ -1084,8 +1092,9 @@ namespace PrireRia.Parm
 									var newnumber = pathlookup[pnumberint - 1];
 									if (newnumber != 0)
 									{
-										rtnstr = pathpi.ParXPath.Replace("_" + pairednumber,
-											string.Format("_{0}", newnumber));
+										var idx = pathpi.ParXPath.LastIndexOf("_" + pairednumber, StringComparison.Ordinal);
+										rtnstr = pathpi.ParXPath.Remove(idx, pairednumber.Length + 1)
+											.Insert(idx, string.Format("_{0}", newnumber));
 									}
 								}
 							}
