@@ -129,7 +129,7 @@ namespace PrireRia.Parm
        public override string ToString()
        {
            string returnvalue = FullName;
-           if (FullName.Contains("."))
+           if (FullName != null && FullName.Contains("."))
            {
                returnvalue = DisplayRootNode;
            }
