@@ -123,13 +123,11 @@ namespace PrireRia.UserControls
                 // label's visibility, so this line sets the content a second time.
                 ucLabelValue.Content = value;
 
-                // Through this setter, an "ERROR" value also empties the unit text, so the unit
-                // stays blank after a later valid value until Unit or UnitText is set again. When
-                // the value arrives through a binding, only ChangeValue runs and the unit text
-                // survives while it is hidden.
+                // Through this setter, an "ERROR" value hides the unit label, as ChangeValue does,
+                // and the unit text survives while it is hidden.
                 if (value != null && value.ToString() == "ERROR")
                 {
-                    Unit = string.Empty;
+                    ucLabelUnit.Visibility = Visibility.Hidden;
                 }
             }
         }
