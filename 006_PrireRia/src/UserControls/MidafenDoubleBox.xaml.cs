@@ -46,7 +46,8 @@ namespace PrireRia.UserControls
             if (value.ToString().Length > 0)
             {
                 double dNewVal;
-                double.TryParse(value as String, NumberStyles.Any, CultureInfo.CurrentCulture.NumberFormat, out dNewVal);
+                if (!double.TryParse(value as String, NumberStyles.Any, CultureInfo.CurrentCulture.NumberFormat, out dNewVal))
+                    return DependencyProperty.UnsetValue;
                 return new ElDouble(dNewVal);
             }
             else
