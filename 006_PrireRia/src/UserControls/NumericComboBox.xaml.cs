@@ -107,9 +107,15 @@ namespace PrireRia.UserControls
                 return (Decimals > 0 && !sCombText.Contains(str));
             }
             // check no. of decimals
-            string[] parts = sCombText.Split(new string[] { NumberFormatInfo.CurrentInfo.NumberDecimalSeparator }, StringSplitOptions.RemoveEmptyEntries);
+            string sNewText = sCombText + str;
+            TextBox editBox = cmbNumber.Template != null ? cmbNumber.Template.FindName("PART_EditableTextBox", cmbNumber) as TextBox : null;
+            if (editBox != null)
+            {
+                sNewText = editBox.Text.Remove(editBox.SelectionStart, editBox.SelectionLength).Insert(editBox.SelectionStart, str);
+            }
+            string[] parts = sNewText.Split(new string[] { NumberFormatInfo.CurrentInfo.NumberDecimalSeparator }, StringSplitOptions.RemoveEmptyEntries);
 
-            if (parts.Length > 1 && parts[1].Length == Decimals)
+            if (parts.Length > 1 && parts[1].Length > Decimals)
             {
                 return false;
             }
