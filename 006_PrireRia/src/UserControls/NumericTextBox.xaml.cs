@@ -244,7 +244,7 @@ namespace PrireRia.UserControls
 
             if (txtValue.SelectionLength > 0)
             {
-                sTxtText = sTxtText.Replace(txtValue.SelectedText, string.Empty);
+                sTxtText = sTxtText.Remove(txtValue.SelectionStart, txtValue.SelectionLength);
             }
             // allow negative sign and only if not already contains
             if (_strtext == NumberFormatInfo.CurrentInfo.NegativeSign)
