@@ -361,9 +361,10 @@ namespace PrireRia.UserControls
                         {
                             result = new ValidationResult(false, "Please enter number in valid format."); // fails if invalid
                         }
-                        // Parses with the current culture. If parsing fails, for example because
-                        // "1e999" overflows, localValue stays 0.
-                        Double.TryParse((string)value, out localValue); // convert to double
+                        // Parses with the invariant culture, matching the point the format check
+                        // accepts. If parsing fails, for example because "1e999" overflows,
+                        // localValue stays 0.
+                        Double.TryParse((string)value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out localValue); // convert to double
                     }
                 }
             
@@ -384,7 +385,7 @@ namespace PrireRia.UserControls
             // When Min equals Max, as both do at 0 before any range is set, no range check runs
             // and the format result stands. Otherwise the parsed value decides: with Min 0 and Max
             // 10, "12.5" fails with "Please enter0 - 10." and "7" passes.
-            if (min != max)
+            if ((min != max) && result.IsValid)
             {
                 if ((localValue >= min) && (localValue <= max))
                 {
@@ -479,10 +480,9 @@ namespace PrireRia.UserControls
             // foreground stays.
             if ((e.NewValue != null) && (e.NewValue.ToString() != String.Empty))
             {
-                // The brush is turned into its text form and parsed back, giving a new brush of
-                // the same colour. If the parsed brush is not a SolidColorBrush, null is passed
-                // on.
-                Brush newBrush = new BrushConverter().ConvertFromString(e.NewValue.ToString()) as SolidColorBrush;
+                // A solid brush is turned into its text form and parsed back, giving a new brush
+                // of the same colour. Other brushes are passed on as they are.
+                Brush newBrush = (e.NewValue is SolidColorBrush) ? new BrushConverter().ConvertFromString(e.NewValue.ToString()) as SolidColorBrush : e.NewValue as Brush;
                 
                 ((TextBoxUnit)source).UpdateTextBoxForeground(newBrush);
             }
