@@ -281,7 +281,7 @@ namespace PrireRia.Utils
         /// Molar energy factor. ConvertWattHourPerMolToKiloJoulePerMol multiplies by it and
         /// ConvertKiloJoulePerMolToWattHourPerMol divides by it, so each undoes the other.
         /// </summary>
-        const double WattHourPerMolToKiloJoulePerMol        = 0.2778; // Watt.h/mol to kJ/mol
+        const double WattHourPerMolToKiloJoulePerMol        = 3.6; // Watt.h/mol to kJ/mol
 
         /// <summary>
         /// Multiplies m/s by 3600, so 2 m/s becomes 7200 m/h. The metric-to-meter dispatcher calls
@@ -672,8 +672,8 @@ namespace PrireRia.Utils
         }
         /// <summary>
         /// The atmospheric argument goes through ConvertBarToPsi, so it is read as bar and added in
-        /// psi. For example, 0.5 MPa with 1.01325 gives 72.519 + 14.696 = 87.215. ConvertToUsValues
-        /// calls this when the preference type is not "GAUGE".
+        /// psi. For example, 0.5 MPa with 1.01325 gives 72.519 + 14.696 = 87.215. The dispatchers
+        /// in this class do not call it.
         /// </summary>
         public static double ConvertMPaToPsia(double mPa, double atmosphericPSI)
         {
@@ -873,11 +873,11 @@ namespace PrireRia.Utils
         }
         public static double ConvertKtoC(double kelvin)
         {
-            return (kelvin - 274.15);
+            return (kelvin - 273.15);
         }
         public static double ConvertCtoK(double kelvin)
         {
-            return (kelvin + 274.15);
+            return (kelvin + 273.15);
         }
         public static double ConvertKtoF(double kelvin)
         {
@@ -933,7 +933,7 @@ namespace PrireRia.Utils
         }
         public static double ConvertMetersPerHourToFeetPerSecond(double meterperhour)
         {
-             return meterperhour * MetersToFeet;
+             return meterperhour * MetersPerHourToMetersPerSeconds * MetersToFeet;
         }
         /// <summary>
         /// 3600 ft/h becomes about 1 ft/s. The meter-to-US dispatcher calls it for UnFeetPerHour.
@@ -1074,7 +1074,7 @@ namespace PrireRia.Utils
             return watthourpermol * WattHourPerMolToKiloJoulePerMol;
         }
         /// <summary>
-        /// Divides by 0.2778, undoing the method above: 0.2778 becomes 1.
+        /// Divides by 3.6, undoing the method above: 3.6 becomes 1.
         /// </summary>
         public static double ConvertKiloJoulePerMolToWattHourPerMol(double kilojoulepermol)
         {
@@ -1188,8 +1188,7 @@ namespace PrireRia.Utils
             return pa*PaToPsia;
         }
         /// <summary>
-        /// Like ConvertPaToPsig, this only scales. ConvertToUsValues uses it for UnMegaPascal when
-        /// the preference type is "GAUGE".
+        /// Like ConvertPaToPsig, this only scales. ConvertToUsValues uses it for UnMegaPascal.
         /// </summary>
         public static double ConvertMPaToPsig(double mpa)
         {
@@ -1225,7 +1224,7 @@ namespace PrireRia.Utils
             // comparison matches these names in any letter case, but the switch below matches
             // exact case only. So "UNBAR", for example, loads preferences, then falls to default
             // and is returned unchanged.
-            if (pref == null)
+            if (pref == null && unit != null)
             {
                 if (unit.ToUpper() == "UNBAR" || unit.ToUpper() == "UNMILLIBAR" || unit.ToUpper() == "UNKILOPASCAL" || unit.ToUpper() == "UNKGPERSCM" || unit.ToUpper() == "UNPSI" || unit.ToUpper() == "UNMEGAPASCAL")
                 {
@@ -1893,7 +1892,7 @@ namespace PrireRia.Utils
         /// The reverse of ConvertToMetricValues, for toggling the display to US. Each case name is
         /// the metric unit of the shown value, and the value becomes inches, ft/s, lb/ft³, °F, ft³
         /// or ft³/h, or cP. UnMegaPascal becomes psi. This is the only toggle method that changes a
-        /// pressure, and it reads p.PressureType and p.AtmosphericPressure to do so.
+        /// pressure; it only scales MPa to psi, so the value keeps its gauge or absolute reference.
         /// </summary>
         public static double ConvertToUsValues(double value, String unit, Preferences p, bool version28, string Ph)
         {
@@ -1905,8 +1904,7 @@ namespace PrireRia.Utils
             {
                 if (unit.ToUpper() == "UNBAR" || unit.ToUpper() == "UNMILLIBAR" || unit.ToUpper() == "UNKILOPASCAL" || unit.ToUpper() == "UNKGPERSCM" || unit.ToUpper() == "UNPSI" || unit.ToUpper() == "UNMEGAPASCAL")
                 {
-                    // The loaded object is stored in p, the parameter the UnMegaPascal case reads;
-                    // the caller's variable does not change.
+                    // The loaded object is stored in p; the caller's variable does not change.
                     if (p == null)
                     {
                         p = new Preferences(true, String.Empty, false);
@@ -1987,12 +1985,10 @@ namespace PrireRia.Utils
                         case "UnPascalSecond":
                             retValue = ConvertPasTocp(value);
                             break;
-                        // Gauge is chosen by comparing PressureType with the literal "GAUGE".
-                        // Gauge MPa is only scaled (0.5 MPa → 72.519 psi). Any other type gets the
-                        // atmospheric value added in psi through ConvertMPaToPsia (0.5 MPa with
-                        // 1.01325 → 87.215 psi).
+                        // The shown MPa value already carries the preference's gauge or absolute
+                        // reference, so it is only scaled (0.5 MPa → 72.519 psi).
                         case "UnMegaPascal":
-                            retValue = p.PressureType=="GAUGE" ? ConvertMPaToPsig(value) : ConvertMPaToPsia(value, Convert.ToDouble(p.AtmosphericPressure));
+                            retValue = ConvertMPaToPsig(value);
                             break;
                         default:
                             break;
@@ -2104,6 +2100,12 @@ namespace PrireRia.Utils
                                 retValue = ConvertSftPerSecondToCentiStokes(value);
                             }
                             break;
+                        case "UnSquareInchPerSecond":
+                            if (version28)
+                            {
+                                retValue = ConvertSftPerSecondToSquareInchePerSecond(value);
+                            }
+                            break;
                        
                         case "UnSquaremeter":
                             if (version28)
@@ -2144,10 +2146,20 @@ namespace PrireRia.Utils
                             retValue = ConvertFtoK(value);
                             break;
                         case "UnInverseGrad":
-                            retValue = ConvertInverseFToInverseC(value);
+                            if (version28)
+                            {
+                                retValue = ConvertInverseFToInverseC(value);
+                            }
                             break;
                         case "UnInverseKelvin":
-                            retValue = ConvertInverseCToInverseK(value);
+                            if (version28)
+                            {
+                                retValue = ConvertInverseFToInverseK(value);
+                            }
+                            else
+                            {
+                                retValue = ConvertInverseCToInverseK(value);
+                            }
                             break;
                         // 2 lb/ft³ becomes 32.037 kg/m³, or 1 lb/ft³ becomes 35.31467 lb/m³.
                         case "UnKilogramPerCbm":
@@ -2268,8 +2280,7 @@ namespace PrireRia.Utils
         /// it in the meter unit named by unit. Each case applies the reverse of the forward case,
         /// for example metres to millimetres, m³/h to L/s, or MJ to BTU. Pressure cases undo the
         /// preference step with ConvertMetricPreferencePressureToMeterBar, then scale bar to the
-        /// meter's unit. usesonicvalues controls that undo for every pressure unit except UnBar,
-        /// which always gets it.
+        /// meter's unit. usesonicvalues controls that undo for every pressure unit.
         /// </summary>
         public static double ConvertFromMetricValueToMeter(double value, String unit, Preferences pref, bool usesonicvalues, bool version28, string Ph)
         {
@@ -2389,6 +2400,9 @@ namespace PrireRia.Utils
                         case "UnGradFahrenheit":
                             retValue = ConvertCtoF(value);
                             break;
+                        case "UnGradKelvin":
+                            retValue = ConvertCtoK(value);
+                            break;
                         case "UnInverseKelvin":
                             retValue = ConvertInverseCToInverseK(value);
                             break;
@@ -2440,10 +2454,13 @@ namespace PrireRia.Utils
                         case "UnBtu":
                             retValue = ConvertMJToBtu(value);
                             break;
-                        // UnBar always undoes the preference; the cases below do so only when
-                        // usesonicvalues is true.
+                        // Each pressure case undoes the preference only when usesonicvalues is
+                        // true.
                         case "UnBar":
-                            retValue = ConvertMetricPreferencePressureToMeterBar(value, pref, Ph);
+                            if (usesonicvalues)
+                            {
+                                retValue = ConvertMetricPreferencePressureToMeterBar(value, pref, Ph);
+                            }
                             break;
                         // The undo writes retValue from value. When usesonicvalues is false,
                         // retValue still equals value, so the input is read as plain bar and only
@@ -2878,13 +2895,13 @@ namespace PrireRia.Utils
 
         private static double ConvertBargtoMPaa(double value, double atmospheric)
         {
-            return ConvertBarToMPa(value) + atmospheric;
+            return ConvertBarToMPa(value + atmospheric);
         }
 
 
         private static double ConvertBaratoMPag(double value, double atmospheric)
         {
-            return ConvertBarToMPa(value) - atmospheric;
+            return ConvertBarToMPa(value - atmospheric);
         }
         /// <summary>
         /// Both values must be in bar: 5 − 1.01325 = 3.98675.
