@@ -69,8 +69,8 @@ namespace PrireRia.Utils
 
         public double CalcSub(object[] values, int iNumVals)
         {
-            double ret = (double)values[0];
-            for (int i = 0; i < iNumVals; i++)
+            double ret = double.Parse(values[0].ToString());
+            for (int i = 1; i < iNumVals; i++)
             {
                 ret = ret - double.Parse(values[i].ToString());
             }
@@ -228,7 +228,7 @@ namespace PrireRia.Utils
             {
                 System.Drawing.Color color = (System.Drawing.Color)value;
                 System.Windows.Media.Color retColor;
-                if ((true == color.IsNamedColor) && (color.Name.Length > 0))
+                if ((true == color.IsNamedColor) && (false == color.IsSystemColor) && (color.Name.Length > 0))
                 {
                     retColor = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(color.Name);
                 }
@@ -252,7 +252,7 @@ namespace PrireRia.Utils
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             // Handles the startup situation where a value is requested before it has been set
-            if (values[0] == DependencyProperty.UnsetValue &&
+            if (values[0] == DependencyProperty.UnsetValue ||
             values[1] == DependencyProperty.UnsetValue)
                 return false;
 
@@ -280,10 +280,14 @@ namespace PrireRia.Utils
                   System.Globalization.CultureInfo culture)
         {
             object[] ret = new object[2];
+            if (!(value is bool && (bool)value))
+            {
+                return new object[] { Binding.DoNothing, Binding.DoNothing };
+            }
             string b1 = ((string)parameter).Remove(1, 1);
             string b2 = ((string)parameter).Remove(0, 1);
-            float f1 = float.Parse(b1 + ".0");
-            float f2 = float.Parse(b2 + ".0");
+            float f1 = float.Parse(b1 + ".0", CultureInfo.InvariantCulture);
+            float f2 = float.Parse(b2 + ".0", CultureInfo.InvariantCulture);
             ret[0] = f1;
             ret[1] = f2;
             return ret;
