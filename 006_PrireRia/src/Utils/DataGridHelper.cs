@@ -37,8 +37,12 @@ namespace PrireRia.Utils
                 if (presenter == null)
                 {
                     // now try to bring into view and retreive the cell
-                    grid.ScrollIntoView(row, grid.Columns[column]);
+                    grid.ScrollIntoView(row.Item, grid.Columns[column]);
                     presenter = GetVisualChild<DataGridCellsPresenter>(row);
+                }
+                if (presenter == null)
+                {
+                    return null;
                 }
                 return (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
             }
@@ -73,9 +77,11 @@ namespace PrireRia.Utils
         {
             DataGridRow row = null;
 
-            foreach (DataGridRow aRow in grid.Items)
+            foreach (object item in grid.Items)
             {
-                object cellObj = grid.GetCell(aRow, col);
+                DataGridRow aRow = (DataGridRow)grid.ItemContainerGenerator.ContainerFromItem(item);
+                DataGridCell cell = grid.GetCell(aRow, col);
+                object cellObj = cell != null ? cell.Content : null;
 
                 //check if the cell is a TextBlock
                 if ((cellObj is TextBlock) && (((TextBlock)cellObj).Text == val))
