@@ -179,13 +179,13 @@ namespace PrireRia.Utils
             Hashtable enumTable = this.GetEnumXLatorForTag(tempName);             // First, get the propert set
             int val = -13333;
 
-            if (enumTable != null && int.TryParse((tag.Value.ToString()), out val))
+            if (enumTable != null)
             {
                 foreach (DictionaryEntry kvpair in enumTable)     // Look through all the elements in the hashtable
                 {
                     DODLEnumValue dodlEV = (DODLEnumValue)kvpair.Value;
 
-                    if (Convert.ToInt32(tag.Value) == dodlEV.EnumIntValue
+                    if ((int.TryParse((tag.Value.ToString()), out val) && val == dodlEV.EnumIntValue)
                         ||
                         (tag.Value is string &&
                             (((string)tag.Value == dodlEV.EnumStringValue)   // Check the enum string value
