@@ -31,6 +31,10 @@ namespace PrireRia.Utils
         }
         public static bool operator ==(Entry<keyType, valueType> lhs, Entry<keyType, valueType> rhs)
         {
+            if (ReferenceEquals(lhs, null) || ReferenceEquals(rhs, null))
+            {
+                return ReferenceEquals(lhs, null) && ReferenceEquals(rhs, null);
+            }
             return (lhs.Key.Equals(rhs.Key)) && lhs.Value.Equals(rhs.Value);
         }
         public static bool operator !=(Entry<keyType, valueType> lhs, Entry<keyType, valueType> rhs)
