@@ -358,15 +358,15 @@ namespace PrireRia.Utils
         }
 
         /// <summary>
-        /// Reads p's fields directly and writes them into this instance. The fields up to
-        /// DownloadMeterFiles, plus the last three, go through the setters and raise
-        /// PropertyChanged. The fields in between are assigned directly, so bound views get no
-        /// notice of those changes. metername is not copied, so this instance keeps its own file
+        /// Reads p's fields directly and writes them into this instance. Every field goes through
+        /// its setter and raises PropertyChanged, so bound views are notified of each change.
+        /// metername is not copied, so this instance keeps its own file
         /// location.
         /// </summary>
         public void CopyPreferences(Preferences p)
         {
             this.GasCompFolder = p.gascompfolder;
+            this.MPCFileFolder = p.mpcFileFolder;
             this.ArchiveFileFolder = p.archiveFileFolder;
             this.RefCaseFolder = p.refcaseFolder;
             this.LogFolder = p.logfolder;
@@ -383,17 +383,17 @@ namespace PrireRia.Utils
             this.MetricPressureUnits = p.metricpressureunits;
             this.ParameterTree = p.parametertree;
             this.DownloadMeterFiles = p.downloadmeterfiles;
-            this.threedchart = p.threedchart;
-            this.backgroundsignals = p.backgroundsignals;
-            this.backgroundsignalsamount = p.backgroundsignalsamount;
-            this.backgroundsignalstimer = p.backgroundsignalstimer;
-            this.autoreconnect = p.autoreconnect;
-            this.enginelogging = p.enginelogging;
-            this.caneditsharedparameters = p.caneditsharedparameters;
-            this.servicescreenupdates = p.servicescreenupdates;
-            this.healthscreenupdates = p.healthscreenupdates;
-            this.servicescreenupdates = p.servicescreenupdates;
-            this.healthscreenupdates = p.healthscreenupdates;
+            this.ThreeDChart = p.threedchart;
+            this.BackgroundSignals = p.backgroundsignals;
+            this.BackgroundSignalsAmount = p.backgroundsignalsamount;
+            this.BackgroundSignalsTimer = p.backgroundsignalstimer;
+            this.AutoReconnect = p.autoreconnect;
+            this.EngineLogging = p.enginelogging;
+            this.CanEditSharedParameters = p.caneditsharedparameters;
+            this.ServiceScreenUpdates = p.servicescreenupdates;
+            this.HealthScreenUpdates = p.healthscreenupdates;
+            this.ServiceScreenUpdates = p.servicescreenupdates;
+            this.HealthScreenUpdates = p.healthscreenupdates;
             this.NumberOfDataPoints = p.numberofdatapoints;
             this.AtmosphericPressure = p.atmosphericPressure;
             this.PressureType = p.pressuretype;
