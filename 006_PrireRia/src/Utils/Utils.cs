@@ -138,21 +138,30 @@ namespace PrireRia.Utils
 
             FileStream fsDestFile;
             fsDestFile = new FileStream(stringDestPath, FileMode.Open, FileAccess.Write);
-            FileStream fsSourceFile = new FileStream(stringSourcePath, FileMode.Open, FileAccess.Read);
-
-            // Append Source File to end of Dest File
-            fsDestFile.Seek(0, SeekOrigin.End);
-
-            byte[] buffer = new byte[4096];
-            while (fsSourceFile.Position < fsSourceFile.Length)
+            FileStream fsSourceFile = null;
+            try
             {
-                int count = fsSourceFile.Read(buffer, 0,
-                (int)Math.Min(buffer.Length, fsSourceFile.Length - fsSourceFile.Position));
-                fsDestFile.Write(buffer, 0, count);
-            }
+                fsSourceFile = new FileStream(stringSourcePath, FileMode.Open, FileAccess.Read);
 
-            fsDestFile.Close();
-            fsSourceFile.Close();
+                // Append Source File to end of Dest File
+                fsDestFile.Seek(0, SeekOrigin.End);
+
+                byte[] buffer = new byte[4096];
+                while (fsSourceFile.Position < fsSourceFile.Length)
+                {
+                    int count = fsSourceFile.Read(buffer, 0,
+                    (int)Math.Min(buffer.Length, fsSourceFile.Length - fsSourceFile.Position));
+                    fsDestFile.Write(buffer, 0, count);
+                }
+            }
+            finally
+            {
+                fsDestFile.Close();
+                if (fsSourceFile != null)
+                {
+                    fsSourceFile.Close();
+                }
+            }
         }
 
 
@@ -376,6 +385,7 @@ namespace PrireRia.Utils
             }
             catch (SocketException ex)
             {
+                socket.Close();
                 if (ex.ErrorCode == 10048)
                 {
                     ret = true;
@@ -395,6 +405,7 @@ namespace PrireRia.Utils
             }
             catch (Exception)
             {
+                s.Close();
                 ret = true;
             }
             return ret;
@@ -488,7 +499,7 @@ namespace PrireRia.Utils
 
             try
             {
-                File.OpenWrite(fileName).Close();
+                File.Open(fileName, FileMode.Open, FileAccess.Write).Close();
                 //Set it to closed if we can write which means we are good to go
             }
             catch (IOException)
@@ -724,7 +735,7 @@ namespace PrireRia.Utils
                 {
                     children.Add(child);
                 }
-                else
+                else if (child != null)
                 {
                     FrameworkElement[] list = FindVisualChildrenByName(child, name);
                     if (list.Count() > 0)
@@ -750,7 +761,7 @@ namespace PrireRia.Utils
                 DependencyObject child = VisualTreeHelper.GetChild(obj, i);
                 if (child != null && child is childItem)
                     children.Add(child);
-                FindVisualChildren2<childItem>(child);
+                children.AddRange(FindVisualChildren2<childItem>(child));
             }
             return children.ToArray();
         }
@@ -1475,13 +1486,13 @@ namespace PrireRia.Utils
             string exeLoc = string.Empty;
             try
             {
-                Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(@"Installer\Assemblies");
+                Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(@"Installer\Assemblies");
                 WriteDebug("Got Registry Key");
                 if (rk != null)
                 {
                     List<string> assemblyNames = rk.GetSubKeyNames().ToList();
                     WriteDebug("Created List of subkey names");
-                    exeLoc = assemblyNames.Find(v => { return v.Replace('|', '\\').EndsWith(exeName); });
+                    exeLoc = assemblyNames.Find(v => { return v.Replace('|', '\\').EndsWith(exeName); }) ?? string.Empty;
                     WriteDebug("Found key - " + exeLoc);
                     exeLoc = exeLoc.Replace('|', '\\');
                     WriteDebug("Parsed to - " + exeLoc);
@@ -1848,6 +1859,13 @@ namespace PrireRia.Utils
                     {
                         ///Convert each csv into an array of values
                         string[] data = currline.Split(',');
+                        if (!headersInFirstRow && CSVData.Columns.Count == 0)
+                        {
+                            foreach (string h in data)
+                            {
+                                CSVData.Columns.Add();
+                            }
+                        }
                         ///if headers are true and first iteration, instantiate a new column for header
                         if (headersInFirstRow && CSVData.Columns.Count == 0)
                         {
@@ -2101,7 +2119,7 @@ namespace PrireRia.Utils
                 {
                     using (StreamWriter sw = File.AppendText(pi.Replace("file:///", string.Empty)))
                     {
-                        sw.Write("\\n");
+                        sw.Write(Environment.NewLine);
                     }
                 }
             }
@@ -2294,12 +2312,16 @@ namespace PrireRia.Utils
             ///Iterate through the directories returned from this method...
             foreach (string folderpath in Directory.GetDirectories(baseDir, searchPattern, SearchOption.AllDirectories))
             {
+                if (!Directory.Exists(folderpath))
+                {
+                    continue;
+                }
                 DirectoryInfo currentDir = new DirectoryInfo(folderpath);
                 foreach (DirectoryInfo subfolder in currentDir.GetDirectories())
                 {
                     try
                     {
-                        if (Directory.GetCreationTime(folderpath) < beforeDate)	//Compares the creation time against the given date.
+                        if (Directory.GetCreationTime(subfolder.FullName) < beforeDate)	//Compares the creation time against the given date.
                         {
                             SetAttributesNormal(new DirectoryInfo(folderpath));
                             Directory.Delete(subfolder.FullName, true);	//Deletes the sub folder.
@@ -2418,11 +2440,13 @@ namespace PrireRia.Utils
             string num = string.Empty;
             if (File.Exists(filepath))
             {
-                BinaryReader b = new BinaryReader(File.Open(filepath, FileMode.Open, FileAccess.Read, FileShare.Read));
-                for (int i = 0, end = (int)b.BaseStream.Length; i < end; i += 2)
+                using (BinaryReader b = new BinaryReader(File.Open(filepath, FileMode.Open, FileAccess.Read, FileShare.Read)))
                 {
-                    char c = b.ReadChar();
-                    val += c.ToString();
+                    for (int i = 0, end = (int)b.BaseStream.Length; i < end; i += 2)
+                    {
+                        char c = b.ReadChar();
+                        val += c.ToString();
+                    }
                 }
 
                 Regex version = new Regex(@"(.)*((\d)*\d\.\d\d\.\d\d.\d\d\d\d)(.)*");
@@ -2546,6 +2570,10 @@ namespace PrireRia.Utils
                     if (!string.IsNullOrEmpty(unipair) && !unipair.StartsWith("#"))
                     {
                         int index = unipair.IndexOf('=');
+                        if (index < 0)
+                        {
+                            continue;
+                        }
                         string[] v = new string[2];
                         v[0] = unipair.Substring(0, index);
                         v[1] = unipair.Substring(index + 1);
@@ -3137,7 +3165,7 @@ namespace PrireRia.Utils
             unitdefvalues["PhMassFlowrate"] = SetUnitClass("UnLbPerHour", "UnKilogramPerHour", type);
             unitdefvalues["PhEnergyFlowrate"] = SetUnitClass("UnBtuPerHour", "UnMegajoulePerHour", type);
             unitdefvalues["PhVolCalorificVal"] = SetUnitClass("UnBtuPerCft", "UnMegajoulePerCbm", type);
-            unitdefvalues["PhDensity"] = SetUnitClass("UnLbPerCft", "UnPascalSecond", type);
+            unitdefvalues["PhDensity"] = SetUnitClass("UnLbPerCft", "UnKilogramPerCbm", type);
             unitdefvalues["PhMassConvFact"] = SetUnitClass("UnImpPerLb", "UnImpPerKilogram", type);
         }
 
