@@ -95,7 +95,7 @@ namespace PrireRia.Utils
         public override ValidationResult Validate(object value, System.Globalization.CultureInfo cultureInfo)
         {
             ValidationResult result;
-            var IPRegex = new Regex(@"[0-2][0-9]{0,2}\.[0-2][0-9]{0,2}\.[0-2][0-9]{0,2}\.[0-2][0-9]{0,2}");
+            var IPRegex = new Regex(@"^((25[0-5]|2[0-4][0-9]|1[0-9]{2}|[1-9]?[0-9])\.){3}(25[0-5]|2[0-4][0-9]|1[0-9]{2}|[1-9]?[0-9])$");
             var langMgr = Application.Current.FindResource("LangNew") as LanguageManagerEx;
             if (IPRegex.Match((string)value).Length < ((string)value).Length)
             {
@@ -161,7 +161,7 @@ namespace PrireRia.Utils
             var RegexObject = new Regex(RegexText);
             var langMgr = Application.Current.FindResource("LangNew") as LanguageManagerEx;
             var match = RegexObject.Match((string)value);
-            if (ExactMatch && (match.Length < ((string)value).Length))
+            if (!match.Success || (ExactMatch && (match.Length < ((string)value).Length)))
             {
                 string msg;
 
@@ -228,7 +228,7 @@ namespace PrireRia.Utils
                 }
             }
             else
-                result = new ValidationResult(false, langMgr.FormatText(ValidTextPath, value));
+                result = new ValidationResult(false, langMgr.FormatText(InvalidTextPath ?? "ValidationErrors/TagMap", value));
 
             return result;
         }
