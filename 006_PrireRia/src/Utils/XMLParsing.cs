@@ -77,7 +77,7 @@ namespace PrireRia.Utils
             {
                 int levels = GetLevelCount(value);
                 string linkedNodeName = GetLinkedNodeName(value).Replace('.', delim);
-                string partialPath = GetParentXPath(xpath, levels);
+                string partialPath = GetParentXPath(xpath, levels, delim);
                 retPath = string.Format("{0}{1}{2}", partialPath, delim, linkedNodeName);
             }
             return retPath;
