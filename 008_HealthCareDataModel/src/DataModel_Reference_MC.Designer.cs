@@ -1043,6 +1043,7 @@ namespace HealthCareDataModel
             newTestRunConfig.TestRun_ID = 0;
             newTestRunConfig.Unit = Unit;
             newTestRunConfig.Value = Value;
+            newTestRunConfig.Label = Label;
 
             return newTestRunConfig;
         }
