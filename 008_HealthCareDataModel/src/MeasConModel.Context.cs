@@ -532,10 +532,16 @@ namespace HealthCareDataModel
             int changes = 0;
             // The count returned covers only the entries that were still pending after the
             // hold-back step, so the held-back changes are not included in it.
-            changes = base.SaveChanges();
-            // Runs after SaveChanges has accepted the committed entries. The restored states
-            // therefore survive the save and remain pending on this context.
-            AddedReferenceCaseChanges();
+            try
+            {
+                changes = base.SaveChanges();
+            }
+            finally
+            {
+                // Runs after SaveChanges has accepted the committed entries. The restored states
+                // therefore survive the save and remain pending on this context.
+                AddedReferenceCaseChanges();
+            }
 
             return changes;
         }
