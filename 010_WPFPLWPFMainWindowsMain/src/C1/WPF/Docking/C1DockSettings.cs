@@ -219,6 +219,8 @@ namespace C1.WPF.Docking
             {
                 var prop = (DependencyProperty)(typeof(TObj).GetField(propertyName + "Property", BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy).GetValue(null));
                 var value = obj.ReadLocalValue(prop);
+                if (value is System.Windows.Expression)
+                    value = obj.GetValue(prop);
 
                 if (value != DependencyProperty.UnsetValue)
                 {
