@@ -25,6 +25,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataLogging
             mLanguage = Application.Current.Resources["LangNew"] as LanguageManagerEx;
             Set(tag);
         }
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
         public string GenericName{ get;set;} 
