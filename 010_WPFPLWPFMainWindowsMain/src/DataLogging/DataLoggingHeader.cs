@@ -37,6 +37,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataLogging
             EntryTime = entryTime;
         }
 
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
         public DateTime EntryTime
@@ -139,8 +140,8 @@ namespace WPF.PL.WPFMain.Windows.Main.DataLogging
             ChangedParameterNotes = new List<DataLoggingParameterChangedNote>();
 
             NumProcessConditionsEntries = 0;
-            // Fixed capacity of 20 entries; a 21st AddProcessConditionsEntry call indexes past the
-            // end and throws IndexOutOfRangeException.
+            // Initial capacity of 20 entries; AddProcessConditionsEntry grows the array when it is
+            // full.
             ProcessConditionsEntries = new ProcessConditionsLogEntry[20];
         }
 
@@ -291,6 +292,10 @@ namespace WPF.PL.WPFMain.Windows.Main.DataLogging
         public void AddProcessConditionsEntry(ColGasComposition gasComp, string pressureType, double basePressure, double baseTemperature,
             double pressure, double temperature, string units, DateTime entryTime)
         {
+            if (NumProcessConditionsEntries >= ProcessConditionsEntries.Length)
+            {
+                Array.Resize(ref ProcessConditionsEntries, Math.Max(1, ProcessConditionsEntries.Length * 2));
+            }
             // The post-increment stores the entry in slot N and then makes the count N+1.
             ProcessConditionsEntries[NumProcessConditionsEntries++] =
                 new ProcessConditionsLogEntry(gasComp, pressureType, basePressure, baseTemperature, pressure, temperature, units, entryTime);
