@@ -24,7 +24,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataLogging
 
         public override string ToString()
         {
-            return string.Format("Parameter {0} changed.\r\nTime: {1:hh:mm:ss}\r\nOld Value: {2}\r\nNew Value:{3}",
+            return string.Format("Parameter {0} changed.\r\nTime: {1:HH:mm:ss}\r\nOld Value: {2}\r\nNew Value:{3}",
                                                                             TagGenericName,
                                                                             Time,
                                                                             OldValue,
