@@ -97,10 +97,14 @@ namespace WPF.PL.WPFMain.Windows.Main.DataLogging
         /// <param name="e">Ticking arguments</param>
         public void mUpdateTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            mUpdateTimer.Enabled = false;
+            Timer timer = (Timer)sender;
+            timer.Enabled = false;
             DoNextUpdate();
-            mUpdateTimer.Enabled = true;
-            mUpdateTimer.Start();
+            if (timer == mUpdateTimer)
+            {
+                timer.Enabled = true;
+                timer.Start();
+            }
         }
 
         public WPFLogFileClient(string meterName, 
@@ -221,6 +225,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataLogging
         public override void SubscribeTag(string sTag)
         {
             WPFIssTag tag = Tags[sTag];
+            lock (mSubscribedTags)
             if (!mSubscribedTags.Contains(tag.GenericName))
             {
                 mSubscribedTags.Add(tag.GenericName, tag);
@@ -234,6 +239,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataLogging
         public override void UnsubscribeTag(string sTag)
         {
             WPFIssTag tag = Tags[sTag];
+            lock (mSubscribedTags)
             if (mSubscribedTags.Contains(tag.GenericName))
             {
                 mSubscribedTags.Remove(tag.GenericName);
@@ -294,6 +300,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataLogging
             {
                 try
                 {
+                    lock (mSubscribedTags)
                     mSubscribedTags.Remove(tag.GenericName);
                 }
                 catch (Exception ex)
@@ -319,6 +326,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataLogging
         /// </summary>
         private void SetTagsToCurrentValues()
         {
+            lock (mSubscribedTags)
             foreach (DictionaryEntry entry in mSubscribedTags)
             {
                 try
@@ -327,8 +335,9 @@ namespace WPF.PL.WPFMain.Windows.Main.DataLogging
                     tag.Multiplier = 1;
                     tag.Value = GetCurrentTagValue(tag);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    Utils.WriteException(ex);
                 }
             }
         }
