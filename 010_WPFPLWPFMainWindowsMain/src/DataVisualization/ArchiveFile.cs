@@ -46,8 +46,9 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             FileStream sr = null;
             try
             {
-                sr = new FileStream(FilePath, FileMode.Open);
+                sr = new FileStream(FilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 StreamReader fs = new StreamReader(sr);
+                Clear();
 
                 while (!fs.EndOfStream)
                 {
