@@ -118,6 +118,10 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
 			ArchiveFileView mcontent = new ArchiveFileView();
 			foreach (ArchiveFileView item in this.ArchiveMainFileViews)
 			{
+				if (item != null && item.ArchiveName == null)
+				{
+					item.LoadArchiveFile();
+				}
 				if (item != null && item.ArchiveName != null)
 				{
 					if (item.ArchiveName.Replace("_ArchiveMain",string.Empty) == arc.ArchiveName)
@@ -316,7 +320,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
 		{
 			try
 			{
-				if (File.Exists(e.FullPath) && !PrireRia.Utils.Utils.IsFileOpen(e.FullPath))
+				if (!File.Exists(e.FullPath))
 				{
 					this.mDispatcher.Invoke((Action)(() =>
 					{
@@ -363,7 +367,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
 		{
 			try
 			{
-				if (File.Exists(e.FullPath) && !PrireRia.Utils.Utils.IsFileOpen(e.FullPath))
+				if (!File.Exists(e.FullPath))
 				{
 					this.mDispatcher.Invoke((Action)(() =>
 					{
@@ -688,7 +692,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
 										string japaneseTestID = archivefile[i].Data[j].ToString();
 										japaneseTestID = japaneseTestID.Remove(0, japaneseTestID.IndexOf('\x1D') + 1);
 										japaneseTestID = japaneseTestID.Remove(0, japaneseTestID.IndexOf('\x1D') + 1);
-										japaneseTestID.Remove(japaneseTestID.IndexOf('\x1D'));
+										japaneseTestID = japaneseTestID.Remove(japaneseTestID.IndexOf('\x1D'));
 										japaneseTestID = japaneseTestID.Remove(0, japaneseTestID.IndexOf('\x1D') + 1);
 										if (japaneseTestID.IndexOf('\x1D') != -1)
 										{
