@@ -207,8 +207,11 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             {
                 System.Drawing.PointF[] arrPoints = ValuePointsToDrawingPoints(e.ChartGraphics);
 
-                e.ChartGraphics.Graphics.DrawLines(new System.Drawing.Pen(mColor, 2),
+                using (System.Drawing.Pen pen = new System.Drawing.Pen(mColor, 2))
+                {
+                    e.ChartGraphics.Graphics.DrawLines(pen,
                                                             arrPoints);
+                }
             }
             catch (Exception ex)
             {
@@ -300,7 +303,12 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
 
             ptf = g.GetAbsolutePoint(ptf);
 
-            if (dY - axisY.Minimum < fontHeight)
+            System.Drawing.PointF ptfMin = g.GetAbsolutePoint(new System.Drawing.PointF(0f,
+                (float)g.GetPositionFromAxis(mChart.ChartAreas[0].Name,
+                                                mChart.ChartAreas[0].AxisY.AxisName,
+                                                axisY.Minimum)));
+
+            if (ptfMin.Y - ptf.Y < fontHeight)
             {
                 ptf.Y = ptf.Y - fontHeight;
             }
@@ -314,10 +322,13 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             {
                 System.Drawing.PointF ptf = DataPointToDrawingPoint(e.ChartGraphics);
 
-                e.ChartGraphics.Graphics.DrawString(mLabel,
+                using (System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(mColor))
+                {
+                    e.ChartGraphics.Graphics.DrawString(mLabel,
                                                     mDataPoint.Font,
-                                                    new System.Drawing.SolidBrush(mColor),
+                                                    brush,
                                                     ptf);
+                }
             }
             catch (Exception ex)
             {
