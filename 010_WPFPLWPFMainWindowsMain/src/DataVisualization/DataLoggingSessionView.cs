@@ -11,6 +11,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
     {
         public DataVisLogView(DataLoggingSession dls, SonicMeter meter = null, PrireRia.Meters.SubMeter submeter = null) : base(dls)
         {
+            this.Meter = meter;
             string parmSetFile = Utils.GetDevicesMeterConfigurationFolder() + @"\" + "ValueSets.xml";
             this.FilePath = dls.OutputFile;
             this.Children = new ObservableCollection<object>();
