@@ -67,6 +67,10 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             // five decimals.
             get
             {
+                if (SubMeter == null || Accumulators == null)
+                {
+                    return String.Empty;
+                }
                 int ionum = SubMeter.ionumber;
                                 
                 double pressure = 0;
@@ -98,7 +102,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                         measTemperatureLabelUnit.UCLabelValue.Foreground = Brushes.Red;
                         break;
                 }
-                return pressure.ToString();
+                return DispVal;
             }
         }
 
