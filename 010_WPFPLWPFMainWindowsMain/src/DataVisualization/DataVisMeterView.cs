@@ -27,7 +27,10 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                     DataVisSubMeterView subMeterView = new DataVisSubMeterView(subMeter, meter);
                     Children.Add(subMeterView);
                 }
-                catch { }
+                catch (System.Exception ex)
+                {
+                    PrireRia.Utils.Utils.WriteException(ex);
+                }
             }
         }
 
