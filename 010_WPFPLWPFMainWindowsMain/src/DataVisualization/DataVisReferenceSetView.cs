@@ -252,8 +252,8 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
 
             this.ReferenceSet = new ReferenceSet();
             this.ReferenceSet = MCE.CreateObject<ReferenceSet>();
-            this.ReferenceSet.VOG = copyview.VOG;
-            this.ReferenceSet.VOGStdDev = copyview.StdDev;
+            this.ReferenceSet.VOG = copyview.ReferenceSet.VOG;
+            this.ReferenceSet.VOGStdDev = copyview.ReferenceSet.VOGStdDev;
             this.ReferenceSet.ReferenceCase_ID = referencecase.ID;
             this.ReferenceSet.TestRun_RunDate = DateTime.Now;
 
@@ -805,11 +805,11 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             DataVisReferenceSetView rhs = obj as DataVisReferenceSetView;
             if (rhs != null)
             {
-                if (this.ReferenceSet.VOG > rhs.VOG)
+                if (this.ReferenceSet.VOG > rhs.ReferenceSet.VOG)
                 {
                     ret = 1;
                 }
-                else if (this.ReferenceSet.VOG < rhs.VOG)
+                else if (this.ReferenceSet.VOG < rhs.ReferenceSet.VOG)
                 {
                     ret = -1;
                 }
