@@ -157,10 +157,9 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
 
             if (this.IsConnectedToMeter)
             {
-                // Subscriptions are made only if the meter is already connected; otherwise
-                // CommStatusChanged adds the tag handler once a connection comes up. Removing the
+                // The tag handler is subscribed here only if the meter is already connected;
+                // otherwise CommStatusChanged adds it once a connection comes up. Removing the
                 // tag handler before adding it keeps this instance from being subscribed twice.
-                this.Meter.CommStatusChanged += new DataEventHandler(CommStatusChanged);
                 ((ISSLib.Tag.IssTag)(this.Meter.Tags["DataSequence"])).TagValueChanged -= DataVisMeterView_TagValueChanged;
                 ((ISSLib.Tag.IssTag)(this.Meter.Tags["DataSequence"])).TagValueChanged += DataVisMeterView_TagValueChanged;
             }
@@ -181,6 +180,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             this.InitHealthCareReportViews();
             this.InitMPCFileViews();
             this.InitReferenceCases();
+            this.Meter.CommStatusChanged += new DataEventHandler(CommStatusChanged);
         }
 
         #endregion Public Constructors
@@ -282,7 +282,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                        // Kind of a hack here to fixup the DataVisualization tree view
                        // If the first item in a meter is a ParmSetList then remove it
                        // so that the view removes all those hierarchal view objects.
-                       if (this.Children.Count() > 0 && this.Children[0] is ParmSetItem)
+                       while (this.Children.Count() > 0 && this.Children[0] is ParmSetItem)
                        {
                            // Tags is cast to object so the null test is a plain reference check
                            // that bypasses any equality operator the tag collection type may
@@ -671,19 +671,19 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                         {
                             // CSVs found in the report's folder are moved next to the PDF under
                             // the companion names, so later scans find them beside the PDF.
-                            // File.Move needs the destination to be free, and an IOException here
-                            // is not caught in this method.
+                            // A CSV is moved only when no file of that companion name is already
+                            // beside the PDF.
                             foreach (var alternateFileInfo in hcrFileDirInfo.GetFiles())
                             {
                                 //Check for the slashed
-                                if (alternateFileInfo.Name.Contains("_SAMPLE_DATA_CONFIG.csv"))
+                                if (alternateFileInfo.Name.Contains("_SAMPLE_DATA_CONFIG.csv") && !File.Exists(slashedDataCSVPath))
                                 {
                                     File.Move(alternateFileInfo.FullName, slashedDataCSVPath);
                                     configCSVFilePath = slashedDataCSVPath;
                                     
                                 }
                                 //Check for non slashed version
-                                if(alternateFileInfo.Name.Contains("_SAMPLE_DATA.csv"))
+                                if(alternateFileInfo.Name.Contains("_SAMPLE_DATA.csv") && !File.Exists(nonSlashedDataPath))
                                 {
                                     File.Move(alternateFileInfo.FullName, nonSlashedDataPath);
                                     dataCSVFilePath = nonSlashedDataPath;
