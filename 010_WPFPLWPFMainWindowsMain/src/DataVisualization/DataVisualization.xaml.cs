@@ -46,6 +46,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
         private bool mousedownnormalWindow = false;
         private BackgroundWorker ChartUpdater = new BackgroundWorker();
         private WPFIssTag DataSequenceTag = null;
+        private List<WPFIssTag> DataSequenceTags = new List<WPFIssTag>();
         public DataVisualization(bool loadref = true)
         {
             this.InitializeComponent();
@@ -876,6 +877,11 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                 // Iterate through the list of TabItems to remove and remove all C1TabItems from the C1TabControl.
                 foreach (C1TabItem dti in tabItemsToRemove)
                 {
+                    C1DockTabItem dockItem = dti as C1DockTabItem;
+                    if (dockItem != null)
+                    {
+                        RemoveTabItemTags(dockItem);
+                    }
                     this.dtcCharts.Items.Remove(dti);
                 }
             }
@@ -1096,10 +1102,10 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                 AddChartToHomeScreen(dvmv, psi, dc, 0, "VOG", Dock.Left, ChartType.Line, "", null, submeter.ionumber);
 
                 psi = ParmSetItem.FindChildByPath(AllPaths, "Live Data/AGC Level/All Paths", submeter.ionumber);
-                C1DockTabControl dtcAgc = AddChartToHomeScreen(dvmv, psi, dc, 1, "AGC", Dock.Left, ChartType.Line, "dB");
+                C1DockTabControl dtcAgc = AddChartToHomeScreen(dvmv, psi, dc, 1, "AGC", Dock.Left, ChartType.Line, "dB", null, submeter.ionumber);
 
                 psi = ParmSetItem.FindChildByPath(AllPaths, "Live Data/SNR/All Paths", submeter.ionumber);
-                AddChartToHomeScreen(dvmv, psi, dc, 1, "SNR", Dock.Left, ChartType.Line, "dB", dtcAgc);
+                AddChartToHomeScreen(dvmv, psi, dc, 1, "SNR", Dock.Left, ChartType.Line, "dB", dtcAgc, submeter.ionumber);
 
                 DataVisHomeScreenTextDisplay datadisp = AddPSITextVisualizationsToHomeScreen(dvmv, meter, submeter, dc, 1, Dock.Right);
                 HomeScreenData.Add(datadisp);
@@ -1109,6 +1115,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                 {
                     DataSequenceTag.TagValueChanged -= new DataEventHandler(DataSequenceTag_TagValueChanged);
                     DataSequenceTag.TagValueChanged += new DataEventHandler(DataSequenceTag_TagValueChanged);
+                    DataSequenceTags.Add(DataSequenceTag);
                 }
             }
             catch (Exception ex)
@@ -1262,6 +1269,11 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                 if (this.DataSequenceTag != null)
                 {
                     DataSequenceTag.TagValueChanged -= new DataEventHandler(DataSequenceTag_TagValueChanged);
+                }
+
+                foreach (WPFIssTag tag in DataSequenceTags)
+                {
+                    tag.TagValueChanged -= new DataEventHandler(DataSequenceTag_TagValueChanged);
                 }
 
                 if (dataVisSelector != null && dataVisSelector.Meters != null)
