@@ -47,13 +47,15 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             catch (Exception ex)
             {
                 Utils.Utils.WriteException(ex);
+                throw;
             }
         }
 
         private void LoadDetectionData(ref short[,,] arrDetectionData)
         {
             //Ref: 5.1.2.6.4
-            BinaryReader brdDetection = new BinaryReader(new FileStream(InputFolder + "detectiondata.bin", FileMode.Open));
+            using (BinaryReader brdDetection = new BinaryReader(new FileStream(InputFolder + "detectiondata.bin", FileMode.Open)))
+            {
             for (int iChannel = 0; iChannel < 8; iChannel++)
             {
                 for (int iTransducer = 0; iTransducer < 2; iTransducer++)
@@ -64,6 +66,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             }
 
             brdDetection.Close();
+            }
         }
 
 
@@ -202,6 +205,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             catch (Exception ex)
             {
                 Utils.Utils.WriteException(ex);
+                throw;
             }
         }
 
