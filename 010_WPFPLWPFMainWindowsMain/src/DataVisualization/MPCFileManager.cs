@@ -277,7 +277,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                 //Populate UI
                 if (addfile == true)
                 {
-                    this.MPCFileViews.Add(new MPCFileView(new MPCFile(filePath), this.Meter));
+                    this.Add(filePath);
                     this.RaiseMPCFileCreated(filePath);
                 }
                 else
@@ -306,7 +306,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
         {
             try
             {
-                if (System.IO.File.Exists(e.FullPath) && Utils.Utils.IsFileOpen(e.FullPath) == false)
+                if (System.IO.File.Exists(e.FullPath) == false)
                 {
                     mDispatcher.Invoke(new Action(() =>
                     {
