@@ -177,6 +177,11 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
 
             PathViews = new List<MPCFilePathView>();
 
+            if (mMPCFile != null)
+            {
+                mMPCFile.PropertyChanged -= mMPCFile_PropertyChanged;
+            }
+
             mMPCFile = mpcFile;
             mMPCFile.PropertyChanged += new PropertyChangedEventHandler(mMPCFile_PropertyChanged);
 
