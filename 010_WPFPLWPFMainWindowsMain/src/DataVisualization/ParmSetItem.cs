@@ -288,8 +288,14 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
 
             serializer = new XmlSerializer( typeof( List<ParmSetItem> ) );
             s = new FileStream( path, FileMode.Open, FileAccess.Read );
-            parameterSets = ( List<ParmSetItem> )serializer.Deserialize( s );
-            s.Close();
+            try
+            {
+                parameterSets = ( List<ParmSetItem> )serializer.Deserialize( s );
+            }
+            finally
+            {
+                s.Close();
+            }
 
             foreach (ParmSetItem p in parameterSets)
             {
@@ -359,7 +365,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
         {
             double dValue;
 
-            if (psi.TagView != null)
+            if (psi.TagView != null && psi.TagView.Tag != null)
             {
                 dValue = (double)psi.TagView.Tag.Value;
             }
@@ -394,6 +400,8 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                 dlsv.DataLoggingSession.Pause();
             }
 
+            try
+            {
             // Return a matrix of the recordID and the calculated value
             object[,] calculatedValues = new object[dlsv.RecordCount, 2];
 
@@ -430,11 +438,14 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                 calculatedValues[i, 1] = (double)CalcMethodPreviousValuesInfo.Invoke(this, new object[] { parameterRow });
             }
 
-            // If we paused the data logging session then resume it now
-            if (s_b_resumeRunning)
-                dlsv.DataLoggingSession.Resume();
-
             return calculatedValues;
+            }
+            finally
+            {
+                // If we paused the data logging session then resume it now
+                if (s_b_resumeRunning)
+                    dlsv.DataLoggingSession.Resume();
+            }
         }
         
         /// <summary>
