@@ -336,11 +336,12 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
         {
             try
             {
-                // Counted before the UI work is queued so the comparison below sees this
-                // completion.
-                currentNumberOfDownloads++;
                 archivedispatcher.BeginInvoke(new Action(() =>
                 {
+                    try
+                    {
+                    // Counted on the UI thread so the comparison below sees this completion.
+                    currentNumberOfDownloads++;
                     GettingArchives = false;
                     VmdFileNode vfn = (VmdFileNode)data;
                     string sDBLocation = Utils.GetDevicesMeterConfigurationFolder(ArchiveMeter.Name) + "\\ArchiveDB.db";
@@ -372,6 +373,11 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                         LoadingInfo.Close();
                         MidafenMessageBox.ShowDialog(mLanguage.GetText("DownloadArchiveSucessMessage"), mLanguage.GetText("DownloadArchiveSucess"), MessageBoxButton.OK);
                     }
+                    }
+                    catch (Exception ex)
+                    {
+                        Utils.WriteException(ex, "");
+                    }
                 }));
             }
             catch (Exception ex)
@@ -389,11 +395,10 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
         {
             try
             {
-                // The completion is counted even when the list turns out empty, so the early
-                // return below still counts toward totalNumberToDownload.
-                currentNumberOfDownloads++;
+                // The completion is counted in the UI work below even when the list turns out
+                // empty, so it still counts toward totalNumberToDownload.
                 List<MmsArchive> archives = data as List<MmsArchive>;
-                if (archives == null || archives.Count == 0) return;
+                if (archives == null) archives = new List<MmsArchive>();
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     foreach (MmsArchive ma in archives)
@@ -410,10 +415,9 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                     }
 
                 }));
-                // Cleared on the event thread before the UI work runs.
-                GettingArchives = false;
                 archivedispatcher.BeginInvoke(new Action(() =>
                 {
+                    currentNumberOfDownloads++;
 
                     // If the database file was also downloaded (total above 1), the general
                     // success message is shown; otherwise the message about the MMS archive names
@@ -646,6 +650,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             catch (Exception ex)
             {
                 Utils.WriteException(ex, "");
+                throw;
             }
         }
 
@@ -951,13 +956,23 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
         }
 
         /// <summary>
-        /// Only clears gettingarchives, so a new Get Archive Data click can start reads again; the
-        /// queue and indicator are left as they are.
+        /// Clears gettingarchives, so a new Get Archive Data click can start reads again, and
+        /// empties the MMS queue and closes the indicator.
         /// </summary>
         public void ArchiveError(object sender, object data)
         {
 
             gettingarchives = false;
+            currentnumberinlist = 0;
+            archivedispatcher.BeginInvoke(new Action(() =>
+            {
+                if (DownloadedItemList.Count > 0)
+                {
+                    DownloadedItemList.Clear();
+                    if (LoadingInfo != null)
+                        LoadingInfo.Close();
+                }
+            }));
         }
 
 
@@ -1118,11 +1133,10 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             try
             {
                 DataBaseUtils.WriteToActivity(ArchiveMeter.MCE, string.Empty, "Downloading Archives Database", ArchiveMeter.Name);
-                // The request is counted before the guard below, so it is counted even when no
-                // read is started.
-                totalNumberToDownload++;
                 if (!GettingArchives && ArchiveMeter.IsConnectedToMeter)
                 {
+                    // The request is counted only when a read is started.
+                    totalNumberToDownload++;
                     // The open connection is closed first because Client_FileRead deletes and
                     // rewrites the file it points at.
                     if (conn != null)
@@ -1355,16 +1369,16 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                         datebutton = true;
                         // The chosen range is stored in DateFrom and DateTo so the following
                         // archives in the queue are read over the same range.
-                        if (DateFromPicker == null)
+                        if (!DateFromPicker.Value.HasValue)
                             DateFrom = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
                         else
                             DateFrom = (DateTime)DateFromPicker.Value;
-                        if (DateFromPicker == null)
-                            DateTo = new DateTime(9999, 0, 0);
+                        if (!DateToPicker.Value.HasValue)
+                            DateTo = DateTime.MaxValue;
                         else
                             DateTo = (DateTime)DateToPicker.Value;
 
-                        GetArchivesDateTime(DownloadedItemList[currentnumberinlist], (DateTime)DateFromPicker.Value, (DateTime)DateToPicker.Value);
+                        GetArchivesDateTime(DownloadedItemList[currentnumberinlist], DateFrom, DateTo);
                     }
                     else
                     {
