@@ -116,6 +116,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             {
                 if (pathView.MPCFileNumber == i)
                 {
+                    RemovePath(pathView);
                     AddPath(pathView);
                 }
             }
