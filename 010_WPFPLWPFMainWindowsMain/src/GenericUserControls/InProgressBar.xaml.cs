@@ -148,6 +148,7 @@ namespace WPF.PL.WPFMain.Windows.Main.GenericUserControls
                     mDirection = Direction.UP;
                     InitColors();
                     IsVisibleChanged += new DependencyPropertyChangedEventHandler(InProgressBar_IsVisibleChanged);
+                    mUpdateTimer.Enabled = IsVisible;
                 }
             }
             catch (Exception ex)
