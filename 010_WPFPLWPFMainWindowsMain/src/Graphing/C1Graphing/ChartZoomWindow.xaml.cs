@@ -26,8 +26,8 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
             get { return mXScale; }
             set
             {
-                double difference = mXScale - value;
-                Width = Math.Max(5, Width - difference);
+                double ratio = value / mXScale;
+                Width = Math.Max(5, Width * ratio);
 
                 mXScale = value;
             }
@@ -85,7 +85,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
                 {
                     double start, end = 0;
                     GetXDataPos(out start, out end);
-                    SetToXPos(InitialXPos.Value, (int)(end - start));
+                    SetToXPos(InitialXPos.Value, end - start);
                 }
             }
             catch (Exception err)
