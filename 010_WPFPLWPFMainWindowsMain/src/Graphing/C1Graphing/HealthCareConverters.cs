@@ -99,7 +99,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
             }
             if (ret == null)
             {
-                ret = "foo";
+                ret = string.Empty;
             }
             return ret;
         }
