@@ -1,9 +1,8 @@
 /*
  * Shows an icon for a healthcare test outcome held in a dependency property. Every change of the
- * property, from code or from a binding, reaches ChangeOutcome, which goes back through the CLR
- * setter. That setter stores the value and loads the bitmap chosen by GetImageFill into the Image
- * declared in XAML. Setting the same value again raises no second change, so the round trip does
- * not loop.
+ * property, from code or from a binding, reaches ChangeOutcome, which loads the bitmap chosen by
+ * GetImageFill into the Image declared in XAML. The CLR setter stores the value and loads the same
+ * bitmap. Setting the same value again raises no second change.
  */
 using System;
 using System.Windows;
@@ -51,7 +50,8 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
 
       //***********************************************************
       private static void ChangeOutcome(DependencyObject source, DependencyPropertyChangedEventArgs e) {
-         (source as HealthCareStatusIndicator).HealthCareOutcome = (EHealthcareTestOutcome)e.NewValue;
+         HealthCareStatusIndicator indicator = source as HealthCareStatusIndicator;
+         indicator.mStatusRectImage.Source = new BitmapImage(new Uri(indicator.GetImageFill((EHealthcareTestOutcome)e.NewValue)));
       }
 
 
