@@ -60,7 +60,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing {
             // the branch that shuts the application down.
             this.mLanguage = (this.FindResource("LangNew") as PrireRia.LanguageManagerEx);
             if (this.mLanguage == null) {
-               FrmMessage message = new FrmMessage(this.mLanguage.GetText("Nolanguagesfound", new object[0]), this.mLanguage.GetText("Initializationerror", new object[0]), MessageIcons.Error);
+               FrmMessage message = new FrmMessage("No languages found", "Initialization error", MessageIcons.Error);
                message.ShowDialog();
                Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
                Application.Current.Shutdown();
@@ -89,7 +89,8 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing {
             Utils.WriteException(e, "");
 
             //Display Exception message to user
-            MidafenMessageBox.ShowDialog(this.mLanguage.GetText("Anerrorhasoccuredcreatingasignalchart", new object[0]), this.mLanguage.GetText("Errorcreatingsignalchart", new object[0]), MessageBoxButton.OK);
+            if (this.mLanguage != null)
+               MidafenMessageBox.ShowDialog(this.mLanguage.GetText("Anerrorhasoccuredcreatingasignalchart", new object[0]), this.mLanguage.GetText("Errorcreatingsignalchart", new object[0]), MessageBoxButton.OK);
          }
       }
 
@@ -322,6 +323,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing {
          // Show ZW in the raw data chart
          parent.ShowZoomWindow(true);
          // Moving the zoom window from now on re-ranges the zoomed chart.
+         parent.ChartZW.PositionChanged -= this.ChartZW_PositionChanged;
          parent.ChartZW.PositionChanged += this.ChartZW_PositionChanged;
 
          // Setup zoom chart axis range
@@ -366,6 +368,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing {
             
             // Raw Signal Chart
             chartRawSignal.BeginUpdate();
+            chartRawSignal.Data.Children.Clear();
             // Both series are added inside one BeginUpdate/EndUpdate pair so the chart redraws
             // once.
             this.chartRawSignal.AddRawDataSeries(mPathView, 0, mCustomPallete);
@@ -373,10 +376,12 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing {
             chartRawSignal.EndUpdate();
 
             // Zoomed Chart & Zoom Window
+            chartZoomSignal.Data.Children.Clear();
             this.SetupZoomWindow(chartRawSignal, chartZoomSignal);
 
             // FFT Chart
             this.chartFFT.View.AxisX.AnnoFormat = "E1";
+            this.chartFFT.Data.Children.Clear();
             // The X axis labels use the standard "E1" exponential format, one decimal, such as
             // 1.2E+003. A is added first so AddFFTDataSeries places B at index 1.
             this.AddFFTDataSeries(0); // 0 = Xducer 'A'
