@@ -30,7 +30,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
                 double lDiffX = mMouseStartPoint.Value.X - lCurrentPoint.X;
                 double lDiffY = mMouseStartPoint.Value.Y - lCurrentPoint.Y;
 
-                if (this.Azimuth + lDiffX > 359 || this.Azimuth + lDiffX < 0)
+                if (this.Azimuth - lDiffX * 0.2 > 359 || this.Azimuth - lDiffX * 0.2 < 0)
                 {
                     this.Azimuth = 0;
                 }
@@ -39,7 +39,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
                     this.Azimuth = this.Azimuth - lDiffX * 0.2;
                 }
 
-                if (this.Elevation + lDiffY > 359 || this.Elevation + lDiffY < 0)
+                if (this.Elevation + lDiffY * 0.2 > 359 || this.Elevation + lDiffY * 0.2 < 0)
                 {
                     this.Elevation = 0;
                 }
