@@ -144,6 +144,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
         base.Data.Children.Add(ser);
         List<XYNameData> lxyndata = ser.ItemsSource as List<XYNameData>;
         int i = lxyndata.Count;
+        base.ChartType = chartType;
 
         if (chartType == ChartType.Bar || chartType == ChartType.Column)
         {
@@ -348,15 +349,15 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
           base.View.AxisX.IsTime = false;
 
           BarColumnOptions.SetSize(this, 5.0);
-          foreach (DictionaryEntry de in this.LiveData)
+          foreach (DataSeries ds in base.Data.Children)
           {
-            List<XYNameData> series = (List<XYNameData>)de.Value;
+            List<XYNameData> series = ds.ItemsSource as List<XYNameData>;
 
-            if (series.Count() > 0)
+            if (series != null && series.Count() > 0)
             {
               var xyndata = series.Last();
               xyndata.X = i;
-              xyndata.Name = ((DataSeries)base.Data.Children[i]).Name;
+              xyndata.Name = ds.Name;
               i++;
               //we only need the last piece of data for this chart type
               series.Clear();
@@ -787,13 +788,18 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
       for (int i = 0; i < listofxydata.Count; i++)
       {
         double average = 0;
+        int count = 0;
         foreach (DictionaryEntry de in this.LiveData)
         {
           List<XYNameData> list = (List<XYNameData>)de.Value;
-          average += list[i].TrueY;
+          if (i < list.Count)
+          {
+            average += list[i].TrueY;
+            count++;
+          }
         }
 
-        average /= this.LiveData.Count;
+        average /= count;
         listofxydata[i].Y = listofxydata[i].TrueY / average;
       }
     }
@@ -1052,7 +1058,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
         {
           double oldMinScale = axis.MinScale;
 
-          double i = 1 / ((List<XYNameData>)((DataSeries)base.Data.Children[0]).ItemsSource).Count() / MinPointsOnScreen;
+          double i = 1.0 / ((List<XYNameData>)((DataSeries)base.Data.Children[0]).ItemsSource).Count() / MinPointsOnScreen;
           if (Utils.IsValidDouble(i))
           {
             axis.MinScale = i;
@@ -1230,27 +1236,36 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
       var percentG = 1 / (total / color.G);
       var percentB = 1 / (total / color.B);
 
-      ra = (byte)(color.R + (47 * percentR));
-      ga = (byte)(color.G + (47 * percentG));
-      ba = (byte)(color.B + (47 * percentB));
+      ra = ClampToByte(color.R + (47 * percentR));
+      ga = ClampToByte(color.G + (47 * percentG));
+      ba = ClampToByte(color.B + (47 * percentB));
 
       if (base.ChartType == ChartType.Bar)
       {
-        rb = (byte)(color.R - (47 * percentR));
-        gb = (byte)(color.G - (47 * percentG));
-        bb = (byte)(color.B - (47 * percentB));
+        rb = ClampToByte(color.R - (47 * percentR));
+        gb = ClampToByte(color.G - (47 * percentG));
+        bb = ClampToByte(color.B - (47 * percentB));
       }
       else
       {
-        rb = (byte)(color.R - (80 * percentR));
-        gb = (byte)(color.G - (80 * percentG));
-        bb = (byte)(color.B - (80 * percentB));
+        rb = ClampToByte(color.R - (80 * percentR));
+        gb = ClampToByte(color.G - (80 * percentG));
+        bb = ClampToByte(color.B - (80 * percentB));
       }
 
       gsc.Add(new GradientStop(Color.FromRgb(ra, ga, ba), 0.5));
       gsc.Add(new GradientStop(Color.FromRgb(rb, gb, bb), 0.5));
 
       return new LinearGradientBrush(gsc, (chartType == ChartType.Column) ? 90 : 0);
+    }
+
+    private static byte ClampToByte(double value)
+    {
+      if (double.IsNaN(value))
+      {
+        return 0;
+      }
+      return (byte)Math.Max(0.0, Math.Min(255.0, value));
     }
 
     private void BuildBarOrColumnBling(Bar bar)
@@ -1402,9 +1417,9 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
       }
       else if (ds.ItemsSource != null)
       {
-        if (ds.ItemsSource is Collection<XYNameData>)
+        if (ds.ItemsSource is ICollection<XYNameData>)
         {
-          ret = ((Collection<XYNameData>)ds.ItemsSource).Count;
+          ret = ((ICollection<XYNameData>)ds.ItemsSource).Count;
         }
         else if (ds.ItemsSource is Array)
         {
@@ -1430,6 +1445,10 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
     {
       try
       {
+        if (double.IsNaN(this.mZoomDragBorder.Width) || double.IsNaN(this.mZoomDragBorder.Height))
+        {
+          return;
+        }
         Point min = this.DataPointFromParentCoords(new Point(this.mZoomDragBorder.Margin.Left, this.mZoomDragBorder.Margin.Top));
         Point max = this.DataPointFromParentCoords(new Point(this.mZoomDragBorder.Margin.Left + this.mZoomDragBorder.Width, this.mZoomDragBorder.Margin.Top + this.mZoomDragBorder.Height));
         var axisX = this.View.AxisX;
