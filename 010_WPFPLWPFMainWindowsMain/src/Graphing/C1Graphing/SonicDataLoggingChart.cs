@@ -60,6 +60,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
     private List<WPFIssTag> mTags = new List<WPFIssTag>();
     private Dictionary<string, WPFIssTag> ExtraChartTags = new Dictionary<string, WPFIssTag>();
     private List<WPFIssTag> extraTags = new List<WPFIssTag>();
+    private DataLoggingSession mDataLoggingSession;
 
     public SonicDataLoggingChart()
     {
@@ -85,6 +86,13 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
           mDataSequenceTag.TagValueChanged -= new ISSLib.Delegates.DataEventHandler(DataSequenceTagValueChanged);
 
         (Data.Children).Clear();
+        mTags.Clear();
+        extraTags.Clear();
+        if (mDataLoggingSession != null)
+        {
+          mDataLoggingSession.DataUpdated -= new DataLoggingSession.DataUpdated_Handler(DataLoggingSession_DataUpdated);
+          mDataLoggingSession = null;
+        }
       }
       catch (Exception ex)
       {
@@ -128,7 +136,11 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
         if (Data.Children.Count() == 0)
         {
           if (data.DataLoggingSession.State != DataLoggingSession.LogState.STOPPED)
+          {
+            data.DataLoggingSession.DataUpdated -= new DataLoggingSession.DataUpdated_Handler(DataLoggingSession_DataUpdated);
             data.DataLoggingSession.DataUpdated += new DataLoggingSession.DataUpdated_Handler(DataLoggingSession_DataUpdated);
+            mDataLoggingSession = data.DataLoggingSession;
+          }
           View.AxisY.Title = (object)data.TagViews[0].Tag.Unit;
         }
 
@@ -260,7 +272,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
             (this.Data.Children)[this.Data.Children.Count - 1].AxisY = unitname;
           }
         }
-        double avg = pointsInTime.Average();
+        double avg = pointsInTime.Count > 0 ? pointsInTime.Average() : double.NaN;
 
         View.AxisX.IsTime = true;
         if (avg < 0.01 && Data.Children.Count == 1)
@@ -382,7 +394,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
             (this.Data.Children)[this.Data.Children.Count - 1].AxisY = tagnamemod;
           }
         }
-        double avg = pointsInTime.Average();
+        double avg = pointsInTime.Count > 0 ? pointsInTime.Average() : double.NaN;
 
         View.AxisX.IsTime = true;
         if (avg < 0.01)
@@ -445,7 +457,9 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
       {
         if (Data.Children.Count() == 0)
         {
+          dataLoggingSession.DataUpdated -= new DataLoggingSession.DataUpdated_Handler(DataLoggingSession_DataUpdated);
           dataLoggingSession.DataUpdated += new DataLoggingSession.DataUpdated_Handler(DataLoggingSession_DataUpdated);
+          mDataLoggingSession = dataLoggingSession;
           View.AxisY.Title = list[0].Tag.Unit;
         }
 
@@ -733,9 +747,12 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
       Name = reader[XML_NAME];
       if (!Enum.TryParse(reader[XML_CHART_TYPE], out ChartType chartType))
         throw new Exception("Error reading chart type.");
+      ChartType = chartType;
 
+      reader.ReadStartElement();
       XmlSerializer serializer = new XmlSerializer(typeof(List<ParmSetItem>));
       ParmSets = (List<ParmSetItem>)serializer.Deserialize(reader);
+      reader.ReadEndElement();
     }
 
     public void WriteXml(XmlWriter writer)
@@ -953,6 +970,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
 
     private void DoDataSequenceChanged()
     {
+      bool updateBegun = false;
       try
       {
         currentupdate++;
@@ -962,6 +980,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
 
           currentupdate = 0;
           BeginUpdate();
+          updateBegun = true;
 
           foreach (var tag in mTags)
             UpdateTag(tag);
@@ -981,7 +1000,8 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
       }
       finally
       {
-        this.EndUpdate();
+        if (updateBegun)
+          this.EndUpdate();
       }
     }
 
