@@ -104,11 +104,11 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
                     double dval = 0;
                     if (double.TryParse(cfgval.Value, out dval))
                     {
-                        this[0, cfgval.Name] = dval.ToString("F4");
+                        this[this.Rows.Count - 1, cfgval.Name] = dval.ToString("F4");
                     }
                     else
                     {
-                        this[0, cfgval.Name] = cfgval.Value;
+                        this[this.Rows.Count - 1, cfgval.Name] = cfgval.Value;
                     }
                 }
             }
@@ -219,9 +219,10 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
 
             string[] colNames = { mLanguage.GetText("Test"), mLanguage.GetText("UpperLimit")+unitstr,mLanguage.GetText("HighWarning")+unitstr,mLanguage.GetText("LowWarning")+unitstr,"Lower Limit"+unitstr,
                                     mLanguage.GetText("Measured")+unitstr,mLanguage.GetText("Outcome"),mLanguage.GetText("Detail") };
-            foreach (string colName in colNames)
+            string[] colKeys = { "Test", "Upper_Limit", "High_Warning", "Low_Warning", "Lower_Limit", "Measured", "Outcome", "Detail" };
+            for (int c = 0; c < colNames.Length; c++)
             {
-                this.Columns.Add(new C1.WPF.FlexGrid.Column() { Header = colName, ColumnName=colName.Replace(' ','_')});
+                this.Columns.Add(new C1.WPF.FlexGrid.Column() { Header = colNames[c], ColumnName = colKeys[c] });
             }
 
             int rowindex = 0;
@@ -358,7 +359,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
 
         void AddTagView(SonicMeter meter, Main.DataVisualization.TagView tv)
         {
-            Meter = meter;
+            Meter = Meter ?? meter;
             if (Tags == null)
             {
                 Tags = new List<WPFIssTag>();
@@ -500,6 +501,10 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
             row["Time"] = (DateTime)values[0];
             foreach (var s in colnames)
             {
+                if (CalculatedValues.Any(p => p.Name == s))
+                {
+                    continue;
+                }
                 int index = dls.GetTagIndexByName(s) + 1;
                 row[dls.Tags[s].GenericName] = values[index];
             }
