@@ -196,6 +196,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
                         if (notperformed)
                         {
                             notperformed = false;
+                            showingnotperformed = false;
                             Grid parentchildgrid = (Grid)Utils.FindFrameworkElementParentByName(this, "ChartGrid");
                             object objtoremove = new object();
                             foreach (object currobj in parentchildgrid.Children)
