@@ -79,7 +79,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
            // Going back through the setter calls SetValue again with the same value. WPF raises no
            // callback for an unchanged value, so this does not loop, and the setter then updates
            // the TextBlock.
-           header.HeaderText = e.NewValue.ToString();
+           header.HeaderText = e.NewValue as string;
        }
        private static void HealthCareOutcomeChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
        {
