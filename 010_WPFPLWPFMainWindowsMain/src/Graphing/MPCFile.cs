@@ -77,9 +77,9 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing
                 fs = new FileStream ( FilePath, FileMode.Open, FileAccess.Read );
                 StreamReader sr = new StreamReader ( fs );
                 NumberOfFiles = 1;
-                // Each MPCFileRow gets the reader and this list. The loop stops once the file
-                // stream's position reaches its length.
-                while ( fs.Position < fs.Length )
+                // Each MPCFileRow gets the reader and this list. The loop stops once the reader
+                // reaches the end of the stream.
+                while ( !sr.EndOfStream )
                 {
                     Add ( new MPCFileRow ( sr, this ) );
                 }
@@ -107,7 +107,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing
                 fs = new FileStream ( FilePath, FileMode.Open );
                 StreamReader sr = new StreamReader ( fs );
                 NumberOfFiles = 1;
-                while ( fs.Position < fs.Length )
+                while ( !sr.EndOfStream )
                 {
                     Add ( new MPCFileRow ( sr, this ) );
                 }
