@@ -128,11 +128,16 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing
                         mFileName = fileDialog.FileName;
                         GetNextSetOfSingalFiles();
                     }
+                    else
+                    {
+                        Stop();
+                        RaiseMPCFileCreateFailed("CSPackStoppedDuringDownload");
+                    }
                 }
                 else
                 {
                     string filename = GetDefaultMPCName();
-                    mFileName = mMeter.Preferences.MPCFileFolder + "\\" + filename;
+                    mFileName = Path.Combine(mMeter.Preferences.MPCFileFolder, filename);
                     GetNextSetOfSingalFiles();
                 }
             }
@@ -190,6 +195,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing
             catch (Exception ex)
             {
                 Utils.WriteException(ex);
+                RaiseMPCFileCreateFailed(ex.Message);
             }    
         }
 
@@ -838,13 +844,13 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing
                 mGenNextMPCTimer.Stop();
                 Stop();
 
-                if (backgroundsignals)
+                if (!backgroundsignals)
                 {
                     ShowMessageBox(mOwner,
                                "SignalAcquisitionError",
                                "AnerrorhasoccuredduringsignalacquisitionPleasecheckedyournetworkconnectionandtryagain");
                 }
-                if (CSPack)
+                if (CSPack || !backgroundsignals)
                 {
                     RaiseMPCFileCreateFailed("CSP Signal Timeout");
                 }
