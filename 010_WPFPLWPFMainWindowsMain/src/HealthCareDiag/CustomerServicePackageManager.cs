@@ -247,6 +247,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag
 
         private void PackageFiles()
         {
+            C1ZipFile zip = null;
             try
             {
                 mPackagePath = Meter.Preferences.CSFilepath + String.Format(@"\{0}_{1}.zip", Meter.Name, Utils.ConvertToFileNameDate(DateTime.Now.ToString(Utils.Info)));
@@ -256,7 +257,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag
                 {
                     Directory.CreateDirectory(di.FullName);
                 }
-                C1ZipFile zip = new C1ZipFile();
+                zip = new C1ZipFile();
                 zip.Create(mPackagePath);
                 AddFilesToZip(zip, HealthCareReports, "Healthcare Reports");
                 AddFilesToZip(zip, HealthCareSampleData, "Healthcare Reports");
@@ -278,6 +279,18 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag
             catch (Exception exception)
             {
                 Utils.WriteException(exception);
+                if (zip != null)
+                {
+                    try
+                    {
+                        zip.Close();
+                    }
+                    catch (Exception ex)
+                    {
+                        Utils.WriteException(ex);
+                    }
+                }
+                RaisePackageError(exception.Message);
             }
         }
 
