@@ -30,6 +30,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
         public delegate void GasCompositionUpdatedHandler();
         public event GasCompositionUpdatedHandler GasCompositionUpdated;
         public List<TagNameValue> tagNamesToSave = new List<TagNameValue>();
+        private List<ParmItem> subscribedGasCompItems = new List<ParmItem>();
 
         public HealthCare_GasComp()
         {
@@ -48,6 +49,11 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
                 {
                     if (mGasComposition != null)
                         mGasComposition.CollectionChanged += mGasComposition_CollectionChanged;
+                    foreach (var item in subscribedGasCompItems)
+                    {
+                        item.ValueUpdate -= new ParmItem.ValueUpdated(GasCompValueUpdated);
+                        item.ValueUpdate += new ParmItem.ValueUpdated(GasCompValueUpdated);
+                    }
                 }
                 catch (Exception ex) { Utils.WriteException(ex, ""); }
             }
@@ -60,6 +66,8 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
             {
                 if (mGasComposition != null)
                     mGasComposition.CollectionChanged -= mGasComposition_CollectionChanged;
+                foreach (var item in subscribedGasCompItems)
+                    item.ValueUpdate -= new ParmItem.ValueUpdated(GasCompValueUpdated);
             }
             catch (Exception ex) { Utils.WriteException(ex, ""); }
         }
@@ -157,6 +165,8 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
                             gascomponent.MolPercent = value;
                             gcomp.Item2.ValueUpdate -= new ParmItem.ValueUpdated(GasCompValueUpdated);
                             gcomp.Item2.ValueUpdate += new ParmItem.ValueUpdated(GasCompValueUpdated);
+                            if (!subscribedGasCompItems.Contains(gcomp.Item2))
+                                subscribedGasCompItems.Add(gcomp.Item2);
                             gascomponent.MolPercentParmItem.NotifyUpdate = true;
                         }
                         
