@@ -191,6 +191,8 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
         private void CalcResults()
         {
             this.Cursor = Cursors.Wait;
+            try
+            {
             CalculateSkidFlowResults();
             switch (Units)
             {
@@ -245,7 +247,11 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
                     txtManualVOS.LabelText = "m/s";
                     break;
             }
-            this.Cursor = Cursors.Arrow;
+            }
+            finally
+            {
+                this.Cursor = Cursors.Arrow;
+            }
         }
 
         private void Common_Init(SonicMeter meter, ColGasComposition colGasComp = null)
@@ -253,6 +259,8 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
             mHealthCare_GasComp.GasCompositionUpdated -= mHealthCare_GasComp_GasCompositionUpdated;
             mCalcResults = new ProcessConditionsCalcResults();
             DataContext = mCalcResults;
+            if (colGasComp != null)
+                GasComp = colGasComp;
 
             if (meter.Preferences.DefaultPressValue != string.Empty &&
                 meter.Preferences.DefaultTempValue != string.Empty)
@@ -298,7 +306,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
                     txtPressure.Text = defaultPressure.ToString("F5");
                     txtPressure.Foreground = Utils.defaultBrush;
                     TempPressure = txtPressure.Text;
-                    txtBasePressure.Text = "0.1013";
+                    txtBasePressure.Text = Meter.Preferences.MetricPressureUnits == "BAR" ? "1.013" : "0.1013";
                     TempBasePressure = txtBasePressure.Text;
 
                     if (PressureType == "GAUGE" && Meter.Preferences.MetricPressureUnits == "BAR")
