@@ -105,6 +105,14 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
 				_mce = ((FrmMain)Application.Current.MainWindow).MCE;
 				BuildingReport = false;
 				Unloaded += HealthCare_Results_Unloaded;
+				Loaded += (s, e) =>
+				{
+					if (TestManager != null)
+					{
+						TestManager.NumGoodPathsChanged -= TestManager_BadPathDetected;
+						TestManager.NumGoodPathsChanged += TestManager_BadPathDetected;
+					}
+				};
 			}
 			catch (Exception ex)
 			{
@@ -738,17 +746,20 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
 			{
 				MemoryStream stream = new MemoryStream();
 				C1.WPF.C1Chart.Extended.Export.SaveImage(chart, stream, C1.WPF.C1Chart.Extended.ImageFormat.Png);
-				byte[] buffer = stream.GetBuffer();
-				source = BitmapSource.Create(width, height, 96d, 96d, PixelFormats.Pbgra32, BitmapPalettes.Halftone256Transparent, buffer, stride);
+				stream.Position = 0;
+				source = BitmapFrame.Create(stream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
 			}
 			return source;
 		}
 
+		[System.Diagnostics.Conditional("DEBUG")]
 		private static void DebugShowBitmap(BitmapSource bs)
 		{
-			System.Drawing.Bitmap bitmap = PrireRia.Utils.ImagingUtils.GetBitmap(bs);
-			string fileName = "C:\\Documents and Settings\\someuser\\ExampleCorp\\SonicSceens_2011\\ChartBitmaps\\" + string.Format("ChartBitmap_{0:MM_dd_yy_hh_mm_ss_ff}.bmp", DateTime.Now);
-			bitmap.Save(fileName);
+			using (System.Drawing.Bitmap bitmap = PrireRia.Utils.ImagingUtils.GetBitmap(bs))
+			{
+				string fileName = "C:\\Documents and Settings\\someuser\\ExampleCorp\\SonicSceens_2011\\ChartBitmaps\\" + string.Format("ChartBitmap_{0:MM_dd_yy_hh_mm_ss_ff}.bmp", DateTime.Now);
+				bitmap.Save(fileName);
+			}
 		}
 
 		private static string GetProfileFactorTestNameByProfileType(EProfileType profType)
@@ -1117,6 +1128,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
 				if (TestManager != null)
 				{
 					TestManager.DataCollectionComplete -= TestManager_DataCollectionComplete;
+					TestManager.NumGoodPathsChanged -= TestManager_BadPathDetected;
 				}
 			}
 			catch (Exception ex)
