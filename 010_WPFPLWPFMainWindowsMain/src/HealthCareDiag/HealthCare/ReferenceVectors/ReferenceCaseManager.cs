@@ -113,8 +113,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.ReferenceVectors
             xdtl.Engineer = "Calibration";
             xdtl.Comment = string.Format(mLanguage.GetText("CreatedfornewCalibrationPointforReferenceCase"), refSet.ID);
             mMce.TestLimits1.AddObject(xdtl);
-            if (save)
-                mMce.SaveChanges();
+            mMce.SaveChanges();
             refSet.TestLimits_ID = xdtl.ID;
             refSet.TestRun_ID = rhsTestRunID;
 
@@ -176,6 +175,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.ReferenceVectors
             catch (Exception ex)
             {
                 Utils.WriteException(ex);
+                throw;
             }
         }
 
@@ -353,6 +353,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.ReferenceVectors
             catch (Exception e)
             {
                 Utils.WriteException(e);
+                rc = null;
             }
             finally
             {
@@ -455,13 +456,13 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.ReferenceVectors
                 else
                     value = (double)rslf.DefaultValue;
 
-                if ((rslf.TestName.Contains("Performance_Test") || rslf.TestName.Contains("Turbulence_Test")) && rslf.AlarmHigh < 1)
+                if ((rslf.TestName.Contains("Performance_Test") || rslf.TestName.Contains("Turbulence_Test")) && rslf.AlarmHigh > -1 && rslf.AlarmHigh < 1)
                     rslf.AlarmHigh *= 100;
-                if ((rslf.TestName.Contains("Performance_Test") || rslf.TestName.Contains("Turbulence_Test")) && rslf.AlarmLow < 1)
+                if ((rslf.TestName.Contains("Performance_Test") || rslf.TestName.Contains("Turbulence_Test")) && rslf.AlarmLow > -1 && rslf.AlarmLow < 1)
                     rslf.AlarmLow *= 100;
-                if ((rslf.TestName.Contains("Performance_Test") || rslf.TestName.Contains("Turbulence_Test")) && rslf.WarnHigh < 1)
+                if ((rslf.TestName.Contains("Performance_Test") || rslf.TestName.Contains("Turbulence_Test")) && rslf.WarnHigh > -1 && rslf.WarnHigh < 1)
                     rslf.WarnHigh *= 100;
-                if ((rslf.TestName.Contains("Performance_Test") || rslf.TestName.Contains("Turbulence_Test")) && rslf.WarnLow < 1)
+                if ((rslf.TestName.Contains("Performance_Test") || rslf.TestName.Contains("Turbulence_Test")) && rslf.WarnLow > -1 && rslf.WarnLow < 1)
                     rslf.WarnLow *= 100;
 
                 if (rslf.IsCalculated != null)
@@ -585,6 +586,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.ReferenceVectors
             catch (Exception ex)
             {
                 Utils.WriteException(ex);
+                throw;
             }
             return rs;
         }
