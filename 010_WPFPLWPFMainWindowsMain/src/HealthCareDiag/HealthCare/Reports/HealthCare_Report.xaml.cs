@@ -135,8 +135,6 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.Reports
 
         private void Host_Unloaded(object sender, RoutedEventArgs e)
         {
-            this.mReportViewer.Dispose();
-            this.mReportViewer = null;
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
@@ -158,7 +156,6 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.Reports
 
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
-            host.Dispose();
         }        
     }
 }
