@@ -641,7 +641,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.Reports
                 }
             }
 
-            if (freqchannel1setoutassignatmaxfrequency != null && freqchannel1setmaxfrequency != null)
+            if (freqchannel1setoutassignatmaxfrequency != null && freqchannel1setmaxfrequency != null && Convert.ToDouble(freqchannel1setoutassignatmaxfrequency) != 0)
             {
                 double setoutperhour = Convert.ToDouble(freqchannel1setoutassignatmaxfrequency)/60/60;
                 double MeterFactor1 = Convert.ToDouble(freqchannel1setmaxfrequency)/setoutperhour;
@@ -649,7 +649,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.Reports
                 
             }
 
-            if (freqchannel2setoutassignatmaxfrequency != null && freqchannel2setmaxfrequency != null)
+            if (freqchannel2setoutassignatmaxfrequency != null && freqchannel2setmaxfrequency != null && Convert.ToDouble(freqchannel2setoutassignatmaxfrequency) != 0)
             {
                 double setoutperhour = Convert.ToDouble(freqchannel2setoutassignatmaxfrequency)/60/60;
 
@@ -748,25 +748,34 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.Reports
                };
 
             LocalReport.DataSources.Clear();
-            for (int i = 0; i < sqlStrings.GetLength(0); i++)
+            try
             {
-                string dataSourceName = sqlStrings[i, 0];
-                string passedDataSourceValue = sqlStrings[i, 1];
-                DataSet newDataSet = new DataSet { EnforceConstraints = false };
-                SQLiteCommand sqlite_cmd = new SQLiteCommand(passedDataSourceValue, sqLiteDBConn);
-                SQLiteDataAdapter sqLiteAdapter = new SQLiteDataAdapter { SelectCommand = sqlite_cmd };
-                if (passedDataSourceValue.Contains('?'))
+                for (int i = 0; i < sqlStrings.GetLength(0); i++)
                 {
-                    sqlite_cmd.Parameters.Add(new SQLiteParameter { Value = testRunID, DbType = DbType.Int64, ParameterName = "?" });
+                    string dataSourceName = sqlStrings[i, 0];
+                    string passedDataSourceValue = sqlStrings[i, 1];
+                    DataSet newDataSet = new DataSet { EnforceConstraints = false };
+                    using (SQLiteCommand sqlite_cmd = new SQLiteCommand(passedDataSourceValue, sqLiteDBConn))
+                    using (SQLiteDataAdapter sqLiteAdapter = new SQLiteDataAdapter { SelectCommand = sqlite_cmd })
+                    {
+                        if (passedDataSourceValue.Contains('?'))
+                        {
+                            sqlite_cmd.Parameters.Add(new SQLiteParameter { Value = testRunID, DbType = DbType.Int64, ParameterName = "?" });
+                        }
+
+                        sqLiteAdapter.Fill(newDataSet);
+                    }
+
+                    foreach (DataTable dataTable in newDataSet.Tables)
+                    {
+                        LocalReport.DataSources.Add(new ReportDataSource(dataSourceName, dataTable));
+                    }
+
                 }
-
-                sqLiteAdapter.Fill(newDataSet);
-
-                foreach (DataTable dataTable in newDataSet.Tables)
-                {
-                    LocalReport.DataSources.Add(new ReportDataSource(dataSourceName, dataTable));
-                }
-
+            }
+            finally
+            {
+                sqLiteDBConn.Dispose();
             }
         }
         
