@@ -133,18 +133,15 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
         {
             object o = mHealthCare_Results.Charts["ProfileFactor_Swirl_Axial_Test"];
             SonicHealthCareChart chart = o as SonicHealthCareChart;
-            if (chart != null)
+            if (chart != null && chart.Visibility == Visibility.Visible)
             {
-                if (chart.Visibility == Visibility.Visible)
-                {
-                    SetProfileFactorReportName(chart, mReport);
-                }
-                o = mHealthCare_Results.Charts["ProfileFactor_Axial_Swirl_Test"];
-                chart = o as SonicHealthCareChart;
-                if (chart != null && chart.Visibility == Visibility.Visible)
-                {
-                    SetProfileFactorReportName(chart, mReport);
-                }
+                SetProfileFactorReportName(chart, mReport);
+            }
+            o = mHealthCare_Results.Charts["ProfileFactor_Axial_Swirl_Test"];
+            chart = o as SonicHealthCareChart;
+            if (chart != null && chart.Visibility == Visibility.Visible)
+            {
+                SetProfileFactorReportName(chart, mReport);
             }
         }
 
@@ -343,6 +340,16 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
             catch (Exception eError)
             {
                 Utils.WriteException(eError);
+                mHealthCare_Results.BuildingReport = false;
+                TestManager.UpdatesEnabled = true;
+                mHealthCare_Results.TestManager.UpdatesEnabled = true;
+                if (mProgressWindow != null)
+                {
+                    mProgressWindow.Close();
+                    mProgressWindow = null;
+                }
+                MidafenMessageBox.ShowDialog(mLanguage.GetText("TherewasanerrorgeneratingtheHealthCarereport") + eError.Message,
+                                            mLanguage.GetText("ErrorrunningHealthCarereport"), MessageBoxButton.OK);
             }
         }
 
@@ -415,7 +422,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
                     }
                     sw.WriteLine(sb.ToString());
                     //This shouldn't be allowed to happen until the tests and processing is complete.
-                    for (int index = 0; index < maxSampleIndex; index++)
+                    for (int index = 0; index <= maxSampleIndex; index++)
                     {
                         sb.Clear();
                         sb.Append(index.ToString());
