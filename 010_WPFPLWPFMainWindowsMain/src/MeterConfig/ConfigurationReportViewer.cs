@@ -75,6 +75,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
             // create and set all of the datasources
             SetDataSources(db, taglist, outsidepar);
+            db.Dispose();
 
             string units = ((FrmMain)Application.Current.MainWindow).Meters[0].Units;
             SetLinearTable(Meter, taglist, outsidepar);
@@ -466,6 +467,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             string FreqOutCh1_SetOutAssignAtMaxFrequency = mce.TestConfigurationValues.Single(cv => cv.Name == "FreqOutCh1_SetOutAssignAtMaxFrequency" && cv.TestRun_ID == TempTestRunID).Value;
             string FreqOutCh2_SetMaxFrequency = mce.TestConfigurationValues.Single(cv => cv.Name == "FreqOutCh2_SetMaxFrequency" && cv.TestRun_ID == TempTestRunID).Value;
             string FreqOutCh2_SetOutAssignAtMaxFrequency = mce.TestConfigurationValues.Single(cv => cv.Name == "FreqOutCh2_SetOutAssignAtMaxFrequency" && cv.TestRun_ID == TempTestRunID).Value;
+            mce.Dispose();
 
             if (FreqOutCh1_SetOutAssignAtMaxFrequency != null && FreqOutCh1_SetMaxFrequency != null)
             {
@@ -759,6 +761,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
             // save the changes to the database
             mce.SaveChanges(System.Data.Objects.SaveOptions.DetectChangesBeforeSave | System.Data.Objects.SaveOptions.AcceptAllChangesAfterSave);
+            mce.Dispose();
 
             return returntaglist;
         }
@@ -1056,6 +1059,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 }
 
                 adapter.Fill(ds);
+                adapter.Dispose();
+                selectCmd.Dispose();
 
                 foreach (DataTable table in ds.Tables)
                 {
