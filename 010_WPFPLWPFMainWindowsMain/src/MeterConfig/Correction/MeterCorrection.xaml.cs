@@ -496,7 +496,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
 
                 double[] gascomp = CalcGasComp(CorrectionGasComp.GasComposition);
                 double density = this.CalcDensity(pressurepsi, tempdeg, gascomp);
-                double viscosity = this.CalcViscosity(tempdeg + 273.25, density, gascomp);
+                double viscosity = this.CalcViscosity(tempdeg + 273.15, density, gascomp);
                 staticdensity.Val = density.ToString();
                 staticdensity.ValueChanged = true;
                 staticviscosity.Val = viscosity.ToString();
