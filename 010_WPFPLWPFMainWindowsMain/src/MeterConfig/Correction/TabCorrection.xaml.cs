@@ -189,10 +189,10 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
                             }
                         }
                     }
-                    // flag tells whether the inner loop found a match. Any tag left without a
-                    // match is set to 0, and flag is then cleared so the next tag starts
+                    // flag tells whether the inner loop found a match. Any MolPercent tag left
+                    // without a match is set to 0, and flag is then cleared so the next tag starts
                     // unmatched.
-                    if (!flag)
+                    if (!flag && wpftag.GenericName.Contains("MolPercent"))
                     {
                         wpftag.Value = 0;
                     }
@@ -1212,9 +1212,12 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
 		private void InitGeomCorr(ParmTreeManager InParmManager)
 		{
 			ParmItem parmItem = InParmManager.Listofparmitems[Utils.ConvertParNameToTagName("GeomCorr/Parameter/GeomCorr_Mode", "I01")] as ParmItem;
-			this.geomCorrModeCB.Tag = parmItem;
-			this.geomCorrModeCB.Foreground = parmItem.FontColor;
-			this.LoadComboBoxContent(parmItem, this.geomCorrModeCB);
+			if (parmItem != null)
+			{
+				this.geomCorrModeCB.Tag = parmItem;
+				this.geomCorrModeCB.Foreground = parmItem.FontColor;
+				this.LoadComboBoxContent(parmItem, this.geomCorrModeCB);
+			}
 			parmItem = (InParmManager.Listofparmitems[Utils.ConvertParNameToTagName("MeasAppl/Input/USM_GeomCorrInput/k_geometry_A", "I01")] as ParmItem);
 			if (parmItem != null)
 			{
