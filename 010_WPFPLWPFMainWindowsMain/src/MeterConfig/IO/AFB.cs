@@ -36,22 +36,34 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.IO
             mParFile = new XmlDocument();
             FileStream f = new FileStream(ParFilePath, FileMode.Open, FileAccess.Read, FileShare.Read);
             XmlTextReader r = new XmlTextReader(ParFilePath, f);
-            r.XmlResolver = null;
-            if (f.Length != 0)
+            try
             {
-                mParFile.Load(r);
-            }            
-            r.Close();
+                r.XmlResolver = null;
+                if (f.Length != 0)
+                {
+                    mParFile.Load(r);
+                }
+            }
+            finally
+            {
+                r.Close();
+            }
             mDefFile = new XmlDocument();
             Properties = new Hashtable();
             f = new FileStream(defFile, FileMode.Open, FileAccess.Read, FileShare.Read);
             r = new XmlTextReader(defFile, f);
-            r.XmlResolver = null;
-            if (f.Length != 0)
+            try
             {
-                mDefFile.Load(r);
-            }            
-            r.Close();
+                r.XmlResolver = null;
+                if (f.Length != 0)
+                {
+                    mDefFile.Load(r);
+                }
+            }
+            finally
+            {
+                r.Close();
+            }
             LoadProperties(propertiesFile);
             LoadInputParameters();
             LoadOutputParameters();
@@ -71,7 +83,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.IO
                     iter.MoveNext();
                     if (iter.Current != null)
                     {
-                        iter.Current.InnerXml = tag.Dr;
+                        iter.Current.SetValue(tag.Dr);
                     }
                 }
             }
@@ -157,11 +169,12 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.IO
                     string usage = GetTagDefUsage(xpath);
                     if (usage != "Livevalue" && node.ChildNodes.Count > 0)
                     {
-                        if (!parentName.StartsWith(Name))
+                        string qualifiedParent = parentName;
+                        if (!qualifiedParent.StartsWith(Name))
                         {
-                            parentName = Name + "." + parentName;
+                            qualifiedParent = Name + "." + qualifiedParent;
                         }
-                        BuildOutputParamsFromChildNodes(parentName + "." + node.LocalName, node);
+                        BuildOutputParamsFromChildNodes(qualifiedParent + "." + node.LocalName, node);
                     }
                     if (usage == "Livevalue")
                     {
