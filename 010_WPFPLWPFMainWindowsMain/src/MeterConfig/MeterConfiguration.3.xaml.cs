@@ -570,7 +570,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 // for that report.
                 if (dis.ToUpper().Contains("LIMIT CHECK FAILED FOR PARAM"))
                 {
-                    WritingToMeterFailed("Limit Warning", dis);
+                    WritingToMeterFailed(dis, "Limit Warning");
                     return;
                 }
 
