@@ -132,6 +132,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
             }
             catch (Exception ex) {
                 EnabledMeterConfigButtons();
+                importrunning = false;
                 Utils.WriteException(ex);
             }
         }
@@ -321,10 +322,9 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
 
                     XmlNode areas = files.SelectSingleNode("Modbus/lu/areas");
 
-                    do {
+                    while (areas.ChildNodes.Count > 0) {
                         ars.AppendChild(areas.ChildNodes[0]);
                     }
-                    while (areas.ChildNodes.Count > 0);
 
                     XmlNodeList nodetcnt = files.SelectNodes("//tcnt");
                     for (int i = 0; i < nodetcnt.Count; i++) {
