@@ -27,7 +27,7 @@ namespace C1.WPF.C1Chart
         {
             Transform3DGroup transform3DGroup = new Transform3DGroup();
             transform3DGroup.Children.Add(_rotationBack);
-            transform3DGroup.Children.Add(base.TransformCenter(x, y, z));
+            transform3DGroup.Children.Add(base.TransformCenterBack(x, y, z));
             return transform3DGroup;
         }
 
