@@ -184,7 +184,7 @@ namespace PrireRia.Parm
             }
             else if (Mode.ToUpper() == "EXACT")
             {
-                if (node.UsR.ToUpper().Contains(securitytype.ToUpper()))
+                if (node.UsR != null && node.UsR.ToUpper().Contains(securitytype.ToUpper()))
                     isvalid = true;
                 else
                     isvalid = false; 
