@@ -297,7 +297,7 @@ namespace PrireRia.Parm
 
                                     if (em.PathName.EndsWith("_x"))
                                     {
-                                        var test = new Regex("([0-9])+");
+                                        var test = new Regex("([0-9]+)");
                                         string test2 = test.Match(em.Name).Groups[1].Value;
                                         em.PathName = em.PathName.Replace("_x", "_" + test2);
                                     }
@@ -331,7 +331,7 @@ namespace PrireRia.Parm
 
                                     if (eventMessageItem.PathName.EndsWith("_x"))
                                     {
-                                        var test = new Regex("([0-9])+");
+                                        var test = new Regex("([0-9]+)");
                                         string test2 = test.Match(eventMessageItem.Name).Groups[1].Value;
                                         eventMessageItem.PathName = eventMessageItem.PathName.Replace("_x", "_" + test2);
                                     }
