@@ -87,7 +87,7 @@ namespace PrireRia.Parm {
                                 ei.PathName = ei.PathName.Insert(firstfullstop, ".I01");
 
                                 if (ei.PathName.EndsWith("_x")) {
-                                    Regex arrayregex = new Regex("([0-9])+");
+                                    Regex arrayregex = new Regex("([0-9]+)");
                                     string arraynumber = arrayregex.Match(ei.Name).Groups[1].Value;
                                     ei.PathName = ei.PathName.Replace("_x", "_" + arraynumber);
                                 }
@@ -223,7 +223,7 @@ namespace PrireRia.Parm {
                                             if (ri.PathName.Contains("_x")) {
                                                 string pathname = ri.PathName;
                                                 if (ri.PathName.EndsWith("_x")) {
-                                                    Regex arrayregex = new Regex("([0-9])+");
+                                                    Regex arrayregex = new Regex("([0-9]+)");
                                                     string arraynumber = arrayregex.Match(ri.Name).Groups[1].Value;
                                                     pathname = pathname.Replace("_x", "_" + arraynumber);
                                                     ri.ParXPath = ri.XPath.Replace("_x", "_" + arraynumber);
