@@ -458,7 +458,7 @@ namespace PrireRia.Parm
 				{
 					using (var w = File.AppendText(pi.Replace("file:///", string.Empty)))
 					{
-						w.Write("\\n");
+						w.Write(Environment.NewLine);
 					}
 				}
 			}
