@@ -280,7 +280,7 @@ namespace PrireRia.Parm
                             XmlNode childeventmessage = eventmessage.ChildNodes[0];
                             string xpath = GetNodeXpath(childeventmessage);
 
-                            for (int i = minIndex; i < minOccurs; i++)
+                            for (int i = minIndex; i <= minOccurs; i++)
                             {
                                 var em = new EventItem { NodeName = childeventmessage.Name };
                                 LoadEventItemNodeXMLElements(em, childeventmessage);
