@@ -1108,9 +1108,9 @@ namespace PrireRia.Parm
 								{
 									if (pathlookup[i2] == pnumberint)
 									{
-										rtnstr = pathpi.ParXPath.Replace(
-											string.Format("_{0}", pnumberint),
-											string.Format("_{0}", i2 + 1));
+										var idx = pathpi.ParXPath.LastIndexOf("_" + pairednumber, StringComparison.Ordinal);
+										rtnstr = pathpi.ParXPath.Remove(idx, pairednumber.Length + 1)
+											.Insert(idx, string.Format("_{0}", i2 + 1));
 									}
 								}
 							}
