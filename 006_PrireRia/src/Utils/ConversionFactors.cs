@@ -2366,6 +2366,12 @@ namespace PrireRia.Utils
                                 retValue = ConvertSmPerSecondToSftPerSecond(value);
                             }
                             break;
+                        case "UnSquareInchPerSecond":
+                            if (version28)
+                            {
+                                retValue = ConvertSmPerSecondToSquareInchePerSecond(value);
+                            }
+                            break;
                         case "UnSquareInches":
                             if (version28)
                             {
