@@ -216,11 +216,12 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.IO
                 string usage = GetTagDefUsage(xpath);
                 if (usage != "Import" && node.ChildNodes.Count > 0)
                 {
-                    if (!parentName.StartsWith(Name))
+                    string qualifiedParent = parentName;
+                    if (!qualifiedParent.StartsWith(Name))
                     {
-                        parentName = Name + "." + parentName;
+                        qualifiedParent = Name + "." + qualifiedParent;
                     }
-                    BuildInputParamsFromChildNodes(parentName + "." + node.LocalName, node);
+                    BuildInputParamsFromChildNodes(qualifiedParent + "." + node.LocalName, node);
                 }
                 else if (usage == "Import")
                 {
