@@ -597,7 +597,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                     Utils.WriteDebug(dis);
                     if (dis.ToUpper().Contains("LIMIT CHECK FAILED FOR PARAM"))
                     {
-                        WritingToMeterFailed("Limit Warning", dis);
+                        WritingToMeterFailed(dis, "Limit Warning");
                         return;
                     }
                     if (dis.ToUpper().Contains("NO CHANGES"))
