@@ -382,10 +382,9 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
                         }
                         if (!aSFound) {
                             XmlElement aSnum = files.CreateElement("aS");
-                            do {
+                            while (xArea.ChildNodes.Count > 0) {
                                 aSnum.AppendChild(xArea.ChildNodes[0]);
                             }
-                            while (xArea.ChildNodes.Count > 0);
                             xArea.AppendChild(aSnum);
                         }
                     }
