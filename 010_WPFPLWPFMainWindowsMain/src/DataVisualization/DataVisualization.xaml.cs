@@ -1733,7 +1733,10 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                             if (!cancelImport)
                             {
                                 ReferenceCase refcase = dvmv.Meter.ReferenceCaseManager.ImportReferenceCase(dvmv.Name, ofd.FileName, finalCaseName);
-                                dvmv.Meter.ReferenceCases.Add(refcase);
+                                if (refcase != null)
+                                {
+                                    dvmv.Meter.ReferenceCases.Add(refcase);
+                                }
                             }
                         }
                         else if (ofd.FileName.ToUpper().Contains(".XML"))
