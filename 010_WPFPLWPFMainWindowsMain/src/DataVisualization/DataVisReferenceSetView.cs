@@ -3,7 +3,7 @@
  * gas velocity and its standard deviation in metric or US units, loads the set's test results,
  * test limits and limit factors from the entity context, and turns them into an ordered list of
  * per-test views. The loading constructors first rescale stored performance and turbulence limits
- * that are below one and save if anything changed. They then find the meter type through the
+ * that lie between -1 and 1 and save if anything changed. They then find the meter type through the
  * reference case, load the related rows and build the views. CopyReferenceCase and
  * BuildReferenceCase instead create a new reference set in the same context, cloning limits from
  * another view or from the "(default)" reference case, with new IDs. A property-change handler
@@ -493,9 +493,10 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
         }
 
         /// <summary>
-        /// Every nonzero limit below 1 on performance or turbulence tests is multiplied by 100, for
-        /// example 0.05 becomes 5. Values of 1 or more and zeros are left alone, so a later run
-        /// does not rescale 5 again. Returns true if anything changed, so the caller knows to save.
+        /// Every nonzero limit between -1 and 1 on performance or turbulence tests is multiplied by
+        /// 100, for example 0.05 becomes 5. Values of 1 or more either way and zeros are left alone,
+        /// so a later run does not rescale 5 or -2 again. Returns true if anything changed, so the
+        /// caller knows to save.
         /// </summary>
         private bool UpdateTestLimits(MeasConEntities2 mce)
         {
@@ -504,22 +505,22 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             {
                 if (tl.TestName.Contains("Performance_Test") || tl.TestName.Contains("Turbulence_Test"))
                 {
-                    if (tl.AlarmHigh < 1 && tl.AlarmHigh != 0)
+                    if (tl.AlarmHigh < 1 && tl.AlarmHigh > -1 && tl.AlarmHigh != 0)
                     {
                         tl.AlarmHigh = 100 * tl.AlarmHigh;
                         updated = true;
                     }
-                    if (tl.AlarmLow < 1 && tl.AlarmLow != 0)
+                    if (tl.AlarmLow < 1 && tl.AlarmLow > -1 && tl.AlarmLow != 0)
                     {
                         tl.AlarmLow = 100 * tl.AlarmLow;
                         updated = true;
                     }
-                    if (tl.WarnHigh < 1 && tl.WarnHigh != 0)
+                    if (tl.WarnHigh < 1 && tl.WarnHigh > -1 && tl.WarnHigh != 0)
                     {
                         tl.WarnHigh = 100 * tl.WarnHigh;
                         updated = true;
                     }
-                    if (tl.WarnLow < 1 && tl.WarnLow != 0)
+                    if (tl.WarnLow < 1 && tl.WarnLow > -1 && tl.WarnLow != 0)
                     {
                         tl.WarnLow = 100 * tl.WarnLow;
                         updated = true;
@@ -541,22 +542,22 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             {
                 if (lf.TestName.Contains("Performance_Test") || lf.TestName.Contains("Turbulence"))
                 {
-                    if (lf.AlarmHigh < 1 && lf.AlarmHigh != 0)
+                    if (lf.AlarmHigh < 1 && lf.AlarmHigh > -1 && lf.AlarmHigh != 0)
                     {
                         lf.AlarmHigh = 100 * lf.AlarmHigh;
                         updated = true;
                     }
-                    if (lf.AlarmLow < 1 && lf.AlarmLow != 0)
+                    if (lf.AlarmLow < 1 && lf.AlarmLow > -1 && lf.AlarmLow != 0)
                     {
                         lf.AlarmLow = 100 * lf.AlarmLow;
                         updated = true;
                     }
-                    if (lf.WarnHigh < 1 && lf.WarnHigh != 0)
+                    if (lf.WarnHigh < 1 && lf.WarnHigh > -1 && lf.WarnHigh != 0)
                     {
                         lf.WarnHigh = 100 * lf.WarnHigh;
                         updated = true;
                     }
-                    if (lf.WarnLow < 1 && lf.WarnLow != 0)
+                    if (lf.WarnLow < 1 && lf.WarnLow > -1 && lf.WarnLow != 0)
                     {
                         lf.WarnLow = 100 * lf.WarnLow;
                         updated = true;
