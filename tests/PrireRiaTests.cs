@@ -64,6 +64,19 @@ namespace GasFlowMeters.Tests
         }
 
         [Fact]
+        public void MeterValuesInKelvinMetresPerHourAndWattHoursPerMolAreShownAndWrittenBackExactly()
+        {
+            var prefs = new Preferences();
+            // 300 K is 26.85 °C, and writing 26.85 °C back to a kelvin meter gives 300 K again.
+            Assert.Equal(26.85, ConversionFactors.ConvertFromMeterToMetricValue(300.0, "UnGradKelvin", prefs, false, true, string.Empty), 6);
+            Assert.Equal(300.0, ConversionFactors.ConvertFromMetricValueToMeter(26.85, "UnGradKelvin", prefs, false, true, string.Empty), 6);
+            // 3600 m/h is 1 m/s, about 3.28 ft/s.
+            Assert.Equal(3.28084, ConversionFactors.ConvertFromMeterToUSValue(3600.0, "UnMeterPerHour", prefs, true, string.Empty), 4);
+            // 1 Wh/mol is 3.6 kJ/mol.
+            Assert.Equal(3.6, ConversionFactors.ConvertFromMeterToMetricValue(1.0, "UnWattHourPerMol", prefs, false, true, string.Empty), 6);
+        }
+
+        [Fact]
         public void ElDoubleReadsTheCommaFormatAndWritesItWithoutTrailingZeros()
         {
             var d = new ElDouble();
@@ -78,6 +91,14 @@ namespace GasFlowMeters.Tests
         }
 
         [Fact]
+        public void ElDoubleReadsAPeriodGroupedCommaDecimalNumber()
+        {
+            var d = new ElDouble();
+            d.FromString("1.234,5");
+            Assert.Equal(1234.5, (double)d);
+        }
+
+        [Fact]
         public void LinkedValueIsTakenFromTheNodeNamedByTheLink()
         {
             var doc = new XmlDocument();
@@ -88,6 +109,16 @@ namespace GasFlowMeters.Tests
             Assert.Equal("AFB/Flow/Ph", XmlParsing.GetLinkedXPath("AFB/Flow/Pressure", "@^^.Ph"));
             // A value that is no link comes back as it is.
             Assert.Equal("PhRelPress", XmlParsing.CheckedLinkValue(pressure, "PhRelPress", "Val"));
+        }
+
+        [Fact]
+        public void LoadedPreferencesKeepTheMpcFileFolder()
+        {
+            var loaded = new Preferences();
+            loaded.MPCFileFolder = @"D:\Meters\MPC";
+            var prefs = new Preferences();
+            prefs.CopyPreferences(loaded);
+            Assert.Equal(@"D:\Meters\MPC", prefs.MPCFileFolder);
         }
 
         [Fact]
