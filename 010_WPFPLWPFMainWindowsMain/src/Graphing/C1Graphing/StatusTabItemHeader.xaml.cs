@@ -1,9 +1,10 @@
 /*
  * Shows a tab header made of a health-check status light and a title, exposing both as dependency
  * properties so they can be set in code or through bindings. Each CLR setter stores the value with
- * SetValue and then copies it straight into the matching child element from the XAML. Each change
- * callback sends a value that was set some other way back through that setter, so the child
- * elements stay in step whichever path set the value.
+ * SetValue and then copies it straight into the matching child element from the XAML. The header
+ * text callback sends a value that was set some other way back through its setter; the outcome
+ * callback copies the value into the indicator itself, so a binding on the outcome stays in place.
+ * Either way the child elements stay in step whichever path set the value.
  */
 using System;
 using System.Windows;
@@ -84,7 +85,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
        private static void HealthCareOutcomeChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
        {
            StatusTabItemHeader header = (StatusTabItemHeader)source;
-           header.HealthCareOutcome = (EHealthcareTestOutcome)e.NewValue;
+           header.mIndicator.HealthCareOutcome = (EHealthcareTestOutcome)e.NewValue;
        }
     }
 }
