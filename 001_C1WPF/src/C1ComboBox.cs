@@ -1856,6 +1856,8 @@ namespace C1.WPF
 
 			// Reset property internally
 			comboBox.OnIsDropDownOpenChanged(oldValue);
+			if (comboBox.IsDropDownOpen != (bool)e.NewValue)
+				return;
 
 			// Raise configured event
 			if (comboBox.IsDropDownOpenChanged != null && comboBox._throwIsDropDownOpenChanged)
