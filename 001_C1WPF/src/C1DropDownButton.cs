@@ -685,7 +685,7 @@ namespace C1.WPF
 
             }
 
-            if (this.IsEnabled)
+            if (this.IsEnabled && (this.IsMouseOver || ForceMouseOver))
             {
                 VisualStateHelper.GoToState(this, "MouseOver", useTransitions);
 
