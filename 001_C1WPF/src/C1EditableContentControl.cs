@@ -293,7 +293,7 @@ namespace C1.WPF
 			if (!this.IsEnabled)
 				VisualStateHelper.GoToState(this, "Disabled", useTransitions);
 
-			if (this.IsEnabled)
+			if (this.IsEnabled && (this.IsMouseOver || ForceMouseOver))
 				VisualStateHelper.GoToState(this, "MouseOver", useTransitions);
 
 			if (this.IsEnabled && !this.IsMouseOver && !ForceMouseOver)
