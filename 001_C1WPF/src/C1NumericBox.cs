@@ -1174,7 +1174,7 @@ namespace C1.WPF
 				VisualStateHelper.GoToState(this, "Disabled",
 					useTransitions);
 			}
-			if (IsEnabled)
+			if (IsEnabled && (IsMouseOver || ForceMouseOver))
 			{
 				VisualStateHelper.GoToState(this, "MouseOver",
 					useTransitions);
