@@ -808,7 +808,7 @@ namespace C1.WPF
                 VisualStateHelper.GoToState(this, "Disabled", useTransitions);
             }
 
-            if (this.IsEnabled)
+            if (this.IsEnabled && (this.IsMouseOver || this.ForceMouseOver))
             {
                 VisualStateHelper.GoToState(this, "MouseOver", useTransitions);
             }
