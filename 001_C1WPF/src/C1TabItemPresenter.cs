@@ -323,7 +323,7 @@ namespace C1.WPF
 		{
 			if (!IsEnabled)
 				VisualStateHelper.GoToState(this, "Disabled", useTransitions);
-			if (IsEnabled)
+			if (IsEnabled && (IsMouseOver || ForceMouseOver))
 				VisualStateHelper.GoToState(this, "MouseOver", useTransitions);
 			if (IsEnabled && !IsMouseOver && !ForceMouseOver)
 				VisualStateHelper.GoToState(this, "Normal", useTransitions);
