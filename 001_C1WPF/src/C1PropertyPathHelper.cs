@@ -107,6 +107,13 @@ namespace C1.WPF
                         break;
                     }
                 }
+
+                if (result == null && indexType == typeof(int) && typeof(System.Collections.IList).IsAssignableFrom(type))
+                {
+                    int listIndex;
+                    if (int.TryParse(index, out listIndex))
+                        result = Expression.Property(Expression.Convert(currentPropertyAccess, typeof(System.Collections.IList)), "Item", Expression.Constant(listIndex));
+                }
             }
             else
             {
