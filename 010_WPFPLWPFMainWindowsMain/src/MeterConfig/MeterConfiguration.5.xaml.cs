@@ -121,7 +121,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 }
 
                 foreach (TagNameValue tagName in tabMC.tagNamesToSave)
-                    if (tabMC.parmEditor.DoUpload) break;
+                    if (CheckForNOLP(tagName) && tabMC.parmEditor.DoUpload) break;
             }
             catch (Exception ex)
             {
@@ -146,6 +146,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 {
                     if (item.At == "NOLP" || item.DefAt == "NOLP")
                     {
+                        result = true;
                         if (item?.At == "NOLP" && !tabMC.parmEditor.DoUpload)
                             tabMC.parmEditor.DoUpload = true;
                     }
@@ -281,7 +282,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 "-" + Meter.Name + "-" + mLanguage.GetText("FARCReport") + ".pdf";
 
             string path = Utils.GetReportFolderPath(Meter) + "\\" + filename;
-            FileStream fs = File.Create(path);
+            using (FileStream fs = File.Create(path))
+            {
             PdfWriter.GetInstance(doc, fs);
             doc.Open();
 
@@ -387,6 +389,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
             }
             doc.Close();
+            }
 
             return path;
         }
@@ -401,7 +404,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                               mLanguage.GetText("Verify") + ".pdf";
 
             string path = Utils.GetReportFolderPath(Meter) + "\\" + filename;
-            FileStream fs = File.Create(path);
+            using (FileStream fs = File.Create(path))
+            {
             PdfWriter.GetInstance(doc, fs);
             doc.Open();
 
@@ -497,6 +501,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 doc.Add(table0);
             }
             doc.Close();
+            }
 
             return path;
         }
@@ -640,11 +645,11 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
             foreach (ParmTreeItem item in pti.Children)
             {
-                if (!pti.ParXPath.Contains(replace))
-                    pti.ParXPath = pti.ParXPath.Replace(repstring, replace);
+                if (!item.ParXPath.Contains(replace))
+                    item.ParXPath = item.ParXPath.Replace(repstring, replace);
 
-                if (!pti.XPath.Contains(replace))
-                    pti.XPath = pti.XPath.Replace(repstring, replace);
+                if (!item.XPath.Contains(replace))
+                    item.XPath = item.XPath.Replace(repstring, replace);
 
                 FixSubNodesXpath(item, repstring, replace);
             }
