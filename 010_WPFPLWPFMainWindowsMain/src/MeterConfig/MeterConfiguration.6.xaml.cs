@@ -179,15 +179,15 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                                 if (remLR == child.Lr)
                                 {
                                     currentptitem.Children.Remove(child);
+                                    break;
                                 }
-                                break;
                             }
                         }
                         foreach (ParmTreeItem cptitemchoice in currentptitem.ChoiceItems)
                         {
                             foreach (ParmTreeItem iptitemchoice in importpartreeitem.Children)
                             {
-                                if(helpmodbus && cptitemchoice.ParXPath.ToUpper().Contains("MODBUS") && cptitemchoice.XPath.EndsWith("areas/a_x/aS")) // this section covers cases where the Import File Choice Item contains resolution choice items not in the current selectable ChoiceItems  ie prvalidation / modbuschoices
+                                if(helpmodbus && cptitemchoice.ParXPath.ToUpper().Contains("MODBUS") && cptitemchoice.XPath.EndsWith("areas/a_x/aS") && !currentptitem.Children.Contains(cptitemchoice)) // this section covers cases where the Import File Choice Item contains resolution choice items not in the current selectable ChoiceItems  ie prvalidation / modbuschoices
                                 {
                                     currentptitem.Children.Add(cptitemchoice);
                                     currentpar.AddToParmTreeItems(cptitemchoice);
@@ -381,7 +381,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                         }
                         string currentunit = GetRealParmUnit(parmitem, currentmanager.unitdefvalues);
                         string importunit = GetRealParmUnit(importparmitem, importmanager.unitdefvalues);
-                        if (!(parmitem.Un == "UnPhDefault" || parmitem.Un == "UnPhDefault"))
+                        if (!(parmitem.Un == "UnPhDefault" || importparmitem.Un == "UnPhDefault"))
                         {
                             if (!converted && currentunit != importunit && currentmanager.ValidateUnit(importparmitem.Ph, importunit))
                             {
@@ -451,7 +451,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 {
                     WriteUn = false;
                 }
-                if (!string.IsNullOrEmpty(importparmitem.Val) && double.TryParse(importparmitem.Val, out _) && WriteUn)
+                if (!string.IsNullOrEmpty(importparmitem.Val) && double.TryParse(importparmitem.Val, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _) && WriteUn)
                 {
                     value = ConversionFactors.ConvertFromMetricValueToMeter(ConversionFactors.ConvertFromMeterToMetricValue(Convert.ToDouble(importparmitem.Val, CultureInfo.InvariantCulture), importunit, Meter.Preferences, true, currentmanager.Version28, importparmitem.Ph), currentunit, Meter.Preferences, true, currentmanager.Version28,importparmitem.Ph).ToString(CultureInfo.InvariantCulture);
                     converted = true;
