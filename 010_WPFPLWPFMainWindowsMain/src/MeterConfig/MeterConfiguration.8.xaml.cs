@@ -342,7 +342,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
                         var def_val = (string) tabMC.parmEditor.Parms.properties[key + @"\" + ((ParmItem) p).Val];
                         retval.ParValue = def_val;
                     }
-                    else if(((ParmItem) o).Val == string.Empty) {
+                    else if(((ParmItem) p).Val == string.Empty) {
                         retval.ParValue = ((ParmItem) p).Dr;
                     }
                     else {
