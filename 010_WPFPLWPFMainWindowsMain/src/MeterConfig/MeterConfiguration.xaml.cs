@@ -155,7 +155,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
         {
             int index = CurrentSubMeterIndex;
             SetupTabParameters(tabMC.parmEditor.Parms);
-            if (index > ParameterViewCollection.Count) index = 0;
+            if (index >= ParameterViewCollection.Count) index = 0;
             if (index == -1) index = 0;
             CurrentSubMeterIndex = index;
         }
