@@ -485,7 +485,11 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                     {
                         // The editor's upload runs on the UI thread and is given the username and
                         // password.
-                        Dispatcher.Invoke(new Action(() => tabMC.parmEditor.UploadParms(Meter, username, password)));
+                        if (!Dispatcher.Invoke(new Func<bool>(() => tabMC.parmEditor.UploadParms(Meter, username, password))))
+                        {
+                            WritingToMeterFailed(mLanguage.GetText("UnableToWriteToSecondParMessageDetail"),
+                                    mLanguage.GetText("UnableToWriteToSecondParMessage"));
+                        }
 
                     }
                     else

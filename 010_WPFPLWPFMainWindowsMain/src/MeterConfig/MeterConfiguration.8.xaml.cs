@@ -474,7 +474,10 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
                         CurrentUploadCount = 0;
                         CurrentUploadCountStatus = 0;
 
-                        tabMC.parmEditor.UploadParms(Meter, username, password);
+                        if(!tabMC.parmEditor.UploadParms(Meter, username, password)) {
+                            WritingToMeterFailed(mLanguage.GetText("UnableToWriteToSecondParMessageDetail"),
+                                mLanguage.GetText("UnableToWriteToSecondParMessage"));
+                        }
                     }
                 }
                 else {

@@ -438,6 +438,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Parm
                     catch (Exception e)
                     {
                         Utils.Utils.WriteException(e);
+                        return false;
                     }
                 }
 
@@ -559,6 +560,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Parm
             catch (Exception e)
             {
                 Utils.Utils.WriteException(e);
+                throw;
             }
             finally
             {
@@ -1226,7 +1228,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Parm
                 var t = element as ComboBox;
                 if (t != null)
                 {
-                    t.IsReadOnly = false;
+                    t.IsReadOnly = true;
                 }
             }
         }
