@@ -152,7 +152,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Parm
                         continue;
                     }
                     var afbFile = GetHighestAFBCount(item);
-                    if (AFBSToAdd.Contains(item))
+                    if (AFBSToAdd.Contains(afbFile))
                     {
                         AFBSToAdd.Remove(afbFile);
                     }
