@@ -575,7 +575,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 PaddingTop = 10f,
                 Border = 1,
                 HorizontalAlignment = PdfPCell.ALIGN_CENTER,
-                VerticalAlignment = PdfPCell.ALIGN_CENTER,
+                VerticalAlignment = PdfPCell.ALIGN_MIDDLE,
             };
             tablewidthfull.AddCell(cell3);
 
