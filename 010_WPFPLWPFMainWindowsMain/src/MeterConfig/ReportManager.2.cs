@@ -185,7 +185,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 celloverall2.Border = 0;
                 
                 celloverall2.HorizontalAlignment = Element.ALIGN_CENTER;
-                celloverall2.VerticalAlignment = Element.ALIGN_CENTER;
+                celloverall2.VerticalAlignment = Element.ALIGN_MIDDLE;
                 celloverall2.PaddingTop = 10;
                 HTable03.AddCell(celloverall2);
 
@@ -337,7 +337,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                     CreateLabelValue(HTableFPProcCond, "", "Measured VOS", vosavgStr, 0, 0, 10);
                     CreateUnit(HTableFPProcCond, "", vosavgUnit);
 
-                    var manualratio = Convert.ToDouble(skidflow.ManualVOS) / Convert.ToDouble(vosavgStr);
+                    var manualratio = Convert.ToDouble(skidflow.ManualVOS) / vosavg;
                     CreateLabelValue(HTableFPProcCond, "", "Manual/Meas VOS", manualratio.ToString("N4"));
                     CreateUnit(HTableFPProcCond, "", "");                    
                 }
@@ -349,7 +349,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                     CreateLabelValue(HTableFPProcCond, "", "Measured VOS", vosavgStr, 0, 0, 10);
                     CreateUnit(HTableFPProcCond, "", vosavgUnit);
 
-                    var agaratio = Convert.ToDouble(skidflow.VOS) / Convert.ToDouble(vosavgStr);
+                    var agaratio = Convert.ToDouble(skidflow.VOS) / vosavg;
                     CreateLabelValue(HTableFPProcCond, "", "AGA10/Meas VOS", agaratio.ToString("N4"));
                     CreateUnit(HTableFPProcCond, "", "");
                 }
@@ -500,7 +500,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 int apsace = 5 * count;
                 for (int k = 0; k < apsace; k++)
                 {
-                    HTableconditional.AddCell(emptyheader);
+                    HTableconditionalthree.AddCell(emptyheader);
                 }
 
 
@@ -1025,9 +1025,10 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 document.Close();
 
             }
-            catch
+            catch (Exception ex)
             {
                 document.Close();
+                PrireRia.Utils.Utils.WriteException(ex);
             }
         }
     }
