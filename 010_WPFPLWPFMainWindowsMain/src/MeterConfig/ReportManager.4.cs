@@ -26,6 +26,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
             Document document = new Document();
             System.IO.FileStream file = System.IO.File.Create(reportname);
+            try
+            {
             PdfWriter writer = PdfWriter.GetInstance(document, file);
             document.Open();
             int numberOfPages = 6;
@@ -373,8 +375,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             pfrq1.Font.SetStyle(Font.BOLD);
             Paragraph pfrq2 = new Paragraph(mLanguage.GetText("FreqOutput2")) { Font = { Size = 10 } };
             pfrq2.Font.SetStyle(Font.BOLD);
-            pffoutp.AddCell(new PdfPCell(pfrq1) { HorizontalAlignment = Element.ALIGN_RIGHT, VerticalAlignment = Element.ALIGN_CENTER, Border = Rectangle.NO_BORDER });
-            pffoutp.AddCell(new PdfPCell(pfrq2) { HorizontalAlignment = Element.ALIGN_RIGHT, VerticalAlignment = Element.ALIGN_CENTER, Border = Rectangle.NO_BORDER });
+            pffoutp.AddCell(new PdfPCell(pfrq1) { HorizontalAlignment = Element.ALIGN_RIGHT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER });
+            pffoutp.AddCell(new PdfPCell(pfrq2) { HorizontalAlignment = Element.ALIGN_RIGHT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER });
             document.Add(pffoutp);
             PdfPTable pfreqoutp = new PdfPTable(2) { HorizontalAlignment = Element.ALIGN_LEFT, SpacingAfter = 5 };
             pfreqoutp.DefaultCell.Border = Rectangle.NO_BORDER;
@@ -394,8 +396,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             pan1.Font.SetStyle(Font.BOLD);
             Paragraph pan2 = new Paragraph(mLanguage.GetText("Analog2")) { Font = { Size = 10 } };
             pan2.Font.SetStyle(Font.BOLD);
-            panaldig.AddCell(new PdfPCell(pan1) { HorizontalAlignment = Element.ALIGN_RIGHT, VerticalAlignment = Element.ALIGN_CENTER, Border = Rectangle.NO_BORDER });
-            panaldig.AddCell(new PdfPCell(pan2) { HorizontalAlignment = Element.ALIGN_RIGHT, VerticalAlignment = Element.ALIGN_CENTER, Border = Rectangle.NO_BORDER });
+            panaldig.AddCell(new PdfPCell(pan1) { HorizontalAlignment = Element.ALIGN_RIGHT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER });
+            panaldig.AddCell(new PdfPCell(pan2) { HorizontalAlignment = Element.ALIGN_RIGHT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER });
             document.Add(panaldig);
             PdfPTable panaldgTab = new PdfPTable(2) { HorizontalAlignment = Element.ALIGN_LEFT, SpacingAfter = 5 };
             panaldgTab.DefaultCell.Border = Rectangle.NO_BORDER;
@@ -415,7 +417,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             pgeomt.IndentationLeft = 25;
             CreateGeomCorrectionTable(i, pgeom);
             pgeomt.Add(pgeom);
-            document.Add(pgeom);
+            document.Add(pgeomt);
             MakeNewPage(document, false);
             #region version table
             Paragraph pafb = new Paragraph(mLanguage.GetText("AFB Versions")) { Font = { Size = 12, Color = BaseColor.Blue }, SpacingAfter = 5 };
@@ -432,25 +434,30 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             pavt.Font.SetStyle(Font.BOLD);
             Paragraph paft2 = new Paragraph(mLanguage.GetText("AFBChecksum")) { Font = { Size = 10 } };
             paft2.Font.SetStyle(Font.BOLD);
-            afbtable.AddCell(new PdfPCell(paft) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_CENTER, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
-            afbtable.AddCell(new PdfPCell(pavt) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_CENTER, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
-            afbtable.AddCell(new PdfPCell(paft2) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_CENTER, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
+            afbtable.AddCell(new PdfPCell(paft) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
+            afbtable.AddCell(new PdfPCell(pavt) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
+            afbtable.AddCell(new PdfPCell(paft2) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
             foreach (AFBFile afb in meter.AFBs)
             {
-                afbtable.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(afb.Name)) { Font = { Size = 10 } }) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_CENTER, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
-                afbtable.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(afb.Version)) { Font = { Size = 10 } }) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_CENTER, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
-                afbtable.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(afb.HexCRC)) { Font = { Size = 10 } }) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_CENTER, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
+                afbtable.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(afb.Name)) { Font = { Size = 10 } }) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
+                afbtable.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(afb.Version)) { Font = { Size = 10 } }) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
+                afbtable.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(afb.HexCRC)) { Font = { Size = 10 } }) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
             }
             foreach (AFBFile sfb in meter.SFBs)
             {
-                afbtable.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(sfb.Name)) { Font = { Size = 10 } }) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_CENTER, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
-                afbtable.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(sfb.Version)) { Font = { Size = 10 } }) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_CENTER, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
-                afbtable.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(sfb.HexCRC)) { Font = { Size = 10 } }) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_CENTER, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
+                afbtable.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(sfb.Name)) { Font = { Size = 10 } }) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
+                afbtable.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(sfb.Version)) { Font = { Size = 10 } }) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
+                afbtable.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(sfb.HexCRC)) { Font = { Size = 10 } }) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
             }
             pafbtab.Add(afbtable);
             document.Add(pafbtab);
             #endregion
             document.Close();
+            }
+            finally
+            {
+                file.Dispose();
+            }
         }
     }
 }
