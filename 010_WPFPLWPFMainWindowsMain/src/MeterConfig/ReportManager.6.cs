@@ -166,47 +166,47 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
                     Paragraph p16 = new Paragraph(GetParmItemLabel(string.Format("MeasAppl$I0{0}$Parameter$Correction$LinFwd$Fwd_1$FwdVal", i))) { Font = { Size = 10 } };
                     p16.Font.SetStyle(Font.BOLD);
-                    PdfPCell cell16 = new PdfPCell(p16) { HorizontalAlignment = 2, VerticalAlignment = PdfPCell.ALIGN_CENTER };
+                    PdfPCell cell16 = new PdfPCell(p16) { HorizontalAlignment = 2, VerticalAlignment = PdfPCell.ALIGN_MIDDLE };
                     cell16.Border = 0;
                     header2.AddCell(cell16);
 
                     Paragraph p17 = new Paragraph(GetParmItemLabel(string.Format("MeasAppl$I0{0}$Parameter$Correction$LinFwd$Fwd_1$FwdError", i))) { Font = { Size = 10 } };
                     p17.Font.SetStyle(Font.BOLD);
-                    PdfPCell cell17 = new PdfPCell(p17) { HorizontalAlignment = 2, VerticalAlignment = PdfPCell.ALIGN_CENTER };
+                    PdfPCell cell17 = new PdfPCell(p17) { HorizontalAlignment = 2, VerticalAlignment = PdfPCell.ALIGN_MIDDLE };
                     cell17.Border = 0;
                     header2.AddCell(cell17);
 
                     Paragraph p16a = new Paragraph(GetParmItemLabel(string.Format("MeasAppl$I0{0}$Parameter$Correction$LinRev$Rev_1$RevVal", i))) { Font = { Size = 10 } };
                     p16a.Font.SetStyle(Font.BOLD);
-                    PdfPCell cell16a = new PdfPCell(p16a) { HorizontalAlignment = 2, VerticalAlignment = PdfPCell.ALIGN_CENTER };
+                    PdfPCell cell16a = new PdfPCell(p16a) { HorizontalAlignment = 2, VerticalAlignment = PdfPCell.ALIGN_MIDDLE };
                     cell16a.Border = 0;
                     header3.AddCell(cell16a);
 
                     Paragraph p17a = new Paragraph(GetParmItemLabel(string.Format("MeasAppl$I0{0}$Parameter$Correction$LinRev$Rev_1$RevError", i))) { Font = { Size = 10 } };
                     p17a.Font.SetStyle(Font.BOLD);
-                    PdfPCell cell17a = new PdfPCell(p17a) { HorizontalAlignment = 2, VerticalAlignment = PdfPCell.ALIGN_CENTER };
+                    PdfPCell cell17a = new PdfPCell(p17a) { HorizontalAlignment = 2, VerticalAlignment = PdfPCell.ALIGN_MIDDLE };
                     cell17a.Border = 0;
                     header3.AddCell(cell17a);
 
                     for (int kk = 0; kk < 10; kk++)
                     {
                         Paragraph p18 = new Paragraph(GetParmItemValue(string.Format("MeasAppl$I0{0}$Parameter$Correction$LinFwd$Fwd_{1}$FwdVal", i, kk + 1))) { Font = { Size = 10 } };
-                        PdfPCell cell18 = new PdfPCell(p18) { HorizontalAlignment = 2, VerticalAlignment = PdfPCell.ALIGN_CENTER };
+                        PdfPCell cell18 = new PdfPCell(p18) { HorizontalAlignment = 2, VerticalAlignment = PdfPCell.ALIGN_MIDDLE };
                         cell18.Border = 0;
                         header2.AddCell(cell18);
 
                         Paragraph p19 = new Paragraph(GetParmItemValue(string.Format("MeasAppl$I0{0}$Parameter$Correction$LinFwd$Fwd_{1}$FwdError", i, kk + 1))) { Font = { Size = 10 } };
-                        PdfPCell cell19 = new PdfPCell(p19) { HorizontalAlignment = 2, VerticalAlignment = PdfPCell.ALIGN_CENTER};
+                        PdfPCell cell19 = new PdfPCell(p19) { HorizontalAlignment = 2, VerticalAlignment = PdfPCell.ALIGN_MIDDLE};
                         cell19.Border = 0;
                         header2.AddCell(cell19);
 
                         Paragraph p18a = new Paragraph(GetParmItemValue(string.Format("MeasAppl$I0{0}$Parameter$Correction$LinRev$Rev_{1}$RevVal", i, kk + 1))) { Font = { Size = 10 } };
-                        PdfPCell cell18a = new PdfPCell(p18a) { HorizontalAlignment = 2, VerticalAlignment = PdfPCell.ALIGN_CENTER };
+                        PdfPCell cell18a = new PdfPCell(p18a) { HorizontalAlignment = 2, VerticalAlignment = PdfPCell.ALIGN_MIDDLE };
                         cell18a.Border = 0;
                         header3.AddCell(cell18a);
 
                         Paragraph p19a = new Paragraph(GetParmItemValue(string.Format("MeasAppl$I0{0}$Parameter$Correction$LinRev$Rev_{1}$RevError", i, kk + 1))) { Font = { Size = 10 } };
-                        PdfPCell cell19a = new PdfPCell(p19a) { HorizontalAlignment = 2, VerticalAlignment = PdfPCell.ALIGN_CENTER};
+                        PdfPCell cell19a = new PdfPCell(p19a) { HorizontalAlignment = 2, VerticalAlignment = PdfPCell.ALIGN_MIDDLE};
                         cell19a.Border = 0;
                         header3.AddCell(cell19a);
                     }
@@ -237,69 +237,69 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
                     Paragraph p16 = new Paragraph(mLanguage.GetText("PolynominalCoeffFwd")) { Font = { Size = 10 } };
                     p16.Font.SetStyle(Font.BOLD);
-                    PdfPCell cell16 = new PdfPCell(p16) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_CENTER };
+                    PdfPCell cell16 = new PdfPCell(p16) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_MIDDLE };
                     cell16.Border = 0;
                     tablecols1.AddCell(cell16);
                     tablecols1.AddCell(emptyheader);
 
                     Paragraph p16a = new Paragraph(GetParmItemLabel(string.Format("MeasAppl$I0{0}$Parameter$Correction$PolyFwd$b0", i))) { Font = { Size = 10 } };
-                    PdfPCell cell16a = new PdfPCell(p16a) { HorizontalAlignment = 0 ,VerticalAlignment = PdfPCell.ALIGN_CENTER };
+                    PdfPCell cell16a = new PdfPCell(p16a) { HorizontalAlignment = 0 ,VerticalAlignment = PdfPCell.ALIGN_MIDDLE };
                     cell16a.Border = 0;
                     tablecols1.AddCell(cell16a);
                     Paragraph p16b = new Paragraph(GetParmItemValue(string.Format("MeasAppl$I0{0}$Parameter$Correction$PolyFwd$b0", i))) { Font = { Size = 10 } };
-                    PdfPCell cell16b = new PdfPCell(p16b) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_CENTER };
+                    PdfPCell cell16b = new PdfPCell(p16b) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_MIDDLE };
                     cell16b.Border = 0;
                     tablecols1.AddCell(cell16b);
 
                     Paragraph p17a = new Paragraph(GetParmItemLabel(string.Format("MeasAppl$I0{0}$Parameter$Correction$PolyFwd$b1", i))) { Font = { Size = 10 } };
-                    PdfPCell cell17a = new PdfPCell(p17a) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_CENTER };
+                    PdfPCell cell17a = new PdfPCell(p17a) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_MIDDLE };
                     cell17a.Border = 0;
                     tablecols1.AddCell(cell17a);
                     Paragraph p17b = new Paragraph(GetParmItemValue(string.Format("MeasAppl$I0{0}$Parameter$Correction$PolyFwd$b1", i))) { Font = { Size = 10 } };
-                    PdfPCell cell17b = new PdfPCell(p17b) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_CENTER };
+                    PdfPCell cell17b = new PdfPCell(p17b) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_MIDDLE };
                     cell17b.Border = 0;
                     tablecols1.AddCell(cell17b);
 
                     Paragraph p18 = new Paragraph(GetParmItemLabel(string.Format("MeasAppl$I0{0}$Parameter$Correction$PolyFwd$b2", i))) { Font = { Size = 10 } };
-                    PdfPCell cell18 = new PdfPCell(p18) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_CENTER };
+                    PdfPCell cell18 = new PdfPCell(p18) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_MIDDLE };
                     cell18.Border = 0;
                     tablecols1.AddCell(cell18);
                     Paragraph p18b = new Paragraph(GetParmItemValue(string.Format("MeasAppl$I0{0}$Parameter$Correction$PolyFwd$b2", i))) { Font = { Size = 10 } };
-                    PdfPCell cell18b = new PdfPCell(p18b) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_CENTER };
+                    PdfPCell cell18b = new PdfPCell(p18b) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_MIDDLE };
                     cell18b.Border = 0;
                     tablecols1.AddCell(cell18b);
 
                     Paragraph p16d = new Paragraph(mLanguage.GetText("PolynominalCoeffRev")) { Font = { Size = 10 } };
                     p16d.Font.SetStyle(Font.BOLD);
-                    PdfPCell cell16d = new PdfPCell(p16d) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_CENTER };
+                    PdfPCell cell16d = new PdfPCell(p16d) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_MIDDLE };
                     cell16d.Border = 0;
                     header2.AddCell(cell16d);
                     header2.AddCell(emptyheader);
 
                     Paragraph p16e = new Paragraph(GetParmItemLabel(string.Format("MeasAppl$I0{0}$Parameter$Correction$PolyRev$b0", i))) { Font = { Size = 10 } };
-                    PdfPCell cell16e = new PdfPCell(p16e) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_CENTER };
+                    PdfPCell cell16e = new PdfPCell(p16e) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_MIDDLE };
                     cell16e.Border = 0;
                     header2.AddCell(cell16e);
                     Paragraph p16f = new Paragraph(GetParmItemValue(string.Format("MeasAppl$I0{0}$Parameter$Correction$PolyRev$b0", i))) { Font = { Size = 10 } };
-                    PdfPCell cell16f = new PdfPCell(p16f) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_CENTER };
+                    PdfPCell cell16f = new PdfPCell(p16f) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_MIDDLE };
                     cell16f.Border = 0;
                     header2.AddCell(cell16f);
 
                     Paragraph p17c = new Paragraph(GetParmItemLabel(string.Format("MeasAppl$I0{0}$Parameter$Correction$PolyRev$b1", i))) { Font = { Size = 10 } };
-                    PdfPCell cell17c = new PdfPCell(p17c) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_CENTER };
+                    PdfPCell cell17c = new PdfPCell(p17c) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_MIDDLE };
                     cell17c.Border = 0;
                     header2.AddCell(cell17c);
                     Paragraph p17d = new Paragraph(GetParmItemValue(string.Format("MeasAppl$I0{0}$Parameter$Correction$PolyRev$b1", i))) { Font = { Size = 10 } };
-                    PdfPCell cell17d = new PdfPCell(p17d) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_CENTER };
+                    PdfPCell cell17d = new PdfPCell(p17d) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_MIDDLE };
                     cell17d.Border = 0;
                     header2.AddCell(cell17d);
 
                     Paragraph p18c = new Paragraph(GetParmItemLabel(string.Format("MeasAppl$I0{0}$Parameter$Correction$PolyRev$b2", i))) { Font = { Size = 10 } };
-                    PdfPCell cell18c = new PdfPCell(p18c) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_CENTER };
+                    PdfPCell cell18c = new PdfPCell(p18c) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_MIDDLE };
                     cell18c.Border = 0;
                     header2.AddCell(cell18c);
                     Paragraph p18d = new Paragraph(GetParmItemValue(string.Format("MeasAppl$I0{0}$Parameter$Correction$PolyRev$b2", i))) { Font = { Size = 10 } };
-                    PdfPCell cell18d = new PdfPCell(p18d) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_CENTER };
+                    PdfPCell cell18d = new PdfPCell(p18d) { HorizontalAlignment = 0, VerticalAlignment = PdfPCell.ALIGN_MIDDLE };
                     cell18d.Border = 0;
                     header2.AddCell(cell18d);
 
