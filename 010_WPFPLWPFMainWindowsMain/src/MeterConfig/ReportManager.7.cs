@@ -40,14 +40,12 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
 						modestatusstring = Utils.GetEnumValue(ParmTreeManager, uDataMode);
 						assigned = true;
 					}
-					assigned = true;
 				} else if (communication2.Dr == String.Format("NGQIO.I01.COM{0}.COM.ComPort", comport)) {
 					ParmTreeManager.LoadParameterEnums(uDataMode, "MeasAppl.U_DATA_MODE_T");
 					if (uDataMode.Val != "U_DATA_MODE_T_U_DATA_OFF_LR") {
 						modestatusstring = Utils.GetEnumValue(ParmTreeManager, uDataMode);
 						assigned = true;
 					}
-					assigned = true;
 				}
 			} else {
 				var uDataMode = (ParmItem)ParmTreeManager.Listofparmitems[String.Format("MeasAppl$I0{0}$Parameter$U_DATA$U_DATAMode", i)];
