@@ -187,7 +187,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 })
                 {
                     HorizontalAlignment = Element.ALIGN_RIGHT,
-                    VerticalAlignment = Element.ALIGN_CENTER,
+                    VerticalAlignment = Element.ALIGN_MIDDLE,
                     Border = 0
                 });
             }
@@ -206,7 +206,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 })
                 {
                     HorizontalAlignment = Element.ALIGN_RIGHT,
-                    VerticalAlignment = Element.ALIGN_CENTER,
+                    VerticalAlignment = Element.ALIGN_MIDDLE,
                     Border = 0
                 });
             }
@@ -231,7 +231,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 })
                 {
                     HorizontalAlignment = Element.ALIGN_RIGHT,
-                    VerticalAlignment = Element.ALIGN_CENTER,
+                    VerticalAlignment = Element.ALIGN_MIDDLE,
                     Border = 0
                 });
             }
