@@ -579,7 +579,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Signal
 
 									// Index 1 ("4 Peak") shifts the threshold into the upper
 									// range. For example, 40 becomes 140, 250 becomes 200, a
-									// negative value becomes 0, exactly 100 becomes 0, and values
+									// negative value becomes 0, exactly 100 becomes 200, and values
 									// above 100 and below 200 are kept.
 									if (((ComboBox) sender).SelectedIndex == 1)
 									{
@@ -591,7 +591,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Signal
 										else if (param.DetectionThreshold >= 200)
 											newValue = 200;
 										else if (param.DetectionThreshold == 100)
-											newValue = 0;
+											newValue = 200;
 										else
 											newValue = Convert.ToInt32(param.DetectionThreshold);
 									}
