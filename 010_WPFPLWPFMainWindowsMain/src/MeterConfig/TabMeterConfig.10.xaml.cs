@@ -485,9 +485,9 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 }
 
                 int num = -1;
-                if (int.TryParse(pi.Val, out num))
+                if (combo.SelectedItem == null && int.TryParse(pi.Val, out num))
                 {
-                    combo.SelectedIndex = 1;
+                    combo.SelectedIndex = num;
                 }
                 combo.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(Comm_SelectionChanged);
             }
