@@ -51,7 +51,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 const string pathToU_Data = "MeasAppl/Parameter/U_DATA/ComPort";
                 var match = false;
                 var currentU_Data = (ParmItem)parmEditor.Parms.Listofparmitems[Utils.ConvertParNameToTagName(pathToU_Data)];
-                if (currentU_Data?.Dr != string.Empty && currentU_Data.Dr.Contains("COM" + comnumber))
+                if (currentU_Data != null && currentU_Data.Dr != string.Empty && currentU_Data.Dr.Contains("COM" + comnumber))
                 {
                     match = true;
                 }
@@ -123,7 +123,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                     const string pathToCpu3 = "MeasAppl/Parameter/TwinSonic/ComPort";
                     var match2 = false;
                     var currentTwinSonic = (ParmItem)parmEditor.Parms.Listofparmitems[Utils.ConvertParNameToTagName(pathToCpu3)];
-                    if (currentTwinSonic?.Dr != string.Empty && currentTwinSonic.Dr.Contains("COM" + comnumber))
+                    if (currentTwinSonic != null && currentTwinSonic.Dr != string.Empty && currentTwinSonic.Dr.Contains("COM" + comnumber))
                     {
                         match2 = true;
                     }
