@@ -111,6 +111,11 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                         }
                     }
 
+                    if (string.IsNullOrEmpty(cValue))
+                    {
+                        return;
+                    }
+
                     string funcName = "setTime(" + cValue + ")";
                     Meter.Client.StartProgramInvocation("TimeCron_I01_PI_TimeCron", funcName);
                     Meter.Client.StopProgramInvocation("TimeCron_I01_PI_TimeCron");
@@ -345,7 +350,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                         tag.Definition.TagType = ETagType.TagType_ISS_VARIABLE;
                         tag.Definition.DataType = EDataType.dtEnumeration;
                         tag.Definition.DeviceName = Meter.Name;
-                        tag.TagValue = mymenuitem.Val;
+                        tag.TagValue = "0";
                         WPFIssTag wTag = new WPFIssTag(tag, mLanguage);
                         string text = String.Format(mLanguage.GetText("ChangingTags"), wTag.GenericName, wTag.Value, wTag.TagValue);
                         DataBaseUtils.WriteToActivity(Meter.MCE, string.Empty, text, Meter.Name);
@@ -391,7 +396,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 btnIpAdress.IsEnabled = false;
                 btnResetBattery.IsEnabled = false;
 
-                System.Text.RegularExpressions.Regex r = new System.Text.RegularExpressions.Regex(@"\b(?:\d{1,3}\.){3}\d{1,3}\b");
+                System.Text.RegularExpressions.Regex r = new System.Text.RegularExpressions.Regex(@"^(?:(?:25[0-5]|2[0-4]\d|1?\d?\d)\.){3}(?:25[0-5]|2[0-4]\d|1?\d?\d)$");
 
                 if (r.IsMatch(tbIpAddress.Text))
                 {
@@ -415,11 +420,15 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 else
                 {
                     MidafenMessageBox.ShowDialog("Please enter a valid Ip Address", "Incorrect IP Address", MessageBoxButton.OK);
+                    btnIpAdress.IsEnabled = true;
+                    btnResetBattery.IsEnabled = true;
                 }
             }
             catch (Exception exception)
             {
                 PrireRia.Utils.Utils.WriteException(exception, "");
+                btnIpAdress.IsEnabled = true;
+                btnResetBattery.IsEnabled = true;
             }
 
         }
