@@ -203,12 +203,13 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                         break;
 
                 }
-                if ((int)(de.Value) == 2)
+                int portnr = de.Value is Tuple<int, int> portTuple ? portTuple.Item1 : (int)(de.Value);
+                if (portnr == 2)
                 {
                     this.InitCom1();
                     this.InitTwinSonic();
                 }
-                if ((int)(de.Value) == 1)
+                if (portnr == 1)
                 {
                     this.InitCom2();
                     this.InitTwinSonic();
