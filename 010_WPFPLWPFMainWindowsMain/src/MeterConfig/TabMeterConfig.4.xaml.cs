@@ -32,7 +32,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             ParmTreeItem bt2 = (ParmTreeItem)parmEditor.Parms.Listofparmtreeitems[Utils.ConvertParNameToTagName("NGQIO/IOC/BTempIn/Adj", "I01")];
             LoadPTICombo(bt2, BTAdjLabel, BTAdjCombo, PIComboType.IOComboBox);
 
-            if (bt2.DefaultValue == "OFF" || bt2.DefaultValue == "LS_Off" || bt2.DefaultValue == "Unused" || bt2.DefaultValue == string.Empty)
+            if (bt2 == null || bt2.DefaultValue == "OFF" || bt2.DefaultValue == "LS_Off" || bt2.DefaultValue == "Unused" || bt2.DefaultValue == string.Empty)
             {
                 BTAV1Label.Visibility = System.Windows.Visibility.Collapsed;
                 BTMV1Label.Visibility = System.Windows.Visibility.Collapsed;
@@ -500,11 +500,14 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                     TSTCPAddressLabel.Visibility = System.Windows.Visibility.Visible;
                     TSTCPAddressTextbox.Visibility = System.Windows.Visibility.Visible;
                 }
-                cb.SelectionChanged += TwinSonicCombo_SelectionChanged;
             }
             catch (Exception ex)
             {
                 Utils.WriteException(ex, "");
+            }
+            finally
+            {
+                cb.SelectionChanged += TwinSonicCombo_SelectionChanged;
             }
         }
 
