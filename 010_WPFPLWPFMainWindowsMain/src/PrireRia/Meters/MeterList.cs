@@ -96,6 +96,7 @@ namespace PrireRia.Meters
                     m1.MeterName = NewMeter.Name;
                     m1.IPAddress = NewMeter.IPAddress;
                     m1.MeterType = (long)NewMeter.MeterType;
+                    m1.IsSimulated = NewMeter.SimulationMode ? 1 : 0;
                 }
             }
             //save changes
