@@ -114,7 +114,7 @@ namespace WPF.PL.WPFMain.Windows.Main
                                 {
                                     vogirVals[i] = Convert.ToDouble(vogTags[i].Value);
                                 }
-                                Show6PathProfieSeries(vogirVals[1], vogirVals[2], vogirVals[3], vogirVals[4], vogirVals[5], vogirVals[6]);
+                                Show6PathProfieSeries(vogirVals[0], vogirVals[1], vogirVals[2], vogirVals[3], vogirVals[4], vogirVals[5]);
                             }
                             break;
                         case eMeterType.DR_DIGITAL:
@@ -216,7 +216,7 @@ namespace WPF.PL.WPFMain.Windows.Main
             zdata[3, 5] = Avg(sw2, ax1, 0);
             zdata[3, 3] = Avg(sw1, ax1, 0);
             zdata[5, 3] = Avg(sw3, ax2, 0);
-            zdata[5, 5] = Avg(sw2, ax2, 0);
+            zdata[5, 5] = Avg(sw4, ax2, 0);
             zdata[4, 5] = Avg(zdata[3, 5], zdata[5, 5], 0);
             zdata[4, 3] = Avg(zdata[3, 3], zdata[5, 3], 0);
             zdata[3, 6] = Avg(zdata[2, 6], zdata[3, 5], 0);
