@@ -110,6 +110,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Security
             catch (Exception ex)
             {
                 Utils.WriteException(ex);
+                MidafenMessageBox.ShowDialog(ex.Message, mLanguage.GetText("ErrorChangingPassword"), MessageBoxButton.OK);
             }
         }
 
