@@ -295,7 +295,7 @@ namespace WPF.PL.WPFMain
                 var AppPath = Utils.GetMyDocumentsLocation() + "\\Midafen\\SonicExplorer\\Devices";
                 // The total counts one step per device subfolder plus five fixed steps: database,
                 // preferences, logs, Configuration and Data.
-                var Total = Directory.GetDirectories(AppPath).Count() + 5;
+                var Total = (Directory.Exists(AppPath) ? Directory.GetDirectories(AppPath).Count() : 0) + 5;
                 // Percentage added per step, rounded up. For example, 3 device folders give Total
                 // 8, and 100 / 8 = 12.5 rounds up to 13.
                 var Update = Convert.ToInt32(Math.Ceiling((Convert.ToDouble(100) / Convert.ToDouble(Total))));
