@@ -30,6 +30,7 @@ namespace WPF.PL.WPFMain.CustomControls
         public MidafenMessageBox()
         {
             InitializeComponent();
+            returnResult = MessageBoxResult.None;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
