@@ -191,10 +191,13 @@ namespace WPF.PL.WPFMain.Styles
                     DefaulteSize = new System.Windows.Rect() { Width = this.Width, Height = this.Height, X = this.Left, Y = this.Top };
 
                     var screen = System.Windows.Forms.Screen.FromPoint(System.Windows.Forms.Cursor.Position);
-                    this.Height = screen.WorkingArea.Height;  
-                    this.Width = screen.WorkingArea.Width; 
-                    this.Left = screen.WorkingArea.X;          
-                    this.Top = screen.WorkingArea.Y;          
+                    var fromDevice = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice;
+                    var areaTopLeft = fromDevice.Transform(new Point(screen.WorkingArea.X, screen.WorkingArea.Y));
+                    var areaSize = fromDevice.Transform(new Vector(screen.WorkingArea.Width, screen.WorkingArea.Height));
+                    this.Height = areaSize.Y;  
+                    this.Width = areaSize.X; 
+                    this.Left = areaTopLeft.X;          
+                    this.Top = areaTopLeft.Y;          
 
                     ResizeMode = ResizeMode.NoResize;
                     this.WindowStyle = WindowStyle.None;
