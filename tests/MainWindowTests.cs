@@ -54,6 +54,11 @@ namespace GasFlowMeters.Tests
                 Assert.Equal(90.5, loaded[0].MolPct);
                 Assert.Equal("MolPercent_2", loaded[1].Name);
                 Assert.Equal(9.5, loaded[1].MolPct);
+
+                // A later file cut off before its TOTAL line is not reported as loaded.
+                File.WriteAllLines(file, new[] { "Gas Comp", ",MolPct", "MolPercent_0,90.5" });
+                loaded.Load(file);
+                Assert.False(loaded.LoadSuccessful);
             }
             finally
             {

@@ -144,6 +144,8 @@ namespace WPF.PL.WPFMain.Utilities
 
                 FileStream fs = new FileStream(filename, FileMode.Open);
                 StreamReader sr = new StreamReader(fs);
+                try
+                {
 
                 int totalRows = 0;
                 string[] columnNames;
@@ -158,6 +160,7 @@ namespace WPF.PL.WPFMain.Utilities
 
                 //  Remove all gases from the current list
                 columnNames = figureout.Split(',');
+                loadSuccessful = false;
                 gasList.Clear();
 
                 while (!sr.EndOfStream)
@@ -183,10 +186,14 @@ namespace WPF.PL.WPFMain.Utilities
                 {
                     loadSuccessful = false;
                 }
+                }
+                finally
+                {
                 sr.Close();
                 fs.Close();
                 fs.Dispose();
                 sr.Dispose();
+                }
 
 
 
