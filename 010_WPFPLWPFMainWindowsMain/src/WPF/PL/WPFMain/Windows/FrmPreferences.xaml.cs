@@ -1349,15 +1349,16 @@ namespace WPF.PL.WPFMain.Windows
                             languagechanged = true;
                         }
 
-                        // The handler is attached only after the matching item is selected, so
-                        // this initial selection does not mark the language as changed.
+                        // The handler is attached only after the loop, so this initial selection
+                        // does not mark the language as changed.
                         if (lang.Value == LanguageChoice)
                         {
                             this.langcombobox.SelectedItem = lang;
-                            this.langcombobox.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(this.Langcombobox_SelectionChanged);
                         }
                     }
                 }
+
+                this.langcombobox.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(this.Langcombobox_SelectionChanged);
             }
             catch (Exception ex)
             {
@@ -1820,7 +1821,7 @@ namespace WPF.PL.WPFMain.Windows
                 }
                 else
                 {
-                    MidafenMessageBox.ShowDialog("RestartMeterNotConnected", "RestartMeterNotConnectedHeader", MessageBoxButton.OK);
+                    MidafenMessageBox.ShowDialog(mLanguage.GetText("RestartMeterNotConnected"), mLanguage.GetText("RestartMeterNotConnectedHeader"), MessageBoxButton.OK);
                 }
             }
             catch (Exception ex)
