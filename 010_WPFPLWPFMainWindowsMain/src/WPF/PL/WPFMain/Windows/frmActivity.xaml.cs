@@ -50,6 +50,16 @@ namespace WPF.PL.WPFMain.Windows
             }
         }
 
+        private static String CsvField(object value)
+        {
+            String s = value == null ? String.Empty : value.ToString();
+            if (s.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) >= 0)
+            {
+                s = "\"" + s.Replace("\"", "\"\"") + "\"";
+            }
+            return s;
+        }
+
         private void Button_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -71,7 +81,7 @@ namespace WPF.PL.WPFMain.Windows
                         for (int i = 0; i < ActivityEntrys.Count; i++)
                         {
                             String csv = String.Empty;
-                            csv = ActivityEntrys[i].User + "," + ActivityEntrys[i].Data + "," + ActivityEntrys[i].Meter + "," + ActivityEntrys[i].Date.ToString();
+                            csv = CsvField(ActivityEntrys[i].User) + "," + CsvField(ActivityEntrys[i].Data) + "," + CsvField(ActivityEntrys[i].Meter) + "," + CsvField(ActivityEntrys[i].Date);
                             sw.WriteLine(csv);
                         }
                         sw.WriteLine(System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString() + ",,,");
