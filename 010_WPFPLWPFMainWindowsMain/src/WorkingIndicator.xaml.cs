@@ -24,10 +24,6 @@ namespace WPF.PL.WPFMain.Windows.Main {
         {
             InitializeComponent();
 
-            var btnStackPanel = GetTemplateChild("PART_btnStackPanel") as StackPanel;
-            if(btnStackPanel != null) {
-                btnStackPanel.Visibility = Visibility.Collapsed;
-            }
             ShowProgressBar = false;
             ShowCircleIndicator = true;
 
@@ -40,6 +36,11 @@ namespace WPF.PL.WPFMain.Windows.Main {
         public void WorkingIndicator_Loaded(object sender, RoutedEventArgs e)
         {
             try {
+                var btnStackPanel = GetTemplateChild("PART_btnStackPanel") as StackPanel;
+                if(btnStackPanel != null) {
+                    btnStackPanel.Visibility = Visibility.Collapsed;
+                }
+
                 var btnClose = GetTemplateChild("PART_btnClose") as Button;
                 if(btnClose != null) {
                     btnClose.Visibility = Visibility.Collapsed;
@@ -90,7 +91,7 @@ namespace WPF.PL.WPFMain.Windows.Main {
             } else {
                 if(!bShow && btnCancel.Visibility == Visibility.Visible) {
                     btnCancel.Visibility = Visibility.Collapsed;
-                    this.Height -= 35;
+                    this.Height -= 65;
                 }
             }
         }
