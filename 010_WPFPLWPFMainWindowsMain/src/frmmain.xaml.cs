@@ -601,7 +601,7 @@ namespace WPF.PL.WPFMain.Windows.Main
                         Utils.WriteDebug("Asking for Folder: " + foldertoask[0]);
                         currentmeter.Client.ReadDirectory(foldertoask[0]);
                         foldertoask.RemoveAt(0);
-                        meterFolderReadEvent.WaitOne();
+                        if (!meterFolderReadEvent.WaitOne(TimeSpan.FromMinutes(2))) throw new TimeoutException("No answer from the meter");
                         percent = percent + 5;
                         MainWorker.ReportProgress(percent);
 
@@ -609,17 +609,17 @@ namespace WPF.PL.WPFMain.Windows.Main
                     while (foldertoask.Count > 0);
                     currentmeter.Client.FileRead -= new PrireRia.ISS.WPFMMSClient.FileReadCallback(MeterExport_FileRead);
                     currentmeter.Client.FileRead += new PrireRia.ISS.WPFMMSClient.FileReadCallback(MeterExport_FileRead);
-                    increment = totalvalueforfiles / meterdebugfiles.Count;
-                    do
+                    if (meterdebugfiles.Count > 0)
+                        increment = totalvalueforfiles / meterdebugfiles.Count;
+                    while (meterdebugfiles.Count > 0)
                     {
                         Utils.WriteDebug("Asking for File: " + meterdebugfiles[0]);
                         currentmeter.Client.ReadFile(meterdebugfiles[0], null);
                         meterdebugfiles.RemoveAt(0);
-                        meterFolderReadEvent.WaitOne();
+                        if (!meterFolderReadEvent.WaitOne(TimeSpan.FromMinutes(2))) throw new TimeoutException("No answer from the meter");
                         percent = percent + increment;
                         MainWorker.ReportProgress(percent);
                     }
-                    while (meterdebugfiles.Count > 0);
 
                     if (!Directory.Exists(devicefolder))
                         Directory.CreateDirectory(devicefolder);
@@ -793,11 +793,14 @@ namespace WPF.PL.WPFMain.Windows.Main
             {
                 VmdFileNode file = (VmdFileNode)data;
                 meterdebugfilesdata.Add(file);
-                meterFolderReadEvent.Set();
             }
             catch (Exception ex)
             {
                 Utils.WriteException(ex, "");
+            }
+            finally
+            {
+                meterFolderReadEvent.Set();
             }
         }
 
@@ -817,11 +820,14 @@ namespace WPF.PL.WPFMain.Windows.Main
                         meterdebugfiles.Add(basedir + file.Name);
                     }
                 }
-                meterFolderReadEvent.Set();
             }
             catch (Exception ex)
             {
                 Utils.WriteException(ex, "");
+            }
+            finally
+            {
+                meterFolderReadEvent.Set();
             }
         }
         #region Export Debug Info
@@ -913,13 +919,15 @@ namespace WPF.PL.WPFMain.Windows.Main
 
 
                             Utils.WriteDebug("Adding FARC: " + curconfigfolder + "\\NGQ_Standard_2015_04.farc");
-                            zip.Entries.Add(curconfigfolder + "\\NGQ_Standard_2015_04.farc");
+                            if (File.Exists(curconfigfolder + "\\NGQ_Standard_2015_04.farc"))
+                                zip.Entries.Add(curconfigfolder + "\\NGQ_Standard_2015_04.farc");
                             curvalue++;
                             MainWorker.ReportProgress(curvalue);
 
 
                             Utils.WriteDebug("Adding Preferences: " + curconfigfolder + "\\Preferences.xml");
-                            zip.Entries.Add(curconfigfolder + "\\Preferences.xml");
+                            if (File.Exists(curconfigfolder + "\\Preferences.xml"))
+                                zip.Entries.Add(curconfigfolder + "\\Preferences.xml");
                             curvalue++;
                             MainWorker.ReportProgress(curvalue);
 
@@ -965,6 +973,7 @@ namespace WPF.PL.WPFMain.Windows.Main
                     }
                     catch (Exception ex)
                     {
+                        currentexportstatus = ExportStatus.Failed;
                         Utils.WriteException(ex, "");
                     }
                     zip.Close();
@@ -1025,7 +1034,7 @@ namespace WPF.PL.WPFMain.Windows.Main
                 {
                     frmmainworking = new WorkingIndicator
                     {
-                        WindowTitle = SelectedMeter.Name
+                        WindowTitle = SelectedMeter != null ? SelectedMeter.Name : string.Empty
                     };
                     frmmainworking.ShowCancel(false);
                     frmmainworking.Owner = this;
@@ -1513,7 +1522,7 @@ namespace WPF.PL.WPFMain.Windows.Main
                         UpdateDirectoryConfigFiles();
                         UpdateDataBase();
                         Directory.CreateDirectory(datafolder + "\\Configuration");
-                        File.Create(datafolder + "\\Configuration\\InstallUpdated.txt");
+                        File.Create(datafolder + "\\Configuration\\InstallUpdated.txt").Close();
                         updatingindicator.Close();
                     }
                     CleanupBadRecords();
@@ -1596,10 +1605,12 @@ namespace WPF.PL.WPFMain.Windows.Main
             cmd.Parameters.AddWithValue("@row1", rowname ?? string.Empty);
             try
             {
-                SQLiteDataReader reader = cmd.ExecuteReader();
-                while (reader.Read())
+                using (SQLiteDataReader reader = cmd.ExecuteReader())
                 {
-                    existsvalue = Convert.ToInt32(reader[0]);
+                    while (reader.Read())
+                    {
+                        existsvalue = Convert.ToInt32(reader[0]);
+                    }
                 }
                 if (existsvalue == 1)
                 {
@@ -2055,6 +2066,7 @@ namespace WPF.PL.WPFMain.Windows.Main
                         new SQLiteCommand("INSERT INTO TestLimit Values(" + curtestlimitid.ToString() + ", 'AGCLevel_DirectComparison_Test', 2.0, 1.5, 0.66, 0.5, 5.0, NULL)", conn).ExecuteNonQuery();
                     }
                 }
+                reader.Close();
 
                 SQLiteDataReader reader2 = new SQLiteCommand("SELECT ID FROM TestLimits", conn).ExecuteReader();
                 while (reader2.Read())
@@ -2065,6 +2077,7 @@ namespace WPF.PL.WPFMain.Windows.Main
                         new SQLiteCommand("INSERT INTO TestLimit Values(" + curtestlimitid.ToString() + ", 'VelocityPathRatio_Direct_Test', 1.015, 1.005, 0.985, 0.975, 5.0, NULL)", conn).ExecuteNonQuery();
                     }
                 }
+                reader2.Close();
 
                 reader = new SQLiteCommand("SELECT ID FROM ReferenceSet", conn).ExecuteReader();
                 while (reader.Read())
@@ -2075,6 +2088,7 @@ namespace WPF.PL.WPFMain.Windows.Main
                         new SQLiteCommand("INSERT INTO ReferenceSetLimitFactors (ReferenceSet_ID, TestName, AlarmHigh, AlarmLow, WarnHigh, WarnLow, DefaultValue, IsCalculated) VALUES (" + currefsetid.ToString() + " , 'AGCLevel_DirectComparison_Test', 2.0, 0.5, 1.5, 0.66, 0.0, 0)", conn).ExecuteNonQuery();
                     }
                 }
+                reader.Close();
 
                 reader = new SQLiteCommand("SELECT ID FROM ReferenceSet", conn).ExecuteReader();
                 while (reader.Read())
@@ -2085,6 +2099,7 @@ namespace WPF.PL.WPFMain.Windows.Main
                         new SQLiteCommand("INSERT INTO ReferenceSetLimitFactors (ReferenceSet_ID, TestName, AlarmHigh, AlarmLow, WarnHigh, WarnLow, DefaultValue, IsCalculated) VALUES (" + currefsetid.ToString() + " , 'VelocityPathRatio_Direct_Test', 0.02, -0.02, 0.01, -0.01, 0.995, 1)", conn).ExecuteNonQuery();
                     }
                 }
+                reader.Close();
 
                 if (!CheckRowStatus(conn, "TestConfigurationValueNameMap", "TestConfigurationValue_Name", "FreqOutCh1_SetOutAssignFError"))
                 {
@@ -2758,13 +2773,15 @@ namespace WPF.PL.WPFMain.Windows.Main
 
                     if (sourcemeterpath != null)
                     {
-                        for (var dirInfo = new DirectoryInfo(sourcemeterpath); dirInfo.Parent != null; dirInfo = dirInfo.Parent)
+                        bool configfound = false;
+                        for (var dirInfo = new DirectoryInfo(sourcemeterpath); !configfound && dirInfo.Parent != null; dirInfo = dirInfo.Parent)
                         {
                             foreach (var directory in dirInfo.EnumerateDirectories())
                             {
                                 if (directory.Name == "Configuration" && directory.Parent != null)
                                 {
                                     sourcemeterpath = directory.Parent.FullName;
+                                    configfound = true;
                                     break;
                                 }
                             }
