@@ -944,8 +944,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 var freq2 = new Paragraph(mLanguage.GetText("FreqOutput2")) { Font = { Size = 10 } };
                 freq2.Font.SetStyle(iTextSharp.text.Font.BOLD);
 
-                foline.AddCell(new PdfPCell(freq1) { HorizontalAlignment = 0, VerticalAlignment = 1, Border = 0 });
-                foline.AddCell(new PdfPCell(freq2) { HorizontalAlignment = 0, VerticalAlignment = 1, Border = 0 });
+                foline.AddCell(new PdfPCell(freq1) { HorizontalAlignment = 0, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0 });
+                foline.AddCell(new PdfPCell(freq2) { HorizontalAlignment = 0, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0 });
 
                 document.Add(foline);
 
@@ -998,22 +998,22 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 var checksum = new Paragraph(mLanguage.GetText("AFBChecksum")) { Font = { Size = 10 } };
                 checksum.Font.SetStyle(iTextSharp.text.Font.BOLD);
 
-                afb.AddCell(new PdfPCell(param) { HorizontalAlignment = 0, VerticalAlignment = 1, Border = 0, PaddingTop = standardheightdiff });
-                afb.AddCell(new PdfPCell(value) { HorizontalAlignment = 0, VerticalAlignment = 1, Border = 0, PaddingTop = standardheightdiff });
-                afb.AddCell(new PdfPCell(checksum) { HorizontalAlignment = 0, VerticalAlignment = 1, Border = 0, PaddingTop = standardheightdiff });
+                afb.AddCell(new PdfPCell(param) { HorizontalAlignment = 0, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0, PaddingTop = standardheightdiff });
+                afb.AddCell(new PdfPCell(value) { HorizontalAlignment = 0, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0, PaddingTop = standardheightdiff });
+                afb.AddCell(new PdfPCell(checksum) { HorizontalAlignment = 0, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0, PaddingTop = standardheightdiff });
 
                 foreach (var fname in testmanager.Meter.AFBs)
                 {
-                    afb.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(fname.Name)) { Font = { Size = 10 } }) { HorizontalAlignment = 0, VerticalAlignment = 1, Border = 0, PaddingTop = standardheightdiff });
-                    afb.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(fname.Version)) { Font = { Size = 10 } }) { HorizontalAlignment = 0, VerticalAlignment = 1, Border = 0, PaddingTop = standardheightdiff });
-                    afb.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(fname.HexCRC)) { Font = { Size = 10 } }) { HorizontalAlignment = 0, VerticalAlignment = 1, Border = 0, PaddingTop = standardheightdiff });
+                    afb.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(fname.Name)) { Font = { Size = 10 } }) { HorizontalAlignment = 0, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0, PaddingTop = standardheightdiff });
+                    afb.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(fname.Version)) { Font = { Size = 10 } }) { HorizontalAlignment = 0, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0, PaddingTop = standardheightdiff });
+                    afb.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(fname.HexCRC)) { Font = { Size = 10 } }) { HorizontalAlignment = 0, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0, PaddingTop = standardheightdiff });
                 }
 
                 foreach (var fname in testmanager.Meter.SFBs)
                 {
-                    afb.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(fname.Name)) { Font = { Size = 10 } }) { HorizontalAlignment = 0, VerticalAlignment = 1, Border = 0, PaddingTop = standardheightdiff });
-                    afb.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(fname.Version)) { Font = { Size = 10 } }) { HorizontalAlignment = 0, VerticalAlignment = 1, Border = 0, PaddingTop = standardheightdiff });
-                    afb.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(fname.HexCRC)) { Font = { Size = 10 } }) { HorizontalAlignment = 0, VerticalAlignment = 1, Border = 0, PaddingTop = standardheightdiff });
+                    afb.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(fname.Name)) { Font = { Size = 10 } }) { HorizontalAlignment = 0, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0, PaddingTop = standardheightdiff });
+                    afb.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(fname.Version)) { Font = { Size = 10 } }) { HorizontalAlignment = 0, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0, PaddingTop = standardheightdiff });
+                    afb.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(fname.HexCRC)) { Font = { Size = 10 } }) { HorizontalAlignment = 0, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0, PaddingTop = standardheightdiff });
                 }
 
                 indent.Add(afb);
