@@ -196,13 +196,13 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
 
 		private static void CreateProfileCorrTable(int i, PdfPTable profilecortable) {
 			Paragraph labelheader1 = new Paragraph(mLanguage.GetText("Coefficient")) {Font = {Size = 10}};
-			profilecortable.AddCell(new PdfPCell(labelheader1) { HorizontalAlignment = 0, VerticalAlignment = 1, Border = 0 });
+			profilecortable.AddCell(new PdfPCell(labelheader1) { HorizontalAlignment = 0, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0 });
 			Paragraph labelheader2 = new Paragraph(mLanguage.GetText("Axial")) {Font = {Size = 10}};
-			profilecortable.AddCell(new PdfPCell(labelheader2) { HorizontalAlignment = 2, VerticalAlignment = 1, Border = 0 });
+			profilecortable.AddCell(new PdfPCell(labelheader2) { HorizontalAlignment = 2, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0 });
 			Paragraph labelheader3 = new Paragraph(mLanguage.GetText("Swirl")) { Font = { Size = 10 } };
-			profilecortable.AddCell(new PdfPCell(labelheader3) { HorizontalAlignment = 2, VerticalAlignment = 1, Border = 0 });
+			profilecortable.AddCell(new PdfPCell(labelheader3) { HorizontalAlignment = 2, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0 });
 			Paragraph labelheader4 = new Paragraph(mLanguage.GetText("Custom")) { Font = { Size = 10 } };
-			profilecortable.AddCell(new PdfPCell(labelheader4) { HorizontalAlignment = 2, VerticalAlignment = 1, Border = 0 });
+			profilecortable.AddCell(new PdfPCell(labelheader4) { HorizontalAlignment = 2, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0 });
 			for (int c = 1; c <= 6; c++) {
 				//Create P column cell
 				Paragraph labelcol1 = new Paragraph(String.Format("P{0}", c)) {Font = {Size = 10}};
