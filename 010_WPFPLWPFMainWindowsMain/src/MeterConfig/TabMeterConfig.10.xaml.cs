@@ -45,12 +45,15 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             this.LoadPIComboBox(pi, ITFMLabel, ITFMCombo, PIComboType.Combo, true);
             tagname = Utils.Utils.ConvertParNameToTagName(@"NGQIO/IOC/ITempIn/Adj", "I01");
             ParmTreeItem pti = (ParmTreeItem)parmEditor.Parms.Listofparmtreeitems[tagname];
-            this.ITAdjLabel.Content = pti.Name;
-            this.ITAdjLabel.FontWeight = pti.RestartParm;
-            this.LoadIOComboBox(pti, ITAdjCombo, "");
-            this.ITAdjCombo.Tag = pti;
-            this.ITAdjCombo.Foreground = pti.FontColor;
-            if (pti.DefaultValue == "OFF" || pti.DefaultValue == "LS_Off" || pti.DefaultValue == "Unused" || pti.DefaultValue == string.Empty)
+            if (pti != null)
+            {
+                this.ITAdjLabel.Content = pti.Name;
+                this.ITAdjLabel.FontWeight = pti.RestartParm;
+                this.LoadIOComboBox(pti, ITAdjCombo, "");
+                this.ITAdjCombo.Tag = pti;
+                this.ITAdjCombo.Foreground = pti.FontColor;
+            }
+            if (pti == null || pti.DefaultValue == "OFF" || pti.DefaultValue == "LS_Off" || pti.DefaultValue == "Unused" || pti.DefaultValue == string.Empty)
             {
                 this.ITAV1Label.Visibility = Visibility.Collapsed;
                 this.ITMV1Label.Visibility = Visibility.Collapsed;
