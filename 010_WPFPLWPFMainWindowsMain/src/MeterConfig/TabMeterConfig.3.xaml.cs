@@ -293,7 +293,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
             }
             var BPATreeItem = (ParmTreeItem)parmEditor.Parms.Listofparmtreeitems[Utils.Utils.ConvertParNameToTagName("NGQIO/IOC/BPresIn/Adj", "I01")];
             LoadPTICombo(BPATreeItem, BPAdjLabel, BPAdjCombo, PIComboType.IOComboBox);
-            if ((BPATreeItem.DefaultValue == "OFF") || (BPATreeItem.DefaultValue == "LS_Off") || (BPATreeItem.DefaultValue == "Unused") || (BPATreeItem.DefaultValue == string.Empty)) {
+            if ((BPATreeItem == null) || (BPATreeItem.DefaultValue == "OFF") || (BPATreeItem.DefaultValue == "LS_Off") || (BPATreeItem.DefaultValue == "Unused") || (BPATreeItem.DefaultValue == string.Empty)) {
                 BPAV1Label.Visibility = System.Windows.Visibility.Collapsed;
                 BPMV1Label.Visibility = System.Windows.Visibility.Collapsed;
                 BPAV2Label.Visibility = System.Windows.Visibility.Collapsed;
