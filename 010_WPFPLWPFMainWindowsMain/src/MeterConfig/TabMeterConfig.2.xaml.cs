@@ -27,7 +27,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
         {
             try
             {
-                if (DontSave)
+                if (DontSave && (((ComboBox)sender).Items.Count == 0 || ((ComboBox)sender).SelectedItem != null))
                 {
                     parmEditor.Items.Remove(((ParmItem)((ComboBox)sender).Tag));
                     parmEditor.FilesEdited.Remove(((ParmItem)((ComboBox)sender).Tag).ParPath);
