@@ -1574,7 +1574,7 @@ namespace C1.WPF
 				typeof(int),
 				typeof(C1ComboBox),
 				new PropertyMetadata(
-					(int)-1,
+					-1,
 					OnSelectedIndexPropertyChanged
 				)
 			);
@@ -1794,7 +1794,7 @@ namespace C1.WPF
 
 		public object Watermark
 		{
-			get { return (object)GetValue(WatermarkProperty); }
+			get { return GetValue(WatermarkProperty); }
 			set { SetValue(WatermarkProperty, value); }
 		}
 		/// <summary>

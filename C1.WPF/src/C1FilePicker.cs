@@ -357,7 +357,7 @@ namespace C1.WPF
 		/// </summary>
 		public object Watermark
 		{
-			get { return (object)GetValue(WatermarkProperty); }
+			get { return GetValue(WatermarkProperty); }
 			set { SetValue(WatermarkProperty, value); }
 		}
 		public static readonly DependencyProperty WatermarkProperty =
@@ -368,7 +368,7 @@ namespace C1.WPF
 		/// </summary>
 		public object BrowseContent
 		{
-			get { return (object)GetValue(BrowseContentProperty); }
+			get { return GetValue(BrowseContentProperty); }
 			set { SetValue(BrowseContentProperty, value); }
 		}
 		public static readonly DependencyProperty BrowseContentProperty =

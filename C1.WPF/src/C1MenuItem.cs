@@ -1070,7 +1070,7 @@ namespace C1.WPF
         private static void OnCommandParameterPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var control = d as C1MenuItem;
-            var oldValue = (object)e.OldValue;
+            var oldValue = e.OldValue;
             control.OnCommandParameterChanged(oldValue);
         }
         #endregion
@@ -1119,7 +1119,7 @@ namespace C1.WPF
         /// </summary>
         public Object Icon
         {
-            get { return (Object)GetValue(IconProperty); }
+            get { return GetValue(IconProperty); }
             set { SetValue(IconProperty, value); }
         }
 
@@ -1200,7 +1200,7 @@ namespace C1.WPF
         /// </summary>
         public object CommandParameter
         {
-            get { return (object)GetValue(CommandParameterProperty); }
+            get { return GetValue(CommandParameterProperty); }
             set { SetValue(CommandParameterProperty, value); }
         }
 

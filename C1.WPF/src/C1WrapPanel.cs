@@ -213,7 +213,7 @@ namespace C1.WPF
             var ic = Children;
             for (int i = start; i < end; ++i)
             {
-                var child = ic[i] as UIElement;
+                var child = ic[i];
                 if (child != null)
                 {
                     // DesiredSize from the earlier measure pass; only its U part is used, and only

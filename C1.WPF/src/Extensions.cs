@@ -82,7 +82,7 @@ namespace C1.WPF
 
 		internal static void RemoveFromParent( this FrameworkElement elem )
 		{
-			var parent = VisualTreeHelper.GetParent( elem ) as DependencyObject;
+			var parent = VisualTreeHelper.GetParent( elem );
 			if ( elem != null && parent != null )
 			{
 				var panel = parent as Panel;
