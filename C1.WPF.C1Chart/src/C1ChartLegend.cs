@@ -251,7 +251,7 @@ namespace C1.WPF.C1Chart
         /// </summary>
 		public object Title
 		{
-			get { return (object)GetValue(C1ChartLegend.TitleProperty); }
+			get { return GetValue(C1ChartLegend.TitleProperty); }
 			set { SetValue(C1ChartLegend.TitleProperty, value); }
 		}
 

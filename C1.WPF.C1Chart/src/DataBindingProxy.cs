@@ -14,7 +14,7 @@ namespace C1.WPF.C1Chart
         public static readonly DependencyProperty ObjectProperty = Utils.CreateProperty("Object", typeof(object), typeof(DataBindingProxy));
         public object Object
         {
-            get { return (object)GetValue(ObjectProperty); }
+            get { return GetValue(ObjectProperty); }
             set { SetValue(ObjectProperty, value); }
         }
 

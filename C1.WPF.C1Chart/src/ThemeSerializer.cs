@@ -22,7 +22,7 @@ namespace C1.WPF.C1Chart
             ThemeInfo[] themes = Themes.GetAvailableThemes();
             foreach (ThemeInfo theme in themes)
             {
-                if (theme.DisplayName == (string)value)
+                if (theme.DisplayName == value)
                     return true;
             }
 
@@ -40,7 +40,7 @@ namespace C1.WPF.C1Chart
             ThemeInfo[] themes = Themes.GetAvailableThemes();
             foreach (ThemeInfo theme in themes)
             {
-                if (theme.DisplayName == (string)value)
+                if (theme.DisplayName == value)
                     return theme.Theme;
             }
 
