@@ -64,8 +64,7 @@ namespace C1.WPF.C1Chart
 			C1ChartLegend legend = (C1ChartLegend)d;
 			if (legend.DataContext is C1Chart)
 			{
-				object o = ((C1Chart)legend.DataContext).ActiveTheme["C1Chart_LegendForeground_Brush"];
-				return o;
+				return ((C1Chart)legend.DataContext).ActiveTheme["C1Chart_LegendForeground_Brush"];
 			}
 			return baseValue;
 		}

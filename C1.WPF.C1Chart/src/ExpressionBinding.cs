@@ -95,8 +95,7 @@ namespace C1.WPF.C1Chart
 
 		object EvaluateExpression(object datum)
 		{
-			object result = _evaluator.Get(datum);
-			return result;
+			return _evaluator.Get(datum);
 		}
 		
 		PropertyInfo FindProperty(object target, string name)
