@@ -58,21 +58,21 @@ namespace C1.WPF.C1Chart
 
         public Point GetP(double t)
         {
-            int num = (int)t;
-            if (num < 0)
+            int segment = (int)t;
+            if (segment < 0)
             {
-                num = 0;
+                segment = 0;
             }
 
-            if (num > nCount - 2)
+            if (segment > nCount - 2)
             {
-                num = nCount - 2;
+                segment = nCount - 2;
             }
 
             Point result = default(Point);
-            double num2 = t - (double)num;
-            result.X = ((cubic[num].X * num2 + quadratic[num].X) * num2 + linear[num].X) * num2 + constant[num].X;
-            result.Y = ((cubic[num].Y * num2 + quadratic[num].Y) * num2 + linear[num].Y) * num2 + constant[num].Y;
+            double fraction = t - (double)segment;
+            result.X = ((cubic[segment].X * fraction + quadratic[segment].X) * fraction + linear[segment].X) * fraction + constant[segment].X;
+            result.Y = ((cubic[segment].Y * fraction + quadratic[segment].Y) * fraction + linear[segment].Y) * fraction + constant[segment].Y;
             return result;
         }
 
@@ -81,23 +81,23 @@ namespace C1.WPF.C1Chart
             List<Point> list = new List<Point>();
             Point p = GetP(0.0);
             list.Add(p);
-            double num = (double)nCount * 0.002;
-            double num2 = num;
+            double step = (double)nCount * 0.002;
+            double t = step;
             while (true)
             {
-                Point p2 = GetP(num2);
+                Point p2 = GetP(t);
                 if (Math.Abs(p.X - p2.X) >= 1.0 || Math.Abs(p.Y - p2.Y) >= 1.0)
                 {
                     list.Add(p2);
                     p = p2;
                 }
 
-                if (num2 > (double)(nCount - 1))
+                if (t > (double)(nCount - 1))
                 {
                     break;
                 }
 
-                num2 += num;
+                t += step;
             }
 
             return list.ToArray();
@@ -108,23 +108,23 @@ namespace C1.WPF.C1Chart
             PointCollection pointCollection = new PointCollection();
             Point point = GetP(0.0);
             pointCollection.Add(point);
-            double num = (double)nCount * 0.002;
-            double num2 = num;
+            double step = (double)nCount * 0.002;
+            double t = step;
             while (true)
             {
-                Point item = GetP(num2);
+                Point item = GetP(t);
                 if (Math.Abs(point.X - item.X) >= 1.0 || Math.Abs(point.Y - item.Y) >= 1.0)
                 {
                     pointCollection.Add(item);
                     point = item;
                 }
 
-                if (num2 > (double)(nCount - 1))
+                if (t > (double)(nCount - 1))
                 {
                     break;
                 }
 
-                num2 += num;
+                t += step;
             }
 
             return pointCollection;
