@@ -88,7 +88,7 @@ using System.Windows.Controls;
                     {
                         if (ReferenceEquals(owner.SelectedItem, this))
                         {
-                            owner.SelectedIndex = -1;
+                            owner.SelectedIndex = C1ComboBox.NOTHING_SELECTED_INDEX;
                         }
                     }
                 }

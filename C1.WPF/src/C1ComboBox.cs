@@ -107,7 +107,7 @@ namespace C1.WPF
         private bool _setting = false;
 		internal bool _isSettingText = false;
 
-		private int _desiredIndex = -1;
+		private int _desiredIndex = NOTHING_SELECTED_INDEX;
 		private int lastDelete = 2;
 
 		private C1ComboBoxItemConverterBridge _myConverterBridge;
@@ -1574,7 +1574,7 @@ namespace C1.WPF
 				typeof(int),
 				typeof(C1ComboBox),
 				new PropertyMetadata(
-					-1,
+					NOTHING_SELECTED_INDEX,
 					OnSelectedIndexPropertyChanged
 				)
 			);
