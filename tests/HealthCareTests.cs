@@ -10,7 +10,7 @@ using Xunit;
 namespace GasFlowMeters.Tests
 {
     /// <summary>
-    /// Health care (issue 17) where it runs without WPF: the classes of its jobs (test managers, results,
+    /// Health care where it runs without WPF: the classes of its jobs (test managers, results,
     /// gas composition, reference cases) hold the WPF language manager and load only under WPF, so what is
     /// tested here is the database model they write through.
     /// </summary>

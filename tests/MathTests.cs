@@ -9,7 +9,7 @@ using HealthPerformance = Midafen.Lib.Math.Product.Usm.Health.Performance;
 
 namespace GasFlowMeters.Tests
 {
-    // Midafen.Lib.Math through the first commit's own Test() methods (their references), on the Elm.dll stand-in.
+    // Midafen.Lib.Math through its own Test() methods (their references), on the Elm.dll stand-in.
     public class MathTests
     {
         static void AllTrue(params Func<List<string>>[] tests)
