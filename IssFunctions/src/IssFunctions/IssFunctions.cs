@@ -203,20 +203,20 @@ namespace IssFunctions
                     throw new ArgumentException("SetReset(Sr) has to few values.");
                 }
 
-                double resetValue = doubles[2];
+                double heldValue = doubles[2];
 
-                bool bReset = !(doubles[0] == 0);
+                bool bSet = !(doubles[0] == 0);
                 if (doubles[1] != 0)
                 {
                     return 0.0;
                 }
 
-                if (bReset)
+                if (bSet)
                 {
                     return 1.0;
                 }
 
-                return resetValue;
+                return heldValue;
             }
             catch (Exception)
             {
