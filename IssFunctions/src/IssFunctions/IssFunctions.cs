@@ -177,13 +177,11 @@ namespace IssFunctions
             {
                 if (parameters.Count == 0)
                 {
-                    DateTime dateTime = DateTime.Now;
-                    return dateTime.ToString();
+                    return DateTime.Now.ToString();
                 }
                 else
                 {
-                    DateTime dateTime = DateTime.Now;
-                    return dateTime.ToString(parameters[0].ToString());
+                    return DateTime.Now.ToString(parameters[0].ToString());
                 }
             }
             catch (Exception)
