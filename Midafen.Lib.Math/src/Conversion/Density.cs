@@ -119,7 +119,7 @@ namespace Midafen.Lib.Math.Conversion
             }
             catch (MathException ex)
             {
-                returnValues.Add((ex.error == 0).ToString());
+                returnValues.Add((ex.error == (int)Error.None).ToString());
             }
             catch (Exception)
             {
@@ -135,7 +135,7 @@ namespace Midafen.Lib.Math.Conversion
             }
             catch (MathException ex)
             {
-                returnValues.Add((ex.error == 1).ToString());
+                returnValues.Add((ex.error == (int)Error.UnitFrom).ToString());
             }
             catch (Exception)
             {

@@ -106,7 +106,7 @@ namespace Midafen.Lib.Math.Conversion
             }
             catch (MathException me)
             {
-                outputValues.Add((me.error == 0).ToString());
+                outputValues.Add((me.error == (int)Error.None).ToString());
             }
             catch (Exception)
             {
@@ -119,7 +119,7 @@ namespace Midafen.Lib.Math.Conversion
             }
             catch (MathException me)
             {
-                outputValues.Add((me.error == 1).ToString());
+                outputValues.Add((me.error == (int)Error.UnitFrom).ToString());
             }
             catch (Exception)
             {

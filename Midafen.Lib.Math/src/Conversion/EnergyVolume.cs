@@ -50,7 +50,7 @@ namespace Midafen.Lib.Math.Conversion
 			{
 				// Convert throws only for nonzero codes, so reaching this branch always records
 				// False.
-				ret.Add((ex.error == 0).ToString());
+				ret.Add((ex.error == (int)Error.None).ToString());
 			}
 			catch (Exception)
 			{
@@ -66,7 +66,7 @@ namespace Midafen.Lib.Math.Conversion
 			}
 			catch (MathException ex)
 			{
-				ret.Add((ex.error == 1).ToString());
+				ret.Add((ex.error == (int)Error.UnitFrom).ToString());
 			}
 			catch (Exception)
 			{

@@ -131,7 +131,7 @@ namespace Midafen.Lib.Math.Conversion
             }
             catch (MathException ex)
             {
-                returnValues.Add((ex.error == 0).ToString());
+                returnValues.Add((ex.error == (int)Error.None).ToString());
             }
             catch (Exception)
             {
@@ -147,7 +147,7 @@ namespace Midafen.Lib.Math.Conversion
             }
             catch (MathException ex)
             {
-                returnValues.Add((ex.error == 1).ToString());
+                returnValues.Add((ex.error == (int)Error.UnitFrom).ToString());
             }
             catch (Exception)
             {

@@ -251,7 +251,7 @@ namespace Midafen.Lib.Math.Conversion
             }
             catch (MathException ex)
             {
-                returnValues.Add((ex.error == 0).ToString());
+                returnValues.Add((ex.error == (int)Error.None).ToString());
             }
             catch (Exception)
             {
@@ -267,7 +267,7 @@ namespace Midafen.Lib.Math.Conversion
             }
             catch (MathException ex)
             {
-                returnValues.Add((ex.error == 1).ToString());
+                returnValues.Add((ex.error == (int)Error.UnitFrom).ToString());
             }
             catch (Exception)
             {
@@ -283,7 +283,7 @@ namespace Midafen.Lib.Math.Conversion
             }
             catch (MathException ex)
             {
-                returnValues.Add((ex.error == 0).ToString());
+                returnValues.Add((ex.error == (int)Error.None).ToString());
             }
             catch (Exception)
             {
@@ -299,7 +299,7 @@ namespace Midafen.Lib.Math.Conversion
             }
             catch (MathException ex)
             {
-                returnValues.Add((ex.error == 3).ToString());
+                returnValues.Add((ex.error == (int)Error.UnitAtmosphere).ToString());
             }
             catch (Exception)
             {
@@ -315,7 +315,7 @@ namespace Midafen.Lib.Math.Conversion
             }
             catch (MathException ex)
             {
-                returnValues.Add((ex.error == 0).ToString());
+                returnValues.Add((ex.error == (int)Error.None).ToString());
             }
             catch (Exception)
             {
@@ -331,7 +331,7 @@ namespace Midafen.Lib.Math.Conversion
             }
             catch (MathException ex)
             {
-                returnValues.Add((ex.error == 3).ToString());
+                returnValues.Add((ex.error == (int)Error.UnitAtmosphere).ToString());
             }
             catch (Exception)
             {

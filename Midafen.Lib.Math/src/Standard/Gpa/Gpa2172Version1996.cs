@@ -125,7 +125,7 @@ namespace Midafen.Lib.Math.Standard.Gpa
 			catch (MathException ex)
 			{
 				// Calculate throws only for nonzero codes, so this branch always records False.
-				ret.Add((ex.error == 0).ToString());
+				ret.Add((ex.error == (int)Error.None).ToString());
 			}
 			catch (Exception)
 			{
@@ -154,7 +154,7 @@ namespace Midafen.Lib.Math.Standard.Gpa
 			}
 			catch (MathException ex)
 			{
-				ret.Add((ex.error == 2).ToString());
+				ret.Add((ex.error == (int)Error.MolarFractionsTotal).ToString());
 			}
 			catch (Exception)
 			{

@@ -434,7 +434,7 @@ namespace Midafen.Lib.Math.Standard.Iso
             {
                 // In this valid case, a MathException counts as True only if its code is 0; any
                 // other exception is recorded as "exception".
-                outputValues.Add((me.error == 0).ToString());
+                outputValues.Add((me.error == (int)Error.None).ToString());
             }
             catch (Exception)
             {
@@ -488,7 +488,7 @@ namespace Midafen.Lib.Math.Standard.Iso
             catch (MathException me)
             {
                 // True only when the exception carries code 1, the HeatingValueTemperature error.
-                outputValues.Add((me.error == 1).ToString());
+                outputValues.Add((me.error == (int)Error.HeatingValueTemperature).ToString());
             }
             catch (Exception)
             {

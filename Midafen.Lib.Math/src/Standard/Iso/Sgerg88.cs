@@ -95,7 +95,7 @@ namespace Midafen.Lib.Math.Standard.Iso
 			catch (MathException ex)
 			{
 				// Calculate throws only for nonzero codes, so this branch always records False.
-				ret.Add((ex.error == 0).ToString());
+				ret.Add((ex.error == (int)Error.None).ToString());
 			}
 			catch (Exception)
 			{
@@ -113,7 +113,7 @@ namespace Midafen.Lib.Math.Standard.Iso
 			}
 			catch (MathException ex)
 			{
-				ret.Add((ex.error == 1).ToString());
+				ret.Add((ex.error == (int)Error.Temperature).ToString());
 			}
 			catch (Exception)
 			{
