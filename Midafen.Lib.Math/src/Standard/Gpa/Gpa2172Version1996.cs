@@ -91,14 +91,14 @@ namespace Midafen.Lib.Math.Standard.Gpa
 				Array.Clear(molarFraction, 0, molarFraction.Length);
 				// Indices 0 to 7 are Methane through NHexane; together with helium, nitrogen and
 				// carbon dioxide the fractions sum to 0.9763 + 0.0003 + 0.0032 + 0.0202 = 1.0000.
-				molarFraction[0] = 0.8302;
-				molarFraction[1] = 0.0745;
-				molarFraction[2] = 0.0439;
-				molarFraction[3] = 0.0083;
-				molarFraction[4] = 0.0108;
-				molarFraction[5] = 0.0031;
-				molarFraction[6] = 0.0025;
-				molarFraction[7] = 0.0030;
+				molarFraction[(int)GasComponent.Methane] = 0.8302;
+				molarFraction[(int)GasComponent.Ethane] = 0.0745;
+				molarFraction[(int)GasComponent.Propane] = 0.0439;
+				molarFraction[(int)GasComponent.IButane] = 0.0083;
+				molarFraction[(int)GasComponent.NButane] = 0.0108;
+				molarFraction[(int)GasComponent.IPentane] = 0.0031;
+				molarFraction[(int)GasComponent.NPentane] = 0.0025;
+				molarFraction[(int)GasComponent.NHexane] = 0.0030;
 				molarFraction[(int)GasComponent.Helium] = 0.0003;
 				molarFraction[(int)GasComponent.Nitrogen] = 0.0032;
 				molarFraction[(int)GasComponent.CarbonDioxide] = 0.0202;
