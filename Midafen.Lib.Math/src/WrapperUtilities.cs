@@ -36,13 +36,9 @@ namespace Midafen.Lib.Math
         //  -----------------------------------------------------------------------------
         public static double Round(double value, int precision)
         {
-            double retVal;
-
             // Scales, adds 0.5 and takes the floor: 0.009384 at 5 places
             // becomes 938.4, then 938.9, then 938, then 0.00938.
-            retVal = System.Math.Floor((value * System.Math.Pow(10, precision)) + 0.5) / System.Math.Pow(10, precision);
-
-            return retVal;
+            return System.Math.Floor((value * System.Math.Pow(10, precision)) + 0.5) / System.Math.Pow(10, precision);
         }    
     }
 }

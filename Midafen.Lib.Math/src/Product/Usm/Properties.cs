@@ -42,23 +42,17 @@ namespace Midafen.Lib.Math.Product.Usm
         /// </summary>
         public static short AxialPaths(short numberOfPaths)
         {
-            short axialPaths = Elm_Product_Usm_Properties_AxialPaths(numberOfPaths);
-            
-            return axialPaths;
+            return Elm_Product_Usm_Properties_AxialPaths(numberOfPaths);
         }
 
         public static short SwirlPaths(short numberOfPaths)
         {
-            short swirlPaths = Elm_Product_Usm_Properties_SwirlPaths(numberOfPaths);
-
-            return swirlPaths;
+            return Elm_Product_Usm_Properties_SwirlPaths(numberOfPaths);
         }
 
         public static short HalfSquarePaths(short numberOfPaths)
         {
-            short halfSquarePaths = Elm_Product_Usm_Properties_HalfSquarePaths(numberOfPaths);
-
-            return halfSquarePaths;
+            return Elm_Product_Usm_Properties_HalfSquarePaths(numberOfPaths);
         }
 
         /// <summary>
@@ -80,8 +74,7 @@ namespace Midafen.Lib.Math.Product.Usm
 
             if (calcOk)
             {    
-                OutputParameters outPar = new OutputParameters(outParStruct);
-                return outPar;
+                return new OutputParameters(outParStruct);
             }
             else
             {

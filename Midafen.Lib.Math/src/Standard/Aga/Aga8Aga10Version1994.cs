@@ -244,8 +244,7 @@ namespace Midafen.Lib.Math.Standard.Aga
 		/// </summary>
 		public static Error CalculateAga8NoEx(ref InputParametersStruct inParStruct, out OutputParametersStruct outParStruct)
 		{
-			Error err = Elm_Standard_Aga_Aga8Aga10Version1994_CalculateAga8(ref inParStruct, out outParStruct);
-			return err;
+			return Elm_Standard_Aga_Aga8Aga10Version1994_CalculateAga8(ref inParStruct, out outParStruct);
 		}
 
 		/// <summary>
@@ -274,8 +273,7 @@ namespace Midafen.Lib.Math.Standard.Aga
 			{
 				throw new MathException("Elm_Standard_Aga_Aga8Aga10Version1994_CalculateAga8", err.ToString(), (int)err);
 			}
-			OutputParameters outPar = new OutputParameters(outParStruct);
-			return outPar;
+			return new OutputParameters(outParStruct);
 		}
 
 		/// <summary>
@@ -283,8 +281,7 @@ namespace Midafen.Lib.Math.Standard.Aga
 		/// </summary>
 		public static Error CalculateAga10NoEx(ref InputParametersStruct inParStruct, out OutputParametersStruct outParStruct)
 		{
-			Error err = Elm_Standard_Aga_Aga8Aga10Version1994_CalculateAga10(ref inParStruct, out outParStruct);
-			return err;
+			return Elm_Standard_Aga_Aga8Aga10Version1994_CalculateAga10(ref inParStruct, out outParStruct);
 		}
 
 		/// <summary>
@@ -312,8 +309,7 @@ namespace Midafen.Lib.Math.Standard.Aga
 			{
 				throw new MathException("Elm_Standard_Aga_Aga8Aga10Version1994_CalculateAga10", err.ToString(), (int)err);
 			}
-			OutputParameters outPar = new OutputParameters(outParStruct);
-			return outPar;
+			return new OutputParameters(outParStruct);
 		}
 
 		/// <summary>

@@ -37,9 +37,7 @@ namespace Midafen.Lib.Math.Standard.Iso
             ref InputParametersStruct inParStruct,
             out OutputParametersStruct outParStruct)
         {
-            Error retVal = Elm_Standard_Iso_Iso6976Version1995_Calculate(ref inParStruct, out outParStruct);
-
-            return retVal;
+            return Elm_Standard_Iso_Iso6976Version1995_Calculate(ref inParStruct, out outParStruct);
         }
 
         /// <summary>
@@ -88,8 +86,7 @@ namespace Midafen.Lib.Math.Standard.Iso
             
             // Wrapping happens only after a None result, so a returned object always holds a
             // completed calculation and this overload never returns null.
-            OutputParameters outPar = new OutputParameters(outParStruct);
-            return outPar;
+            return new OutputParameters(outParStruct);
         }
 
         #endregion
