@@ -106,7 +106,7 @@ namespace Midafen.Lib.Math
 			result.Add(IsNan(Double.NaN).ToString());
 			result.Add(IsPosInf(Double.PositiveInfinity).ToString());
 			result.Add(IsNegInf(Double.NegativeInfinity).ToString());
-			result.Add(IsInvalid(Double.NaN).ToString().ToString());
+			result.Add(IsInvalid(Double.NaN).ToString());
 			result.Add(IsInvalid(Double.PositiveInfinity).ToString());
 			result.Add(IsInvalid(Double.NegativeInfinity).ToString());
 			return result;
