@@ -28,13 +28,11 @@ namespace Midafen.Lib.Math.Conversion
 
         public static Error ConvertNoEx(double energyFrom, Unit unitFrom, Unit unitTo, out double energyTo)
         {
-            Error retVal = Elm_Conversion_Energy_Convert(
+            return Elm_Conversion_Energy_Convert(
                 energyFrom,
                 unitFrom,
                 unitTo,
                 out energyTo);
-
-            return retVal;
         }
 
         public static double Convert(double energyFrom, Unit unitFrom, Unit unitTo)
