@@ -107,8 +107,7 @@ namespace Midafen.Lib.Math.Product.Usm.Health
 
             returnValues.Add((WrapperUtilities.IsExpected(CalculateType3(1), 1)).ToString());
 
-            double mValue = Double.NaN;
-            returnValues.Add((WrapperUtilities.IsExpected(Calculate(34, 400, 500, mValue), 0.8)).ToString());
+            returnValues.Add((WrapperUtilities.IsExpected(Calculate(34, 400, 500, Double.NaN), 0.8)).ToString());
             return returnValues;
         }
     }
