@@ -670,8 +670,8 @@ namespace IssFunctions
                 List<double> values = GetDoublesList(parameters);
                 short npaths = Convert.ToInt16(values[0]);
                 short sensorConfiguration = Convert.ToInt16(values[1]);
-                double[] noisePathBackground = values.GetRange(2, npaths).ToArray();
-                return DciMath.Product.Usm.Health.SwirlAngle.Calculate(values.GetRange(10, npaths).ToArray(), noisePathBackground, npaths, sensorConfiguration);
+                double[] soundBeamAngle = values.GetRange(2, npaths).ToArray();
+                return DciMath.Product.Usm.Health.SwirlAngle.Calculate(values.GetRange(10, npaths).ToArray(), soundBeamAngle, npaths, sensorConfiguration);
             }
             catch (Exception)
             {
