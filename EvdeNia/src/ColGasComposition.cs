@@ -281,7 +281,7 @@ namespace EvdeNia
         /// throws InvalidOperationException when nothing matches.
         /// </summary>
         public ClsGasComponent Item(string name)
-            => this.Cast<ClsGasComponent>().Where(gc => gc.ComponentName == name)
+            => this.Where(gc => gc.ComponentName == name)
                 .First();
 
         /// <summary>

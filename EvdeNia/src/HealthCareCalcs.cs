@@ -73,7 +73,7 @@ namespace EvdeNia
                 for (var i = 0; i < array.Length; i++)
                     sum += array[i];
 
-                avg = (double) sum/array.Length;
+                avg = sum/array.Length;
             }
 
             return avg;

@@ -287,7 +287,7 @@ namespace EvdeNia
                     limitIDs[0] = rs.TestLimits_ID.Value;
                     if (rs.VOGStdDev.HasValue)
                     {
-                        VOGStdDev[0] = (double)rs.VOGStdDev.Value;
+                        VOGStdDev[0] = rs.VOGStdDev.Value;
                     }
                     vogsOut[0] = rs.VOG;
                     low = true;
@@ -315,7 +315,7 @@ namespace EvdeNia
                     limitIDs[1] = rs.TestLimits_ID.Value;
                     if (rs.VOGStdDev.HasValue)
                     {
-                        VOGStdDev[1] = (double)rs.VOGStdDev.Value;
+                        VOGStdDev[1] = rs.VOGStdDev.Value;
                     }
                     vogsOut[1] = rs.VOG;
                 }
