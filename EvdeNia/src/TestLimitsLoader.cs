@@ -107,22 +107,22 @@ namespace EvdeNia
                 }
             }
             VOGStdDevLimit = 0;
-            double[] vogsOut = new double[2];
+            double[] limitVogStdDevs = new double[2];
             newLimitsID = 0;
             if (refCase != null)
             {
                 mTestLimits = new SerializableHashtable<String, HealthCareLimits>();
-                double[] vogsOut1 = new double[2];
-                long[] limitIDs = GetTestLimitsFromReferenceCaseAndVOG(refCase, vog, vogsOut1, vogsOut);
+                double[] limitVogs = new double[2];
+                long[] limitIDs = GetTestLimitsFromReferenceCaseAndVOG(refCase, vog, limitVogs, limitVogStdDevs);
                 //two limit sets
                 long limitIDOne = limitIDs[0];
                 long limitIDTwo = limitIDs[1];
                 if (limitIDTwo == -1)
                 {
                     limitIDTwo = limitIDOne;
-                    vogsOut[1] = vogsOut[0];
+                    limitVogStdDevs[1] = limitVogStdDevs[0];
                 }
-                VOGStdDevLimit = vogsOut.Average();
+                VOGStdDevLimit = limitVogStdDevs.Average();
 
                 SerializableHashtable<String, HealthCareLimits> defaultLimits = GetDefaultLimits(mce, refCase.CaseType, meter);
                 List<TestLimit> limits1 = mce.TestLimits.Where(tl => tl.TestLimits_ID == limitIDOne).ToList();
@@ -162,10 +162,10 @@ namespace EvdeNia
                         mce.HealthCareTests.Single(hct => hct.TestName.Trim() == sTestName).IsReferenceTest == 0))
                     {
 
-                        lowLimit = GetInterpolatedLimit(vogsOut1[0], vogsOut1[1], limits1[i].AlarmLow, limit2.AlarmLow, vog);
-                        lowWarn = GetInterpolatedLimit(vogsOut1[0], vogsOut1[1], limits1[i].WarnLow, limit2.WarnLow, vog);
-                        highLimit = GetInterpolatedLimit(vogsOut1[0], vogsOut1[1], limits1[i].AlarmHigh, limit2.AlarmHigh, vog);
-                        highWarn = GetInterpolatedLimit(vogsOut1[0], vogsOut1[1], limits1[i].WarnHigh, limit2.WarnHigh, vog);
+                        lowLimit = GetInterpolatedLimit(limitVogs[0], limitVogs[1], limits1[i].AlarmLow, limit2.AlarmLow, vog);
+                        lowWarn = GetInterpolatedLimit(limitVogs[0], limitVogs[1], limits1[i].WarnLow, limit2.WarnLow, vog);
+                        highLimit = GetInterpolatedLimit(limitVogs[0], limitVogs[1], limits1[i].AlarmHigh, limit2.AlarmHigh, vog);
+                        highWarn = GetInterpolatedLimit(limitVogs[0], limitVogs[1], limits1[i].WarnHigh, limit2.WarnHigh, vog);
                     }
                     else
                     {
