@@ -259,11 +259,11 @@ namespace EvdeNia
             ConvertResultsInfinityToNaN();
         }
 
-        private double CalculateProfileFactor(int[] numPaths, int[] denomPaths, string limitname)
+        private double CalculateProfileFactor(int[] numeratorPaths, int[] denomPaths, string limitname)
         {
             double result = 0.0;
             this.Limits.Add(this.TestManager.TestLimits[limitname]);
-            double numPathsVOG = this.GetPathsVOGAverage(numPaths);
+            double numeratorPathsVOG = this.GetPathsVOGAverage(numeratorPaths);
             double denPathsVOG = this.GetPathsVOGAverage(denomPaths);
             if (this.MinVelocity)
             {
@@ -271,7 +271,7 @@ namespace EvdeNia
             }
             else
             {
-                result = numPathsVOG / denPathsVOG;
+                result = numeratorPathsVOG / denPathsVOG;
             }
 
             return result;
