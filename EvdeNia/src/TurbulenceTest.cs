@@ -56,12 +56,12 @@ namespace EvdeNia
                     if (TestManager.IsGoodPath(count))
                     {
                         goodpaths++;
-                        var paths = CalculateTurbulence(count);
-                        lstCalculatedResults.Add(paths);
+                        var turbulence = CalculateTurbulence(count);
+                        lstCalculatedResults.Add(turbulence);
                         lstResultNames.Add(TestManager.PathConfigurations.Paths[count].PathLabel);
 
                         //Setup suboutcome
-                        BuildOutcome(string.Format("path {0}", count + 1), paths, Limits[0], count,MinVelocity);
+                        BuildOutcome(string.Format("path {0}", count + 1), turbulence, Limits[0], count,MinVelocity);
                     }
                     else
                     {
