@@ -110,9 +110,7 @@ namespace EvdeNia
             // stdev of the array
             var stdDevOfVelocity = Utils.CalcStdDev(velocityprofiletemp);
 
-            var result = MinVelocity ? (Limits[Limits.Count - 1].HighWarning + Limits[Limits.Count - 1].LowWarning)/2 : ((stdDevOfVelocity / Math.Abs(averagevelocity)) * 100);
-
-            return result;
+            return MinVelocity ? (Limits[Limits.Count - 1].HighWarning + Limits[Limits.Count - 1].LowWarning)/2 : ((stdDevOfVelocity / Math.Abs(averagevelocity)) * 100);
         }
     }
 }
