@@ -217,8 +217,7 @@ namespace EvdeNia
             var vogDifferences = Math.Abs(cwVog - ccwVog);
             var vogAverages = Math.Abs((cwVog + ccwVog) / 2);
 
-            var swirlAngle = (180 / Math.PI) * Math.Atan(1 / Math.Sqrt(2 * Math.Tan(this.BeamAngle)) * (vogDifferences / vogAverages));
-            return swirlAngle;
+            return (180 / Math.PI) * Math.Atan(1 / Math.Sqrt(2 * Math.Tan(this.BeamAngle)) * (vogDifferences / vogAverages));
         }
     }
 }
