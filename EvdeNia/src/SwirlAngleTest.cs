@@ -80,7 +80,7 @@ namespace EvdeNia
             foreach (int path in arrPaths)
             {
                 string tagName = string.Format("MeasAppl$I0{0}$Diagnostics$VoGpath$Path_{1}$Val", ionumber, path + 1);
-                WPFIssTagAccumulator acc = accsVOG.Single(WPFIssTagAccumulator => WPFIssTagAccumulator.Name == tagName);
+                WPFIssTagAccumulator acc = accsVOG.Single(a => a.Name == tagName);
                 if (acc.LastValue < 1000000)
                 {
                     accum += acc.LastValue;
