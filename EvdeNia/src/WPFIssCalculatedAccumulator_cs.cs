@@ -161,10 +161,10 @@ namespace EvdeNia
             var count = 0;
             foreach (var path in arrPaths)
             {
-                var WPFIssTagAccumulator = lstAccumulators[path];
-                if (WPFIssTagAccumulator.LastValue < 1000000)
+                var accumulator = lstAccumulators[path];
+                if (accumulator.LastValue < 1000000)
                 {
-                    vog += WPFIssTagAccumulator.LastValue;
+                    vog += accumulator.LastValue;
                     count++;
                 }
 
