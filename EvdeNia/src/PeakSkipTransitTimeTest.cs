@@ -90,8 +90,7 @@ namespace EvdeNia
         {
             // Tests for calculated accumulator results
             this.mResults = new List<PeakSkipResult>();
-            var vospathlist = (List<WPFIssTagAccumulator>)this.TestManager.CompletedAccumulators["VOS_Test"];
-            this.vospathaccumulator = vospathlist;
+            this.vospathaccumulator = (List<WPFIssTagAccumulator>)this.TestManager.CompletedAccumulators["VOS_Test"];
             this.goodPaths = this.TestManager.GetGoodPaths();
             var swirlPaths = this.TestManager.PathConfigurations.GetSwirlPaths();
             var axPaths = this.TestManager.PathConfigurations.GetAxialPaths();
