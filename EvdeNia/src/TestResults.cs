@@ -406,37 +406,37 @@ namespace EvdeNia
             var FwdVolume = meter.Tags["FwdVolume"];
             var RevVolume = meter.Tags["RevVolume"];
 
-            var tcvMInstalledK = mce.TestConfigurationValues.CreateObject();
-            tcvMInstalledK.TestRun_ID = testRunID;
-            tcvMInstalledK.Label = MeasQLine.Label; 
-            tcvMInstalledK.Name = MeasQLine.GenericName;
-            tcvMInstalledK.Value = Convert.ToDouble(MeasQLine.Value).ToString("N6");
-            tcvMInstalledK.Unit = MeasQLine.Unit;
-            mce.TestConfigurationValues.AddObject(tcvMInstalledK);
+            var tcvMeasQLine = mce.TestConfigurationValues.CreateObject();
+            tcvMeasQLine.TestRun_ID = testRunID;
+            tcvMeasQLine.Label = MeasQLine.Label; 
+            tcvMeasQLine.Name = MeasQLine.GenericName;
+            tcvMeasQLine.Value = Convert.ToDouble(MeasQLine.Value).ToString("N6");
+            tcvMeasQLine.Unit = MeasQLine.Unit;
+            mce.TestConfigurationValues.AddObject(tcvMeasQLine);
 
-            var tcvExpQ = mce.TestConfigurationValues.CreateObject();
-            tcvExpQ.TestRun_ID = testRunID;
-            tcvExpQ.Label = MeasVLine.Label;
-            tcvExpQ.Name = MeasVLine.GenericName;
-            tcvExpQ.Value = Convert.ToDouble(MeasVLine.Value).ToString("N6");
-            tcvExpQ.Unit = MeasVLine.Unit;
-            mce.TestConfigurationValues.AddObject(tcvExpQ);
+            var tcvMeasVLine = mce.TestConfigurationValues.CreateObject();
+            tcvMeasVLine.TestRun_ID = testRunID;
+            tcvMeasVLine.Label = MeasVLine.Label;
+            tcvMeasVLine.Name = MeasVLine.GenericName;
+            tcvMeasVLine.Value = Convert.ToDouble(MeasVLine.Value).ToString("N6");
+            tcvMeasVLine.Unit = MeasVLine.Unit;
+            mce.TestConfigurationValues.AddObject(tcvMeasVLine);
 
-            var tcvExpMCS = mce.TestConfigurationValues.CreateObject();
-            tcvExpMCS.TestRun_ID = testRunID;
-            tcvExpMCS.Label = FwdVolume.Label;
-            tcvExpMCS.Name = FwdVolume.GenericName;
-            tcvExpMCS.Value = Convert.ToDouble(FwdVolume.Value).ToString("N6");
-            tcvExpMCS.Unit = FwdVolume.Unit;
-            mce.TestConfigurationValues.AddObject(tcvExpMCS);
+            var tcvFwdVolume = mce.TestConfigurationValues.CreateObject();
+            tcvFwdVolume.TestRun_ID = testRunID;
+            tcvFwdVolume.Label = FwdVolume.Label;
+            tcvFwdVolume.Name = FwdVolume.GenericName;
+            tcvFwdVolume.Value = Convert.ToDouble(FwdVolume.Value).ToString("N6");
+            tcvFwdVolume.Unit = FwdVolume.Unit;
+            mce.TestConfigurationValues.AddObject(tcvFwdVolume);
 
-            var tcvActualMCS = mce.TestConfigurationValues.CreateObject();
-            tcvActualMCS.TestRun_ID = testRunID;
-            tcvActualMCS.Label = RevVolume.Label;
-            tcvActualMCS.Name = RevVolume.GenericName;
-            tcvActualMCS.Value = Convert.ToDouble(RevVolume.Value).ToString("N6");
-            tcvActualMCS.Unit = RevVolume.Unit;
-            mce.TestConfigurationValues.AddObject(tcvActualMCS); 
+            var tcvRevVolume = mce.TestConfigurationValues.CreateObject();
+            tcvRevVolume.TestRun_ID = testRunID;
+            tcvRevVolume.Label = RevVolume.Label;
+            tcvRevVolume.Name = RevVolume.GenericName;
+            tcvRevVolume.Value = Convert.ToDouble(RevVolume.Value).ToString("N6");
+            tcvRevVolume.Unit = RevVolume.Unit;
+            mce.TestConfigurationValues.AddObject(tcvRevVolume); 
         }
 
         // Calculates the outcome of the overall test based on the
