@@ -723,9 +723,8 @@ namespace EvdeNia
             List<string> writtenValues = new List<string>();
 
             ptm.LoadUnitNameTable();
-            foreach (var t in configuration)
+            foreach (var tag in configuration)
             {
-                var tag = t;
                 if (writtenValues.Contains(tag.GenericName))
                     continue;
                
@@ -1281,9 +1280,8 @@ namespace EvdeNia
             {
                 if (accumulator.Value.GetType() == typeof(List<WPFIssTagAccumulator>))
                 {
-                    foreach (var wPFIssTagAccumulator in (List<WPFIssTagAccumulator>)accumulator.Value)
+                    foreach (var acc in (List<WPFIssTagAccumulator>)accumulator.Value)
                     {
-                        var acc = wPFIssTagAccumulator;
                         for (var i = 0; i < acc.Values.Length; i++)
                         {
                             var tp = mMCE.TestParameters.CreateObject();
