@@ -43,7 +43,7 @@ namespace EvdeNia
             double reducedpres, reducedtemp;
             double XI;
 
-            double[,] CONSTCO2 = {
+            double[,] componentConstants = {
     {190.61, 46.0, .288, 16.043}, {126.22, 33.94, .29,  28.013}, {304.22, 73.77, .274, 44.01}, {305.39, 48.84, .285, 30.069},
     {369.78, 42.46, .281, 44.096}, {647.28, 220.49, .229, 18.015}, {373.22, 87.51, .284, 34.08}, {33.22, 12.97, .305, 2.0159},
     {132.89, 34.96, .295, 28.01}, {154.61, 50.46, .288, 31.999}, {408.11, 36.48, .283, 58.12}, {425.22, 38.0, .274, 58.12},
@@ -52,10 +52,10 @@ namespace EvdeNia
 
             for (int i = 0; i < gasComp.Length; i++)
             {
-                apc = apc + gasComp[i] * CONSTCO2[i, 0];
-                cpc = cpc + gasComp[i] * CONSTCO2[i, 1];
-                epc = epc + gasComp[i] * CONSTCO2[i, 2];
-                omegamix = omegamix + gasComp[i] * CONSTCO2[i, 3];
+                apc = apc + gasComp[i] * componentConstants[i, 0];
+                cpc = cpc + gasComp[i] * componentConstants[i, 1];
+                epc = epc + gasComp[i] * componentConstants[i, 2];
+                omegamix = omegamix + gasComp[i] * componentConstants[i, 3];
 
             }
 
