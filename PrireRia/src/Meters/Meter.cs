@@ -1,5 +1,5 @@
 /*
- * Base of every meter the program manages (010's SonicMeter derives from it; MeterList<MeterT> keeps
+ * Base of every meter the program manages (WPF.PL.WPFMain's SonicMeter derives from it; MeterList<MeterT> keeps
  * them). It holds what the parameter code and the views share: name, address, type, units,
  * preferences, the AFB/SFB lists, the measuring units (SubMeters) and the MMS client with its live
  * tag list. InitMeter creates the client (or takes the log-file client handed in), follows its

@@ -15,7 +15,7 @@ namespace PrireRia.Meters
         Meter_Type_72,
         Meter_Type_73,
         Meter_Type_74,
-        // Named meter types the code uses. Those that the first commit's data ties to a stored code
+        // Named meter types the code uses. Those that the program's data ties to a stored code
         // (the MeterTypes rows of the database upgrade, the report labels) carry it; the codes of the
         // others are not known (see README).
         AMX400 = 100,
