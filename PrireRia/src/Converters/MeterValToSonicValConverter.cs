@@ -25,7 +25,7 @@ namespace PrireRia.Converters
                     curUnits = pi.DefaultUnits[pi.Ph].ToString();
                 }
 
-                switch ((String)pi.SonicUnits)
+                switch (pi.SonicUnits)
                 {
                     case "US":
                         output = Math.Round(ConversionFactors.ConvertFromMeterToUSValue(System.Convert.ToDouble(pi.Val), curUnits, pi.Preferences, pi.Version28, pi.Ph),6).ToString();

@@ -537,7 +537,7 @@ namespace PrireRia.Parm {
         private string LoadXMLElement(string xpath, string element, string newRn = "") {
             string strretnodevalue = string.Empty;
 
-            var xmlnode = (XmlNode)DefFile.SelectSingleNode(xpath);
+            var xmlnode = DefFile.SelectSingleNode(xpath);
             if (xmlnode != null) {
                 foreach (XmlNode node in xmlnode.ChildNodes) {
                     if (node.Name == element) {
@@ -682,7 +682,7 @@ namespace PrireRia.Parm {
                 } else {
                     // we always need to create a node under the parent node even if it is not in the order
                     // because the tree must have an order. this is usually not a problem as they are at the correct location
-                    boss = parent.AppendChild((XmlNode)doc.CreateElement(node));
+                    boss = parent.AppendChild(doc.CreateElement(node));
 
                     SetUserAttribute(boss, temp1, temp2);
                 }

@@ -54,7 +54,7 @@ namespace PrireRia.Utils
 
             if (issTagName.Contains("$Val"))
             {
-                string strAfbNum = GetAfbFromDomName((string)issTagName);
+                string strAfbNum = GetAfbFromDomName(issTagName);
 
                 string[] arrSubDoms = issTagName.Split('$');
 
