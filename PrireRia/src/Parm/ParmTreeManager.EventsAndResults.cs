@@ -359,7 +359,7 @@ namespace PrireRia.Parm {
         }
 
         private ParmTreeItem LoadTemplateArrayParent(ParmTreeItem p, ParmTreeItem templatename = null, int templatenumber = -1) {
-            ParmTreeItem temp2 = new ParmTreeItem();
+            ParmTreeItem child = new ParmTreeItem();
             string _template = string.Empty;
             string labelRef = string.Empty;
             string labelRefPar = string.Empty;
@@ -394,24 +394,24 @@ namespace PrireRia.Parm {
                 }
 
                 if (usage != "Param") {
-                    temp2.ParXPath = PathParsing.CreatePath(p.ParXPath, _template);
-                    temp2.XPath = PathParsing.CreatePath(p.XPath, _template);
-                    temp2.DefPath = DefFile.BaseURI;
-                    temp2.ParPath = p.ParPath;
-                    temp2.Type = type;
-                    temp2.Parent = p;
-                    temp2.Lr = labelRef;
-                    temp2.LrPar = labelRefPar;
-                    temp2.LrParRef = labelRefVar;
-                    temp2.Name = LoadNameLR(temp2.XPath, labelRef);
-                    temp2.Usage = usage;
-                    temp2.SecurityType = p.SecurityType;
+                    child.ParXPath = PathParsing.CreatePath(p.ParXPath, _template);
+                    child.XPath = PathParsing.CreatePath(p.XPath, _template);
+                    child.DefPath = DefFile.BaseURI;
+                    child.ParPath = p.ParPath;
+                    child.Type = type;
+                    child.Parent = p;
+                    child.Lr = labelRef;
+                    child.LrPar = labelRefPar;
+                    child.LrParRef = labelRefVar;
+                    child.Name = LoadNameLR(child.XPath, labelRef);
+                    child.Usage = usage;
+                    child.SecurityType = p.SecurityType;
                     // if the security type is not set, this is a path route reference and the security iss not defined, so try to get securty from reference
-                    if (temp2.SecurityType == string.Empty) {
-                        temp2.SecurityType = FarcManager.GetUsRByPath(temp2.XPath, Meter.Name);
+                    if (child.SecurityType == string.Empty) {
+                        child.SecurityType = FarcManager.GetUsRByPath(child.XPath, Meter.Name);
                     }
-                    temp2.Users = p.Users;
-                    temp2.Enabled = p.Enabled;
+                    child.Users = p.Users;
+                    child.Enabled = p.Enabled;
 
                     // generate the number for this item  - either it is allocated subequently or its template can hint what it should be
                     int tn = templatenumber;
@@ -426,29 +426,29 @@ namespace PrireRia.Parm {
                     }
 
                     if (_template == string.Empty) {
-                        temp2.Name = SetArrayName(temp2.ParXPath, temp2.Name, true, tn);
-                        temp2.ParXPath = ConvertToParXPath(temp2.ParXPath, tn.ToString());
+                        child.Name = SetArrayName(child.ParXPath, child.Name, true, tn);
+                        child.ParXPath = ConvertToParXPath(child.ParXPath, tn.ToString());
                     } else {
                         if (_template.Contains("_x")) {
-                            temp2.Name = SetArrayName(temp2.ParXPath, temp2.Name, true, tn);
-                            temp2.ParXPath = ConvertToParXPath(temp2.ParXPath, tn.ToString());
+                            child.Name = SetArrayName(child.ParXPath, child.Name, true, tn);
+                            child.ParXPath = ConvertToParXPath(child.ParXPath, tn.ToString());
                         } else {
                             if (templatename != null) {
-                                temp2.Name = templatename.Name;
-                                temp2.ParXPath = templatename.ParXPath;
+                                child.Name = templatename.Name;
+                                child.ParXPath = templatename.ParXPath;
                             }
                         }
                     }
 
-                    p.Children.Add(temp2);
+                    p.Children.Add(child);
 
-                    AddToParmTreeItems(temp2);
+                    AddToParmTreeItems(child);
                 } else {
-                    temp2.ParXPath = PathParsing.CreatePath(p.ParXPath, _template);
-                    temp2.XPath = PathParsing.CreatePath(p.XPath, _template);
-                    temp2.DefPath = DefFile.BaseURI;
-                    temp2.ParPath = p.ParPath;
-                    temp2.Usage = usage;
+                    child.ParXPath = PathParsing.CreatePath(p.ParXPath, _template);
+                    child.XPath = PathParsing.CreatePath(p.XPath, _template);
+                    child.DefPath = DefFile.BaseURI;
+                    child.ParPath = p.ParPath;
+                    child.Usage = usage;
                 }
             } catch (Exception ex) {
                 Utils.Utils.WriteException(ex, string.Empty);
@@ -458,7 +458,7 @@ namespace PrireRia.Parm {
                 stream.Dispose();
             }
 
-            return temp2;
+            return child;
         }
 
         private void LoadTemplateParmItem(ParmTreeItem parent, int templatenumber) {
@@ -636,25 +636,25 @@ namespace PrireRia.Parm {
                 List<string> orderofnodes = null;
                 string tagname = Utils.Utils.ConvertParNameToTagName(currentpath, io);
 
-                var temp1 = (ParmTreeItem)this.Listofparmtreeitems[tagname];
+                var treeitem = (ParmTreeItem)this.Listofparmtreeitems[tagname];
 
                 // want to maintain the order, so we add the node according the the location prototyped before it
-                var temp2 = (ParmItem)this.Listofparmitems[tagname];
+                var parmitem = (ParmItem)this.Listofparmitems[tagname];
                 if (livevalue) {
                     tagname = currentpath.Replace("//", "/");
                     tagname = tagname.Remove(tagname.LastIndexOf("/"));
                     tagname = Utils.Utils.ConvertParNameToTagName(tagname, io);
-                    temp1 = (ParmTreeItem)this.Listofparmtreeitems[tagname];
+                    treeitem = (ParmTreeItem)this.Listofparmtreeitems[tagname];
                 }
 
-                if ((temp1 != null) && livevalue) {
-                    orderofnodes = this.OrderOfNodes(temp1, true, false);
-                } else if ((temp1 != null) && (livevalue == false)) {
-                    orderofnodes = this.OrderOfNodes(temp1, false, false);
+                if ((treeitem != null) && livevalue) {
+                    orderofnodes = this.OrderOfNodes(treeitem, true, false);
+                } else if ((treeitem != null) && (livevalue == false)) {
+                    orderofnodes = this.OrderOfNodes(treeitem, false, false);
                 }
 
-                if (temp2 != null) {
-                    orderofnodes = this.OrderOfNodes(temp2.Parent, true, false);
+                if (parmitem != null) {
+                    orderofnodes = this.OrderOfNodes(parmitem.Parent, true, false);
                 }
 
                 if ((orderofnodes != null) && (parent.ChildNodes.Count > 0)) {
@@ -674,17 +674,17 @@ namespace PrireRia.Parm {
 
                     if (pre != null) {
                         boss = parent.InsertAfter(doc.CreateElement(node), pre);
-                        SetUserAttribute(boss, temp1, temp2);
+                        SetUserAttribute(boss, treeitem, parmitem);
                     } else {
                         boss = parent.InsertBefore(doc.CreateElement(node), parent.FirstChild);
-                        SetUserAttribute(boss, temp1, temp2);
+                        SetUserAttribute(boss, treeitem, parmitem);
                     }
                 } else {
                     // we always need to create a node under the parent node even if it is not in the order
                     // because the tree must have an order. this is usually not a problem as they are at the correct location
                     boss = parent.AppendChild(doc.CreateElement(node));
 
-                    SetUserAttribute(boss, temp1, temp2);
+                    SetUserAttribute(boss, treeitem, parmitem);
                 }
             }
 
@@ -694,25 +694,25 @@ namespace PrireRia.Parm {
             return this.MakeXPath(doc, boss, listvar, currentpath, livevalue, io);
         }
 
-        private void SetUserAttribute(XmlNode node, ParmTreeItem temp2, ParmItem temp3) {
+        private void SetUserAttribute(XmlNode node, ParmTreeItem treeitem, ParmItem parmitem) {
             string usr = string.Empty;
             if (this.HasUserRights) {
                 var el = (XmlElement)node;
-                if (temp2 != null) {
-                    if (temp2.SecurityType != string.Empty) {
-                        usr = temp2.SecurityType + ",";
+                if (treeitem != null) {
+                    if (treeitem.SecurityType != string.Empty) {
+                        usr = treeitem.SecurityType + ",";
                     }
 
-                    el.SetAttribute("UsR", usr + GetUsersString(temp2.Users));
+                    el.SetAttribute("UsR", usr + GetUsersString(treeitem.Users));
                     return;
                 }
 
-                if (temp3 != null) {
-                    if (temp3.SecurityType != string.Empty) {
-                        usr = temp3.SecurityType + ",";
+                if (parmitem != null) {
+                    if (parmitem.SecurityType != string.Empty) {
+                        usr = parmitem.SecurityType + ",";
                     }
 
-                    el.SetAttribute("UsR", usr + GetUsersString(temp3.Users));
+                    el.SetAttribute("UsR", usr + GetUsersString(parmitem.Users));
                 }
             }
         }
