@@ -554,13 +554,13 @@ namespace PrireRia.Parm
         }
         #endregion
 
-        public void RemoveLiveValues( string parpath, string xpath, string io)
+        public void RemoveLiveValues( string parxpath, string xpath, string io)
         {
             try
             {
-                RemoveResultItems(parpath, xpath, io);
-                RemoveEventMessages(parpath, xpath, io);
-                RemoveEventSignal(parpath, xpath, io);
+                RemoveResultItems(parxpath, xpath, io);
+                RemoveEventMessages(parxpath, xpath, io);
+                RemoveEventSignal(parxpath, xpath, io);
             }
             catch (Exception e)
             {
@@ -568,7 +568,7 @@ namespace PrireRia.Parm
             }            
         }
 
-        private void RemoveResultItems( string parparth, string xpath, string io = "I01")
+        private void RemoveResultItems( string parxpath, string xpath, string io = "I01")
         {
             try
             {
@@ -579,7 +579,7 @@ namespace PrireRia.Parm
                     {
                         dellist.Add(io + "." + lv.ParXPath);
                     }
-                    else if (lv.ParXPath.Contains(parparth + "/") && lv.Instance == io)
+                    else if (lv.ParXPath.Contains(parxpath + "/") && lv.Instance == io)
                     {
                         dellist.Add(io + "." + lv.ParXPath);
                     }
@@ -598,13 +598,13 @@ namespace PrireRia.Parm
             }
         }
 
-        private void RemoveEventMessages( string parparth, string xpath, string io)
+        private void RemoveEventMessages( string parxpath, string xpath, string io)
         {
             try
             {
                 EventMessages.RemoveAll(delegate(EventItem lv)
                 {
-                    return ((lv.XPath == xpath && lv.PathName.Contains("." + io + ".")) || (lv.ParXPath.Contains(parparth) && lv.PathName.Contains("." + io + ".")));
+                    return ((lv.XPath == xpath && lv.PathName.Contains("." + io + ".")) || (lv.ParXPath.Contains(parxpath) && lv.PathName.Contains("." + io + ".")));
                 });
             }
             catch(Exception e)
@@ -685,13 +685,13 @@ namespace PrireRia.Parm
             }
         }
 
-        private void RemoveEventSignal(string parparth, string xpath, string io)
+        private void RemoveEventSignal(string parxpath, string xpath, string io)
         {
             try
             {
                 EventSignals.RemoveAll(delegate(EventItem lv)
                 {
-                    return (lv.XPath == xpath && lv.PathName.Contains("." + io + ".") || lv.ParXPath.Contains(parparth) && lv.PathName.Contains("." + io + ".") );
+                    return (lv.XPath == xpath && lv.PathName.Contains("." + io + ".") || lv.ParXPath.Contains(parxpath) && lv.PathName.Contains("." + io + ".") );
                 });
             }
             catch (Exception e)
