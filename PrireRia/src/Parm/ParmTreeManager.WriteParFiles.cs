@@ -483,7 +483,7 @@ namespace PrireRia.Parm
         private static string GetPathName(XmlNode baseNode, string baseName, string parxpath)
         {
             var parent = baseNode;
-            var error = baseName;
+            var pathname = baseName;
             parent = parent.ParentNode;
             var passthrough = true;
             if (parent == null)
@@ -514,7 +514,7 @@ namespace PrireRia.Parm
                    }
                 }
                 if (nameparent != string.Empty)
-                    error = nameparent + "." + error;
+                    pathname = nameparent + "." + pathname;
                 parent = parent.ParentNode;
                 if (parent.ParentNode == null)
                     passthrough = false;
@@ -522,7 +522,7 @@ namespace PrireRia.Parm
                 if (i != -1)
                     parxpath = parxpath.Remove(i);
             }
-            return error;
+            return pathname;
         }
 
         // get the true node values only and not the child nodes
