@@ -566,28 +566,28 @@ namespace PrireRia.Parm {
         private bool IsParentChoiceEnabled(string path) {
             bool arechildrenenabled = true;
             string str = path;
-            bool breakout = true;
+            bool loop = true;
             if (Regex.IsMatch(str, @"\$I[0-9][0-9]\$(Results|Diagnostics|Output|Input)")) {
-                breakout = false;
+                loop = false;
             }
 
-            while (breakout) {
+            while (loop) {
                 var temp = (ParmTreeItem)Listofparmtreeitems[str];
                 if (temp == null) {
-                    breakout = false;
+                    loop = false;
                     arechildrenenabled = false;
                 } else {
                     if (temp.Parent.Children.Contains(temp)) {
                         if (str.Contains("$")) {
                             str = str.Remove(str.LastIndexOf("$"));
                             if (Regex.IsMatch(str, @"\$I[0-9][0-9]$")) {
-                                breakout = false;
+                                loop = false;
                             }
                         } else {
-                            breakout = false;
+                            loop = false;
                         }
                     } else {
-                        breakout = false;
+                        loop = false;
                         arechildrenenabled = false;
                     }
                 }
