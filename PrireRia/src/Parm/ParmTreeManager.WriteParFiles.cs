@@ -342,14 +342,14 @@ namespace PrireRia.Parm
 
         // get the current # of instances
         // if parmitem is true then this is for a parmitem
-        private static int GetNextChildNumber(ParmTreeItem p, bool ParmItem = false)
+        private static int GetNextChildNumber(ParmTreeItem p, bool forparmitem = false)
         {
             var count = 0;
             var i = 0;
             if (p.Children.Count == 0)
                 i = 1;
             // need this if there are no children
-            if (ParmItem)
+            if (forparmitem)
             {
                 count = 1;
 
