@@ -247,7 +247,7 @@ namespace PrireRia.Parm
 
 		public List<ParmValue> CheckIfValid(FarcManager farcman, string afbname = "", string io = "I01", bool update = false)
 		{
-			var priroritytotest = new List<ParmValue>();
+			var invalidvalues = new List<ParmValue>();
 			foreach (ParmTreeItem p in Root.Children)
 			{
 				//This section is going to pick out the AFB and I0x combination and
@@ -271,7 +271,7 @@ namespace PrireRia.Parm
 					//If it is empty check everything
 					if (!p.Name.Contains("Users"))//dont want to check these
 					{
-						GoThroughAllNodes(p, priroritytotest, farcman, update);
+						GoThroughAllNodes(p, invalidvalues, farcman, update);
 					}
 				}
 				else
@@ -279,11 +279,11 @@ namespace PrireRia.Parm
 					//Specific AFB+IO
 					if (p.ParPath.Contains(afbname) && p.ParPath.Contains(io))
 					{
-						GoThroughAllNodes(p, priroritytotest, farcman, update);
+						GoThroughAllNodes(p, invalidvalues, farcman, update);
 					}
 				}
 			}
-			return priroritytotest;
+			return invalidvalues;
 		}
 
 		public void GoThroughAllNodes(ParmTreeItem pti,
