@@ -2361,8 +2361,7 @@ namespace PrireRia.Utils
         /// <returns></returns>
         public static string GetSignalDataDirectory()
         {
-            string ret = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Midafen-Garnodor\\SonicExplorer\\SignalData";
-            return ret;
+            return Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Midafen-Garnodor\\SonicExplorer\\SignalData";
         }
 
         /// <summary>
