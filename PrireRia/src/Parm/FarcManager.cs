@@ -42,8 +42,7 @@ namespace PrireRia.Parm
             { 
              while (reader.Read())
                {
-                XmlNodeType nType = reader.NodeType;
-                switch (nType)
+                switch (reader.NodeType)
                 {
                     case XmlNodeType.Element:
                         switch (reader.Name)

@@ -470,8 +470,7 @@ namespace PrireRia.Parm
                 while (!isempty && !(reader.NodeType == XmlNodeType.EndElement && reader.Name == startnode))
                 {
                     reader.Read();
-                    string name = reader.Name;
-                    switch (name)
+                    switch (reader.Name)
                     {
                         case "Val":
                             if (reader.NodeType == XmlNodeType.EndElement)
