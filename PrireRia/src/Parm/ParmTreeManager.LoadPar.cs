@@ -297,9 +297,9 @@ namespace PrireRia.Parm
 
                                     if (em.PathName.EndsWith("_x"))
                                     {
-                                        var test = new Regex("([0-9]+)");
-                                        string test2 = test.Match(em.Name).Groups[1].Value;
-                                        em.PathName = em.PathName.Replace("_x", "_" + test2);
+                                        var arrayregex = new Regex("([0-9]+)");
+                                        string arraynumber = arrayregex.Match(em.Name).Groups[1].Value;
+                                        em.PathName = em.PathName.Replace("_x", "_" + arraynumber);
                                     }
                                 }
 
@@ -331,9 +331,9 @@ namespace PrireRia.Parm
 
                                     if (eventMessageItem.PathName.EndsWith("_x"))
                                     {
-                                        var test = new Regex("([0-9]+)");
-                                        string test2 = test.Match(eventMessageItem.Name).Groups[1].Value;
-                                        eventMessageItem.PathName = eventMessageItem.PathName.Replace("_x", "_" + test2);
+                                        var arrayregex = new Regex("([0-9]+)");
+                                        string arraynumber = arrayregex.Match(eventMessageItem.Name).Groups[1].Value;
+                                        eventMessageItem.PathName = eventMessageItem.PathName.Replace("_x", "_" + arraynumber);
                                     }
                                 }
                             }
