@@ -653,7 +653,7 @@ namespace PrireRia.Parm
                             modxpath = ConvertNodeName(xpath);
                         }
 
-                        var parmTreeItem = new ParmItem()
+                        var parmItem = new ParmItem()
                         {
                             ParXPath = xpath,
                             XPath = modxpath,
@@ -662,49 +662,49 @@ namespace PrireRia.Parm
                             Parent = currentRootNode,
                         };
 
-                        if (parmTreeItem.XPath.Contains("MeasAppl") && sharedparameters.ContainsKey(parmTreeItem.XPath))
+                        if (parmItem.XPath.Contains("MeasAppl") && sharedparameters.ContainsKey(parmItem.XPath))
                         {
-                            parmTreeItem.SharedParameter = true;
+                            parmItem.SharedParameter = true;
                         }
         
                         XmlNode newnode = DefFile.SelectSingleNode(modxpath);
-                        parmTreeItem.Usage = LoadNodeAttribute(newnode, "Usage");
-                        parmTreeItem.Type = LoadNodeAttribute(newnode, "Type");
-                        parmTreeItem.FltProperty = LoadNodeAttribute(newnode, "FltProperty");
-                        parmTreeItem.FltCondition = LoadNodeAttribute(newnode, "FltCondition");
-                        LoadParmItemXMLValues(newnode, parmTreeItem, true);  // Load Def node information into the parm item.
-                        LoadParmItemXMLValues(node, parmTreeItem, false);  // Load Parm node information into the parm item.
-                        parmTreeItem.Ph = XmlParsing.GetLinkedValue(node, newnode, "Ph", parmTreeItem.Ph);
-                        parmTreeItem.Un = XmlParsing.GetLinkedValue(node, newnode, "Un", parmTreeItem.Un);
-                        parmTreeItem.Name = LoadNameLR(parmTreeItem.XPath, parmTreeItem.Lr);
+                        parmItem.Usage = LoadNodeAttribute(newnode, "Usage");
+                        parmItem.Type = LoadNodeAttribute(newnode, "Type");
+                        parmItem.FltProperty = LoadNodeAttribute(newnode, "FltProperty");
+                        parmItem.FltCondition = LoadNodeAttribute(newnode, "FltCondition");
+                        LoadParmItemXMLValues(newnode, parmItem, true);  // Load Def node information into the parm item.
+                        LoadParmItemXMLValues(node, parmItem, false);  // Load Parm node information into the parm item.
+                        parmItem.Ph = XmlParsing.GetLinkedValue(node, newnode, "Ph", parmItem.Ph);
+                        parmItem.Un = XmlParsing.GetLinkedValue(node, newnode, "Un", parmItem.Un);
+                        parmItem.Name = LoadNameLR(parmItem.XPath, parmItem.Lr);
 
                         // Reference Domain values.
-                        if (newnode != null && parmTreeItem.At.Contains("REF"))
+                        if (newnode != null && parmItem.At.Contains("REF"))
                         {
                             string ph = GetTrueNodeValue(newnode, "Ph");
-                            parmTreeItem.Rn = XmlParsing.CheckedLinkValue(newnode, ph, "Rn");
+                            parmItem.Rn = XmlParsing.CheckedLinkValue(newnode, ph, "Rn");
                         }
 
-                        LoadUserInfoParmItem(node, parmTreeItem, "");
+                        LoadUserInfoParmItem(node, parmItem, "");
 
                         if (currentRootNode.Type == "Choice")
                         {
-                            currentRootNode.DefaultValue = parmTreeItem.Name;
+                            currentRootNode.DefaultValue = parmItem.Name;
                         }
 
                         // AFB name isn't an array item.
-                        parmTreeItem.Name = SetArrayName(parmTreeItem.ParXPath, parmTreeItem.Name, false, 0);
+                        parmItem.Name = SetArrayName(parmItem.ParXPath, parmItem.Name, false, 0);
 
                         // Update the name of the parent choice.
-                        if (parmTreeItem.Parent.LrPar != string.Empty)
+                        if (parmItem.Parent.LrPar != string.Empty)
                         {
-                            string xpath2 = parmTreeItem.Parent.LrPar.Replace("@", string.Empty);
-                            string lr = parmTreeItem.Parent.LrParRef;
-                            string xpath3 = parmTreeItem.Parent.XPath;
+                            string xpath2 = parmItem.Parent.LrPar.Replace("@", string.Empty);
+                            string lr = parmItem.Parent.LrParRef;
+                            string xpath3 = parmItem.Parent.XPath;
                             xpath3 = xpath3.Remove(xpath3.IndexOf("/"));
                             string name = (string)properties[xpath3 + "\\" + lr];
 
-                            if (parmTreeItem.ParXPath.Remove(0, parmTreeItem.ParXPath.LastIndexOf('/') + 1) == xpath2 && !string.IsNullOrEmpty(parmTreeItem.Val))
+                            if (parmItem.ParXPath.Remove(0, parmItem.ParXPath.LastIndexOf('/') + 1) == xpath2 && !string.IsNullOrEmpty(parmItem.Val))
                             {
                                 var regexget = new Regex(@".*({.*}).*");
                                 
@@ -712,33 +712,33 @@ namespace PrireRia.Parm
                                 {
                                     var match = regexget.Match(name);
                                     var replacewith = match.Groups[1].Value;
-                                    string name3 = name.Replace(replacewith, parmTreeItem.Val);
+                                    string name3 = name.Replace(replacewith, parmItem.Val);
 
                                     // Name of choice parent.
-                                    parmTreeItem.Parent.ChildName = name3;
-                                    parmTreeItem.Parent.Name = name3;  // Name of choice parent.
+                                    parmItem.Parent.ChildName = name3;
+                                    parmItem.Parent.Name = name3;  // Name of choice parent.
                                 }
                                 else
                                 {
-                                    parmTreeItem.Parent.ChildName = parmTreeItem.Val;
-                                    parmTreeItem.Parent.Name = parmTreeItem.Val;  // Name of choice parent.
+                                    parmItem.Parent.ChildName = parmItem.Val;
+                                    parmItem.Parent.Name = parmItem.Val;  // Name of choice parent.
                                 }
                             }
                         }
 
-                        currentRootNode.ParmItems.Add(parmTreeItem);
-                        AddToParmItems(parmTreeItem);
+                        currentRootNode.ParmItems.Add(parmItem);
+                        AddToParmItems(parmItem);
     
-                        if (parmTreeItem.XPath.Contains(Utils.Utils.InstrumentTypePath))
+                        if (parmItem.XPath.Contains(Utils.Utils.InstrumentTypePath))
                         {
-                            string val = Utils.Utils.GetEnumValue(this, parmTreeItem);
-                            ParmTreeItem rootnode = parmTreeItem.Parent.Parent.Parent;
+                            string val = Utils.Utils.GetEnumValue(this, parmItem);
+                            ParmTreeItem rootnode = parmItem.Parent.Parent.Parent;
                             rootnode.DisplayName = rootnode.Name + " - " + val;
                         }
 
-                        if (parmTreeItem.XPath.Contains("Modbus") && parmTreeItem.XPath.EndsWith("/Name") && !string.IsNullOrEmpty(parmTreeItem.Val))
+                        if (parmItem.XPath.Contains("Modbus") && parmItem.XPath.EndsWith("/Name") && !string.IsNullOrEmpty(parmItem.Val))
                         {
-                            parmTreeItem.Parent.DisplayName = parmTreeItem.Val;
+                            parmItem.Parent.DisplayName = parmItem.Val;
                         }
                     }
                     else
@@ -838,7 +838,7 @@ namespace PrireRia.Parm
                         string xpath = currentRootNode.ParXPath + "/" + node.Name;
                         string modxpath = currentpath + "/" + node.Name;
 
-                        ParmItem parmTreeItem = new ParmItem()
+                        ParmItem parmItem = new ParmItem()
                         {
                             ParXPath = xpath,
                             XPath = modxpath,
@@ -847,18 +847,18 @@ namespace PrireRia.Parm
                         };
                         
                         XmlNode newnode = DefFile.SelectSingleNode(modxpath);
-                        parmTreeItem.Type = LoadNodeAttribute(newnode, "Type");
-                        parmTreeItem.Lr = LoadNodeAttribute(newnode, "LabelRef");
-                        parmTreeItem.Usage = LoadNodeAttribute(newnode, "Usage");
-                        parmTreeItem.FltProperty = LoadNodeAttribute(newnode, "FltProperty");
-                        parmTreeItem.FltCondition = LoadNodeAttribute(newnode, "FltCondition");
-                        parmTreeItem.Name = LoadNameLR(parmTreeItem.XPath, parmTreeItem.Lr);
-                        parmTreeItem.Name = SetArrayName(parmTreeItem.ParXPath, parmTreeItem.Name, false, 0);
-                        LoadUserInfoParmItem(node, parmTreeItem, "");
+                        parmItem.Type = LoadNodeAttribute(newnode, "Type");
+                        parmItem.Lr = LoadNodeAttribute(newnode, "LabelRef");
+                        parmItem.Usage = LoadNodeAttribute(newnode, "Usage");
+                        parmItem.FltProperty = LoadNodeAttribute(newnode, "FltProperty");
+                        parmItem.FltCondition = LoadNodeAttribute(newnode, "FltCondition");
+                        parmItem.Name = LoadNameLR(parmItem.XPath, parmItem.Lr);
+                        parmItem.Name = SetArrayName(parmItem.ParXPath, parmItem.Name, false, 0);
+                        LoadUserInfoParmItem(node, parmItem, "");
  
                         if (currentRootNode.Type == "Choice")
                         {
-                            currentRootNode.DefaultValue = parmTreeItem.Lr;
+                            currentRootNode.DefaultValue = parmItem.Lr;
                             ParmTreeItem pt = (ParmTreeItem)Listofparmtreeitems[Utils.Utils.ConvertParNameToTagName(currentRootNode.ParXPath, currentRootNode.ParPath)];
 
                             if (currentRootNode.DefaultValue != pt.DefaultValue)
