@@ -13,8 +13,7 @@ namespace WPF.PL.WPFMain.MainUtils
             {
                 result = GetDevConnectionString("metadata=res://*/HealthCareTests.csdl|res://*/HealthCareTests.ssdl|res://*/HealthCareTests.msl;provider=System.Data.SQLite;provider connection string='data source=\"", "\"'");                
             }
-            MeasConEntities2 context = new MeasConEntities2(result);
-            return context;
+            return new MeasConEntities2(result);
         }
 
         static public void WriteToActivity(MeasConEntities2 MCE, String username, String message, String metername)
