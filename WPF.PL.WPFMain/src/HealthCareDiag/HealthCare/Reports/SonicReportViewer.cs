@@ -172,7 +172,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.Reports
         private void SetAGA10MeasRatio(SonicMeter meter, long testRunID)
         {
             LanguageManagerEx languagemanager = Application.Current.Resources["LangNew"] as LanguageManagerEx;
-            var vog = (double)meter.MCE.ProcessConditions.Where(tr5 => tr5.TestRun_ID == testRunID).Single().VOS;
+            var vog = meter.MCE.ProcessConditions.Where(tr5 => tr5.TestRun_ID == testRunID).Single().VOS;
             var measuredvos = Convert.ToDouble(meter.Tags[@"MeasVOS"].Value);
             
 
