@@ -509,7 +509,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
                 VOS = (double)TabProcessConditions.lblVOS.Content,
                 VOSUnit = (string)TabProcessConditions.lblUnitVOS.Content
             };
-            ColGasComposition gc = (ColGasComposition)TabProcessConditions.GasComp;
+            ColGasComposition gc = TabProcessConditions.GasComp;
             int i = 0;
             foreach (ClsGasComponent component in gc)
             {
