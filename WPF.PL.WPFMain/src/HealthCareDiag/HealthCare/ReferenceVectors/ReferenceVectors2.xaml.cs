@@ -603,7 +603,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.ReferenceVectors
                     }
                     
                     if (bNewLog == true) {
-                        DataLoggingSession dls = (DataLoggingSession)this.MeterView.Meter.DataLoggingManager.NewLog(dialog.FileName, this.MeterView.Meter, this.MeterView.Meter.SubMeters[0], false, false, false);
+                        DataLoggingSession dls = this.MeterView.Meter.DataLoggingManager.NewLog(dialog.FileName, this.MeterView.Meter, this.MeterView.Meter.SubMeters[0], false, false, false);
                         // Removing any view with the same session name keeps one view per session
                         // in LogViews before this screen's view is added.
                         foreach (DataVisLogView dv in this.MeterView.Meter.DataLoggingManager.LogViews) {
