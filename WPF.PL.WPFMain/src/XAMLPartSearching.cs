@@ -35,7 +35,7 @@ namespace WPF.PL.WPFMain.Windows.Main
                 }
                 else
                 {
-                    partFound = (searchedElements.Count() > 0 ? searchedElements.First() as FrameworkElement : null);
+                    partFound = (searchedElements.Count() > 0 ? searchedElements.First() : null);
                 }
             }
             return partFound;
