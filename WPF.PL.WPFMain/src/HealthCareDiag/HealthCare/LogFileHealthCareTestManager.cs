@@ -129,8 +129,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
 
                 for (int i = 0; i < NumDataPointsNeeded; i++)
                 {
-                    object str = mLogData.Rows[i][tagName];
-                    ptr[i] = Convert.ToDouble(str);
+                    ptr[i] = Convert.ToDouble(mLogData.Rows[i][tagName]);
                 }
             }
             catch { }
