@@ -132,10 +132,10 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.Reports
 
         private void SetPathTypes(SonicMeter meter)
         {
-            string axabledisable = "OFF";
-            string swalableDisable = "OFF";
-            string haldisable = "OFF";
-            string dirdisable = "OFF";
+            string axialexist = "OFF";
+            string swirlexist = "OFF";
+            string hsexist = "OFF";
+            string directexist = "OFF";
 
             int[] axarr = meter.PathConfigurations.GetPathsByType(ePathType.Axial);
             int[] swirarr = meter.PathConfigurations.GetPathsByType(ePathType.Swirl);
@@ -144,28 +144,28 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.Reports
 
             if (axarr.Any())
             {
-                axabledisable = "ON";
+                axialexist = "ON";
             }
 
             if (swirarr.Any())
             {
-                swalableDisable = "ON";
+                swirlexist = "ON";
             }
 
             if (halarr.Any())
             {
-                haldisable = "ON";
+                hsexist = "ON";
             }
 
             if (dirarr.Any())
             {
-                dirdisable = "ON";
+                directexist = "ON";
             }
 
-            LocalReport.SetParameters(new[] { new Microsoft.Reporting.WinForms.ReportParameter("AxialExist", new[] { (axabledisable) }) });
-            LocalReport.SetParameters(new[] { new Microsoft.Reporting.WinForms.ReportParameter("SwirlExist", new[] { (swalableDisable) }) });
-            LocalReport.SetParameters(new[] { new Microsoft.Reporting.WinForms.ReportParameter("HsExist", new[] { (haldisable) }) });
-            LocalReport.SetParameters(new[] { new Microsoft.Reporting.WinForms.ReportParameter("DirectExist", new[] { (dirdisable) }) });
+            LocalReport.SetParameters(new[] { new Microsoft.Reporting.WinForms.ReportParameter("AxialExist", new[] { (axialexist) }) });
+            LocalReport.SetParameters(new[] { new Microsoft.Reporting.WinForms.ReportParameter("SwirlExist", new[] { (swirlexist) }) });
+            LocalReport.SetParameters(new[] { new Microsoft.Reporting.WinForms.ReportParameter("HsExist", new[] { (hsexist) }) });
+            LocalReport.SetParameters(new[] { new Microsoft.Reporting.WinForms.ReportParameter("DirectExist", new[] { (directexist) }) });
             
         }
 
