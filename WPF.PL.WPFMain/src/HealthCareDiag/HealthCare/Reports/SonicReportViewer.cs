@@ -172,7 +172,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.Reports
         private void SetAGA10MeasRatio(SonicMeter meter, long testRunID)
         {
             LanguageManagerEx languagemanager = Application.Current.Resources["LangNew"] as LanguageManagerEx;
-            var vog = meter.MCE.ProcessConditions.Where(tr5 => tr5.TestRun_ID == testRunID).Single().VOS;
+            var aga10vos = meter.MCE.ProcessConditions.Where(tr5 => tr5.TestRun_ID == testRunID).Single().VOS;
             var measuredvos = Convert.ToDouble(meter.Tags[@"MeasVOS"].Value);
             
 
@@ -201,26 +201,26 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.Reports
                 if (ManualVOSOnOff)
                 {
                     double measuredvosratio = ManualVOSOnOffValue/measuredvos;
-                    var measebytio = measuredvosratio.ToString("N6");
+                    var measuredvosratiotext = measuredvosratio.ToString("N6");
                     
                     LocalReport.SetParameters(new ReportParameter("AGA10VOS", new[] { (languagemanager.GetText(@"ManualMeasVOS")) }));
                     LocalReport.SetParameters(new ReportParameter("AGA10VOSVALUE", new[] { (ManualVOSOnOffValue.ToString("N6")) }));
                     LocalReport.SetParameters(new ReportParameter("MeasuredVOS", new[] { (languagemanager.GetText(@"MeasVOS")) }));
                     LocalReport.SetParameters(new ReportParameter("MeasuredVOSValue", new[] {(measuredvos.ToString("N6"))}));
                     LocalReport.SetParameters(new ReportParameter("AGA10MeasVOSRaio", new[] { (languagemanager.GetText(@"ManualMeasVOSRatio")) }));
-                    LocalReport.SetParameters(new ReportParameter("AGA10MeasRatio", new[] { (measebytio) }));
+                    LocalReport.SetParameters(new ReportParameter("AGA10MeasRatio", new[] { (measuredvosratiotext) }));
                 }
                 else
                 {
-                    double measuredvosratio = vog/measuredvos;
-                    var measebytio = measuredvosratio.ToString("N6");
+                    double measuredvosratio = aga10vos/measuredvos;
+                    var measuredvosratiotext = measuredvosratio.ToString("N6");
                     
                     LocalReport.SetParameters(new ReportParameter("AGA10VOS", new[] {(languagemanager.GetText(@"AGA10VOS"))}));
-                    LocalReport.SetParameters(new ReportParameter("AGA10VOSVALUE", new[] {(vog.ToString("N6"))}));
+                    LocalReport.SetParameters(new ReportParameter("AGA10VOSVALUE", new[] {(aga10vos.ToString("N6"))}));
                     LocalReport.SetParameters(new ReportParameter("MeasuredVOS", new[] {(languagemanager.GetText(@"MeasVOS"))}));
                     LocalReport.SetParameters(new ReportParameter("MeasuredVOSValue", new[] { (measuredvos.ToString("N6")) }));
                     LocalReport.SetParameters(new ReportParameter("AGA10MeasVOSRaio", new[] { (languagemanager.GetText(@"AGA10MeasVOSRaio")) }));
-                    LocalReport.SetParameters(new ReportParameter("AGA10MeasRatio", new[] { (measebytio) }));
+                    LocalReport.SetParameters(new ReportParameter("AGA10MeasRatio", new[] { (measuredvosratiotext) }));
                 }
                 
              }
