@@ -1073,9 +1073,9 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.ReferenceVectors
         /// </summary>
         private void SetCurrentSelect(object item) {
             if (item != null) {
-                DataVisReferenceSetView dvlv = item as DataVisReferenceSetView;
-                if (dvlv != null) {
-                    this.SelectedReferenceSet = dvlv;
+                DataVisReferenceSetView dvrsv = item as DataVisReferenceSetView;
+                if (dvrsv != null) {
+                    this.SelectedReferenceSet = dvrsv;
                 }
             }
         }
