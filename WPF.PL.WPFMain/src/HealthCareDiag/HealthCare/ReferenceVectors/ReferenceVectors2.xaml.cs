@@ -1054,10 +1054,10 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.ReferenceVectors
                 this.SetCurrentSelect(txt.DataContext);
             }
             else {
-                TextBox orggrig = e.OriginalSource as TextBox;
-                if (orggrig != null) {
-                    this.newGrdReferenceSets.SelectedItem = orggrig.DataContext;
-                    this.SetCurrentSelect(orggrig.DataContext);
+                TextBox originaltxt = e.OriginalSource as TextBox;
+                if (originaltxt != null) {
+                    this.newGrdReferenceSets.SelectedItem = originaltxt.DataContext;
+                    this.SetCurrentSelect(originaltxt.DataContext);
                 }
                 else {                    
                     ListViewItem item = e.OriginalSource as ListViewItem;
