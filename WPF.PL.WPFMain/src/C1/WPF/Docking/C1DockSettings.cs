@@ -192,11 +192,11 @@ namespace C1.WPF.Docking
         {
             var e1 = expr.Body;
 
-            MemberExpression like_THIS = e1 as MemberExpression;
-            if (like_THIS == null)
-                like_THIS = (MemberExpression)((UnaryExpression)e1).Operand;
+            MemberExpression member = e1 as MemberExpression;
+            if (member == null)
+                member = (MemberExpression)((UnaryExpression)e1).Operand;
 
-            return like_THIS.Member.Name;
+            return member.Member.Name;
         }
 
         public abstract class AttributeDeclarer<TObj> where TObj : DependencyObject
