@@ -151,30 +151,30 @@ namespace WPF.PL.WPFMain.Utilities
                 string[] columnNames;
                 string[] values;
 
-                string figureout = sr.ReadLine();
-                if (figureout.Contains("stream"))
+                string line = sr.ReadLine();
+                if (line.Contains("stream"))
                 {
                     sr.ReadLine();
                 }
-                figureout = sr.ReadLine();
+                line = sr.ReadLine();
 
                 //  Remove all gases from the current list
-                columnNames = figureout.Split(',');
+                columnNames = line.Split(',');
                 loadSuccessful = false;
                 gasList.Clear();
 
                 while (!sr.EndOfStream)
                 {
-                    figureout = sr.ReadLine();
+                    line = sr.ReadLine();
 
-                    if (figureout.Contains("TOTAL"))
+                    if (line.Contains("TOTAL"))
                     {
                         loadSuccessful = true;
                         break;
                     }
                     
                     //  read record and split by comma.
-                    values = figureout.Split(',');
+                    values = line.Split(',');
 
                     //  Load the gas values from the record values.
                     gasList.Add(LoadGas(columnNames, values));
