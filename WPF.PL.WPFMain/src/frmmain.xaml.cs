@@ -1091,7 +1091,7 @@ namespace WPF.PL.WPFMain.Windows.Main
                     Content = new UserLogin(UVM, mLanguage, MeterManager.SelectedMeter),
                     ResizeMode = ResizeMode.NoResize
                 };
-                LoginBox.Closing += new System.ComponentModel.CancelEventHandler(SonicExplorer_Closing);
+                LoginBox.Closing += new System.ComponentModel.CancelEventHandler(LoginBox_Closing);
                 LoginBox.ShowDialog();
                 UserPass[0] = ((UserLogin)LoginBox.Content).username;
                 UserPass[1] = ((UserLogin)LoginBox.Content).password;
@@ -1104,7 +1104,7 @@ namespace WPF.PL.WPFMain.Windows.Main
             return UserPass;
         }
 
-        void SonicExplorer_Closing(object sender, CancelEventArgs e)
+        void LoginBox_Closing(object sender, CancelEventArgs e)
         {
             ((UserLogin)((SonicWindow)sender).Content).CleanUp();
         }
