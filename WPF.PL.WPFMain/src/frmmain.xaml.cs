@@ -2537,12 +2537,12 @@ namespace WPF.PL.WPFMain.Windows.Main
             foreach (var dir in directories)
             {
                 var curdirname = dir.Remove(0, dir.LastIndexOf("\\"));
-                DirectoryInfo targetdir = new DirectoryInfo(copypath + curdirname);
+                DirectoryInfo sourcedir = new DirectoryInfo(copypath + curdirname);
                 DirectoryInfo dirInfo = new DirectoryInfo(dir);
                 if (Directory.Exists(copypath + curdirname) && !curdirname.Contains(".svn") && !curdirname.ToUpper().EndsWith("AFB") && !curdirname.ToUpper().EndsWith("AFBEXPORT"))
                 //Added this due to the new folder not existing in the previous version
                 {
-                    Utils.CopyAll(targetdir, dirInfo, true);
+                    Utils.CopyAll(sourcedir, dirInfo, true);
                 }
             }
         }
