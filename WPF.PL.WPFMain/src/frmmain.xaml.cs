@@ -2366,16 +2366,16 @@ namespace WPF.PL.WPFMain.Windows.Main
                     if (!MCE.TestLimits.Any(tl => tl.TestName == "AGCLevel_DirectComparison_Test" && tl.TestLimits_ID == rs.TestLimits_ID))
                     {
                         var testlimit = MCE.TestLimits.First(tl => tl.TestName == "AGCLevel_AxialComparison_Test" && tl.TestLimits_ID == rs.TestLimits_ID);
-                        var newax = MCE.TestLimits.CreateObject();
-                        newax.AlarmHigh = testlimit.AlarmHigh;
-                        newax.AlarmLow = testlimit.AlarmLow;
-                        newax.Path = testlimit.Path;
-                        newax.TestLimits_ID = testlimit.TestLimits_ID;
-                        newax.TestName = "AGCLevel_DirectComparison_Test";
-                        newax.VOG = testlimit.VOG;
-                        newax.WarnHigh = testlimit.WarnHigh;
-                        newax.WarnLow = testlimit.WarnLow;
-                        MCE.TestLimits.AddObject(newax);
+                        var newdirect = MCE.TestLimits.CreateObject();
+                        newdirect.AlarmHigh = testlimit.AlarmHigh;
+                        newdirect.AlarmLow = testlimit.AlarmLow;
+                        newdirect.Path = testlimit.Path;
+                        newdirect.TestLimits_ID = testlimit.TestLimits_ID;
+                        newdirect.TestName = "AGCLevel_DirectComparison_Test";
+                        newdirect.VOG = testlimit.VOG;
+                        newdirect.WarnHigh = testlimit.WarnHigh;
+                        newdirect.WarnLow = testlimit.WarnLow;
+                        MCE.TestLimits.AddObject(newdirect);
                         MCE.SaveChanges();
                     }
                 }
