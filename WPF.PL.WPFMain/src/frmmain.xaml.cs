@@ -862,7 +862,7 @@ namespace WPF.PL.WPFMain.Windows.Main
                     MainWorker.ReportProgress(curvalue);
                     currentexportstatus = ExportStatus.Success;
                     string savepath = e.Argument as string;
-                    string sonicparentdir = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86) + "\\Midafen\\SonicExplorer\\Bin" + "\\SonicExplorer.exe.config";
+                    string sonicconfigfile = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86) + "\\Midafen\\SonicExplorer\\Bin" + "\\SonicExplorer.exe.config";
                     string maindirof = Utils.COMMON_APPLICATION_FILES;
                     string globalmyd = Utils.GetMyDocumentsLocation() + "\\Midafen\\SonicExplorer";
 
@@ -880,10 +880,10 @@ namespace WPF.PL.WPFMain.Windows.Main
                     //Add the exe.config file for the version number
                     try
                     {
-                        Utils.WriteDebug("Adding File: " + sonicparentdir);
-                        if (File.Exists(sonicparentdir))
+                        Utils.WriteDebug("Adding File: " + sonicconfigfile);
+                        if (File.Exists(sonicconfigfile))
                         {
-                            zip.Entries.Add(sonicparentdir);
+                            zip.Entries.Add(sonicconfigfile);
                         }
                         curvalue++;
                         MainWorker.ReportProgress(curvalue);
