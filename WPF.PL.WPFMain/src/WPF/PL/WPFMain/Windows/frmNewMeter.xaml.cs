@@ -99,14 +99,14 @@ namespace WPF.PL.WPFMain.Windows
 
     private void InitMeterTypeComboBox()
     {
-      List<object> userTypeData = new List<object>();
+      List<object> meterTypeData = new List<object>();
       foreach (PathConfigurations meterType in MeterPathTypeConfigurations.GetAllConfigurations())
       {
         // Each item is a two-element object array holding the type value and its display name.
-        userTypeData.Add(new object[] { meterType.MeterType, meterType.MeterTypeName });
+        meterTypeData.Add(new object[] { meterType.MeterType, meterType.MeterTypeName });
       }
       // set combo box items          
-      cmbMeterType.ItemsSource = userTypeData;
+      cmbMeterType.ItemsSource = meterTypeData;
       // Selects the sixth entry in the order GetAllConfigurations returns them.
       cmbMeterType.SelectedIndex = 5;
     }
