@@ -216,7 +216,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
             double temp = mHealthCare_ProcessConditions.Temperature;
 
             TestManager.InitLimitsAndResults(saveLimitsToDatabase);
-            if (TestManager.ExecuteTests(((ColGasComposition)mHealthCare_ProcessConditions.mHealthCare_GasComp.GasComposition).GetAdjustedGasComp(), 
+            if (TestManager.ExecuteTests(mHealthCare_ProcessConditions.mHealthCare_GasComp.GasComposition.GetAdjustedGasComp(), 
                 pressure, temp, numRestrictedValues, mHealthCare_ProcessConditions.mCalcResults.ManualVOS, 
                 mHealthCare_ProcessConditions.mCalcResults.ManualVOSOnOff))
                 return true;
@@ -657,7 +657,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
                     double temp = mHealthCare_ProcessConditions.Temperature;
                     bool isUS = Meter.Units == "US" ? true : false;
                     this.TestManager.InitLimitsAndResults(false);
-                    if (this.TestManager.ExecuteTests(((ColGasComposition)mHealthCare_ProcessConditions.mHealthCare_GasComp.GasComposition).GetAdjustedGasComp(), 
+                    if (this.TestManager.ExecuteTests(mHealthCare_ProcessConditions.mHealthCare_GasComp.GasComposition.GetAdjustedGasComp(), 
                             pressure, temp, numRestrictedValues, mHealthCare_ProcessConditions.mCalcResults.ManualVOS, 
                             mHealthCare_ProcessConditions.mCalcResults.ManualVOSOnOff))
                     {
