@@ -752,9 +752,8 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
                         {
                             if (ds != null)
                             {
-                                C1.WPF.C1Chart.DataSeries thisDS = ds;
-                                thisDS.PlotElementLoaded -= chart.Cd_PlotElementLoaded;
-                                thisDS.ValuesSource = null;
+                                ds.PlotElementLoaded -= chart.Cd_PlotElementLoaded;
+                                ds.ValuesSource = null;
                             }
                         }
                         chart.Reset(true);
