@@ -259,8 +259,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.ReferenceVectors
                     var rc1 = ob as ReferenceCase;
                     if (rc1 != null)
                     {
-                        var newrc = (ReferenceCase)ob;
-                        name = newrc.Name;
+                        name = rc1.Name;
                         retrieved = true;
                     }
                 }
