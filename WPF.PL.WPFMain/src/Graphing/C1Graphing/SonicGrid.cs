@@ -78,11 +78,11 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
 
         public void DropHealthCareConfigurationValues(List<TestConfigurationValue> configurationValues)
         {
-            IEnumerable<h<string, string>> cols = from cfgval in configurationValues.Cast<TestConfigurationValue>()
-                                                  select new h<string, string>(cfgval.Name, cfgval.Unit);
+            IEnumerable<NameUnitPair<string, string>> cols = from cfgval in configurationValues.Cast<TestConfigurationValue>()
+                                                  select new NameUnitPair<string, string>(cfgval.Name, cfgval.Unit);
 
 
-            foreach (h<string,string> p in cols.Distinct())
+            foreach (NameUnitPair<string,string> p in cols.Distinct())
             {
                 string labelstr;
                 if (p.Unit.Length > 0)
@@ -173,10 +173,10 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
             sampleData = sampleData.OrderBy(tp => tp.SampleIndex).ToList();
             int maxIndex = (int)sampleData.Max(tp => tp.SampleIndex);
 
-            IEnumerable<h<string, string>> cols = from sample in sampleData.Cast<TestParameter>()
-                   select new h<string, string>(sample.ParameterName, sample.SampleUnit);
+            IEnumerable<NameUnitPair<string, string>> cols = from sample in sampleData.Cast<TestParameter>()
+                   select new NameUnitPair<string, string>(sample.ParameterName, sample.SampleUnit);
             this.Columns.Add(new C1.WPF.FlexGrid.Column() { Header = "Index", ColumnName = "Index" });
-            foreach (h<string, string> p in cols.Distinct())
+            foreach (NameUnitPair<string, string> p in cols.Distinct())
             {
                 string labelstr;
                 if (p.Unit.Length > 0)

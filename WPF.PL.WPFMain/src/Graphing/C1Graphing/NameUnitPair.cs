@@ -6,9 +6,9 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
     /// A parameter name with its unit, as the grid's column list builds them; two are equal when
     /// both parts are, so Distinct keeps one column per parameter and unit.
     /// </summary>
-    public class h<TName, TUnit>
+    public class NameUnitPair<TName, TUnit>
     {
-        public h(TName parameterName, TUnit unit)
+        public NameUnitPair(TName parameterName, TUnit unit)
         {
             ParameterName = parameterName;
             Unit = unit;
@@ -20,7 +20,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
 
         public override bool Equals(object obj)
         {
-            h<TName, TUnit> other = obj as h<TName, TUnit>;
+            NameUnitPair<TName, TUnit> other = obj as NameUnitPair<TName, TUnit>;
             return other != null
                 && EqualityComparer<TName>.Default.Equals(ParameterName, other.ParameterName)
                 && EqualityComparer<TUnit>.Default.Equals(Unit, other.Unit);
