@@ -95,7 +95,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                                 alldata[i] = x;
                             }
                             brdSampleData.Close();
-                            int datastart = ((Int16)alldata[0]);
+                            int datastart = alldata[0];
                             int trandatasamples = -1;
                             if(datastart < alldata.Length && datastart>=0)
                             {
@@ -110,8 +110,8 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                             {
                                 //format is: data start index, 20 offset samples, trans01 number, trans02 number, trans01 data, trans02 data, 20 offset samples
                                 //before or after samples
-                                offsetinfo[iChannel - 1, 0] = ((Int16)alldata[datastart-1]);
-                                offsetinfo[iChannel - 1, 1] = ((Int16)alldata[alldata.Length-1]);
+                                offsetinfo[iChannel - 1, 0] = alldata[datastart-1];
+                                offsetinfo[iChannel - 1, 1] = alldata[alldata.Length-1];
 
                                 int trans1number = datastart;
                                 int trans2number = trandatasamples;
@@ -132,12 +132,12 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                                         {
                                             if (k < 21)
                                             {
-                                                Int16 x = ((Int16)alldata[k]);
+                                                Int16 x = alldata[k];
                                                 iarrT1[k] = x;
                                             }
                                             else
                                             {
-                                                Int16 x = ((Int16)alldata[k]);
+                                                Int16 x = alldata[k];
                                                 iarrT1[k + offsetnumber] = x;
                                             }                                            
                                         }                                       
@@ -157,12 +157,12 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                                             if(index>=alldata.Length || index < 0){continue;}
                                             if (k < 21)
                                             {
-                                                Int16 x = ((Int16)alldata[index]);
+                                                Int16 x = alldata[index];
                                                 iarrT2[k] = x;
                                             }
                                             else
                                             {
-                                                Int16 x = ((Int16)alldata[index]);
+                                                Int16 x = alldata[index];
                                                 iarrT2[k + offsetnumber] = x;
                                             }            
                                         }
@@ -185,7 +185,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                                     }
                                     for (int i = 0; i < samplesPerTransducer; i++)
                                     {
-                                        Int16 x = (Int16)alldata[i + offset];
+                                        Int16 x = alldata[i + offset];
                                         iarr[i] = x;
                                     }
                                 }
