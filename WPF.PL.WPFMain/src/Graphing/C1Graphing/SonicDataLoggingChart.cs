@@ -141,7 +141,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
             data.DataLoggingSession.DataUpdated += new DataLoggingSession.DataUpdated_Handler(DataLoggingSession_DataUpdated);
             mDataLoggingSession = data.DataLoggingSession;
           }
-          View.AxisY.Title = (object)data.TagViews[0].Tag.Unit;
+          View.AxisY.Title = data.TagViews[0].Tag.Unit;
         }
 
         foreach (TagView tagView in data.TagViews)
@@ -449,7 +449,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
       }
       else
       {
-        View.AxisY.Title = (object)list[0].Tag.Unit;
+        View.AxisY.Title = list[0].Tag.Unit;
         View.AxisY.Name = list[0].Tag.MetricUnit;
       }
 
@@ -476,7 +476,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
       bool calculateExtents = Data.Children.Count() == 0;
 
       if (unit == string.Empty)
-        View.AxisY.Title = (object)tag.Unit;
+        View.AxisY.Title = tag.Unit;
       else
         View.AxisY.Title = unit;
 

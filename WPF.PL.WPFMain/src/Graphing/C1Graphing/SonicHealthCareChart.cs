@@ -354,7 +354,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
 
                     double b1_left = (double)bars[1].GetValue(Canvas.LeftProperty);
                     double b0_left = (double)bars[0].GetValue(Canvas.LeftProperty);
-                    double b0_width = (double)bars[0].ActualWidth;
+                    double b0_width = bars[0].ActualWidth;
 
                     Canvas cB0 = GetBottomAxisCanvas();
                     double x1;
