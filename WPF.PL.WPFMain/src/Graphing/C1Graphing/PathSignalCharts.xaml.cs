@@ -199,8 +199,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing {
          // enclosing C1Chart. One copy handler serves all three charts' menu items, so this is how
          // it learns which chart was clicked. The caller skips copying when no chart is found.
          FrameworkElement elementAtPoint = InputHitTest(p) as FrameworkElement;
-         C1Chart chartToCopy = Utils.FindVisualParent<C1Chart>(elementAtPoint) as C1Chart;
-         return chartToCopy;
+         return Utils.FindVisualParent<C1Chart>(elementAtPoint) as C1Chart;
       }
 
       //****************************************************************************

@@ -417,8 +417,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
         public C1.WPF.FlexGrid.Column FindVisibleColumn()
         {
 
-            var col = this.Columns.FirstOrDefault(c => c.IsVisible);
-            return col;
+            return this.Columns.FirstOrDefault(c => c.IsVisible);
         }
 
         public string GetTestResultssUnit(List<TestResult> results)
