@@ -1026,8 +1026,8 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                             // so 2500000 becomes 2.5.
                             if (list.Columns[i].DefDataType == "C")
                             {
-                                double bob = Convert.ToDouble(mae[columndata[i].ToString()].Value);
-                                data2[i] = bob / 1000000;
+                                double rawValue = Convert.ToDouble(mae[columndata[i].ToString()].Value);
+                                data2[i] = rawValue / 1000000;
                             }
                             else
                                 data2[i] = mae[columndata[i].ToString()].Value;
@@ -1241,7 +1241,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                             }
                             if (DateCollection.IsChecked == true)
                             {
-                                DateTime dt2 = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+                                DateTime unixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
                                 // The timezone comes from the table's first row and is added to
                                 // both bounds so they line up with the stored 64-bit timestamps.
                                 int timezonetouse = GetTimeZoneFromTable(conn, ((ArchiveDownloadInfo)unitvaluen).TableName);
@@ -1251,7 +1251,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                                     // The picked time becomes seconds since 1970 in the upper 32
                                     // bits. Example: 1970-01-02 00:00 is 86400 seconds, shifted to
                                     // 371085174374400, before the timezone is added.
-                                    long from = (long)(DateFromPicker.Value.Value - dt2).TotalSeconds;
+                                    long from = (long)(DateFromPicker.Value.Value - unixEpoch).TotalSeconds;
                                     from = from << 32;
                                     from += timezonetouse;
                                     wherestate = "timestamp >= " + from.ToString();
@@ -1259,7 +1259,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                                 if (DateToPicker.Value.HasValue)
                                 {
 
-                                    long to2 = (long)(DateToPicker.Value.Value - dt2).TotalSeconds;
+                                    long to2 = (long)(DateToPicker.Value.Value - unixEpoch).TotalSeconds;
                                     to2 = to2 << 32;
                                     to2 += timezonetouse;
                                     if (string.IsNullOrEmpty(wherestate))
