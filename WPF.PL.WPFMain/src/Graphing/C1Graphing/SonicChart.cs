@@ -902,7 +902,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
         {
           if (xmin == xmax || DateTime.FromOADate(xmax) - DateTime.FromOADate(xmin) < TimeSpan.FromSeconds(DefaultTimeOnXAxis))
           {
-            xmax = (DateTime.FromOADate(xmin) + TimeSpan.FromSeconds(600)).ToOADate();
+            xmax = (DateTime.FromOADate(xmin) + TimeSpan.FromSeconds(DefaultTimeOnXAxis)).ToOADate();
           }
 
           if (Utils.IsValidDouble(xmin) && Utils.IsValidDouble(xmax))

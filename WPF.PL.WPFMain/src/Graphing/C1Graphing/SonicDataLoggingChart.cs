@@ -916,7 +916,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
 
           if (val_x_min == val_x_max || (DateTime.FromOADate(val_x_max) - DateTime.FromOADate(val_x_min)).TotalSeconds < DefaultTimeOnXAxis)
           {
-            val_x_max = (DateTime.FromOADate(val_x_min) + TimeSpan.FromSeconds(600)).ToOADate();
+            val_x_max = (DateTime.FromOADate(val_x_min) + TimeSpan.FromSeconds(DefaultTimeOnXAxis)).ToOADate();
           }
 
           if (Utils.IsValidDouble(val_x_min) && Utils.IsValidDouble(val_x_max))
