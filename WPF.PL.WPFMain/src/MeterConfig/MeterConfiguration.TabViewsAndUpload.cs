@@ -628,8 +628,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                     var updatetest = GetUploadText(dis);
                     if (updatetest != string.Empty)
                     {
-                        int filecounttimesthree = tabMC.parmEditor.FilesEdited.Count*2;
-                        double progressvalue = filecounttimesthree;
+                        int filecounttimestwo = tabMC.parmEditor.FilesEdited.Count*2;
+                        double progressvalue = filecounttimestwo;
                         progressvalue = 100d / (progressvalue + 3d);
 
                         Dispatcher.Invoke(new Action(() =>
