@@ -437,7 +437,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             }
         }
 
-        private bool AddTagNameValue(List<TagNameValue> alltagnamestosave, string tagname, string value)
+        private bool IsNewTagNameValue(List<TagNameValue> alltagnamestosave, string tagname, string value)
         {
             var uniquetag = true;
             foreach (var tnv in alltagnamestosave)
@@ -453,7 +453,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
         private void AddToAllTagNameList(List<TagNameValue> alltagnamestosave, string name, string value)
         {
-            if (AddTagNameValue(alltagnamestosave, name, value))
+            if (IsNewTagNameValue(alltagnamestosave, name, value))
             {
                 alltagnamestosave.Add(new TagNameValue(name, value));
             }
