@@ -851,15 +851,14 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
         /// </summary>
         private void CleanWorker()
         {
-            var tempworker = importwork;
-            tempworker.DoWork -= Do_Import;
+            importwork.DoWork -= Do_Import;
           
-            tempworker.RunWorkerCompleted -= Bw_RunWorkerCompleted;
+            importwork.RunWorkerCompleted -= Bw_RunWorkerCompleted;
 
 
-            tempworker.DoWork -= Do_MeterSave;
-            tempworker.ProgressChanged -= Bw_ProgressChanged;
-            tempworker.RunWorkerCompleted -= Bw_MeterSaveCompleted;
+            importwork.DoWork -= Do_MeterSave;
+            importwork.ProgressChanged -= Bw_ProgressChanged;
+            importwork.RunWorkerCompleted -= Bw_MeterSaveCompleted;
         }
 
         /// <summary>
