@@ -513,10 +513,10 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
                             foreach (var ch in currenttreeitem.ChoiceItems)
                             {
-                                if (((ParmTreeItem)ch).XPath == xpath)
+                                if (ch.XPath == xpath)
                                 {
-                                    currenttreeitem = (ParmTreeItem)ch;
-                                    AddRemoveParmEditorNodes((ParmTreeItem)ch);
+                                    currenttreeitem = ch;
+                                    AddRemoveParmEditorNodes(ch);
                                     break;
                                 }
                             }

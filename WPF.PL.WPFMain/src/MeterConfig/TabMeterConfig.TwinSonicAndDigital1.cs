@@ -60,7 +60,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                     //Labels
                     this.TwinSonicModeLbl.Content = "TwinSonic:";
                     this.TwinSonicModeLbl.FontWeight = FontWeights.Bold;
-                    LoadTwinSonicComboBox((ComboBox)TwinSonicModeCB);
+                    LoadTwinSonicComboBox(TwinSonicModeCB);
                     if (parmEditor?.Parms?.LoggedInSuperUser?.IsAdmin == true)
                     {
                         TwinSonicModeCB.IsEnabled = true;
