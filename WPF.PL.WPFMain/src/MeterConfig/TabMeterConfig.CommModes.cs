@@ -553,8 +553,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 if (modepi != null)
                 {
                     RemoveFromOParmEditor(modepi);
-                    var sa = offstring;
-                    modepi.Val = sa;
+                    modepi.Val = offstring;
                     AddToParmEditorToSave(modepi);
                 }
             }
