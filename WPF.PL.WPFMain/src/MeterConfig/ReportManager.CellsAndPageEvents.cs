@@ -64,7 +64,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
                 int subresultcounter = 0;
                 for (int counter = 0
-                    ; counter < ((EvdeNia.HealthCareMultiOutcomeTest)test).CalculatedResults.Length
+                    ; counter < test.CalculatedResults.Length
                     ; counter++)
                 {
                     if (testname == "Performance_Test" && counter == 0)
@@ -78,18 +78,18 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                     {
                         case "SNR_Test":
                         case "AGCElevated_Level_Test":
-                            resultname = itemlabel + ((EvdeNia.HealthCareMultiOutcomeTest)test).ResultNames[counter].Replace("\r\n", string.Empty).Trim();
+                            resultname = itemlabel + test.ResultNames[counter].Replace("\r\n", string.Empty).Trim();
                             resultname=resultname.Insert(resultname.Length-1,"-");
                             break;
 
                         case "AGCLevel_AxialComparison_Test":
                         case "AGCLevel_SwirlComparison_Test":
                         case "AGCLevel_DirectComparison_Test":
-                            resultname = itemlabel + ((EvdeNia.HealthCareMultiOutcomeTest)test).ResultNames[counter].Replace("\r\n", "/").Trim();
+                            resultname = itemlabel + test.ResultNames[counter].Replace("\r\n", "/").Trim();
                             break;
 
                         default:
-                            resultname = itemlabel + ((EvdeNia.HealthCareMultiOutcomeTest)test).ResultNames[counter].Replace("\r\n", string.Empty).Trim();
+                            resultname = itemlabel + test.ResultNames[counter].Replace("\r\n", string.Empty).Trim();
                             break;
                     }
                     
@@ -100,8 +100,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                     newcell.CellEvent = cellevent;
                     table.AddCell(newcell);
 
-                    string highlimit = ((EvdeNia.HealthCareMultiOutcomeTest)test).Limits[0].HighLimit.ToString() == "NaN" ? string.Empty : ((EvdeNia.HealthCareMultiOutcomeTest)test).Limits[0].HighLimit.ToString("N6");
-                    string lowlimit = ((EvdeNia.HealthCareMultiOutcomeTest)test).Limits[0].LowLimit.ToString() == "NaN" ? string.Empty : ((EvdeNia.HealthCareMultiOutcomeTest)test).Limits[0].LowLimit.ToString("N6");
+                    string highlimit = test.Limits[0].HighLimit.ToString() == "NaN" ? string.Empty : test.Limits[0].HighLimit.ToString("N6");
+                    string lowlimit = test.Limits[0].LowLimit.ToString() == "NaN" ? string.Empty : test.Limits[0].LowLimit.ToString("N6");
 
                     newparagraph = new Paragraph(highlimit) { Font = { Size = 10 } };
                     newcell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, Border = 0 };
@@ -116,7 +116,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                     newcell.CellEvent = cellevent;
                     table.AddCell(newcell);
 
-                    newcell = new PdfPCell(new Paragraph(((EvdeNia.HealthCareMultiOutcomeTest)test).CalculatedResults[counter].ToString("N4")) { Font = { Size = 10 } }) { HorizontalAlignment = 2, Border = 0 };
+                    newcell = new PdfPCell(new Paragraph(test.CalculatedResults[counter].ToString("N4")) { Font = { Size = 10 } }) { HorizontalAlignment = 2, Border = 0 };
                     cellevent = new ColorTestCellEvent(currentwriter, startrow, endrow);
                     newcell.CellEvent = cellevent;
                     table.AddCell(newcell);
