@@ -196,11 +196,11 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 freqtable.AddCell(emptyheader);
             }
         }
-        private static void CreatedShowValue(PdfPTable tabletoaddto, string parparth, string showvalue, string comparevalue,int fontsize = 10)
+        private static void CreatedShowValue(PdfPTable tabletoaddto, string parpath, string showvalue, string comparevalue,int fontsize = 10)
         {
             if (showvalue == comparevalue)
             {
-                tabletoaddto.AddCell(new PdfPCell(new Paragraph(GetParmItemValue(parparth))
+                tabletoaddto.AddCell(new PdfPCell(new Paragraph(GetParmItemValue(parpath))
                 {
                     Font = { Size = fontsize }
                 })
@@ -337,7 +337,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
                             Border = 0
                         };
-                        nottestedcell.CellEvent = new ColorTestCellEvent(currentwriter, startnotperf, endnotpref);
+                        nottestedcell.CellEvent = new ColorTestCellEvent(currentwriter, startnotperf, endnotperf);
                         table.AddCell(nottestedcell);
                         break;
                 }

@@ -24,7 +24,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
         static BaseColor endfail = new BaseColor(255, 160, 160);
 
         static BaseColor startnotperf = new BaseColor(255, 255, 255);
-        static BaseColor endnotpref = new BaseColor(214, 214, 214);
+        static BaseColor endnotperf = new BaseColor(214, 214, 214);
 
         static BaseColor startrow = new BaseColor(255, 255, 255);
         static BaseColor endrow = new BaseColor(239, 236, 244);
@@ -163,7 +163,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                             newparagraph = new Paragraph(mLanguage.GetText("NotPerformed")) { Font = { Size = 10 } };
                             newparagraph.Font.SetStyle(iTextSharp.text.Font.BOLD);
                             newcell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, Border = 0 };
-                            cellevent = new ColorTestCellEvent(currentwriter, startnotperf, endnotpref);
+                            cellevent = new ColorTestCellEvent(currentwriter, startnotperf, endnotperf);
                             newcell.CellEvent = cellevent;
                             table.AddCell(newcell);
                             break;
@@ -221,7 +221,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                         newparagraph = new Paragraph(mLanguage.GetText("NotPerformed")) { Font = { Size = 10 } };
                         newparagraph.Font.SetStyle(iTextSharp.text.Font.BOLD);
                         newcell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, Border = 0 };
-                        newcell.CellEvent = new ColorTestCellEvent(currentwriter, startnotperf, endnotpref);
+                        newcell.CellEvent = new ColorTestCellEvent(currentwriter, startnotperf, endnotperf);
                         table.AddCell(newcell);
                         break;
 

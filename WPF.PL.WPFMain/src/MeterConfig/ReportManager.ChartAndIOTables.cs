@@ -390,7 +390,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
         /// </summary>
         /// <param name="i"></param>
         /// <param name="bodytemptable"></param>
-        private static void CreateTempetureTable(int i, PdfPTable bodytemptable)
+        private static void CreateTemperatureTable(int i, PdfPTable bodytemptable)
         {
             if (ParmTreeManager.Listofparmitems[string.Format("NGQIO$I0{0}$IOC$ITempIn$OOS", i)] != null)
             {

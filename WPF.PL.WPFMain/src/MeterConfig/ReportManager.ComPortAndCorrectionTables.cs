@@ -131,7 +131,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             }
         }
 
-        private static void CreateLineatizationTable(int i, PdfPTable linearmodetable, PdfPTable linearmodedatatable)
+        private static void CreateLinearizationTable(int i, PdfPTable linearmodetable, PdfPTable linearmodedatatable)
         {
             ParmItem linp = ((ParmItem)ParmTreeManager.Listofparmitems[string.Format("MeasAppl$I0{0}$Parameter$Correction$Linearization", i)]);
             ParmItem linm = ((ParmItem)ParmTreeManager.Listofparmitems[string.Format("MeasAppl$I0{0}$Parameter$Correction$LinMode", i)]);

@@ -198,7 +198,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             typres.WidthPercentage = 75;
             typres.SetWidths(new int[] { 50, 40, 10 });
             MakeHeader(typres, mLanguage.GetText("Temperature"), 10, 2);
-            CreateTempetureTable(i, typres);
+            CreateTemperatureTable(i, typres);
             MakeHeader(typres, mLanguage.GetText("Pressure"), 10, 2);
             CreatePressureTable(i, typres);
             pres.Add(typres);
@@ -262,7 +262,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             linearizationTable.WidthPercentage = 100;
             linearizationTable.SetWidths(new int[] { 50, 50 });
             Paragraph plintab = new Paragraph() { IndentationLeft = 25 };
-            CreateLineatizationTable(i, llintable, linearizationTable);
+            CreateLinearizationTable(i, llintable, linearizationTable);
             pllin.Add(llintable);
             plintab.Add(linearizationTable);
             document.Add(pllin);

@@ -842,7 +842,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 transparamstable.AddCell(tempparam);
                 transparamstable.AddCell(emptyheader);
                 transparamstable.AddCell(emptyheader);
-                CreateTempetureTable(i, transparamstable);
+                CreateTemperatureTable(i, transparamstable);
 
                 var presparam = new Paragraph("Pressure") { Font = { Size = 10 } };
                 presparam.Font.SetStyle(iTextSharp.text.Font.BOLD);
@@ -885,7 +885,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 sj2.WidthPercentage = 100;
                 sj2.SetWidths(new int[] { 50, 50 });
 
-                CreateLineatizationTable(i, sj, sj2);
+                CreateLinearizationTable(i, sj, sj2);
                 HTable913.AddCell(sj);
                 HTable913.AddCell(sj2);
 
