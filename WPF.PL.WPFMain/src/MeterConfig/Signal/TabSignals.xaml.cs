@@ -126,37 +126,37 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Signal
 		/// </summary>
 		public string CMBStopFrequency
 		{
-			get { return ((object)mTags["CMBStopFreq"].UserValue).ToString(); }
+			get { return mTags["CMBStopFreq"].UserValue.ToString(); }
 			set { mTags["CMBStopFreq"].UserValue = value; }
 		}
 
 		public string NumberOfTransitionFrequencies
 		{
-			get { return ((object)mTags["CMBNumTransFreq"].UserValue).ToString(); }
+			get { return mTags["CMBNumTransFreq"].UserValue.ToString(); }
 			set { mTags["CMBNumTransFreq"].UserValue = value; }
 		}
 
 		public string NumberOfFrequencies
 		{
-			get { return ((object)mTags["CMBNumFreq"].UserValue).ToString(); }
+			get { return mTags["CMBNumFreq"].UserValue.ToString(); }
 			set { mTags["CMBNumFreq"].UserValue = value; }
 		}
 
 		public string NumberOfSBPulses
 		{
-			get { return ((object)mTags["CMBNumSBPulses"].UserValue).ToString(); }
+			get { return mTags["CMBNumSBPulses"].UserValue.ToString(); }
 			set { mTags["CMBNumSBPulses"].UserValue = value; }
 		}
 
 		public string NumberOfCMBPulses
 		{
-			get { return ((object)mTags["CMBNumPulses"].UserValue).ToString(); }
+			get { return mTags["CMBNumPulses"].UserValue.ToString(); }
 			set { mTags["CMBNumPulses"].UserValue = value; }
 		}
 
 		public string NumberOfRepetitions
 		{
-			get { return ((object)mTags["CMBNumRepetion"].UserValue).ToString(); }
+			get { return mTags["CMBNumRepetion"].UserValue.ToString(); }
 			set { mTags["CMBNumRepetion"].UserValue = value; }
 		}
 

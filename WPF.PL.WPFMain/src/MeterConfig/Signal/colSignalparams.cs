@@ -21,9 +21,9 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Signal
 
                 string tagname = string.Format("DetectionMethod_{0}", i);
                 signalParam.DetectionMethodTypeTag = tags[tagname];
-                signalParam.DetectionMethodType = ((object)tags[tagname].UserValue).ToString();
+                signalParam.DetectionMethodType = tags[tagname].UserValue.ToString();
                 int threshold;
-                int.TryParse(((object)signalParam.DetectionMethodTypeTag.Value).ToString(), out threshold);
+                int.TryParse(signalParam.DetectionMethodTypeTag.Value.ToString(), out threshold);
                 if (Convert.ToInt32(signalParam.DetectionMethodTypeTag.Value) == 1)
                 {
                     tagname = string.Format("DetectionThreshold_{0}", i);
@@ -57,7 +57,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Signal
 
                 tagname = string.Format("ZeroCross_{0}", i);
                 signalParam.ZeroCrossTag = tags[tagname];
-                signalParam.ZeroCross = ((object)tags[tagname].UserValue).ToString();
+                signalParam.ZeroCross = tags[tagname].UserValue.ToString();
 
                 List.Add(signalParam);
             }
