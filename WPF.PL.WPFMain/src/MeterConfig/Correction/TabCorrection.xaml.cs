@@ -492,8 +492,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
 					num = ConversionFactors.ConvertFtoC(num);
 				}
 				double[] array = this.CalcGasComp(this.CorrectionGasComp.GasComposition);
-				double num2 = Convert.ToDouble(this.CalcDensity(pressure, num, array));
-				double num3 = Convert.ToDouble(this.CalcViscosity(num + 273.15, num2, array));
+				double num2 = this.CalcDensity(pressure, num, array);
+				double num3 = this.CalcViscosity(num + 273.15, num2, array);
 				// Results come out in kg/m³ and Pa·s. For US units they are converted for display
 				// with fresh Preferences built from the meter name. Density shows four decimals
 				// and viscosity four-digit exponent form, such as 1.0800E-005.

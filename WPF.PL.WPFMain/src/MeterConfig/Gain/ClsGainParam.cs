@@ -70,7 +70,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Gain
         }
         public double GainSettingAtoB
         {
-            get { return System.Convert.ToDouble(gainsettingatob); }
+            get { return gainsettingatob; }
             set { gainsettingatob = value; }
         }
         public double GainSettingBtoA
