@@ -483,30 +483,30 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
 				// Pressure is converted from the user's preferred units to bara, using the meter's
 				// preferences and unit system, before it reaches CalcDensity.
 				double pressure = ConversionFactors.ConvertPreferencePressureToBara(Convert.ToDouble(this.txtPressure.Text), this.Meter.Preferences, this.Meter.Units);
-				double num = Convert.ToDouble(this.txtTemperature.Text);
+				double temperature = Convert.ToDouble(this.txtTemperature.Text);
 				// Temperature reaches CalcDensity in degrees Celsius, and US input is first
 				// converted from Fahrenheit: 68 becomes 20. CalcViscosity then gets the Kelvin
-				// value num + 273.15, which is 293.15 in that example.
+				// value temperature + 273.15, which is 293.15 in that example.
 				if (this.Meter.Units == Utils.UnitsUS)
 				{
-					num = ConversionFactors.ConvertFtoC(num);
+					temperature = ConversionFactors.ConvertFtoC(temperature);
 				}
-				double[] array = this.CalcGasComp(this.CorrectionGasComp.GasComposition);
-				double num2 = this.CalcDensity(pressure, num, array);
-				double num3 = this.CalcViscosity(num + 273.15, num2, array);
+				double[] gasComp = this.CalcGasComp(this.CorrectionGasComp.GasComposition);
+				double density = this.CalcDensity(pressure, temperature, gasComp);
+				double viscosity = this.CalcViscosity(temperature + 273.15, density, gasComp);
 				// Results come out in kg/m³ and Pa·s. For US units they are converted for display
 				// with fresh Preferences built from the meter name. Density shows four decimals
 				// and viscosity four-digit exponent form, such as 1.0800E-005.
 				if (this.Meter.Units == "US")
 				{
 					Preferences preferences = new Preferences(true, this.Meter.Name, false);
-					this.txtDensity.TextBoxText = string.Format("{0:0.0000}", ConversionFactors.ConvertToUsValues(num2, "UnKilogramPerCbm", preferences, this.Meter.Version28, string.Empty));
-					this.txtViscosity.TextBoxText = string.Format("{0:E4}", ConversionFactors.ConvertToUsValues(num3, "UnPascalSecond", preferences, this.Meter.Version28, string.Empty));
+					this.txtDensity.TextBoxText = string.Format("{0:0.0000}", ConversionFactors.ConvertToUsValues(density, "UnKilogramPerCbm", preferences, this.Meter.Version28, string.Empty));
+					this.txtViscosity.TextBoxText = string.Format("{0:E4}", ConversionFactors.ConvertToUsValues(viscosity, "UnPascalSecond", preferences, this.Meter.Version28, string.Empty));
 				}
 				else
 				{
-					this.txtDensity.TextBoxText = string.Format("{0:0.0000}", num2);
-					this.txtViscosity.TextBoxText = string.Format("{0:E4}", num3);
+					this.txtDensity.TextBoxText = string.Format("{0:0.0000}", density);
+					this.txtViscosity.TextBoxText = string.Format("{0:E4}", viscosity);
 				}
 				// The boxes follow the static tags' Enabled flags. The formatted text is queued
 				// through AddToTagToSave against each box's WPFIssTag, which ConfigDVMode set to
@@ -1849,9 +1849,9 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
 						((TextBox)sender).Foreground = Utils.defaultBrush;
 					}
 					string tagValue = ((TextBox)sender).Text;
-					int num = Convert.ToInt32(((TextBox)sender).Tag);
+					int column = Convert.ToInt32(((TextBox)sender).Tag);
 					clsWeightingFactor clsWeightingFactor = (clsWeightingFactor)((TextBox)sender).DataContext;
-					if (clsWeightingFactor != null && num == 1)
+					if (clsWeightingFactor != null && column == 1)
 					{
 						this.RemoveTagNameValueFromList(clsWeightingFactor.WeightingFactorTag, this.tagNamesToSave);
 						this.tagNamesToSave.Add(Utils.SaveTagChanged(tagValue, clsWeightingFactor.WeightingFactorTag, this.Meter.Preferences, this.Meter.Units));
@@ -1884,26 +1884,26 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
                         ((TextBox)sender).Foreground = Utils.defaultBrush;
                     }
                     string tagValue = ((TextBox)sender).Text;
-                    int num = Convert.ToInt32(((TextBox)sender).Tag);
+                    int column = Convert.ToInt32(((TextBox)sender).Tag);
                     clsProfileCorrection dataContext = (clsProfileCorrection)((TextBox)sender).DataContext;
-                    if (dataContext != null && num != 0)
+                    if (dataContext != null && column != 0)
                     {
-                        if (num == 1)
+                        if (column == 1)
                         {
                             this.RemoveTagNameValueFromList(dataContext.ProfileAxialTag, this.tagNamesToSave);
                             this.tagNamesToSave.Add(Utils.SaveTagChanged(tagValue, dataContext.ProfileAxialTag, this.Meter.Preferences, this.Meter.Units));
                         }
-                        else if (num == 2)
+                        else if (column == 2)
                         {
                             this.RemoveTagNameValueFromList(dataContext.ProfileSwirlTag, this.tagNamesToSave);
                             this.tagNamesToSave.Add(Utils.SaveTagChanged(tagValue, dataContext.ProfileSwirlTag, this.Meter.Preferences, this.Meter.Units));
                         }
-                        else if (num == 3)
+                        else if (column == 3)
                         {
                             this.RemoveTagNameValueFromList(dataContext.ProfileHalfSquareTag, this.tagNamesToSave);
                             this.tagNamesToSave.Add(Utils.SaveTagChanged(tagValue, dataContext.ProfileHalfSquareTag, this.Meter.Preferences, this.Meter.Units));
                         }
-                        else if (num == 4)
+                        else if (column == 4)
                         {
                             this.RemoveTagNameValueFromList(dataContext.ProfileCustomTag, this.tagNamesToSave);
                             this.tagNamesToSave.Add(Utils.SaveTagChanged(tagValue, dataContext.ProfileCustomTag, this.Meter.Preferences, this.Meter.Units));
@@ -1936,9 +1936,9 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
 						((TextBox)sender).Foreground = Utils.defaultBrush;
 					}
 					string tagValue = ((TextBox)sender).Text;
-					int num = Convert.ToInt32(((TextBox)sender).Tag);
+					int column = Convert.ToInt32(((TextBox)sender).Tag);
 					clsFTFactor clsFTFactor = (clsFTFactor)((TextBox)sender).DataContext;
-					if (clsFTFactor != null && num == 1)
+					if (clsFTFactor != null && column == 1)
 					{
 						this.RemoveTagNameValueFromList(clsFTFactor.FTFactorTag, this.tagNamesToSave);
 						this.tagNamesToSave.Add(Utils.SaveTagChanged(tagValue, clsFTFactor.FTFactorTag, this.Meter.Preferences, this.Meter.Units));
@@ -1971,16 +1971,16 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
 						((TextBox)sender).Foreground = Utils.defaultBrush;
 					}
 					string tagValue = ((TextBox)sender).Text;
-					int num = Convert.ToInt32(((TextBox)sender).Tag);
+					int column = Convert.ToInt32(((TextBox)sender).Tag);
 					clsLinearizationTableItem clsLinearizationTableItem = (clsLinearizationTableItem)((TextBox)sender).DataContext;
 					if (clsLinearizationTableItem != null)
 					{
-						if (num == 0)
+						if (column == 0)
 						{
 							this.RemoveTagNameValueFromList(clsLinearizationTableItem.QTag, this.tagNamesToSave);
 							this.tagNamesToSave.Add(Utils.SaveTagChanged(tagValue, clsLinearizationTableItem.QTag, this.Meter.Preferences, this.Meter.Units));
 						}
-						else if (num == 1)
+						else if (column == 1)
 						{
 							this.RemoveTagNameValueFromList(clsLinearizationTableItem.FactorTag, this.tagNamesToSave);
 							this.tagNamesToSave.Add(Utils.SaveTagChanged(tagValue, clsLinearizationTableItem.FactorTag, this.Meter.Preferences, this.Meter.Units));
@@ -2013,16 +2013,16 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
 						((TextBox)sender).Foreground = Utils.defaultBrush;
 					}
 					string tagValue = ((TextBox)sender).Text;
-					int num = Convert.ToInt32(((TextBox)sender).Tag);
+					int column = Convert.ToInt32(((TextBox)sender).Tag);
 					clsLinearizationTableItem clsLinearizationTableItem = (clsLinearizationTableItem)((TextBox)sender).DataContext;
 					if (clsLinearizationTableItem != null)
 					{
-						if (num == 0)
+						if (column == 0)
 						{
 							this.RemoveTagNameValueFromList(clsLinearizationTableItem.QTag, this.tagNamesToSave);
 							this.tagNamesToSave.Add(Utils.SaveTagChanged(tagValue, clsLinearizationTableItem.QTag, this.Meter.Preferences, this.Meter.Units));
 						}
-						else if (num == 1)
+						else if (column == 1)
 						{
 							this.RemoveTagNameValueFromList(clsLinearizationTableItem.FactorTag, this.tagNamesToSave);
 							this.tagNamesToSave.Add(Utils.SaveTagChanged(tagValue, clsLinearizationTableItem.FactorTag, this.Meter.Preferences, this.Meter.Units));
@@ -2131,37 +2131,37 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
 		{
 			try
 			{
-				bool flag = false;
-				int num = 0;
-				List<clsLinearizationTableItem> list = new List<clsLinearizationTableItem>();
+				bool foundNonZeroQ = false;
+				int leadingZeroRows = 0;
+				List<clsLinearizationTableItem> nonZeroRows = new List<clsLinearizationTableItem>();
 				for (int i = 0; i < this.mLinearizationTableForward.Count; i++)
 				{
 					clsLinearizationTableItem clsLinearizationTableItem = this.mLinearizationTableForward.Item(i);
-					// num counts zero-Q rows before the first non-zero one; non-zero rows are
+					// leadingZeroRows counts zero-Q rows before the first non-zero one; non-zero rows are
 					// collected in their original order.
-					if (clsLinearizationTableItem.Q == 0.0 && !flag)
+					if (clsLinearizationTableItem.Q == 0.0 && !foundNonZeroQ)
 					{
-						num++;
+						leadingZeroRows++;
 					}
 					else if (clsLinearizationTableItem.Q != 0.0)
 					{
-						flag = true;
-						list.Add(this.mLinearizationTableForward.Item(i));
+						foundNonZeroQ = true;
+						nonZeroRows.Add(this.mLinearizationTableForward.Item(i));
 					}
 				}
 				// For example, Q values 0, 30, 10, 20 give one leading zero row and the sorted
 				// list 10, 20, 30. Row 0 is kept, and rows 1 to 3 receive 10, 20 and 30 together
 				// with their factors.
-				List<clsLinearizationTableItem> list2 = list.OrderBy((clsLinearizationTableItem data) => data.Q).ToList<clsLinearizationTableItem>();
+				List<clsLinearizationTableItem> sortedRows = nonZeroRows.OrderBy((clsLinearizationTableItem data) => data.Q).ToList<clsLinearizationTableItem>();
 				LinearizationTable linearizationTable = new LinearizationTable();
-				int num2 = 0;
+				int sortedIndex = 0;
 				for (int j = 0; j < this.mLinearizationTableForward.Count; j++)
 				{
 					clsLinearizationTableItem clsLinearizationTableItem = this.mLinearizationTableForward.Item(j);
 					// Leading zero-Q rows are copied unchanged into the new table.
-					if (num != 0)
+					if (leadingZeroRows != 0)
 					{
-						num--;
+						leadingZeroRows--;
 						clsLinearizationTableItem clsLinearizationTableItem2 = new clsLinearizationTableItem();
 						clsLinearizationTableItem2.Factor = clsLinearizationTableItem.Factor;
 						clsLinearizationTableItem2.FactorTag = clsLinearizationTableItem.FactorTag;
@@ -2173,21 +2173,21 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
 						this.tagNamesToSave.Add(Utils.SaveTagChanged(clsLinearizationTableItem2.Factor.ToString(), clsLinearizationTableItem2.FactorTag, this.Meter.Preferences, this.Meter.Units));
 						linearizationTable.Add(clsLinearizationTableItem2);
 					}
-					else if (num2 < list2.Count)
+					else if (sortedIndex < sortedRows.Count)
 					{
 						clsLinearizationTableItem clsLinearizationTableItem2 = new clsLinearizationTableItem();
-						clsLinearizationTableItem2.Factor = list2[num2].Factor;
+						clsLinearizationTableItem2.Factor = sortedRows[sortedIndex].Factor;
 						clsLinearizationTableItem2.FactorTag = clsLinearizationTableItem.FactorTag;
-						clsLinearizationTableItem2.FactorTag.Value = list2[num2].Factor;
-						clsLinearizationTableItem2.Q = list2[num2].Q;
+						clsLinearizationTableItem2.FactorTag.Value = sortedRows[sortedIndex].Factor;
+						clsLinearizationTableItem2.Q = sortedRows[sortedIndex].Q;
 						clsLinearizationTableItem2.QTag = clsLinearizationTableItem.QTag;
-						clsLinearizationTableItem2.QTag.Value = list2[num2].Q;
+						clsLinearizationTableItem2.QTag.Value = sortedRows[sortedIndex].Q;
 						linearizationTable.Add(clsLinearizationTableItem2);
 						this.RemoveTagNameValueFromList(clsLinearizationTableItem2.QTag, this.tagNamesToSave);
 						this.RemoveTagNameValueFromList(clsLinearizationTableItem2.FactorTag, this.tagNamesToSave);
 						this.tagNamesToSave.Add(Utils.SaveTagChanged(clsLinearizationTableItem2.Q.ToString(), clsLinearizationTableItem2.QTag, this.Meter.Preferences, this.Meter.Units));
 						this.tagNamesToSave.Add(Utils.SaveTagChanged(clsLinearizationTableItem2.Factor.ToString(), clsLinearizationTableItem2.FactorTag, this.Meter.Preferences, this.Meter.Units));
-						num2++;
+						sortedIndex++;
 					}
 					else
 					{
@@ -2225,31 +2225,31 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
 		{
 			try
 			{
-				bool flag = false;
-				int num = 0;
-				List<clsLinearizationTableItem> list = new List<clsLinearizationTableItem>();
+				bool foundNonZeroQ = false;
+				int leadingZeroRows = 0;
+				List<clsLinearizationTableItem> nonZeroRows = new List<clsLinearizationTableItem>();
 				for (int i = 0; i < this.mLinearizationTableReverse.Count; i++)
 				{
 					clsLinearizationTableItem clsLinearizationTableItem = this.mLinearizationTableReverse.Item(i);
-					if (clsLinearizationTableItem.Q == 0.0 && !flag)
+					if (clsLinearizationTableItem.Q == 0.0 && !foundNonZeroQ)
 					{
-						num++;
+						leadingZeroRows++;
 					}
 					else if (clsLinearizationTableItem.Q != 0.0)
 					{
-						flag = true;
-						list.Add(this.mLinearizationTableReverse.Item(i));
+						foundNonZeroQ = true;
+						nonZeroRows.Add(this.mLinearizationTableReverse.Item(i));
 					}
 				}
-				List<clsLinearizationTableItem> list2 = list.OrderBy((clsLinearizationTableItem data) => data.Q).ToList<clsLinearizationTableItem>();
+				List<clsLinearizationTableItem> sortedRows = nonZeroRows.OrderBy((clsLinearizationTableItem data) => data.Q).ToList<clsLinearizationTableItem>();
 				LinearizationTable linearizationTable = new LinearizationTable();
-				int num2 = 0;
+				int sortedIndex = 0;
 				for (int j = 0; j < this.mLinearizationTableReverse.Count; j++)
 				{
 					clsLinearizationTableItem clsLinearizationTableItem = this.mLinearizationTableReverse.Item(j);
-					if (num != 0)
+					if (leadingZeroRows != 0)
 					{
-						num--;
+						leadingZeroRows--;
 						clsLinearizationTableItem clsLinearizationTableItem2 = new clsLinearizationTableItem();
 						clsLinearizationTableItem2.Factor = clsLinearizationTableItem.Factor;
 						clsLinearizationTableItem2.FactorTag = clsLinearizationTableItem.FactorTag;
@@ -2261,21 +2261,21 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
 						this.tagNamesToSave.Add(Utils.SaveTagChanged(clsLinearizationTableItem2.Q.ToString(), clsLinearizationTableItem2.QTag, this.Meter.Preferences, this.Meter.Units));
 						this.tagNamesToSave.Add(Utils.SaveTagChanged(clsLinearizationTableItem2.Factor.ToString(), clsLinearizationTableItem2.FactorTag, this.Meter.Preferences, this.Meter.Units));
 					}
-					else if (num2 < list2.Count)
+					else if (sortedIndex < sortedRows.Count)
 					{
 						clsLinearizationTableItem clsLinearizationTableItem2 = new clsLinearizationTableItem();
-						clsLinearizationTableItem2.Factor = list2[num2].Factor;
+						clsLinearizationTableItem2.Factor = sortedRows[sortedIndex].Factor;
 						clsLinearizationTableItem2.FactorTag = clsLinearizationTableItem.FactorTag;
-						clsLinearizationTableItem2.FactorTag.Value = list2[num2].Factor;
-						clsLinearizationTableItem2.Q = list2[num2].Q;
+						clsLinearizationTableItem2.FactorTag.Value = sortedRows[sortedIndex].Factor;
+						clsLinearizationTableItem2.Q = sortedRows[sortedIndex].Q;
 						clsLinearizationTableItem2.QTag = clsLinearizationTableItem.QTag;
-						clsLinearizationTableItem2.QTag.Value = list2[num2].Q;
+						clsLinearizationTableItem2.QTag.Value = sortedRows[sortedIndex].Q;
 						linearizationTable.Add(clsLinearizationTableItem2);
 						this.RemoveTagNameValueFromList(clsLinearizationTableItem2.QTag, this.tagNamesToSave);
 						this.RemoveTagNameValueFromList(clsLinearizationTableItem2.FactorTag, this.tagNamesToSave);
 						this.tagNamesToSave.Add(Utils.SaveTagChanged(clsLinearizationTableItem2.Q.ToString(), clsLinearizationTableItem2.QTag, this.Meter.Preferences, this.Meter.Units));
 						this.tagNamesToSave.Add(Utils.SaveTagChanged(clsLinearizationTableItem2.Factor.ToString(), clsLinearizationTableItem2.FactorTag, this.Meter.Preferences, this.Meter.Units));
-						num2++;
+						sortedIndex++;
 					}
 					else
 					{
