@@ -524,10 +524,10 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
         {
             double FT = 0;
 
-            double mw = 0.0;
-            double R = 0.0;
-            double cp = 0.0;
-            double cv = 0.0;
+            double criticalTemperature = 0.0;
+            double criticalPressure = 0.0;
+            double criticalCompressibility = 0.0;
+            double molarMass = 0.0;
 
             double dens = density;
             double T = temperature;
@@ -536,21 +536,21 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
 
             for (int i = 0; i < inGasComp.Length; i++)
             {
-                mw += inGasComp[i] * param[(4 * i)];
-                R += inGasComp[i] * param[4 * i + 1];
-                cp += inGasComp[i] * param[4 * i + 2];
-                cv += inGasComp[i] * param[4 * i + 3];
+                criticalTemperature += inGasComp[i] * param[(4 * i)];
+                criticalPressure += inGasComp[i] * param[4 * i + 1];
+                criticalCompressibility += inGasComp[i] * param[4 * i + 2];
+                molarMass += inGasComp[i] * param[4 * i + 3];
             }
 
-            double rhoc = 100 * R * cv / (cp * mw * 8.314472);
+            double rhoc = 100 * criticalPressure * molarMass / (criticalCompressibility * criticalTemperature * 8.314472);
             double rhor = dens / rhoc;
-            double TR = T / mw;
+            double TR = T / criticalTemperature;
             double rhor2 = rhor * rhor;
             double rhor3 = rhor2 * rhor;
             double rhor4 = rhor3 * rhor;
 
             double S = Math.Pow(1.023 + 0.23364 * rhor + 0.58533 * rhor2 - 0.40758 * rhor3 + 0.093324 * rhor4, 4.0);
-            double xi = Math.Pow(mw, 1.0 / 6.0) / (Math.Sqrt(cv) * Math.Pow(R, 2.0 / 3.0));
+            double xi = Math.Pow(criticalTemperature, 1.0 / 6.0) / (Math.Sqrt(molarMass) * Math.Pow(criticalPressure, 2.0 / 3.0));
 
             if (TR <= 1.0)
             {

@@ -301,15 +301,15 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
 		/// <summary>
 		/// Derives viscosity from absolute temperature, density and mole fractions. Component i
 		/// owns entries 4i to 4i+3 of the constant table, and the loop forms four
-		/// mole-fraction-weighted sums, num to num4. These sums scale density into num8 and
-		/// temperature into num9, which feed a density term and a temperature term.
+		/// mole-fraction-weighted sums, criticalTemperature to molarMass. These sums scale density
+		/// into rhor and temperature into TR, which feed a density term and a temperature term.
 		/// </summary>
 		public double CalcViscosity(double temperature, double density, double[] inGasComp)
 		{
-			double num = 0.0;
-			double num2 = 0.0;
-			double num3 = 0.0;
-			double num4 = 0.0;
+			double criticalTemperature = 0.0;
+			double criticalPressure = 0.0;
+			double criticalCompressibility = 0.0;
+			double molarMass = 0.0;
 			double num5 = density;
 			double result;
 			double num6 = temperature;
@@ -404,42 +404,42 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
 			};
 			for (int i = 0; i < inGasComp.Length; i++)
 			{
-				num += inGasComp[i] * array[4 * i];
-				num2 += inGasComp[i] * array[4 * i + 1];
-				num3 += inGasComp[i] * array[4 * i + 2];
-				num4 += inGasComp[i] * array[4 * i + 3];
+				criticalTemperature += inGasComp[i] * array[4 * i];
+				criticalPressure += inGasComp[i] * array[4 * i + 1];
+				criticalCompressibility += inGasComp[i] * array[4 * i + 2];
+				molarMass += inGasComp[i] * array[4 * i + 3];
 			}
-			// num7 combines the four sums into a single divisor for density, giving num8. num9
+			// rhoc combines the four sums into a single divisor for density, giving rhor. TR
 			// divides temperature by the first sum, so the temperature must be absolute; the
 			// caller adds 273.15 for this reason.
-			double num7 = 100.0 * num2 * num4 / (num3 * num * 8.314472);
-			double num8 = num5 / num7;
-			double num9 = num6 / num;
-			// num10 to num13 are the first to fourth powers of num8, used in the polynomial below.
-			double num10 = num8;
-			double num11 = num10 * num10;
-			double num12 = num11 * num10;
-			double num13 = num12 * num10;
-			// Fourth power of a quartic in num8. At zero density num8 is 0 and num14 is 1.023^4,
-			// about 1.0952, so the density term (num14 - 1) is about 0.0952 rather than zero.
-			double num14 = Math.Pow(1.023 + 0.23364 * num10 + 0.58533 * num11 - 0.40758 * num12 + 0.093324 * num13, 4.0);
-			// Scale factor num15 divides both the temperature term and the density term.
-			double num15 = Math.Pow(num, 0.16666666666666666) / (Math.Sqrt(num4) * Math.Pow(num2, 0.6666666666666666));
-			// There are two branches, for num9 up to 1 and above 1. Both give 0.00035 / num15 at
-			// num9 = 1, because 1 to any power is 1, so the result is continuous there. For
-			// example, num9 = 2 uses the exponent 0.71 + 0.145 = 0.855.
-			if (num9 <= 1.0)
+			double rhoc = 100.0 * criticalPressure * molarMass / (criticalCompressibility * criticalTemperature * 8.314472);
+			double rhor = num5 / rhoc;
+			double TR = num6 / criticalTemperature;
+			// num10 to rhor4 are the first to fourth powers of rhor, used in the polynomial below.
+			double num10 = rhor;
+			double rhor2 = num10 * num10;
+			double rhor3 = rhor2 * num10;
+			double rhor4 = rhor3 * num10;
+			// Fourth power of a quartic in rhor. At zero density rhor is 0 and S is 1.023^4,
+			// about 1.0952, so the density term (S - 1) is about 0.0952 rather than zero.
+			double S = Math.Pow(1.023 + 0.23364 * num10 + 0.58533 * rhor2 - 0.40758 * rhor3 + 0.093324 * rhor4, 4.0);
+			// Scale factor xi divides both the temperature term and the density term.
+			double xi = Math.Pow(criticalTemperature, 0.16666666666666666) / (Math.Sqrt(molarMass) * Math.Pow(criticalPressure, 0.6666666666666666));
+			// There are two branches, for TR up to 1 and above 1. Both give 0.00035 / xi at
+			// TR = 1, because 1 to any power is 1, so the result is continuous there. For
+			// example, TR = 2 uses the exponent 0.71 + 0.145 = 0.855.
+			if (TR <= 1.0)
 			{
-				result = 0.00035 * Math.Pow(num9, 0.965) / num15;
+				result = 0.00035 * Math.Pow(TR, 0.965) / xi;
 			}
 			else
 			{
-				result = 0.00035 * Math.Pow(num9, 0.71 + 0.29 / num9) / num15;
+				result = 0.00035 * Math.Pow(TR, 0.71 + 0.29 / TR) / xi;
 			}
 			// Adds the density term to the temperature term and scales by 0.001. An empty
 			// inGasComp leaves all four sums at 0, and the double divisions then yield NaN instead
 			// of throwing.
-			return (result + (num14 - 1.0) / num15 * 0.0001) * 0.001;
+			return (result + (S - 1.0) / xi * 0.0001) * 0.001;
 		}
 
 		/// <summary>
