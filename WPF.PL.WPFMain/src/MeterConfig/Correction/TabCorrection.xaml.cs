@@ -310,9 +310,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
 			double criticalPressure = 0.0;
 			double criticalCompressibility = 0.0;
 			double molarMass = 0.0;
-			double num5 = density;
 			double result;
-			double num6 = temperature;
 			// Constant table of 84 values in 21 groups of four, one group per component. Because
 			// of this, inGasComp can hold at most 21 entries, in the same order as the groups.
 			double[] array = new double[]
@@ -413,16 +411,15 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
 			// divides temperature by the first sum, so the temperature must be absolute; the
 			// caller adds 273.15 for this reason.
 			double rhoc = 100.0 * criticalPressure * molarMass / (criticalCompressibility * criticalTemperature * 8.314472);
-			double rhor = num5 / rhoc;
-			double TR = num6 / criticalTemperature;
-			// num10 to rhor4 are the first to fourth powers of rhor, used in the polynomial below.
-			double num10 = rhor;
-			double rhor2 = num10 * num10;
-			double rhor3 = rhor2 * num10;
-			double rhor4 = rhor3 * num10;
+			double rhor = density / rhoc;
+			double TR = temperature / criticalTemperature;
+			// rhor2 to rhor4 are the second to fourth powers of rhor, used in the polynomial below.
+			double rhor2 = rhor * rhor;
+			double rhor3 = rhor2 * rhor;
+			double rhor4 = rhor3 * rhor;
 			// Fourth power of a quartic in rhor. At zero density rhor is 0 and S is 1.023^4,
 			// about 1.0952, so the density term (S - 1) is about 0.0952 rather than zero.
-			double S = Math.Pow(1.023 + 0.23364 * num10 + 0.58533 * rhor2 - 0.40758 * rhor3 + 0.093324 * rhor4, 4.0);
+			double S = Math.Pow(1.023 + 0.23364 * rhor + 0.58533 * rhor2 - 0.40758 * rhor3 + 0.093324 * rhor4, 4.0);
 			// Scale factor xi divides both the temperature term and the density term.
 			double xi = Math.Pow(criticalTemperature, 0.16666666666666666) / (Math.Sqrt(molarMass) * Math.Pow(criticalPressure, 0.6666666666666666));
 			// There are two branches, for TR up to 1 and above 1. Both give 0.00035 / xi at
