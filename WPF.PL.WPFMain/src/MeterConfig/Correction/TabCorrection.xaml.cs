@@ -175,7 +175,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
                 // GenericName contains MolPercent takes the MolPct of the gList entry whose Name
                 // equals that GenericName exactly.
                 this.gList = value;
-                bool flag = false;
+                bool matched = false;
                 foreach (WPFIssTag wpftag in this.Tags)
                 {
                     if (wpftag.GenericName.Contains("MolPercent"))
@@ -185,18 +185,18 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
                             if (wpftag.GenericName == this.gList[i].Name)
                             {
                                 wpftag.Value = this.gList[i].MolPct;
-                                flag = true;
+                                matched = true;
                             }
                         }
                     }
-                    // flag tells whether the inner loop found a match. Any MolPercent tag left
-                    // without a match is set to 0, and flag is then cleared so the next tag starts
+                    // matched tells whether the inner loop found a match. Any MolPercent tag left
+                    // without a match is set to 0, and matched is then cleared so the next tag starts
                     // unmatched.
-                    if (!flag && wpftag.GenericName.Contains("MolPercent"))
+                    if (!matched && wpftag.GenericName.Contains("MolPercent"))
                     {
                         wpftag.Value = 0;
                     }
-                    flag = false;
+                    matched = false;
                 }
             }
         }
@@ -1142,8 +1142,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
 		{
 			if (this.Tags.Count > 0)
 			{
-                double num = Convert.ToDouble(this.Tags["DensityViscosity_Mode"].Value);
-                if (num == 1.0 || num == 1.0)
+                double mode = Convert.ToDouble(this.Tags["DensityViscosity_Mode"].Value);
+                if (mode == 1.0 || mode == 1.0)
                 {
 					this.radGCInputLive.IsChecked = new bool?(true);
 					if (this.Tags != null && this.Tags["LiveGasDensity"] != null)
@@ -1560,10 +1560,10 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
 						combo.SelectedItem = parmValue;
 					}
 				}
-				int num = -1;
-				if (int.TryParse(pi.Val, out num))
+				int index = -1;
+				if (int.TryParse(pi.Val, out index))
 				{
-					combo.SelectedIndex = num;
+					combo.SelectedIndex = index;
 				}
 				combo.IsEnabled = pi.Enabled;
 			}
@@ -1603,13 +1603,13 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Correction
 				// PathName is normalised to the dotted Dr form: A/B/C becomes A.B.C and then
 				// A.I01.B.C, with .I01 inserted before the first dot unless I01 already appears.
 				// Either this form or the raw PathName may match Dr.
-				string text = resultItem.PathName.Replace("/", ".");
-				int num = text.IndexOf(".");
-				if (num != -1 && !text.Contains("I01"))
+				string dottedPath = resultItem.PathName.Replace("/", ".");
+				int firstDot = dottedPath.IndexOf(".");
+				if (firstDot != -1 && !dottedPath.Contains("I01"))
 				{
-					text = text.Insert(num, ".I01");
+					dottedPath = dottedPath.Insert(firstDot, ".I01");
 				}
-				if (pi.Dr == text || pi.Dr == resultItem.PathName)
+				if (pi.Dr == dottedPath || pi.Dr == resultItem.PathName)
 				{
 					combo.SelectedItem = resultItem;
 				}
