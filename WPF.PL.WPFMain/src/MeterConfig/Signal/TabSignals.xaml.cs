@@ -664,21 +664,21 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Signal
 								// queue an empty string.
 								RemoveTagNameValueFromList(param.ZeroCrossTag, tagNamesToSave);
 
-								string text2 = string.Empty;
+								string zeroCrossValue = string.Empty;
 
 								switch (((ComboBox) sender).SelectedIndex)
 								{
 									//first zc
 									case 0:
-										text2 = "DSP_ZC_T_FIRST_ZC_LR";
+										zeroCrossValue = "DSP_ZC_T_FIRST_ZC_LR";
 										break;
 									//second zc
 									case 1:
-										text2 = "DSP_ZC_T_SECOND_ZC_LR";
+										zeroCrossValue = "DSP_ZC_T_SECOND_ZC_LR";
 										break;
 								}
 
-								var TagNameValueToBeSaved2 = new TagNameValue(param.ZeroCrossTag.Name, text2);
+								var TagNameValueToBeSaved2 = new TagNameValue(param.ZeroCrossTag.Name, zeroCrossValue);
 								tagNamesToSave.Add(TagNameValueToBeSaved2);
 
 								if (e.RemovedItems.Count != 0)
