@@ -600,12 +600,12 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig.Parm
             var choiceItems = new List<ParmTreeItem>();
             var cb = new ComboBox { FontWeight = p.RestartParm, IsEnabled = p.Enabled };
             cb.ItemsSource = p.ChoiceItems;
-            foreach (ParmTreeItem temp_loopVariable in p.ChoiceItems)
+            foreach (ParmTreeItem choice in p.ChoiceItems)
             {
-                if ((p.DefaultValue == temp_loopVariable.Name) || (p.DefaultValue == temp_loopVariable.Lr))
+                if ((p.DefaultValue == choice.Name) || (p.DefaultValue == choice.Lr))
                 {
-                    cb.SelectedItem = temp_loopVariable;
-                    if (temp_loopVariable.Usage == "Off")
+                    cb.SelectedItem = choice;
+                    if (choice.Usage == "Off")
                     {
                         cb.IsEnabled = true;
                     }
