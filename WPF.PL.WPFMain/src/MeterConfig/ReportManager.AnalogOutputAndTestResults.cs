@@ -18,7 +18,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             if (analogoutput.DefaultValue == "LS_Off")
             {
                 PdfPTable table = new PdfPTable(2) { HorizontalAlignment = Element.ALIGN_LEFT };
-                table.DefaultCell.Border = 0;
+                table.DefaultCell.Border = Rectangle.NO_BORDER;
                 table.WidthPercentage = 100;
                 table.SetWidths(new int[] { 50, 50 });
                 //create headers
@@ -27,7 +27,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 PdfPCell analoglabelheader = new PdfPCell(analoglabel);
                 analoglabelheader.HorizontalAlignment = Element.ALIGN_LEFT;
                 analoglabelheader.VerticalAlignment = Element.ALIGN_LEFT;
-                analoglabelheader.Border = 0;
+                analoglabelheader.Border = Rectangle.NO_BORDER;
                 analoglabelheader.PaddingTop = 0;
                 table.AddCell(analoglabelheader);
                 Paragraph analoginfo = new Paragraph("OFF");
@@ -35,7 +35,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 PdfPCell analoginfoheader = new PdfPCell(analoginfo);
                 analoginfoheader.HorizontalAlignment = Element.ALIGN_RIGHT;
                 analoginfoheader.VerticalAlignment = Element.ALIGN_LEFT;
-                analoginfoheader.Border = 0;
+                analoginfoheader.Border = Rectangle.NO_BORDER;
                 analoginfoheader.PaddingTop = 0;
                 table.AddCell(analoginfoheader);
                 masteranalogtable.AddCell(table);
@@ -43,7 +43,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             else if (analogoutput.DefaultValue == "LS_CurrOut")
             {
                 PdfPTable table = new PdfPTable(2) { HorizontalAlignment = Element.ALIGN_LEFT };
-                table.DefaultCell.Border = 0;
+                table.DefaultCell.Border = Rectangle.NO_BORDER;
                 table.WidthPercentage = 100;
                 table.SetWidths(new int[] { 50, 50 });
                 ParmTreeItem parmtreeitem = (ParmTreeItem)ParmTreeManager.Listofparmtreeitems[String.Format("NGQIO$I01$IOC$AnDiOutCh{0}$AOut", i)];
@@ -109,7 +109,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             {
                 ParmTreeItem parmtreeitem = (ParmTreeItem)ParmTreeManager.Listofparmtreeitems[String.Format("NGQIO$I01$IOC$AnDiOutCh{0}$DOut", i)];
                 PdfPTable table = new PdfPTable(2) { HorizontalAlignment = Element.ALIGN_LEFT };
-                table.DefaultCell.Border = 0;
+                table.DefaultCell.Border = Rectangle.NO_BORDER;
                 table.WidthPercentage = 100;
                 table.SetWidths(new int[] { 50, 50 });
                 
@@ -188,7 +188,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 {
                     HorizontalAlignment = Element.ALIGN_RIGHT,
                     VerticalAlignment = Element.ALIGN_MIDDLE,
-                    Border = 0
+                    Border = Rectangle.NO_BORDER
                 });
             }
             else
@@ -207,7 +207,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 {
                     HorizontalAlignment = Element.ALIGN_RIGHT,
                     VerticalAlignment = Element.ALIGN_MIDDLE,
-                    Border = 0
+                    Border = Rectangle.NO_BORDER
                 });
             }
             else
@@ -232,7 +232,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 {
                     HorizontalAlignment = Element.ALIGN_RIGHT,
                     VerticalAlignment = Element.ALIGN_MIDDLE,
-                    Border = 0
+                    Border = Rectangle.NO_BORDER
                 });
             }
             else
@@ -252,7 +252,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             PdfPCell testheadercell = new PdfPCell(testheader)
             {
                 HorizontalAlignment = Element.ALIGN_LEFT,
-                Border = 0                
+                Border = Rectangle.NO_BORDER                
             };
             testheadercell.CellEvent = new ColorTestCellEvent(currentwriter, startrowheader, endrowheader);
                 table.AddCell(testheadercell);
@@ -263,7 +263,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             })
             {
                 HorizontalAlignment = Element.ALIGN_RIGHT,
-                Border = 0
+                Border = Rectangle.NO_BORDER
             };
             high.CellEvent = new ColorTestCellEvent(currentwriter, startrowheader, endrowheader);
             table.AddCell(high);
@@ -273,7 +273,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             })
             {
                 HorizontalAlignment = Element.ALIGN_RIGHT,
-                Border = 0
+                Border = Rectangle.NO_BORDER
             };
             low.CellEvent = new ColorTestCellEvent(currentwriter, startrowheader, endrowheader);
             table.AddCell(low);
@@ -283,7 +283,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             })
             {
                 HorizontalAlignment = Element.ALIGN_RIGHT,
-                Border = 0
+                Border = Rectangle.NO_BORDER
             };
             result.CellEvent = new ColorTestCellEvent(currentwriter, startrowheader, endrowheader);
             table.AddCell(result);
@@ -296,7 +296,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                         PdfPCell passcell = new PdfPCell(p1)
                         {
                             HorizontalAlignment = Element.ALIGN_RIGHT,
-                            Border = 0
+                            Border = Rectangle.NO_BORDER
                         };
                         passcell.CellEvent = new ColorTestCellEvent(currentwriter, startpass, endpass);
                         table.AddCell(passcell);
@@ -309,7 +309,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                         {
                             HorizontalAlignment = Element.ALIGN_RIGHT,
 
-                            Border = 0
+                            Border = Rectangle.NO_BORDER
                         };
                         warningcell.CellEvent = new ColorTestCellEvent(currentwriter,startwarning,endwarning);
                         table.AddCell(warningcell);
@@ -322,7 +322,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                         {
                             HorizontalAlignment = Element.ALIGN_RIGHT,
 
-                            Border = 0
+                            Border = Rectangle.NO_BORDER
                         };
                         failurecell.CellEvent = new ColorTestCellEvent(currentwriter, startfail, endfail);
                         table.AddCell(failurecell);
@@ -335,7 +335,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                         {
                             HorizontalAlignment = Element.ALIGN_RIGHT,
 
-                            Border = 0
+                            Border = Rectangle.NO_BORDER
                         };
                         nottestedcell.CellEvent = new ColorTestCellEvent(currentwriter, startnotperf, endnotperf);
                         table.AddCell(nottestedcell);

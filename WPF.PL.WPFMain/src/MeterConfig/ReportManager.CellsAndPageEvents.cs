@@ -41,19 +41,19 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             {
                 Paragraph newparagraph = new Paragraph(testnamelabel) { Font = { Size = 10 } };
                 newparagraph.Font.SetStyle(iTextSharp.text.Font.BOLD);
-                PdfPCell newcell = new PdfPCell(newparagraph) { Border = 0 };
+                PdfPCell newcell = new PdfPCell(newparagraph) { Border = Rectangle.NO_BORDER };
                 ColorTestCellEvent cellevent = new ColorTestCellEvent(currentwriter, startrowheader, endrowheader);
                 newcell.CellEvent = cellevent;
                 table.AddCell(newcell);
 
                 newparagraph = new Paragraph(titledescriptor) { Font = { Size = 10 } };
                 newparagraph.Font.SetStyle(iTextSharp.text.Font.BOLD);
-                newcell = new PdfPCell(newparagraph) { Border = 0 };
+                newcell = new PdfPCell(newparagraph) { Border = Rectangle.NO_BORDER };
                 cellevent = new ColorTestCellEvent(currentwriter, startrowheader, endrowheader);
                 newcell.CellEvent = cellevent;
                 table.AddCell(newcell);
 
-                newcell = new PdfPCell(new Paragraph("")) { Border = 0 };
+                newcell = new PdfPCell(new Paragraph("")) { Border = Rectangle.NO_BORDER };
                 cellevent = new ColorTestCellEvent(currentwriter, startrowheader, endrowheader);
                 newcell.CellEvent = cellevent;
                 table.AddCell(newcell);
@@ -95,7 +95,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                     
 
                     newparagraph = new Paragraph(resultname) { Font = { Size = 10 } };
-                    newcell = new PdfPCell(newparagraph) { HorizontalAlignment = 0, Border = 0 };
+                    newcell = new PdfPCell(newparagraph) { HorizontalAlignment = Element.ALIGN_LEFT, Border = Rectangle.NO_BORDER };
                     cellevent = new ColorTestCellEvent(currentwriter, startrow, endrow);
                     newcell.CellEvent = cellevent;
                     table.AddCell(newcell);
@@ -104,19 +104,19 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                     string lowlimit = test.Limits[0].LowLimit.ToString() == "NaN" ? string.Empty : test.Limits[0].LowLimit.ToString("N6");
 
                     newparagraph = new Paragraph(highlimit) { Font = { Size = 10 } };
-                    newcell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, Border = 0 };
+                    newcell = new PdfPCell(newparagraph) { HorizontalAlignment = Element.ALIGN_RIGHT, Border = Rectangle.NO_BORDER };
                     cellevent = new ColorTestCellEvent(currentwriter, startrow, endrow);
                     newcell.CellEvent = cellevent;
                     table.AddCell(newcell);
 
 
                     newparagraph = new Paragraph(lowlimit) { Font = { Size = 10 } };
-                    newcell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, Border = 0 };
+                    newcell = new PdfPCell(newparagraph) { HorizontalAlignment = Element.ALIGN_RIGHT, Border = Rectangle.NO_BORDER };
                     cellevent = new ColorTestCellEvent(currentwriter, startrow, endrow);
                     newcell.CellEvent = cellevent;
                     table.AddCell(newcell);
 
-                    newcell = new PdfPCell(new Paragraph(test.CalculatedResults[counter].ToString("N4")) { Font = { Size = 10 } }) { HorizontalAlignment = 2, Border = 0 };
+                    newcell = new PdfPCell(new Paragraph(test.CalculatedResults[counter].ToString("N4")) { Font = { Size = 10 } }) { HorizontalAlignment = Element.ALIGN_RIGHT, Border = Rectangle.NO_BORDER };
                     cellevent = new ColorTestCellEvent(currentwriter, startrow, endrow);
                     newcell.CellEvent = cellevent;
                     table.AddCell(newcell);
@@ -135,7 +135,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                         case EvdeNia.EHealthcareTestOutcome.PASSED:
                             newparagraph = new Paragraph(mLanguage.GetText("Passed")) { Font = { Size = 10 } };
                             newparagraph.Font.SetStyle(iTextSharp.text.Font.BOLD);
-                            newcell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, Border = 0 };
+                            newcell = new PdfPCell(newparagraph) { HorizontalAlignment = Element.ALIGN_RIGHT, Border = Rectangle.NO_BORDER };
                             cellevent = new ColorTestCellEvent(currentwriter, startpass, endpass);
                             newcell.CellEvent = cellevent;
                             table.AddCell(newcell);
@@ -144,7 +144,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                         case EvdeNia.EHealthcareTestOutcome.WARNING:
                             newparagraph = new Paragraph(mLanguage.GetText("Warning")) { Font = { Size = 10 } };
                             newparagraph.Font.SetStyle(iTextSharp.text.Font.BOLD);
-                            newcell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, Border = 0 };
+                            newcell = new PdfPCell(newparagraph) { HorizontalAlignment = Element.ALIGN_RIGHT, Border = Rectangle.NO_BORDER };
                             cellevent = new ColorTestCellEvent(currentwriter, startwarning, endwarning);
                             newcell.CellEvent = cellevent;
                             table.AddCell(newcell);
@@ -153,7 +153,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                         case EvdeNia.EHealthcareTestOutcome.FAILED:
                             newparagraph = new Paragraph(mLanguage.GetText("Failed")) { Font = { Size = 10 } };
                             newparagraph.Font.SetStyle(iTextSharp.text.Font.BOLD);
-                            newcell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, Border = 0 };
+                            newcell = new PdfPCell(newparagraph) { HorizontalAlignment = Element.ALIGN_RIGHT, Border = Rectangle.NO_BORDER };
                             cellevent = new ColorTestCellEvent(currentwriter, startfail, endfail);
                             newcell.CellEvent = cellevent;
                             table.AddCell(newcell);
@@ -162,7 +162,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                         case EvdeNia.EHealthcareTestOutcome.NotPerformed:
                             newparagraph = new Paragraph(mLanguage.GetText("NotPerformed")) { Font = { Size = 10 } };
                             newparagraph.Font.SetStyle(iTextSharp.text.Font.BOLD);
-                            newcell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, Border = 0 };
+                            newcell = new PdfPCell(newparagraph) { HorizontalAlignment = Element.ALIGN_RIGHT, Border = Rectangle.NO_BORDER };
                             cellevent = new ColorTestCellEvent(currentwriter, startnotperf, endnotperf);
                             newcell.CellEvent = cellevent;
                             table.AddCell(newcell);
@@ -196,7 +196,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                     case EvdeNia.EHealthcareTestOutcome.PASSED:
                         newparagraph = new Paragraph(mLanguage.GetText("Passed")) { Font = { Size = 10 } };
                         newparagraph.Font.SetStyle(iTextSharp.text.Font.BOLD);
-                        newcell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, Border = 0 };
+                        newcell = new PdfPCell(newparagraph) { HorizontalAlignment = Element.ALIGN_RIGHT, Border = Rectangle.NO_BORDER };
                         newcell.CellEvent = new ColorTestCellEvent(currentwriter, startpass, endpass);                        
                         table.AddCell(newcell);
                         break;
@@ -204,7 +204,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                     case EvdeNia.EHealthcareTestOutcome.WARNING:
                         newparagraph = new Paragraph(mLanguage.GetText("Warning")) { Font = { Size = 10 } };
                         newparagraph.Font.SetStyle(iTextSharp.text.Font.BOLD);
-                        newcell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, Border = 0 };
+                        newcell = new PdfPCell(newparagraph) { HorizontalAlignment = Element.ALIGN_RIGHT, Border = Rectangle.NO_BORDER };
                         newcell.CellEvent = new ColorTestCellEvent(currentwriter, startwarning, endwarning);
                         table.AddCell(newcell);
                         break;
@@ -212,7 +212,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                     case EvdeNia.EHealthcareTestOutcome.FAILED:
                         newparagraph = new Paragraph(mLanguage.GetText("Failed")) { Font = { Size = 10 } };
                         newparagraph.Font.SetStyle(iTextSharp.text.Font.BOLD);
-                        newcell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, Border = 0 };
+                        newcell = new PdfPCell(newparagraph) { HorizontalAlignment = Element.ALIGN_RIGHT, Border = Rectangle.NO_BORDER };
                         newcell.CellEvent = new ColorTestCellEvent(currentwriter, startfail, endfail);
                         table.AddCell(newcell);
                         break;
@@ -220,7 +220,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                     case EvdeNia.EHealthcareTestOutcome.NotPerformed:
                         newparagraph = new Paragraph(mLanguage.GetText("NotPerformed")) { Font = { Size = 10 } };
                         newparagraph.Font.SetStyle(iTextSharp.text.Font.BOLD);
-                        newcell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, Border = 0 };
+                        newcell = new PdfPCell(newparagraph) { HorizontalAlignment = Element.ALIGN_RIGHT, Border = Rectangle.NO_BORDER };
                         newcell.CellEvent = new ColorTestCellEvent(currentwriter, startnotperf, endnotperf);
                         table.AddCell(newcell);
                         break;
@@ -246,7 +246,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             {
                 newparagraph = new Paragraph(labelvalue) { Font = { Size = 10 } };
             }
-            PdfPCell labelcell = new PdfPCell(newparagraph) { HorizontalAlignment = 0, VerticalAlignment = 0, Border = 0, };
+            PdfPCell labelcell = new PdfPCell(newparagraph) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = 0, Border = Rectangle.NO_BORDER, };
             labelcell.PaddingTop = padding;
             tabletoaddto.AddCell(labelcell);
 
@@ -258,7 +258,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             {
                 newparagraph = new Paragraph(gasname) { Font = { Size = 10 } };
             }
-            PdfPCell itemnamecell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, VerticalAlignment = 0, Border = 0 };
+            PdfPCell itemnamecell = new PdfPCell(newparagraph) { HorizontalAlignment = Element.ALIGN_RIGHT, VerticalAlignment = 0, Border = Rectangle.NO_BORDER };
             itemnamecell.PaddingTop = padding;
             tabletoaddto.AddCell(itemnamecell);
 
@@ -270,7 +270,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             {
                 newparagraph = new Paragraph(value) { Font = { Size = 10 } };
             }
-            PdfPCell itemvaluecell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, VerticalAlignment = 0, Border = 0 };
+            PdfPCell itemvaluecell = new PdfPCell(newparagraph) { HorizontalAlignment = Element.ALIGN_RIGHT, VerticalAlignment = 0, Border = Rectangle.NO_BORDER };
             itemvaluecell.PaddingTop = padding;
             tabletoaddto.AddCell(itemvaluecell);
         }
@@ -286,7 +286,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             {
                 newparagraph = new Paragraph(labelvalue) { Font = { Size = size } };
             }
-            PdfPCell labelcell = new PdfPCell(newparagraph) { HorizontalAlignment = 0, VerticalAlignment = 0, Border = 0 };
+            PdfPCell labelcell = new PdfPCell(newparagraph) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = 0, Border = Rectangle.NO_BORDER };
             labelcell.PaddingTop = padding;
             labelcell.PaddingLeft = paddingleft;
             tabletoaddto.AddCell(labelcell);
@@ -299,7 +299,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             {
                 newparagraph = new Paragraph(value) { Font = { Size = size } };
             }
-            PdfPCell itemvaluecell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, VerticalAlignment = 0, Border = 0 };
+            PdfPCell itemvaluecell = new PdfPCell(newparagraph) { HorizontalAlignment = Element.ALIGN_RIGHT, VerticalAlignment = 0, Border = Rectangle.NO_BORDER };
             itemvaluecell.PaddingTop = padding;
             tabletoaddto.AddCell(itemvaluecell);
         }
@@ -315,7 +315,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             {
                 newparagraph = new Paragraph(unit) { Font = { Size = size }, IndentationLeft = indentleft };
             }
-            PdfPCell itemunitcell = new PdfPCell(newparagraph) { HorizontalAlignment = 2, VerticalAlignment = 0, Border = 0 };
+            PdfPCell itemunitcell = new PdfPCell(newparagraph) { HorizontalAlignment = Element.ALIGN_RIGHT, VerticalAlignment = 0, Border = Rectangle.NO_BORDER };
             itemunitcell.PaddingTop = padding;
             tabletoaddto.AddCell(itemunitcell);
         }
@@ -448,12 +448,12 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
                 BitmapImage mybmp = new BitmapImage(new Uri("pack://application:,,,/Pictures/sehcheaderlogo.png"));
                 iTextSharp.text.Image image = iTextSharp.text.Image.GetInstance(ReportManager.GetByteArrayFromBitmapImage(mybmp));
-                image.Border = 2;
+                image.Border = Rectangle.BOTTOM_BORDER;
                 PdfPCell cell13 = new PdfPCell(image)
                 {
                     PaddingTop = 0f,
                     PaddingBottom = 1f,
-                    Border = 2,
+                    Border = Rectangle.BOTTOM_BORDER,
                 };
                 tablewidthqtr.AddCell(cell13);
 
@@ -462,7 +462,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 {
                     HorizontalAlignment = PdfPCell.ALIGN_RIGHT,
                     VerticalAlignment = PdfPCell.ALIGN_BOTTOM,
-                    Border = 2,
+                    Border = Rectangle.BOTTOM_BORDER,
                 };
                 tablewidthqtr.AddCell(cell14);
 
@@ -477,11 +477,11 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 };
                 BitmapImage mybmp = new BitmapImage(new Uri("pack://application:,,,/Pictures/hcreportheader.png"));
                 iTextSharp.text.Image image = iTextSharp.text.Image.GetInstance(ReportManager.GetByteArrayFromBitmapImage(mybmp));
-                image.Border = 0;
+                image.Border = Rectangle.NO_BORDER;
                 PdfPCell cell3 = new PdfPCell(image, true)
                 {
                     PaddingTop = 0f,
-                    Border = 0,
+                    Border = Rectangle.NO_BORDER,
                     HorizontalAlignment = PdfPCell.ALIGN_LEFT,
                     VerticalAlignment = PdfPCell.ALIGN_TOP,
                 };
@@ -559,21 +559,21 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             PdfPTable tablewidthfull = new PdfPTable(4);
             tablewidthfull.TotalWidth = document.PageSize.Width;
             tablewidthfull.SetWidths(new int[] { 5, 10, 75, 10 });
-            tablewidthfull.HorizontalAlignment = 1;
+            tablewidthfull.HorizontalAlignment = Element.ALIGN_CENTER;
 
             BitmapImage mybmp = new BitmapImage(new Uri("pack://application:,,,/Pictures/elsterconfigreportlogo.png"));
             Byte[] testdata = ReportManager.GetByteArrayFromBitmapImage(mybmp);
             iTextSharp.text.Image image = iTextSharp.text.Image.GetInstance(testdata);
 
             PdfPCell cell22 = new PdfPCell();
-            cell22.Border = 0;
+            cell22.Border = Rectangle.NO_BORDER;
             tablewidthfull.AddCell(cell22);
 
-            image.Border = 0;
+            image.Border = Rectangle.NO_BORDER;
             PdfPCell cell3 = new PdfPCell(image, true)
             {
                 PaddingTop = 10f,
-                Border = 1,
+                Border = Rectangle.TOP_BORDER,
                 HorizontalAlignment = PdfPCell.ALIGN_CENTER,
                 VerticalAlignment = PdfPCell.ALIGN_MIDDLE,
             };
@@ -585,7 +585,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 PaddingTop = 1f,
                 HorizontalAlignment = PdfPCell.ALIGN_CENTER,
                 VerticalAlignment = PdfPCell.ALIGN_BOTTOM,
-                Border = 1,
+                Border = Rectangle.TOP_BORDER,
             };
             tablewidthfull.AddCell(cell4);
 
@@ -595,7 +595,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 PaddingTop = 1f,
                 HorizontalAlignment = PdfPCell.ALIGN_LEFT,
                 VerticalAlignment = PdfPCell.ALIGN_BOTTOM,
-                Border = 1,
+                Border = Rectangle.TOP_BORDER,
             };
             tablewidthfull.AddCell(cell5);
 

@@ -71,9 +71,9 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 PdfPTable bodytemptable;
                 bodytemptable = new PdfPTable(2)
                 {
-                    HorizontalAlignment = 0,
+                    HorizontalAlignment = Element.ALIGN_LEFT,
                 };
-                bodytemptable.DefaultCell.Border = 0;
+                bodytemptable.DefaultCell.Border = Rectangle.NO_BORDER;
                 bodytemptable.WidthPercentage = 100;
                 bodytemptable.SetWidths(new int[] { 50, 50 });
 
@@ -165,8 +165,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             if (imagehash.ContainsKey(testname))
             {
                 PdfPTable bodytemptable = new PdfPTable(1);
-                bodytemptable.HorizontalAlignment = 0;
-                bodytemptable.DefaultCell.Border = 0;
+                bodytemptable.HorizontalAlignment = Element.ALIGN_LEFT;
+                bodytemptable.DefaultCell.Border = Rectangle.NO_BORDER;
                 bodytemptable.WidthPercentage = 100;
                 bodytemptable.SetWidths(new int[] { 100 });
                 bodytemptable.SpacingAfter = 5;
@@ -185,7 +185,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 bodytemptable.AddCell(temphdr);
 
                 iTextSharp.text.Image img1 = iTextSharp.text.Image.GetInstance((String)imagehash[testname]);
-                bodytemptable.AddCell(new PdfPCell(img1, true) { Border = 0 });
+                bodytemptable.AddCell(new PdfPCell(img1, true) { Border = Rectangle.NO_BORDER });
 
                 chartimagetable.AddCell(bodytemptable);
             }
@@ -208,9 +208,9 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             {
                 bodytemptable = new PdfPTable(2)
                 {
-                    HorizontalAlignment = 0,
+                    HorizontalAlignment = Element.ALIGN_LEFT,
                 };
-                bodytemptable.DefaultCell.Border = 0;
+                bodytemptable.DefaultCell.Border = Rectangle.NO_BORDER;
                 bodytemptable.WidthPercentage = 100;
                 bodytemptable.SetWidths(new int[] { 50, 50 });
                 bodytemptable.AddCell(new Paragraph(GetParmItemLabel(string.Format("NGQIO$I01$IOC$FreqOutCh{0}$FOut$PhP", i))) { Font = { Size = 6 } });
@@ -264,13 +264,13 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             {
                 bodytemptable = new PdfPTable(2)
                 {
-                    HorizontalAlignment = 0,
+                    HorizontalAlignment = Element.ALIGN_LEFT,
                 };
-                bodytemptable.DefaultCell.Border = 0;
+                bodytemptable.DefaultCell.Border = Rectangle.NO_BORDER;
                 bodytemptable.WidthPercentage = 100;
                 bodytemptable.SetWidths(new int[] { 50, 50 });
-                bodytemptable.AddCell(new PdfPCell(new Paragraph("Mode") { Font = { Size = 6 } }) { HorizontalAlignment = PdfPCell.ALIGN_LEFT, VerticalAlignment = PdfPCell.ALIGN_TOP, Border = 0, PaddingTop = 0 });
-                bodytemptable.AddCell(new PdfPCell(new Paragraph(GetParmTreeItemLabel(string.Format("NGQIO$I01$IOC$FreqOutCh{0}$LinkFOut", i))) { Font = { Size = 6 } }) { HorizontalAlignment = PdfPCell.ALIGN_RIGHT, VerticalAlignment = PdfPCell.ALIGN_TOP, Border = 0, PaddingTop = 0 });
+                bodytemptable.AddCell(new PdfPCell(new Paragraph("Mode") { Font = { Size = 6 } }) { HorizontalAlignment = PdfPCell.ALIGN_LEFT, VerticalAlignment = PdfPCell.ALIGN_TOP, Border = Rectangle.NO_BORDER, PaddingTop = 0 });
+                bodytemptable.AddCell(new PdfPCell(new Paragraph(GetParmTreeItemLabel(string.Format("NGQIO$I01$IOC$FreqOutCh{0}$LinkFOut", i))) { Font = { Size = 6 } }) { HorizontalAlignment = PdfPCell.ALIGN_RIGHT, VerticalAlignment = PdfPCell.ALIGN_TOP, Border = Rectangle.NO_BORDER, PaddingTop = 0 });
 
                 string strparmpath = string.Format("NGQIO$I01$IOC$FreqOutCh{0}$LinkFOut$PhaseShift", i);
                 if (ParmTreeManager.Listofparmitems.ContainsKey(strparmpath))
@@ -285,13 +285,13 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             {
                 bodytemptable = new PdfPTable(2)
                 {
-                    HorizontalAlignment = 0,
+                    HorizontalAlignment = Element.ALIGN_LEFT,
                 };
-                bodytemptable.DefaultCell.Border = 0;
+                bodytemptable.DefaultCell.Border = Rectangle.NO_BORDER;
                 bodytemptable.WidthPercentage = 100;
                 bodytemptable.SetWidths(new int[] { 50, 50 });
-                bodytemptable.AddCell(new PdfPCell(new Paragraph(string.Format("Frequency Output {0}", i)) { Font = { Size = 8 } }) { HorizontalAlignment = PdfPCell.ALIGN_LEFT, VerticalAlignment = PdfPCell.ALIGN_TOP, Border = 0, PaddingTop = 0 });
-                bodytemptable.AddCell(new PdfPCell(new Paragraph("OFF") { Font = { Size = 6 } }) { HorizontalAlignment = PdfPCell.ALIGN_RIGHT, VerticalAlignment = PdfPCell.ALIGN_TOP, Border = 0, PaddingTop = 0 });
+                bodytemptable.AddCell(new PdfPCell(new Paragraph(string.Format("Frequency Output {0}", i)) { Font = { Size = 8 } }) { HorizontalAlignment = PdfPCell.ALIGN_LEFT, VerticalAlignment = PdfPCell.ALIGN_TOP, Border = Rectangle.NO_BORDER, PaddingTop = 0 });
+                bodytemptable.AddCell(new PdfPCell(new Paragraph("OFF") { Font = { Size = 6 } }) { HorizontalAlignment = PdfPCell.ALIGN_RIGHT, VerticalAlignment = PdfPCell.ALIGN_TOP, Border = Rectangle.NO_BORDER, PaddingTop = 0 });
 
                 freqtable.AddCell(bodytemptable);
             }

@@ -71,7 +71,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             Paragraph p1 = new Paragraph() { IndentationLeft = 25 };
 
             PdfPTable table1 = new PdfPTable(2) { HorizontalAlignment = Element.ALIGN_LEFT};
-            table1.DefaultCell.Border = 0;
+            table1.DefaultCell.Border = Rectangle.NO_BORDER;
             table1.WidthPercentage = 75;
             table1.SetWidths(new int[] { 50, 50 });
             CreateLabelValue(table1, String.Format("MeasAppl$I0{0}$Parameter$General$InstrumentType", i), mLanguage.GetText("InstrumentType"), String.Empty, standardheightdiff);
@@ -89,7 +89,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             document.Add(dspIdentification);
             Paragraph p4 = new Paragraph() { IndentationLeft = 25 };
             PdfPTable dspTable = new PdfPTable(3) { HorizontalAlignment = Element.ALIGN_LEFT};
-            dspTable.DefaultCell.Border = 0;
+            dspTable.DefaultCell.Border = Rectangle.NO_BORDER;
             dspTable.WidthPercentage = 75;
             dspTable.SetWidths(new int[] { 50, 40, 10 });
             CreateDSPTable(i, dspTable);

@@ -98,7 +98,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             PdfPTable dsp2table = new PdfPTable(3);
 
             dsp2table.HorizontalAlignment = Element.ALIGN_LEFT;
-            dsp2table.DefaultCell.Border = 0;
+            dsp2table.DefaultCell.Border = PdfPCell.NO_BORDER;
             dsp2table.WidthPercentage = 100;
             dsp2table.SetWidths(new int[] { 60, 30, 10 });
 
@@ -195,7 +195,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             PdfPTable dsp2table = new PdfPTable(3);
 
             dsp2table.HorizontalAlignment = Element.ALIGN_LEFT;
-            dsp2table.DefaultCell.Border = 0;
+            dsp2table.DefaultCell.Border = PdfPCell.NO_BORDER;
             dsp2table.WidthPercentage = 100;
 
             dsp2table.SetWidths(new int[] { 60, 30, 10 });

@@ -47,12 +47,12 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 table0.TotalWidth = 285f;
 
                 iTextSharp.text.Image table0Img = iTextSharp.text.Image.GetInstance(GetByteArrayFromBitmapImage(new BitmapImage(new Uri("pack://application:,,,/Pictures/hcreportheader.png"))));
-                table0Img.Border = 0;
+                table0Img.Border = Rectangle.NO_BORDER;
 
                 PdfPCell cell0 = new PdfPCell(table0Img, true);
-                cell0.Border = 0;
+                cell0.Border = Rectangle.NO_BORDER;
                 cell0.PaddingTop = 0;
-                cell0.HorizontalAlignment = 0;
+                cell0.HorizontalAlignment = Element.ALIGN_LEFT;
                 cell0.VerticalAlignment = Element.ALIGN_TOP;
                 table0.AddCell(cell0);
 
@@ -65,15 +65,15 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
                 //I.Header
                 PdfPTable HTable0 = new PdfPTable(3);
-                HTable0.HorizontalAlignment = 0;
-                HTable0.DefaultCell.Border = 0;
+                HTable0.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTable0.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTable0.WidthPercentage = 100;
                 HTable0.SetWidths(new int[] { 45, 10, 45 });
 
                 #region Report Summary
                 PdfPTable HTable02 = new PdfPTable(2);
-                HTable02.HorizontalAlignment = 0;
-                HTable02.DefaultCell.Border = 0;
+                HTable02.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTable02.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTable02.WidthPercentage = 100;
                 HTable02.SetWidths(new int[] { 50, 50 });
                 var labelHeader = new iTextSharp.text.Paragraph(mLanguage.GetText("ReportSummary")) { Font = { Size = 12, Color = BaseColor.Black } };
@@ -138,22 +138,22 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
                 #region Overall Health Status
                 PdfPTable HTable03_1 = new PdfPTable(1);
-                HTable03_1.HorizontalAlignment = 0;
-                HTable03_1.DefaultCell.Border = 0;
+                HTable03_1.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTable03_1.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTable03_1.WidthPercentage = 100;
                 HTable03_1.SetWidths(new int[] { 100 });
                 HTable0.AddCell(HTable03_1);
 
                 PdfPTable HTable03 = new PdfPTable(1);
-                HTable03.HorizontalAlignment = 0;
-                HTable03.DefaultCell.Border = 0;
+                HTable03.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTable03.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTable03.WidthPercentage = 100;
                 HTable03.SetWidths(new int[] { 100 });
 
                 var labelHeader3 = new iTextSharp.text.Paragraph(mLanguage.GetText("OverallHealthStatus")) { Font = { Size = 12, Color = BaseColor.Black } };
                 labelHeader3.Font.SetStyle(iTextSharp.text.Font.BOLD);
                 PdfPCell celloverall = new PdfPCell(labelHeader3);
-                celloverall.Border = 0;
+                celloverall.Border = Rectangle.NO_BORDER;
                 celloverall.HorizontalAlignment = Element.ALIGN_CENTER;
                 HTable03.AddCell(celloverall);
 
@@ -180,9 +180,9 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                         break;
                 }
                 iTextSharp.text.Image table2Icon = iTextSharp.text.Image.GetInstance(GetByteArrayFromBitmapImage(resulticon));
-                table2Icon.Border = 0;
+                table2Icon.Border = Rectangle.NO_BORDER;
                 PdfPCell celloverall2 = new PdfPCell(table2Icon, true);
-                celloverall2.Border = 0;
+                celloverall2.Border = Rectangle.NO_BORDER;
                 
                 celloverall2.HorizontalAlignment = Element.ALIGN_CENTER;
                 celloverall2.VerticalAlignment = Element.ALIGN_MIDDLE;
@@ -193,7 +193,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 resulttext2.Font.SetStyle(iTextSharp.text.Font.BOLD);
 
                 PdfPCell celloverall3 = new PdfPCell(resulttext2);
-                celloverall3.Border = 0;
+                celloverall3.Border = Rectangle.NO_BORDER;
                 celloverall3.HorizontalAlignment = Element.ALIGN_CENTER;
                 HTable03.AddCell(celloverall3);
                 HTable0.AddCell(HTable03);
@@ -216,14 +216,14 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
                 //Test Results
                 PdfPTable HTable11 = new PdfPTable(2);
-                HTable11.HorizontalAlignment = 0;
-                HTable11.DefaultCell.Border = 0;
+                HTable11.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTable11.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTable11.WidthPercentage = 100;
                 HTable11.SetWidths(new int[] { 50, 50 });
 
                 PdfPTable HTable12 = new PdfPTable(2);
-                HTable12.HorizontalAlignment = 0;
-                HTable12.DefaultCell.Border = 0;
+                HTable12.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTable12.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTable12.WidthPercentage = 100;
                 HTable12.SetWidths(new int[] { 60, 40 }); //Larger width for first column
 
@@ -244,8 +244,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
                 //start right column of test results
                 var HTable13 = new PdfPTable(2);
-                HTable13.HorizontalAlignment = 0;
-                HTable13.DefaultCell.Border = 0;
+                HTable13.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTable13.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTable13.WidthPercentage = 100;
                 HTable13.SetWidths(new int[] { 60, 40 }); //Larger width for first column
 
@@ -275,28 +275,28 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 document.Add(emptyheader);
 
                 PdfPTable HTableFP = new PdfPTable(3);
-                HTableFP.HorizontalAlignment = 1;
-                HTableFP.DefaultCell.Border = 0;
+                HTableFP.HorizontalAlignment = Element.ALIGN_CENTER;
+                HTableFP.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTableFP.WidthPercentage = 100;
                 HTableFP.SetWidths(new int[] { 45, 10, 45 });
 
                 var process = new Paragraph(mLanguage.GetText("ProcessConditions")) { Font = { Size = 10 } };
                 process.Font.SetStyle(iTextSharp.text.Font.BOLD);
-                HTableFP.AddCell(new PdfPCell(process) { HorizontalAlignment = 1, Border = 0 });
+                HTableFP.AddCell(new PdfPCell(process) { HorizontalAlignment = Element.ALIGN_CENTER, Border = Rectangle.NO_BORDER });
                 HTableFP.AddCell(emptyheader);
 
                 var gas = new Paragraph(mLanguage.GetText("GasComposition")) { Font = { Size = 10 } };
                 gas.Font.SetStyle(iTextSharp.text.Font.BOLD);
-                HTableFP.AddCell(new PdfPCell(gas) { HorizontalAlignment = 1, Border = 0 });
+                HTableFP.AddCell(new PdfPCell(gas) { HorizontalAlignment = Element.ALIGN_CENTER, Border = Rectangle.NO_BORDER });
                 document.Add(HTableFP);
                 PdfPTable HTableFPLineI = new PdfPTable(3);
-                HTableFPLineI.HorizontalAlignment = 0;
-                HTableFPLineI.DefaultCell.Border = 0;
+                HTableFPLineI.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTableFPLineI.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTableFPLineI.WidthPercentage = 100;
                 HTableFPLineI.SetWidths(new int[] { 45, 10, 45 });
                 PdfPTable HTableFPProcCond = new PdfPTable(3);
-                HTableFPProcCond.HorizontalAlignment = 0;
-                HTableFPProcCond.DefaultCell.Border = 0;
+                HTableFPProcCond.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTableFPProcCond.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTableFPProcCond.WidthPercentage = 100;
                 HTableFPProcCond.SetWidths(new int[] { 40, 40, 20 });
 
@@ -397,8 +397,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 CreateUnit(HTableFPProcCond, "", vrsTotalunit, 0, 0, 10);
 
                 PdfPTable htableGasPhys= new PdfPTable(3);
-                htableGasPhys.HorizontalAlignment = 0;
-                htableGasPhys.DefaultCell.Border = 0;
+                htableGasPhys.HorizontalAlignment = Element.ALIGN_LEFT;
+                htableGasPhys.DefaultCell.Border = Rectangle.NO_BORDER;
                 htableGasPhys.WidthPercentage = 100;
                 htableGasPhys.SetWidths(new int[] { 20, 40, 40 });
 
@@ -413,8 +413,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
                 //Images
                 PdfPTable HTable21 = new PdfPTable(2);
-                HTable21.HorizontalAlignment = 0;
-                HTable21.DefaultCell.Border = 0;
+                HTable21.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTable21.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTable21.WidthPercentage = 100;
                 HTable21.SetWidths(new int[] { 50, 50 });
 
@@ -453,8 +453,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 MakeNewPage(document);
 
                 PdfPTable HTableconditional = new PdfPTable(1);
-                HTableconditional.HorizontalAlignment = 0;
-                HTableconditional.DefaultCell.Border = 0;
+                HTableconditional.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTableconditional.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTableconditional.WidthPercentage = 100;
                 HTableconditional.SetWidths(new int[] { 100 });
 
@@ -493,8 +493,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                     count++;
 
                 PdfPTable HTableconditionalthree = new PdfPTable(count);
-                HTableconditionalthree.HorizontalAlignment = 0;
-                HTableconditionalthree.DefaultCell.Border = 0;
+                HTableconditionalthree.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTableconditionalthree.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTableconditionalthree.WidthPercentage = 100;
 
                 int apsace = 5 * count;
@@ -521,8 +521,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
                 MakeNewPage(document);
                 PdfPTable HTableconditionalTwo = new PdfPTable(2);
-                HTableconditionalTwo.HorizontalAlignment = 0;
-                HTableconditionalTwo.DefaultCell.Border = 0;
+                HTableconditionalTwo.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTableconditionalTwo.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTableconditionalTwo.WidthPercentage = 100;
                 HTableconditionalTwo.SetWidths(new int[] { 50, 50 });
                 for (int k = 0; k < 4; k++)
@@ -534,8 +534,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 document.Add(HTableconditionalTwo);
 
                 PdfPTable HTableconditionalFour = new PdfPTable(1);
-                HTableconditionalFour.HorizontalAlignment = 0;
-                HTableconditionalFour.DefaultCell.Border = 0;
+                HTableconditionalFour.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTableconditionalFour.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTableconditionalFour.WidthPercentage = 100;
                 HTableconditionalFour.SetWidths(new int[] { 100 }); for (int k = 0; k < 4; k++)
                 {
@@ -553,8 +553,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
                 //Limits
                 PdfPTable HTable8 = new PdfPTable(5);
-                HTable8.HorizontalAlignment = 0;
-                HTable8.DefaultCell.Border = 0;
+                HTable8.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTable8.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTable8.WidthPercentage = 100;
                 HTable8.SetWidths(new int[] { 40, 15, 15, 15, 15 });
 
@@ -578,8 +578,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 MakeNewPage(document);
 
                 PdfPTable HTable81 = new PdfPTable(5);
-                HTable81.HorizontalAlignment = 0;
-                HTable81.DefaultCell.Border = 0;
+                HTable81.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTable81.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTable81.WidthPercentage = 100;
                 HTable81.SetWidths(new int[] { 40, 15, 15, 15, 15 });
 
@@ -596,8 +596,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
 
                 PdfPTable HTable811 = new PdfPTable(5);
-                HTable811.HorizontalAlignment = 0;
-                HTable811.DefaultCell.Border = 0;
+                HTable811.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTable811.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTable811.WidthPercentage = 100;
                 HTable811.SetWidths(new int[] { 40, 15, 15, 15, 15 });
 
@@ -625,14 +625,14 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 MakeNewPage(document);
 
                 PdfPTable HTable91 = new PdfPTable(2);
-                HTable91.HorizontalAlignment = 0;
-                HTable91.DefaultCell.Border = 0;
+                HTable91.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTable91.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTable91.WidthPercentage = 100;
                 HTable91.SetWidths(new int[] { 50, 50 });
 
                 PdfPTable HTable911 = new PdfPTable(1);
-                HTable911.HorizontalAlignment = 0;
-                HTable911.DefaultCell.Border = 0;
+                HTable911.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTable911.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTable911.WidthPercentage = 100;
                 HTable911.SetWidths(new int[] { 100 });
 
@@ -641,8 +641,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 HTable911.AddCell(meterconfig);
 
                 PdfPTable HTKK = new PdfPTable(3);
-                HTKK.HorizontalAlignment = 0;
-                HTKK.DefaultCell.Border = 0;
+                HTKK.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTKK.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTKK.WidthPercentage = 100;
                 HTKK.SetWidths(new int[] { 60, 30, 10 });
                 CreateSpoolpieceDiameter(i, HTKK);
@@ -650,8 +650,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 HTable911.AddCell(HTKK);
 
                 PdfPTable HTE = new PdfPTable(4);
-                HTE.HorizontalAlignment = 0;
-                HTE.DefaultCell.Border = 0;
+                HTE.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTE.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTE.WidthPercentage = 100;
                 HTE.SetWidths(new int[] { 25, 25, 25, 25 });
 
@@ -667,8 +667,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 HTable911.AddCell(DensityViscosity);
 
                 PdfPTable HTDV = new PdfPTable(3);
-                HTDV.HorizontalAlignment = 0;
-                HTDV.DefaultCell.Border = 0;
+                HTDV.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTDV.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTDV.WidthPercentage = 100;
                 HTDV.SetWidths(new int[] { 60, 30, 10 });
                 CreateDensViscTable(HTDV);
@@ -681,8 +681,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 ProfileCorrection.Font.SetStyle(iTextSharp.text.Font.BOLD);
                 HTable911.AddCell(ProfileCorrection);
                 PdfPTable HTPC = new PdfPTable(4);
-                HTPC.HorizontalAlignment = 0;
-                HTPC.DefaultCell.Border = 0;
+                HTPC.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTPC.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTPC.WidthPercentage = 100;
                 HTPC.SetWidths(new int[] { 25, 25, 25, 25 });
                 CreateProfileCorrTable(testmanager.IONumber, HTPC);
@@ -691,8 +691,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 //DSP Settings
                 HTable91.AddCell(HTable911);
                 PdfPTable HTable912 = new PdfPTable(1);
-                HTable912.HorizontalAlignment = 0;
-                HTable912.DefaultCell.Border = 0;
+                HTable912.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTable912.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTable912.WidthPercentage = 100;
                 HTable912.SetWidths(new int[] { 100 });
 
@@ -701,8 +701,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 HTable912.AddCell(DSPSettings);
                 
                 PdfPTable HTDSP = new PdfPTable(3);
-                HTDSP.HorizontalAlignment = 0;
-                HTDSP.DefaultCell.Border = 0;
+                HTDSP.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTDSP.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTDSP.WidthPercentage = 100;
                 HTDSP.SetWidths(new int[] { 60, 30, 10 });
 
@@ -718,8 +718,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 limitHeader.Font.SetStyle(iTextSharp.text.Font.BOLD);
                 HTable912.AddCell(limitHeader);
                 PdfPTable HTLim = new PdfPTable(3);
-                HTLim.HorizontalAlignment = 0;
-                HTLim.DefaultCell.Border = 0;
+                HTLim.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTLim.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTLim.WidthPercentage = 100;
                 HTLim.SetWidths(new int[] { 60, 30, 10 });
 
@@ -743,8 +743,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 gainHeader.Font.SetStyle(iTextSharp.text.Font.BOLD);
                 HTable912.AddCell(gainHeader);
                 PdfPTable HTG = new PdfPTable(4);
-                HTG.HorizontalAlignment = 0;
-                HTG.DefaultCell.Border = 0;
+                HTG.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTG.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTG.WidthPercentage = 100;
                 HTG.SetWidths(new int[] { 25, 25, 25, 25 });
                 CreateGainTable(testmanager.IONumber, emptyheader, HTG);
@@ -765,25 +765,25 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
                 
                 PdfPTable HTable9 = new PdfPTable(6);
-                HTable9.HorizontalAlignment = 2;
-                HTable9.DefaultCell.Border = 0;
+                HTable9.HorizontalAlignment = Element.ALIGN_RIGHT;
+                HTable9.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTable9.WidthPercentage = 100;
                 HTable9.SetWidths(new int[] { 9, 15, 13, 18, 16, 14 });
-                HTable9.DefaultCell.HorizontalAlignment = 2; //reset to right align
+                HTable9.DefaultCell.HorizontalAlignment = Element.ALIGN_RIGHT; //reset to right align
 
                 CreateDetectionSettingsTable(testmanager.Meter, testmanager.IONumber,HTable9);
                 
                 document.Add(HTable9);
                 MakeNewPage(document);
                 PdfPTable HTable912m = new PdfPTable(2);
-                HTable912m.HorizontalAlignment = 0;
-                HTable912m.DefaultCell.Border = 0;
+                HTable912m.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTable912m.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTable912m.WidthPercentage = 100;
                 HTable912m.SetWidths(new int[] { 50, 50 });
 
                 PdfPTable HTable911m = new PdfPTable(1);
-                HTable911m.HorizontalAlignment = 0;
-                HTable911m.DefaultCell.Border = 0;
+                HTable911m.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTable911m.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTable911m.WidthPercentage = 100;
                 HTable911m.SetWidths(new int[] { 100 });
 
@@ -792,8 +792,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 HTable911m.AddCell(adjlinearizationparams);
 
                 PdfPTable HTF = new PdfPTable(3);
-                HTF.HorizontalAlignment = 0;
-                HTF.DefaultCell.Border = 0;
+                HTF.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTF.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTF.WidthPercentage = 100;
                 HTF.SetWidths(new int[] { 50, 40, 10 });
                 CreateAdjustmentTable(i, emptyheader, HTF);
@@ -803,8 +803,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 HTable911m.AddCell(combparams);
 
                 PdfPTable HTFt = new PdfPTable(2);
-                HTFt.HorizontalAlignment = 0;
-                HTFt.DefaultCell.Border = 0;
+                HTFt.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTFt.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTFt.WidthPercentage = 100;
                 HTFt.SetWidths(new int[] { 50, 50 });
 
@@ -820,8 +820,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
 
 
                 PdfPTable paramstable = new PdfPTable(4);
-                paramstable.HorizontalAlignment = 0;
-                paramstable.DefaultCell.Border = 0;
+                paramstable.HorizontalAlignment = Element.ALIGN_LEFT;
+                paramstable.DefaultCell.Border = Rectangle.NO_BORDER;
                 paramstable.WidthPercentage = 100;
                 paramstable.SetWidths(new int[] { 25, 25, 25, 25 });
                 CreateWeightingFTTable(i, paramstable);
@@ -833,8 +833,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 Paragraph indentParagraph = new Paragraph { IndentationLeft = 25 };
 
                 PdfPTable transparamstable = new PdfPTable(3);
-                transparamstable.HorizontalAlignment = 0;
-                transparamstable.DefaultCell.Border = 0;
+                transparamstable.HorizontalAlignment = Element.ALIGN_LEFT;
+                transparamstable.DefaultCell.Border = Rectangle.NO_BORDER;
                 transparamstable.WidthPercentage = 100;
                 transparamstable.SetWidths(new int[] { 60, 30, 10 });
                 var tempparam = new Paragraph(mLanguage.GetText("Temperature")) { Font = { Size = 10 } };
@@ -857,8 +857,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 HTable911m.AddCell(filterlimits);
 
                 PdfPTable wetgastable = new PdfPTable(5);
-                wetgastable.HorizontalAlignment = 0;
-                wetgastable.DefaultCell.Border = 0;
+                wetgastable.HorizontalAlignment = Element.ALIGN_LEFT;
+                wetgastable.DefaultCell.Border = Rectangle.NO_BORDER;
                 wetgastable.WidthPercentage = 100;
                 wetgastable.SetWidths(new int[] { 35, 15, 0, 25, 25 });
                 CreateWetGasTable(i, wetgastable);
@@ -867,21 +867,21 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 HTable912m.AddCell(HTable911m);
 
                 PdfPTable HTable913 = new PdfPTable(1);
-                HTable913.HorizontalAlignment = 0;
-                HTable913.DefaultCell.Border = 0;
+                HTable913.HorizontalAlignment = Element.ALIGN_LEFT;
+                HTable913.DefaultCell.Border = Rectangle.NO_BORDER;
                 HTable913.WidthPercentage = 100;
                 HTable913.SetWidths(new int[] { 100 });
 
                 HTable913.AddCell(emptyheader);
 
                 PdfPTable sj = new PdfPTable(3);
-                sj.HorizontalAlignment = 0;
-                sj.DefaultCell.Border = 0;
+                sj.HorizontalAlignment = Element.ALIGN_LEFT;
+                sj.DefaultCell.Border = Rectangle.NO_BORDER;
                 sj.WidthPercentage = 100;
                 sj.SetWidths(new int[] { 50, 40, 10 });
                 PdfPTable sj2 = new PdfPTable(2);
-                sj2.HorizontalAlignment = 0;
-                sj2.DefaultCell.Border = 0;
+                sj2.HorizontalAlignment = Element.ALIGN_LEFT;
+                sj2.DefaultCell.Border = Rectangle.NO_BORDER;
                 sj2.WidthPercentage = 100;
                 sj2.SetWidths(new int[] { 50, 50 });
 
@@ -894,23 +894,23 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 HTable913.AddCell(geomcorr);
 
                 sj = new PdfPTable(3);
-                sj.HorizontalAlignment = 0;
-                sj.DefaultCell.Border = 0;
+                sj.HorizontalAlignment = Element.ALIGN_LEFT;
+                sj.DefaultCell.Border = Rectangle.NO_BORDER;
                 sj.WidthPercentage = 100;
                 sj.SetWidths(new int[] { 60, 30, 10 });
                 CreateGeomCorrectionTable(i, sj);
                 HTable913.AddCell(sj);
                 sj = new PdfPTable(2);
-                sj.HorizontalAlignment = 0;
-                sj.DefaultCell.Border = 0;
+                sj.HorizontalAlignment = Element.ALIGN_LEFT;
+                sj.DefaultCell.Border = Rectangle.NO_BORDER;
                 sj.WidthPercentage = 100;
                 sj.SetWidths(new int[] { 40, 60});
                 CreateGeomCorrectionInputTable(i, sj);
                 HTable913.AddCell(sj);
 
                 sj = new PdfPTable(3);
-                sj.HorizontalAlignment = 0;
-                sj.DefaultCell.Border = 0;
+                sj.HorizontalAlignment = Element.ALIGN_LEFT;
+                sj.DefaultCell.Border = Rectangle.NO_BORDER;
                 sj.WidthPercentage = 100;
                 sj.SetWidths(new int[] { 30, 30, 30});
                 CreateComPortTable(sj, i, true);
@@ -933,8 +933,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 document.Add(frequencyoutput);
 
                 PdfPTable foline = new PdfPTable(2);
-                foline.HorizontalAlignment = 0;
-                foline.DefaultCell.Border = 0;
+                foline.HorizontalAlignment = Element.ALIGN_LEFT;
+                foline.DefaultCell.Border = Rectangle.NO_BORDER;
                 foline.WidthPercentage = 100;
                 foline.SetWidths(new int[] { 50, 50 });
 
@@ -944,14 +944,14 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 var freq2 = new Paragraph(mLanguage.GetText("FreqOutput2")) { Font = { Size = 10 } };
                 freq2.Font.SetStyle(iTextSharp.text.Font.BOLD);
 
-                foline.AddCell(new PdfPCell(freq1) { HorizontalAlignment = 0, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0 });
-                foline.AddCell(new PdfPCell(freq2) { HorizontalAlignment = 0, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0 });
+                foline.AddCell(new PdfPCell(freq1) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER });
+                foline.AddCell(new PdfPCell(freq2) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER });
 
                 document.Add(foline);
 
                 PdfPTable fo = new PdfPTable(2);
-                fo.HorizontalAlignment = 0;
-                fo.DefaultCell.Border = 0;
+                fo.HorizontalAlignment = Element.ALIGN_LEFT;
+                fo.DefaultCell.Border = Rectangle.NO_BORDER;
                 fo.WidthPercentage = 100;
                 fo.SetWidths(new int[] { 50, 50 });
                 fo.SpacingAfter = 5;
@@ -965,8 +965,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 document.Add(analogdigital);
 
                 PdfPTable analog = new PdfPTable(2);
-                analog.HorizontalAlignment = 0;
-                analog.DefaultCell.Border = 0;
+                analog.HorizontalAlignment = Element.ALIGN_LEFT;
+                analog.DefaultCell.Border = Rectangle.NO_BORDER;
                 analog.WidthPercentage = 100;
                 analog.SetWidths(new int[] { 50, 50 });
 
@@ -983,8 +983,8 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 document.Add(afbsfb);
 
                 PdfPTable afb = new PdfPTable(3);
-                afb.HorizontalAlignment = 0;
-                afb.DefaultCell.Border = 0;
+                afb.HorizontalAlignment = Element.ALIGN_LEFT;
+                afb.DefaultCell.Border = Rectangle.NO_BORDER;
                 afb.WidthPercentage = 100;
                 afb.SetWidths(new int[] { 34, 33, 33 });
 
@@ -998,22 +998,22 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                 var checksum = new Paragraph(mLanguage.GetText("AFBChecksum")) { Font = { Size = 10 } };
                 checksum.Font.SetStyle(iTextSharp.text.Font.BOLD);
 
-                afb.AddCell(new PdfPCell(param) { HorizontalAlignment = 0, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0, PaddingTop = standardheightdiff });
-                afb.AddCell(new PdfPCell(value) { HorizontalAlignment = 0, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0, PaddingTop = standardheightdiff });
-                afb.AddCell(new PdfPCell(checksum) { HorizontalAlignment = 0, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0, PaddingTop = standardheightdiff });
+                afb.AddCell(new PdfPCell(param) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
+                afb.AddCell(new PdfPCell(value) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
+                afb.AddCell(new PdfPCell(checksum) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
 
                 foreach (var fname in testmanager.Meter.AFBs)
                 {
-                    afb.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(fname.Name)) { Font = { Size = 10 } }) { HorizontalAlignment = 0, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0, PaddingTop = standardheightdiff });
-                    afb.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(fname.Version)) { Font = { Size = 10 } }) { HorizontalAlignment = 0, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0, PaddingTop = standardheightdiff });
-                    afb.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(fname.HexCRC)) { Font = { Size = 10 } }) { HorizontalAlignment = 0, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0, PaddingTop = standardheightdiff });
+                    afb.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(fname.Name)) { Font = { Size = 10 } }) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
+                    afb.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(fname.Version)) { Font = { Size = 10 } }) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
+                    afb.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(fname.HexCRC)) { Font = { Size = 10 } }) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
                 }
 
                 foreach (var fname in testmanager.Meter.SFBs)
                 {
-                    afb.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(fname.Name)) { Font = { Size = 10 } }) { HorizontalAlignment = 0, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0, PaddingTop = standardheightdiff });
-                    afb.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(fname.Version)) { Font = { Size = 10 } }) { HorizontalAlignment = 0, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0, PaddingTop = standardheightdiff });
-                    afb.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(fname.HexCRC)) { Font = { Size = 10 } }) { HorizontalAlignment = 0, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0, PaddingTop = standardheightdiff });
+                    afb.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(fname.Name)) { Font = { Size = 10 } }) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
+                    afb.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(fname.Version)) { Font = { Size = 10 } }) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
+                    afb.AddCell(new PdfPCell(new Paragraph(mLanguage.GetText(fname.HexCRC)) { Font = { Size = 10 } }) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER, PaddingTop = standardheightdiff });
                 }
 
                 indent.Add(afb);

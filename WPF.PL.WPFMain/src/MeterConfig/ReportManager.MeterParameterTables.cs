@@ -141,25 +141,25 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
 			//table header
 			Paragraph labelheader1 = new Paragraph(mLanguage.GetText("Path")) { Font = { Size = 8 }, Alignment =  2 };
 			labelheader1.Font.SetStyle(Font.BOLD);
-			detectionsettingstable.AddCell(new PdfPCell(labelheader1) { HorizontalAlignment = 0, Border = 0 });
+			detectionsettingstable.AddCell(new PdfPCell(labelheader1) { HorizontalAlignment = Element.ALIGN_LEFT, Border = Rectangle.NO_BORDER });
 
-			Paragraph labelheader2 = new Paragraph(mLanguage.GetText("ZeroCross")) { Font = { Size = 8 }, Alignment = 2 };
+			Paragraph labelheader2 = new Paragraph(mLanguage.GetText("ZeroCross")) { Font = { Size = 8 }, Alignment = Element.ALIGN_RIGHT };
 			labelheader2.Font.SetStyle(Font.BOLD);
 			detectionsettingstable.AddCell(labelheader2);
 
-			Paragraph labelheader3 = new Paragraph(mLanguage.GetText("Inverted")) { Font = { Size = 8 }, Alignment = 2 };
+			Paragraph labelheader3 = new Paragraph(mLanguage.GetText("Inverted")) { Font = { Size = 8 }, Alignment = Element.ALIGN_RIGHT };
 			labelheader3.Font.SetStyle(Font.BOLD);
 			detectionsettingstable.AddCell(labelheader3);
 
-			Paragraph labelheader4 = new Paragraph(mLanguage.GetText("DetecThresholdPer")) { Font = { Size = 8 }, Alignment = 2 };
+			Paragraph labelheader4 = new Paragraph(mLanguage.GetText("DetecThresholdPer")) { Font = { Size = 8 }, Alignment = Element.ALIGN_RIGHT };
 			labelheader4.Font.SetStyle(Font.BOLD);
 			detectionsettingstable.AddCell(labelheader4);
 
-			Paragraph labelheader5 = new Paragraph(mLanguage.GetText("DetecMethod")) { Font = { Size = 8 }, Alignment = 2 };
+			Paragraph labelheader5 = new Paragraph(mLanguage.GetText("DetecMethod")) { Font = { Size = 8 }, Alignment = Element.ALIGN_RIGHT };
 			labelheader5.Font.SetStyle(Font.BOLD);
 			detectionsettingstable.AddCell(labelheader5);
 
-			Paragraph labelheader6 = new Paragraph(mLanguage.GetText("DetecCriteriaPer")) { Font = { Size = 8 }, Alignment = 2 };
+			Paragraph labelheader6 = new Paragraph(mLanguage.GetText("DetecCriteriaPer")) { Font = { Size = 8 }, Alignment = Element.ALIGN_RIGHT };
 			labelheader6.Font.SetStyle(Font.BOLD);
 			detectionsettingstable.AddCell(labelheader6);
 
@@ -167,7 +167,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
 			for (int p = 0; p < meter.SubMeters[i - 1].PathConfigurations.Paths.Count; p++) {
 				//Create Label column cell
 				Paragraph labelcol1 = new Paragraph(meter.SubMeters[i - 1].PathConfigurations.Paths[p].PathLabel) {Font = {Size = 8}};
-				detectionsettingstable.AddCell(new PdfPCell(labelcol1) {HorizontalAlignment = 0, Border = 0});
+				detectionsettingstable.AddCell(new PdfPCell(labelcol1) {HorizontalAlignment = Element.ALIGN_LEFT, Border = Rectangle.NO_BORDER});
 				//Create zerocross
 				Paragraph zerocross = new Paragraph(GetParmItemValue(String.Format("MeasAppl$I0{0}$Parameter$DSP$ZeroCross$ZeroCross_{1}", i, p + 1))) { Font = { Size = 8 } };
 				detectionsettingstable.AddCell(zerocross);
@@ -196,26 +196,26 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
 
 		private static void CreateProfileCorrTable(int i, PdfPTable profilecortable) {
 			Paragraph labelheader1 = new Paragraph(mLanguage.GetText("Coefficient")) {Font = {Size = 10}};
-			profilecortable.AddCell(new PdfPCell(labelheader1) { HorizontalAlignment = 0, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0 });
+			profilecortable.AddCell(new PdfPCell(labelheader1) { HorizontalAlignment = Element.ALIGN_LEFT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER });
 			Paragraph labelheader2 = new Paragraph(mLanguage.GetText("Axial")) {Font = {Size = 10}};
-			profilecortable.AddCell(new PdfPCell(labelheader2) { HorizontalAlignment = 2, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0 });
+			profilecortable.AddCell(new PdfPCell(labelheader2) { HorizontalAlignment = Element.ALIGN_RIGHT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER });
 			Paragraph labelheader3 = new Paragraph(mLanguage.GetText("Swirl")) { Font = { Size = 10 } };
-			profilecortable.AddCell(new PdfPCell(labelheader3) { HorizontalAlignment = 2, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0 });
+			profilecortable.AddCell(new PdfPCell(labelheader3) { HorizontalAlignment = Element.ALIGN_RIGHT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER });
 			Paragraph labelheader4 = new Paragraph(mLanguage.GetText("Custom")) { Font = { Size = 10 } };
-			profilecortable.AddCell(new PdfPCell(labelheader4) { HorizontalAlignment = 2, VerticalAlignment = Element.ALIGN_MIDDLE, Border = 0 });
+			profilecortable.AddCell(new PdfPCell(labelheader4) { HorizontalAlignment = Element.ALIGN_RIGHT, VerticalAlignment = Element.ALIGN_MIDDLE, Border = Rectangle.NO_BORDER });
 			for (int c = 1; c <= 6; c++) {
 				//Create P column cell
 				Paragraph labelcol1 = new Paragraph(String.Format("P{0}", c)) {Font = {Size = 10}};
-				profilecortable.AddCell(new PdfPCell(labelcol1) { HorizontalAlignment = 0, Border = 0 });
+				profilecortable.AddCell(new PdfPCell(labelcol1) { HorizontalAlignment = Element.ALIGN_LEFT, Border = Rectangle.NO_BORDER });
 				//Create Axial column cell
 				Paragraph axial = new Paragraph(GetParmItemValue(String.Format("MeasAppl$I0{0}$Parameter$ProfParameter$AxialProf$Axial_{1}", i, c))) {Font = {Size = 10}};
-				profilecortable.AddCell(new PdfPCell(axial) { HorizontalAlignment = 2, Border = 0 });
+				profilecortable.AddCell(new PdfPCell(axial) { HorizontalAlignment = Element.ALIGN_RIGHT, Border = Rectangle.NO_BORDER });
 				//Create swirl column cell
 				Paragraph swirl = new Paragraph(GetParmItemValue(String.Format("MeasAppl$I0{0}$Parameter$ProfParameter$SwirlProf$Swirl_{1}", i, c))) { Font = { Size = 10 } };
-				profilecortable.AddCell(new PdfPCell(swirl) { HorizontalAlignment = 2, Border = 0 });
+				profilecortable.AddCell(new PdfPCell(swirl) { HorizontalAlignment = Element.ALIGN_RIGHT, Border = Rectangle.NO_BORDER });
 				//Create Custom column cell
 				Paragraph custom = new Paragraph(GetParmItemValue(String.Format("MeasAppl$I0{0}$Parameter$ProfParameter$CustomProf$Custom_{1}", i, c))) { Font = { Size = 10 } };
-				profilecortable.AddCell(new PdfPCell(custom) { HorizontalAlignment = 2, Border = 0 });
+				profilecortable.AddCell(new PdfPCell(custom) { HorizontalAlignment = Element.ALIGN_RIGHT, Border = Rectangle.NO_BORDER });
 			}
 		}
 		#endregion
@@ -251,15 +251,15 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
 					gainmode = mLanguage.GetText("AUTOMATIC");
 				}
 				Paragraph gainmodevalue = new Paragraph(gainmode) { Font = { Size = 10 } };
-				gaintable.AddCell(new PdfPCell(gainmodevalue) { HorizontalAlignment = 2, Border = 0 });
+				gaintable.AddCell(new PdfPCell(gainmodevalue) { HorizontalAlignment = Element.ALIGN_RIGHT, Border = Rectangle.NO_BORDER });
 
 				string gainvalue1 = GetParmItemValue(String.Format("MeasAppl$I0{0}$Parameter$DSP$GainValue$Path_{1}$GainValue_A", i, p));
 				Paragraph gainvalue1field = new Paragraph(gainvalue1) { Font = { Size = 10 } };
-				gaintable.AddCell(new PdfPCell(gainvalue1field) { HorizontalAlignment = 2, Border = 0 });
+				gaintable.AddCell(new PdfPCell(gainvalue1field) { HorizontalAlignment = Element.ALIGN_RIGHT, Border = Rectangle.NO_BORDER });
 
 				string gainvalue2 = GetParmItemValue(String.Format("MeasAppl$I0{0}$Parameter$DSP$GainValue$Path_{1}$GainValue_B", i, p));
 				Paragraph gainvalue2field = new Paragraph(gainvalue2) { Font = { Size = 10 } };
-				gaintable.AddCell(new PdfPCell(gainvalue2field) { HorizontalAlignment = 2, Border = 0 });
+				gaintable.AddCell(new PdfPCell(gainvalue2field) { HorizontalAlignment = Element.ALIGN_RIGHT, Border = Rectangle.NO_BORDER });
 			}
 		}
 
@@ -278,39 +278,39 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
 
 			Paragraph labelheader1 = new Paragraph(mLanguage.GetText("Path")) { Font = { Size = 10 } };
 			labelheader1.Font.SetStyle(Font.BOLD);
-			pathtable.AddCell(new PdfPCell(labelheader1) { HorizontalAlignment = 0, Border = 0 });
+			pathtable.AddCell(new PdfPCell(labelheader1) { HorizontalAlignment = Element.ALIGN_LEFT, Border = Rectangle.NO_BORDER });
 
 			Paragraph labelheader2 = new Paragraph(mLanguage.GetText("PathLengthHeader", unit)) { Font = { Size = 10 } };
 			labelheader2.Font.SetStyle(Font.BOLD);
-			pathtable.AddCell(new PdfPCell(labelheader2) { HorizontalAlignment = 2, Border = 0 });
+			pathtable.AddCell(new PdfPCell(labelheader2) { HorizontalAlignment = Element.ALIGN_RIGHT, Border = Rectangle.NO_BORDER });
 
 			Paragraph labelheader3 = new Paragraph(mLanguage.GetText("AngleHeader")) { Font = { Size = 10 } };
 			labelheader3.Font.SetStyle(Font.BOLD);
-			pathtable.AddCell(new PdfPCell(labelheader3) { HorizontalAlignment = 2, Border = 0 });
+			pathtable.AddCell(new PdfPCell(labelheader3) { HorizontalAlignment = Element.ALIGN_RIGHT, Border = Rectangle.NO_BORDER });
 
 			Paragraph labelheader4 = new Paragraph(mLanguage.GetText("ReceiveDelay")) { Font = { Size = 10 } };
 			labelheader4.Font.SetStyle(Font.BOLD);
-			pathtable.AddCell(new PdfPCell(labelheader4) { HorizontalAlignment = 2, Border = 0 });
+			pathtable.AddCell(new PdfPCell(labelheader4) { HorizontalAlignment = Element.ALIGN_RIGHT, Border = Rectangle.NO_BORDER });
 
 			//loop through paths
 			for (int p = 0; p < meter.SubMeters[i - 1].PathConfigurations.Paths.Count; p++) {
 				//create path label
 				Paragraph labelcol1 = new Paragraph(meter.SubMeters[i - 1].PathConfigurations.Paths[p].PathLabel) {Font = {Size = 10}};
-				pathtable.AddCell(new PdfPCell(labelcol1) { HorizontalAlignment = 0, Border = 0 });
+				pathtable.AddCell(new PdfPCell(labelcol1) { HorizontalAlignment = Element.ALIGN_LEFT, Border = Rectangle.NO_BORDER });
 
 				//create path length
 				Paragraph pathlength = new Paragraph(GetParmItemValue(String.Format("MeasAppl$I0{0}$Parameter$SpoolPiece$PathLength$Path_{1}", i, p + 1))) { Font = { Size = 10 } };
-				pathtable.AddCell(new PdfPCell(pathlength) { HorizontalAlignment = 2, Border = 0 });
+				pathtable.AddCell(new PdfPCell(pathlength) { HorizontalAlignment = Element.ALIGN_RIGHT, Border = Rectangle.NO_BORDER });
 
 
 				//create path angle
 				Paragraph pathangle = new Paragraph(GetParmItemValue(String.Format("MeasAppl$I0{0}$Parameter$SpoolPiece$PathAngle$Path_{1}", i, p + 1))) { Font = { Size = 10 } };
-				pathtable.AddCell(new PdfPCell(pathangle) { HorizontalAlignment = 2, Border = 0 });
+				pathtable.AddCell(new PdfPCell(pathangle) { HorizontalAlignment = Element.ALIGN_RIGHT, Border = Rectangle.NO_BORDER });
 
 
 				//create path receive delay
 				Paragraph receivedelay = new Paragraph(GetParmItemValue(String.Format("MeasAppl$I0{0}$Parameter$DSP$ReceiveDelay$ReceiveDelay_{1}", i, p + 1))) { Font = { Size = 10 } };
-				pathtable.AddCell(new PdfPCell(receivedelay) { HorizontalAlignment = 2, Border = 0 });
+				pathtable.AddCell(new PdfPCell(receivedelay) { HorizontalAlignment = Element.ALIGN_RIGHT, Border = Rectangle.NO_BORDER });
 			}
 		}
 		#endregion
