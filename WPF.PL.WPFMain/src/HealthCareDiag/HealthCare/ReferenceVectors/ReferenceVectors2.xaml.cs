@@ -277,6 +277,9 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.ReferenceVectors
                                            crc.StdDev.ToString("F4")  
                                         };
                 }
+                foreach (String val in vals) {
+                    e.ClipboardRowContent.Add(new DataGridClipboardCellContent(e.Item, null, val));
+                }
             }
             catch (Exception ex) {
                 PrireRia.Utils.Utils.WriteException(ex, string.Empty);
