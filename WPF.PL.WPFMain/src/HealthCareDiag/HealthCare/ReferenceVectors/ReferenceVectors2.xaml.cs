@@ -326,6 +326,9 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.ReferenceVectors
                                          String.Format("{0:F4}", ltv.WarnLow.Limit) 
                                         };
                 }
+                foreach (String val in vals) {
+                    e.ClipboardRowContent.Add(new DataGridClipboardCellContent(e.Item, null, val));
+                }
             }
             catch (Exception ex) {
                 PrireRia.Utils.Utils.WriteException(ex, string.Empty);
