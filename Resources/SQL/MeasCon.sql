@@ -103,6 +103,7 @@ INSERT INTO ChartLimit VALUES ('VOSRatio_Test', 0.995, 1.005, 1.0, '(default)');
 INSERT INTO ChartLimit VALUES ('VelocityPathRatio_Test', 0.95, 1.05, 1.0, '(default)');
 INSERT INTO ChartLimit VALUES ('ProfileFactor_Axial_Swirl_Test', 0.9, 1.1, 1.0, '(default)');
 INSERT INTO ChartLimit VALUES ('ProfileFactor_Swirl_Axial_Test', 0.9, 1.1, 1.0, '(default)');
+INSERT INTO ChartLimit VALUES ('ProfileFactor_Axial_HalfSquare_Test', 0.9, 1.1, 1.0, '(default)');
 INSERT INTO ChartLimit VALUES ('ProfileFactor_Swirl_HalfSquare_Test', 0.9, 1.1, 1.0, '(default)');
 INSERT INTO ChartLimit VALUES ('SwirlAngle_Test', -10.0, 10.0, 0.0, '(default)');
 INSERT INTO ChartLimit VALUES ('Asymmetry_Test', 0.95, 1.05, 1.0, '(default)');

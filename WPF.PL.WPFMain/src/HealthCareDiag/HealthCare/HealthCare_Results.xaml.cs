@@ -770,6 +770,9 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare
 				case EProfileType.AxialSwirl:
 					testName = "ProfileFactor_Axial_Swirl_Test";
 					break;
+				case EProfileType.AxialHalfsquare:
+					testName = "ProfileFactor_Axial_HalfSquare_Test";
+					break;
 				case EProfileType.SwirlHalfsquare:
 					testName = "ProfileFactor_Swirl_HalfSquare_Test";
 					break;
