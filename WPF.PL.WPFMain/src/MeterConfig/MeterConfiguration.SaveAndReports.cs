@@ -262,6 +262,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
             foreach (TagNameValue TagName in tabMC.tagNamesToSave)
             {
                 string AFBName = TagName.TagName;
+                if (!AFBName.Contains("$")) continue;
                 AFBName = AFBName.Remove(AFBName.IndexOf('$'));
                 var tempfile = Utils.GetDevicesMeterConfigurationFolder(Meter.Name) + "\\AFB\\" + AFBName + "\\I01\\" + AFBName + ".par";
 

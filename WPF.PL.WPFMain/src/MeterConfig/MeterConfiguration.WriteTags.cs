@@ -537,7 +537,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                             DeviceName = Meter.Name
                         }
                     };
-                    var Index = tnv.TagName.Remove(tnv.TagName.LastIndexOf("$"));
+                    var Index = Utils.RemoveEndTag(tnv.TagName);
                     if (tabMC.parmEditor.Parms.Listofparmitems.ContainsKey(Index))
                     {
                         var tpi = (ParmItem)tabMC.parmEditor.Parms.Listofparmitems[Index];
