@@ -299,7 +299,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                             if (unitname == tmp.Name && tmp.Value != null && tmp.Value.ToString() != pi.Un)
                             {
                                 tmp.Value = pi.Un;
-                                var temptagvalue = new TagNameValue() { TagValue = pi.Val, TagName = valtagname };
+                                var temptagvalue = new TagNameValue() { TagValue = pi.Un, TagName = unitname };
                                 TempImportTagNames.Add(temptagvalue);
                             }
                         }
