@@ -476,7 +476,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig
                     if ((pitem.Usage == "Import") || (pitem.Usage=="Param" && pitem.At=="REF"))
                     {
                         var xpath = string.Empty;
-                        var i0path = PathParsing.GetI0FromPath(xpath);
+                        var i0path = PathParsing.GetI0FromPath(pitem.ParPath);
                         xpath = PathParsing.ConvertXPathToResultPath(pitem.Dr, i0path);
                         if (!pitem.At.Contains("VAR"))
                         {
