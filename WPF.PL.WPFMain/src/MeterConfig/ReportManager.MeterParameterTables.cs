@@ -51,7 +51,7 @@ namespace WPF.PL.WPFMain.Windows.Main.MeterConfig {
 				var uDataMode = (ParmItem)ParmTreeManager.Listofparmitems[String.Format("MeasAppl$I0{0}$Parameter$U_DATA$U_DATAMode", i)];
 				var communication1 = (ParmItem)ParmTreeManager.Listofparmitems[String.Format("MeasAppl$I0{0}$Parameter$Communication$ComPort1", i)];
 				var communication2 = (ParmItem)ParmTreeManager.Listofparmitems[String.Format("MeasAppl$I0{0}$Parameter$Communication$ComPort2", i)];
-				if (communication1.Dr == "NGQIO$I01$Com$Compor") {
+				if (communication1.Dr == String.Format("NGQIO.I01.COM{0}.COM.ComPort", comport) || communication2.Dr == String.Format("NGQIO.I01.COM{0}.COM.ComPort", comport)) {
 					modestatusstring = uDataMode.UserVal;
 					assigned = true;
 				}
