@@ -196,8 +196,8 @@ namespace EvdeNia
         public WPFIssSwirlAngleAccumulator_HalfSquarePaths(string name, int maxValues, MasterTestManager mtm)
             : base(mtm, name, maxValues)
         {
-            this.CWPaths = testmanager.PathConfigurations.GetPathsByTypeAndDirection(ePathType.CheckSonicAxialSpoolPiece, ePathDirection.Paired);
-            this.CCWPaths = testmanager.PathConfigurations.GetPathsByTypeAndDirection(ePathType.CheckSonicAxialSpoolPiece, ePathDirection.Paired);
+            this.CWPaths = testmanager.PathConfigurations.GetPathsByTypeAndDirection(ePathType.HalfSquare, ePathDirection.Clockwise);
+            this.CCWPaths = testmanager.PathConfigurations.GetPathsByTypeAndDirection(ePathType.HalfSquare, ePathDirection.CounterClockwise);
             this.AverageCWPathAngle = this.GetAverageBeamAngle(this.CWPaths);
             this.AverageCCWPathAngle = this.GetAverageBeamAngle(this.CCWPaths);
             this.BeamAngle = (this.AverageCWPathAngle + this.AverageCCWPathAngle) / 2;
