@@ -200,7 +200,7 @@ namespace EvdeNia
             this.CCWPaths = testmanager.PathConfigurations.GetPathsByTypeAndDirection(ePathType.HalfSquare, ePathDirection.CounterClockwise);
             this.AverageCWPathAngle = this.GetAverageBeamAngle(this.CWPaths);
             this.AverageCCWPathAngle = this.GetAverageBeamAngle(this.CCWPaths);
-            this.BeamAngle = (this.AverageCWPathAngle + this.AverageCCWPathAngle) / 2;
+            this.BeamAngle = (this.AverageCWPathAngle + this.AverageCCWPathAngle) / 2 * (Math.PI / 180);
 
         }
 
