@@ -376,6 +376,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
     {
       try
       {
+        base.BeginUpdate();
         Axis axisX = base.View.AxisX;
 
         // x-values need to be a measure of time for the candle and line charts
@@ -1445,6 +1446,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Graphing.C1Graphing
     {
       try
       {
+        base.BeginUpdate();
         if (double.IsNaN(this.mZoomDragBorder.Width) || double.IsNaN(this.mZoomDragBorder.Height))
         {
           return;
