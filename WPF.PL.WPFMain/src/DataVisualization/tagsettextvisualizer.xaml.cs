@@ -81,7 +81,11 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                 }
                 else
                 {
-                    // With no tag, the slot counter advances once more.
+                    // With no tag, the slot counter advances once more, over an empty auto-sized slot.
+                    if (orientation == System.Windows.Controls.Orientation.Horizontal)
+                        grdRoot.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Auto });
+                    else
+                        grdRoot.RowDefinitions.Add(new RowDefinition() { Height = GridLength.Auto });
                     mNextRowOrCol++;
                 }
                 
