@@ -3,8 +3,12 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Text;
 using System.Xml.Linq;
 using HealthCareDataModel;
+using WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.ReferenceVectors;
 using Xunit;
 
 namespace GasFlowMeters.Tests
@@ -12,7 +16,7 @@ namespace GasFlowMeters.Tests
     /// <summary>
     /// Health care where it runs without WPF: the classes of its jobs (test managers, results,
     /// gas composition, reference cases) hold the WPF language manager and load only under WPF, so what is
-    /// tested here is the database model they write through.
+    /// tested here is the database model they write through and the binder reference case files are read with.
     /// </summary>
     public class HealthCareTests
     {
@@ -50,6 +54,33 @@ namespace GasFlowMeters.Tests
                     Assert.Equal(new[] { g.Column + " INTEGER" }, keys);
                 }
             }
+        }
+
+        [Fact]
+        public void ReferenceCaseFilesReadBackOnlyTheTypesAnExportWrites()
+        {
+            // The objects in the order ExportReferenceCase writes them: the set count, one set's run,
+            // limits, limit factors and set, then the case; a file from elsewhere may hold anything else.
+            var rc = new ReferenceCase { Name = "Case 1", Meter = "M1" };
+            rc.EntityKey = new System.Data.EntityKey("MeasConEntities2.ReferenceCases", "ID", 5L);
+            var rs = new ReferenceSet { VOG = 400.0, VOGStdDev = 0.1, TestRun_RunDate = new DateTime(2020, 1, 2) };
+            var rslf = new ReferenceSetLimitFactor { TestName = "VOG_Test", WarnLow = 0.5 };
+            rs.ReferenceSetLimitFactors.Add(rslf);
+            rc.ReferenceSets.Add(rs);
+            var stream = new MemoryStream();
+            foreach (object o in new object[] { 1, new TestRun(), new TestLimit1(), new List<TestLimit> { new TestLimit { TestName = "VOG_Test" } },
+                                                new List<ReferenceSetLimitFactor> { rslf }, rs, rc, new StringBuilder("not of a reference case") })
+                new BinaryFormatter().Serialize(stream, o);
+            stream.Position = 0;
+
+            var reader = new BinaryFormatter { Binder = new ReferenceCaseBinder() };
+            var read = Enumerable.Range(0, 7).Select(i => reader.Deserialize(stream)).ToList();
+            Assert.Equal(1, read[0]);
+            Assert.Equal("VOG_Test", ((List<TestLimit>)read[3]).Single().TestName);
+            Assert.Equal(0.5, ((List<ReferenceSetLimitFactor>)read[4]).Single().WarnLow);
+            Assert.Equal(400.0, ((ReferenceSet)read[5]).VOG);
+            Assert.Equal("Case 1", ((ReferenceCase)read[6]).Name);
+            Assert.Throws<SerializationException>(() => reader.Deserialize(stream));
         }
     }
 }

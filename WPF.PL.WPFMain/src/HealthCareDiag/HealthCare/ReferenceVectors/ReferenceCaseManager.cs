@@ -251,7 +251,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.ReferenceVectors
             try
             {
                 fs = new FileStream(fileName, FileMode.Open);
-                var xs = new BinaryFormatter();
+                var xs = new BinaryFormatter { Binder = new ReferenceCaseBinder() };
                 bool retrieved = false;
                 while (!retrieved)
                 {
@@ -284,7 +284,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.ReferenceVectors
             try
             {
                 fs = new FileStream(fileName, FileMode.Open);
-                var xs = new BinaryFormatter();
+                var xs = new BinaryFormatter { Binder = new ReferenceCaseBinder() };
                 int count = (int)xs.Deserialize(fs);
                 var lstRefSets = new List<ReferenceSet>();
                 var lstLimitFactors = new List<List<ReferenceSetLimitFactor>>();
