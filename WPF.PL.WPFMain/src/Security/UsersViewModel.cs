@@ -57,6 +57,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Security
 
         public CommandBindingCollection CommandBindings { get; }=new CommandBindingCollection();
 
+        // The constant salt of the older stored values, a single SHA-256 each; they still verify.
         private readonly byte[] _salt = new byte[] { 0, 0, 0, 0, 0, 0, 0, 0 };
 
         public UsersViewModel(MeasConEntities2 mce)
@@ -67,8 +68,26 @@ namespace WPF.PL.WPFMain.Windows.Main.Security
 
         }
 
-        private string HashPassword(string password)
+        /// <summary>
+        /// With no stored value, a new "PBKDF2$iterations$salt$hash" value (PBKDF2-SHA256, random
+        /// salt). With a stored value, the password hashed in that value's form, to compare with it:
+        /// one without the PBKDF2 mark is an older single SHA-256 of the constant salt.
+        /// </summary>
+        private string HashPassword(string password, string stored = null)
         {
+            if (stored == null || stored.StartsWith("PBKDF2$"))
+            {
+                string[] parts = stored?.Split('$');
+                int iterations = parts != null ? int.Parse(parts[1]) : 100000;
+                byte[] salt = parts != null ? Convert.FromBase64String(parts[2]) : new byte[16];
+                if (parts == null)
+                {
+                    using (var rng = new RNGCryptoServiceProvider())
+                        rng.GetBytes(salt);
+                }
+                using (var pbkdf2 = new Rfc2898DeriveBytes(password, salt, iterations, HashAlgorithmName.SHA256))
+                    return "PBKDF2$" + iterations + "$" + Convert.ToBase64String(salt) + "$" + Convert.ToBase64String(pbkdf2.GetBytes(32));
+            }
             SHA256Managed sha256 = new SHA256Managed();
             byte[] plainBytes = Encoding.Default.GetBytes(password);
             byte[] plainBytesWithSalt = new byte[plainBytes.Length + _salt.Length];
@@ -171,7 +190,7 @@ namespace WPF.PL.WPFMain.Windows.Main.Security
                     pwdStr = SecurityUtils.StringFromSecureString(pwd);
                     if (!string.IsNullOrEmpty(pwdStr))
                     {
-                        isValid = HashPassword(pwdStr) == user.Password;
+                        isValid = HashPassword(pwdStr, user.Password) == user.Password;
                     }
                 }
             }
