@@ -405,8 +405,8 @@ namespace WPF.PL.WPFMain.Windows
 
             // Text that does not parse as a double, including empty text, is dropped and the
             // previous value kept. Otherwise mPreferences receives bar: a US value is taken as psi
-            // and converted, a value is converted from MPa when PressureType equals
-            // Utils.PressureMPa, and the text is copied as is when PressureType equals
+            // and converted, a value is converted from MPa when MetricPressureUnits equals
+            // Utils.PressureMPa, and the text is copied as is when MetricPressureUnits equals
             // Utils.PressureBar; in any other case mPreferences is left unchanged.
             set
             {
@@ -421,11 +421,11 @@ namespace WPF.PL.WPFMain.Windows
                 {
                     this.mPreferences.AtmosphericPressure = ConversionFactors.ConvertPsiToBar(result).ToString();
                 }
-                else if (this.PressureType == Utils.PressureMPa)
+                else if (this.MetricPressureUnits == Utils.PressureMPa)
                 {
                     this.mPreferences.AtmosphericPressure = ConversionFactors.ConvertMPaToBar(result).ToString();
                 }
-                else if (this.PressureType == Utils.PressureBar)
+                else if (this.MetricPressureUnits == Utils.PressureBar)
                 {
                     this.mPreferences.AtmosphericPressure = atmosphericPressure;
                 }
@@ -961,9 +961,10 @@ namespace WPF.PL.WPFMain.Windows
             this.defaultpressurevalue = Math.Round(Convert.ToDouble(this.defaultpressurevalue), 5).ToString();
 
             // The user should be allowed to clear the atmospheric pressure and it should default to zero.
+            // Shown in MPa it keeps six places, the five of bar.
             if (this.atmosphericPressure != string.Empty)
             {
-                this.atmosphericPressure = Math.Round(Convert.ToDouble(this.atmosphericPressure), 5).ToString();
+                this.atmosphericPressure = Math.Round(Convert.ToDouble(this.atmosphericPressure), Unit == Utils.UnitsMetric && this.MetricPressureUnits == Utils.PressureMPa ? 6 : 5).ToString();
             }
             else
             {
@@ -1005,6 +1006,11 @@ namespace WPF.PL.WPFMain.Windows
                 // precision, with no rounding.
                 this.mPreferences.DefaultPressValue = Convert.ToDouble(this.mPreferences.DefaultPressValue).ToString();
                 this.mPreferences.AtmosphericPressure = Math.Round(Convert.ToDouble(this.mPreferences.AtmosphericPressure), 5).ToString();
+            }
+            // Metric atmospheric pressure shown in MPa is stored in bar too.
+            else if (Unit == Utils.UnitsMetric && this.MetricPressureUnits == Utils.PressureMPa)
+            {
+                this.mPreferences.AtmosphericPressure = Math.Round(ConversionFactors.ConvertMPaToBar(Convert.ToDouble(this.mPreferences.AtmosphericPressure)), 5).ToString();
             }
 
             // Runs after every value has been put into stored units, so the saved preferences
@@ -1288,11 +1294,14 @@ namespace WPF.PL.WPFMain.Windows
             }
             else if (Unit == "METRIC")
             {
-                // The stored text is passed to the setters unchanged; stored text that does not
-                // parse is rejected there and the shown value stays as before.
+                // The stored text is passed to the setters unchanged, except the atmospheric
+                // pressure, which is kept in bar and shown in MPa when that is the chosen unit;
+                // stored text that does not parse is rejected there and the shown value stays as
+                // before.
+                double atmBar;
                 DefaultTempValue = p.DefaultTempValue;
                 DefaultPressureValue = p.DefaultPressValue;
-                AtmosphericPressure = p.AtmosphericPressure;
+                AtmosphericPressure = p.MetricPressureUnits == Utils.PressureMPa && double.TryParse(p.AtmosphericPressure, out atmBar) ? ConversionFactors.ConvertBarToMPa(atmBar).ToString() : p.AtmosphericPressure;
                 MinimumVelocity = p.MinimumVelocity;
             }
         }
@@ -1437,6 +1446,8 @@ namespace WPF.PL.WPFMain.Windows
                 MetricPressureUnits = "MPA";
             }
 
+            // Shows the atmospheric pressure, kept in bar, in the chosen unit.
+            ConvertToUnits(mPreferences);
             SetUnitLabels();
 
             // set the Units on the Micro mainly
