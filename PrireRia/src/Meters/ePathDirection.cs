@@ -10,8 +10,6 @@ namespace PrireRia.Meters
         CW = Clockwise,
         CCW = CounterClockwise,
         CLOCKWISE = Clockwise,
-        COUNTERCLOCKWISE = CounterClockwise,
-        // Paths measured as a pair (code not known, see README).
-        Paired = 3
+        COUNTERCLOCKWISE = CounterClockwise
     }
 }

@@ -21,7 +21,6 @@ namespace PrireRia.Meters
         LONGITUDAL = 8,
         TRIDIANGLE = 9,
         SpoolPiece = 10,
-        ClampCheckSonic = 11,
-        CheckSonicAxialSpoolPiece = 12
+        ClampCheckSonic = 11
     }
 }
