@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.Linq;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Xml;
 using System.Xml.Serialization;
 using PrireRia;
@@ -109,6 +110,16 @@ namespace GasFlowMeters.Tests
             Assert.Equal("AFB/Flow/Ph", XmlParsing.GetLinkedXPath("AFB/Flow/Pressure", "@^^.Ph"));
             // A value that is no link comes back as it is.
             Assert.Equal("PhRelPress", XmlParsing.CheckedLinkValue(pressure, "PhRelPress", "Val"));
+        }
+
+        [Fact]
+        public void FarcNodeAtTheTopOfItsPathIsCheckedAsAParameter()
+        {
+            // Its constructor makes the list of AFB files, whose WPF-typed members do not load under Mono.
+            var farc = (FarcManager)FormatterServices.GetUninitializedObject(typeof(FarcManager));
+            farc.Mode = "MINIMUM";
+            Assert.True(farc.CheckIfValid(new FarcNode { Path = "Flow", UsR = "FAUT" }, "SSW"));
+            Assert.False(farc.CheckIfValid(new FarcNode { Path = "Flow", UsR = "SSW" }, "FAUT"));
         }
 
         [Fact]

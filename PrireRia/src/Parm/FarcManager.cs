@@ -193,7 +193,7 @@ namespace PrireRia.Parm
         public bool CheckIfValid(FarcNode node, string securitytype, string value = "")
         {
             bool isvalid = false;
-            if (node.Path.Substring(0 , node.Path.IndexOf('/')) != "Users")
+            if (node.Path.Split('/')[0] != "Users")
             {
                 isvalid = CheckIfParmValid(node, securitytype); 
             }

@@ -323,7 +323,7 @@ namespace PrireRia.Parm
 					pi.XPath];
 				if (fn != null)
 				{
-					var first = fn.Path.Substring(0, fn.Path.IndexOf('/'));
+					var first = fn.Path.Split('/')[0];
 					if ((first == "Users" && !string.IsNullOrEmpty(fn.Rn))
 						|| (first != "Users" && !string.IsNullOrEmpty(fn.UsR)))
 					{
