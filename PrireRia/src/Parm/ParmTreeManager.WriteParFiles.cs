@@ -183,9 +183,10 @@ namespace PrireRia.Parm
                                 {
                                     t.Value = ((DODLEnumValue)t.EnumXLator[p.Val]).EnumIntValue.ToString();
                                 }
+                                else
+                                    t.Value = p.Val;
                                 
                                 t.Ph = p.Ph;
-                                t.Value = p.Val;
                             }
                         }
                         if (t.Name == tagunit)
