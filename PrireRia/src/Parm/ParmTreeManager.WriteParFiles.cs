@@ -663,7 +663,7 @@ namespace PrireRia.Parm
 
                     using (var parfilestream = new FileStream(uri, FileMode.Open, FileAccess.Read, FileShare.Read))
                     {
-                        var itemstouse = items.Where(d => d.ParPath == uri);
+                        var itemstouse = items.Where(d => d != null && d.ParPath == uri);
 
                         var xtr = new XmlTextReader(uri, parfilestream);
                         xmldoc.Load(xtr);
