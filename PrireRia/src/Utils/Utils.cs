@@ -917,7 +917,7 @@ namespace PrireRia.Utils
             {
                 foreach (object child in LogicalTreeHelper.GetChildren(obj))
                 {
-                    if (child.GetType() == typeof(DependencyObject))
+                    if (child is DependencyObject)
                     {
                         FrameworkElement fe = child as FrameworkElement;
                         if (fe != null)
