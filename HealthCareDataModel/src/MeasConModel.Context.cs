@@ -492,7 +492,7 @@ namespace HealthCareDataModel
             // GetExcludedState compares each entry's EntitySetName against these strings with
             // exact, case-sensitive matching. An entry that differs in any character does not
             // match and is saved as normal.
-            string[] entitiestonotsave = { "ReferenceSets", "ReferenceSetLimitFactors", "TestLimit1", "TestLimit", "TestLimits" };
+            string[] entitiestonotsave = { "ReferenceSets", "ReferenceSetLimitFactors", "TestLimits1", "TestLimit", "TestLimits" };
 
             // Each query returns only entries in one state, and the matching entries become
             // Unchanged as they are found. After this call, none of the three lists can contain an
