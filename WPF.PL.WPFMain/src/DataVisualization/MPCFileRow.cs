@@ -104,7 +104,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             AForge.Math.Complex[] FFT = DataPointsToComplex(iPadding - this.FFTArray.Length, bBiPolar);
             AForge.Math.FourierTransform.FFT(FFT, AForge.Math.FourierTransform.Direction.Forward);
 
-            double Cnt = Fs / this.FFTArray.Length;
+            double Cnt = Fs / FFT.Length;
             double dX = 0;
             for (int i = 0; i < this.FFTArray.Length; i++)
             {
