@@ -1233,10 +1233,10 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.ReferenceVectors
       
         /// <summary>
         /// Rolls back unsaved work in the context. Entities added since the last save are deleted,
-        /// which for Added entries detaches them; entries marked Deleted are set back to Added and
-        /// attached again; modified entities are overwritten with database values through Refresh
-        /// with StoreWins. This touches every pending change in the context, not only reference
-        /// sets.
+        /// which for Added entries detaches them; entries marked Deleted are set back to Unchanged,
+        /// so the next save leaves their rows as they are; modified entities are overwritten with
+        /// database values through Refresh with StoreWins. This touches every pending change in the
+        /// context, not only reference sets.
         /// </summary>
         public void RemoveReferenceCaseItems(HealthCareDataModel.MeasConEntities2 MCE) {
             foreach (ObjectStateEntry entry in MCE.ObjectStateManager.GetObjectStateEntries(EntityState.Added)) {
@@ -1247,8 +1247,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.ReferenceVectors
             var deletes = MCE.ObjectStateManager.GetObjectStateEntries(EntityState.Deleted);
             foreach (ObjectStateEntry entry in deletes) {
                 if (entry.State == EntityState.Deleted) {
-                    entry.ChangeState(EntityState.Added);
-                    MCE.AddObject(entry.EntitySet.Name, entry.Entity);
+                    entry.ChangeState(EntityState.Unchanged);
                 }
             }
             foreach (ObjectStateEntry entry in MCE.ObjectStateManager.GetObjectStateEntries(EntityState.Modified)) {
