@@ -699,6 +699,8 @@ namespace PrireRia.Parm
                                             {
                                                 var dr = parmItem.Dr.Replace("/", ".");
                                                 var ind = dr.IndexOf('.');
+                                                if (ind < 0)
+                                                    ind = dr.Length;
                                                 parmItem.Dr = dr.Insert(ind, "." + i0);
                                                 c.InnerXml = parmItem.Dr;
                                             }
