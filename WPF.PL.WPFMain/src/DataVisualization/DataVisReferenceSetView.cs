@@ -243,7 +243,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
         /// limit factors and test limits, and shares copyview's test run. Nothing is saved here, so
         /// the caller must call SaveChanges on the context.
         /// </summary>
-        public void CopyReferenceCase(ReferenceCase referencecase, eMeterType metertype, DataVisReferenceSetView copyview)
+        public void CopyReferenceCase(ReferenceCase referencecase, eMeterType metertype, DataVisReferenceSetView copyview, List<DataVisReferenceSetView> addeditems)
         {
             CurrentMeterType = metertype;
             this.TestResults = new List<TestResult>();
@@ -257,9 +257,8 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             this.ReferenceSet.ReferenceCase_ID = referencecase.ID;
             this.ReferenceSet.TestRun_RunDate = DateTime.Now;
 
-            // The next ID is the highest stored ID plus one, for example stored IDs up to 7 give
-            // 8; the query only sees rows in the database.
-            long id = MCE.ReferenceSets.Max(i => i.ID) + 1;
+            // MaxID skips IDs already used by stored rows or by the views in addeditems.
+            long id = MaxID(addeditems, "ReferenceSets");
             this.ReferenceSet.ID = id; // Give it a unique rs ID
             // Adding the set to the case's navigation collection links it to the case within the
             // context.
@@ -289,7 +288,7 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
             tl.Date = DateTime.Now;
             tl.Engineer = "Calibration";
             tl.Comment = (string.Format(mLanguage.GetText("CreatedfornewCalibrationPointforReferenceCase"), this.ReferenceSet.ID));
-            long newLimitparentId = MCE.TestLimits1.Max(i => i.ID) + 1;
+            long newLimitparentId = MaxID(addeditems, "TestLimits1");
             tl.ID = newLimitparentId; // Give it a unique tl ID
             MCE.AddToTestLimits1(tl);
             this.ReferenceSet.TestLimits_ID = tl.ID;

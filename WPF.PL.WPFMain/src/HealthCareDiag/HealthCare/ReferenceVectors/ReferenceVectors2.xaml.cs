@@ -990,7 +990,7 @@ namespace WPF.PL.WPFMain.Windows.Main.HealthCareDiag.HealthCare.ReferenceVectors
                 DataVisReferenceSetView refSetView = this.newGrdReferenceSets.SelectedItem as DataVisReferenceSetView;
                 if (refSetView != null) {
                     DataVisReferenceSetView copyrefSetView = new DataVisReferenceSetView(this.MeterView.Meter.MCE);
-                    copyrefSetView.CopyReferenceCase(this.CurrentReferenceCase.ReferenceCase, this.MeterView.Meter.MeterType, refSetView);
+                    copyrefSetView.CopyReferenceCase(this.CurrentReferenceCase.ReferenceCase, this.MeterView.Meter.MeterType, refSetView, this.addedreferencesets);
                     this.CurrentReferenceCase.ReferenceSets.Add(copyrefSetView);
                     this.newGrdReferenceSets.SelectedItem = copyrefSetView;
                     this.SelectedReferenceSet = copyrefSetView; 
