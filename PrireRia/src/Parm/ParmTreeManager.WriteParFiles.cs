@@ -884,7 +884,7 @@ namespace PrireRia.Parm
             for (var i = 0; i < numberoflevels; i++)
             {
                 var level = xpath.Substring(xpath.LastIndexOf("/"));
-                xpath = xpath.Replace(level, string.Empty);
+                xpath = xpath.Substring(0, xpath.Length - level.Length);
             }
             return xpath + "/" + innerxml.Replace(".", "/");
         }

@@ -77,7 +77,7 @@ namespace PrireRia.Utils
             for (int i = 0; i < numberOfLevels; i++)
             {
                 var level = xpath.Substring(xpath.LastIndexOf("/"));
-                xpath = xpath.Replace(level, string.Empty);
+                xpath = xpath.Substring(0, xpath.Length - level.Length);
             }
             return xpath + "/" + innerxml.Replace(".", "/");
         }
