@@ -75,6 +75,9 @@ namespace GasFlowMeters.Tests
             Assert.Equal(3.28084, ConversionFactors.ConvertFromMeterToUSValue(3600.0, "UnMeterPerHour", prefs, true, string.Empty), 4);
             // 1 Wh/mol is 3.6 kJ/mol.
             Assert.Equal(3.6, ConversionFactors.ConvertFromMeterToMetricValue(1.0, "UnWattHourPerMol", prefs, false, true, string.Empty), 6);
+            // A per-kelvin coefficient is the same per °C and 5/9 of it per °F: no temperature offset applies.
+            Assert.Equal(1.8e-5, ConversionFactors.ConvertFromMeterToMetricValue(1.8e-5, "UnInverseKelvin", prefs, false, true, string.Empty), 12);
+            Assert.Equal(1.0e-5, ConversionFactors.ConvertFromMeterToUSValue(1.8e-5, "UnInverseKelvin", prefs, true, string.Empty), 12);
         }
 
         [Fact]

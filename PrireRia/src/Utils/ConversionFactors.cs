@@ -1359,7 +1359,7 @@ namespace PrireRia.Utils
                     case "UnGradKelvin":
                         retValue = ConvertKtoF(value);
                         break;
-                    // The inverse temperature cases call the reciprocal helpers. UnInverseKelvin
+                    // The inverse temperature cases call the per-degree helpers. UnInverseKelvin
                     // is the only one with an else branch; without version28 it goes to per °C.
                     case "UnInverseGrad":
                         if (version28)
@@ -1834,8 +1834,8 @@ namespace PrireRia.Utils
                             retValue = ConvertInchesToMeters(value);
 
                             break;
-                        // Per °F goes to per °C through the reciprocal helper: 0.005 → 200 °F →
-                        // 93.333 °C → 0.010714.
+                        // Per °F goes to per °C through the per-degree helper: 0.005 per °F is
+                        // 0.009 per °C.
                         case "UnInverseGrad":
                             retValue = ConvertInverseFToInverseC(value);
                             break;
@@ -1929,8 +1929,8 @@ namespace PrireRia.Utils
 
                             break;
                         // Per °C goes to per °F under UnInverseGrad without version28, and under
-                        // UnInverseFahrenheit with it. For example, 0.01 → 100 °C → 212 °F →
-                        // 0.0047170.
+                        // UnInverseFahrenheit with it. For example, 0.018 per °C is 0.01
+                        // per °F.
                         case "UnInverseGrad":
                             if (!version28)
                             {
@@ -2948,58 +2948,39 @@ namespace PrireRia.Utils
         }
 
         /// <summary>
-        /// Each inverse-temperature helper takes the reciprocal, converts it with the matching
-        /// temperature method, then takes the reciprocal again. These are double divisions, so an
-        /// input of 0 gives an infinite intermediate and returns 0 without an exception. A
-        /// converted temperature of exactly 0 gives an infinite result.
+        /// Each inverse-temperature helper converts a per-degree value, such as an expansion
+        /// coefficient, so no temperature offset applies: a kelvin and a degree Celsius are the same
+        /// size, and a degree Fahrenheit is 5/9 of either.
         /// </summary>
         private static double ConvertInverseKToInverseF(double value)
         {
-            double intermediate = 1 / value;
-            intermediate = ConvertKtoF(intermediate);
-            intermediate = 1 / intermediate;
-            return intermediate;
+            return value * (5.0 / 9.0);
         }
         private static double ConvertInverseFToInverseK(double value)
         {
-            double intermediate = 1 / value;
-            intermediate = ConvertFtoK(intermediate);
-            intermediate = 1 / intermediate;
-            return intermediate;
+            return value * (9.0 / 5.0);
         }
         private static double ConvertInverseKToInverseC(double value)
         {
-            double intermediate = 1 / value;
-            intermediate = ConvertKtoC(intermediate);
-            intermediate = 1 / intermediate;
-            return intermediate;
+            return value;
         }
         private static double ConvertInverseCToInverseK(double value)
         {
-            double intermediate = 1 / value;
-            intermediate = ConvertCtoK(intermediate);
-            intermediate = 1 / intermediate;
-            return intermediate;
+            return value;
         }
         /// <summary>
-        /// 0.02 → 50 °C → 122 °F → 0.0081967.
+        /// 0.018 per °C is 0.01 per °F.
         /// </summary>
         private static double ConvertInverseCToInverseF(double value)
         {
-            double intermediate = 1 / value;
-            intermediate = ConvertCtoF(intermediate);
-            intermediate = 1 / intermediate;
-            return intermediate;
+            return value * (5.0 / 9.0);
         }
         /// <summary>
-        /// 0.01 → 100 °F → 37.778 °C → 0.026471.
+        /// 0.01 per °F is 0.018 per °C.
         /// </summary>
         private static double ConvertInverseFToInverseC(double value)
         {
-            double intermediate = 1 / value;
-            intermediate = ConvertFtoC(intermediate);
-            intermediate = 1 / intermediate;
-            return intermediate;
+            return value * (9.0 / 5.0);
         }
 
         /// <summary>
