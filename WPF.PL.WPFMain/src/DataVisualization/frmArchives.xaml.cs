@@ -466,24 +466,22 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                     {
                         if (tablename == adi.TableName)
                         {
-                            using (SQLiteCommand command5 = new SQLiteCommand("SELECT * FROM " + QuoteIdentifier(tablename) + " LIMIT 1", conn))
-                            using (SQLiteDataReader s = command5.ExecuteReader())
+                            using SQLiteCommand command5 = new SQLiteCommand("SELECT * FROM " + QuoteIdentifier(tablename) + " LIMIT 1", conn);
+                            using SQLiteDataReader s = command5.ExecuteReader();
+                            int columncount = adi.ArchiveColumns.Count;
+                            try
                             {
-                                int columncount = adi.ArchiveColumns.Count;
-                                try
+                                while (s.Read())
                                 {
-                                    while (s.Read())
-                                    {
-                                        // The (int) cast keeps only the lower 32 bits of the stored
-                                        // timestamp, the part other readers store as ExtraUTC.
-                                        timezone = (int)s.GetInt64(1);
-                                        break;
-                                    }
+                                    // The (int) cast keeps only the lower 32 bits of the stored
+                                    // timestamp, the part other readers store as ExtraUTC.
+                                    timezone = (int)s.GetInt64(1);
+                                    break;
                                 }
-                                catch (Exception ex)
-                                {
-                                    Utils.WriteException(ex, "");
-                                }
+                            }
+                            catch (Exception ex)
+                            {
+                                Utils.WriteException(ex, "");
                             }
                             break;
                         }
@@ -526,52 +524,50 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                                 TableName = adi.TableName
                             };
 
-                            using (SQLiteCommand command5 = new SQLiteCommand(sql, conn))
-                            using (SQLiteDataReader s = command5.ExecuteReader())
+                            using SQLiteCommand command5 = new SQLiteCommand(sql, conn);
+                            using SQLiteDataReader s = command5.ExecuteReader();
+                            int columncount = adi.ArchiveColumns.Count;
+                            while (s.Read())
                             {
-                                int columncount = adi.ArchiveColumns.Count;
-                                while (s.Read())
+                                ArchiveDataRow adr = new ArchiveDataRow();
+                                adr.ID = s[0].ToString();
+                                // The 64-bit timestamp holds seconds since 1970 in the upper 32
+                                // bits and a second value in the lower 32 bits. Example:
+                                // 4294967296060 is 1000<<32 plus 60, so UTC is 1000, ExtraUTC is
+                                // 60 and DataTimeStamp is 1970-01-01 00:16:40 UTC.
+                                Int64 timestamp = s.GetInt64(1);
+                                adr.ExtraUTC = (Int32)timestamp;
+                                adr.UTC = (Int32)(timestamp >> 32);
+                                adr.DataTimeStamp = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+                                adr.DataTimeStamp = adr.DataTimeStamp.AddSeconds(adr.UTC);
+                                // Data columns start at index 2 and only even indices are read, so
+                                // with 3 archive columns i takes 2, 4 and 6, mapping to
+                                // ArchiveColumns 0, 1 and 2, while 3, 5 and 7 are skipped.
+                                for (int i = 2; i < (adi.ArchiveColumns.Count * 2) + 2; i++) //skip us as we already got it
                                 {
-                                    ArchiveDataRow adr = new ArchiveDataRow();
-                                    adr.ID = s[0].ToString();
-                                    // The 64-bit timestamp holds seconds since 1970 in the upper 32
-                                    // bits and a second value in the lower 32 bits. Example:
-                                    // 4294967296060 is 1000<<32 plus 60, so UTC is 1000, ExtraUTC is
-                                    // 60 and DataTimeStamp is 1970-01-01 00:16:40 UTC.
-                                    Int64 timestamp = s.GetInt64(1);
-                                    adr.ExtraUTC = (Int32)timestamp;
-                                    adr.UTC = (Int32)(timestamp >> 32);
-                                    adr.DataTimeStamp = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-                                    adr.DataTimeStamp = adr.DataTimeStamp.AddSeconds(adr.UTC);
-                                    // Data columns start at index 2 and only even indices are read, so
-                                    // with 3 archive columns i takes 2, 4 and 6, mapping to
-                                    // ArchiveColumns 0, 1 and 2, while 3, 5 and 7 are skipped.
-                                    for (int i = 2; i < (adi.ArchiveColumns.Count * 2) + 2; i++) //skip us as we already got it
+                                    if (i % 2 == 0)//i don't know why there were two times for each row in the db.
                                     {
-                                        if (i % 2 == 0)//i don't know why there were two times for each row in the db.
+                                        ArchiveDataItem ardi = new ArchiveDataItem();
+                                        ardi.Value = s[i].ToString();
+                                        int lookup = (i-2) / 2;
+                                        ardi.Unit = adi.ArchiveColumns[lookup].UnitName;
+                                        // Values of columns whose DotType is "7" are divided by
+                                        // one million, so a stored 2500000 is written as 2.5.
+                                        if (adi.ArchiveColumns[lookup].DotType == "7")
                                         {
-                                            ArchiveDataItem ardi = new ArchiveDataItem();
-                                            ardi.Value = s[i].ToString();
-                                            int lookup = (i-2) / 2;
-                                            ardi.Unit = adi.ArchiveColumns[lookup].UnitName;
-                                            // Values of columns whose DotType is "7" are divided by
-                                            // one million, so a stored 2500000 is written as 2.5.
-                                            if (adi.ArchiveColumns[lookup].DotType == "7")
-                                            {
-                                                ardi.Value = (Convert.ToDouble(ardi.Value) / 1000000).ToString();
-                                            }
-                                            adr.DataItems.Add(ardi);
+                                            ardi.Value = (Convert.ToDouble(ardi.Value) / 1000000).ToString();
                                         }
+                                        adr.DataItems.Add(ardi);
                                     }
-
-                                    // Rows are matched by DataTimeStamp alone, so two rows in the same
-                                    // second keep only the first; the linear search makes each insert
-                                    // cost the size of the list.
-                                    if (!HasArchiveRow(adr, adi.ArchiveRows))
-                                        adi.ArchiveRows.Add(adr);
-                                    if (!HasArchiveRow(adr, adic.ArchiveRows))
-                                        adic.ArchiveRows.Add(adr);
                                 }
+
+                                // Rows are matched by DataTimeStamp alone, so two rows in the same
+                                // second keep only the first; the linear search makes each insert
+                                // cost the size of the list.
+                                if (!HasArchiveRow(adr, adi.ArchiveRows))
+                                    adi.ArchiveRows.Add(adr);
+                                if (!HasArchiveRow(adr, adic.ArchiveRows))
+                                    adic.ArchiveRows.Add(adr);
                             }
                             WriteArchiveToFile(adic);
                         }
@@ -753,41 +749,39 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                 {
                     if (!adi.MMSArchive)
                     {
-                        using (SQLiteCommand command5 = new SQLiteCommand("SELECT * FROM " + QuoteIdentifier(adi.TableName), conn))
-                        using (SQLiteDataReader s = command5.ExecuteReader())
+                        using SQLiteCommand command5 = new SQLiteCommand("SELECT * FROM " + QuoteIdentifier(adi.TableName), conn);
+                        using SQLiteDataReader s = command5.ExecuteReader();
+                        int columncount = adi.ArchiveColumns.Count;
+                        try
                         {
-                            int columncount = adi.ArchiveColumns.Count;
-                            try
+                            while (s.Read())
                             {
-                                while (s.Read())
+                                ArchiveDataRow adr = new ArchiveDataRow();
+                                adr.ID = s[0].ToString();
+                                Int64 timestamp = s.GetInt64(1);
+                                adr.ExtraUTC = (Int32)timestamp;
+                                adr.UTC = (Int32)(timestamp >> 32);
+                                adr.DataTimeStamp = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+                                adr.DataTimeStamp = adr.DataTimeStamp.AddSeconds(adr.UTC);
+                                for (int i = 2; i < (adi.ArchiveColumns.Count * 2) + 2; i++) //skip us as we already got it
                                 {
-                                    ArchiveDataRow adr = new ArchiveDataRow();
-                                    adr.ID = s[0].ToString();
-                                    Int64 timestamp = s.GetInt64(1);
-                                    adr.ExtraUTC = (Int32)timestamp;
-                                    adr.UTC = (Int32)(timestamp >> 32);
-                                    adr.DataTimeStamp = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-                                    adr.DataTimeStamp = adr.DataTimeStamp.AddSeconds(adr.UTC);
-                                    for (int i = 2; i < (adi.ArchiveColumns.Count * 2) + 2; i++) //skip us as we already got it
+                                    if (i % 2 == 0)
                                     {
-                                        if (i % 2 == 0)
-                                        {
-                                            ArchiveDataItem ardi = new ArchiveDataItem();
-                                            ardi.Value = s[i].ToString();
-                                            int lookup = (i - 2) / 2;
-                                            ardi.Unit = adi.ArchiveColumns[lookup].UnitName;
-                                            adr.DataItems.Add(ardi);
-                                        }
+                                        ArchiveDataItem ardi = new ArchiveDataItem();
+                                        ardi.Value = s[i].ToString();
+                                        int lookup = (i - 2) / 2;
+                                        ardi.Unit = adi.ArchiveColumns[lookup].UnitName;
+                                        adr.DataItems.Add(ardi);
                                     }
-                                    adi.ArchiveRows.Add(adr);
                                 }
+                                adi.ArchiveRows.Add(adr);
                             }
-                            catch (Exception ex)
-                            {
-                                // A read error on one table ends reading that table only; the loop
-                                // goes on with the next archive, and the error is not logged.
-                                var error = ex.Message;
-                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            // A read error on one table ends reading that table only; the loop
+                            // goes on with the next archive, and the error is not logged.
+                            var error = ex.Message;
                         }
                     }
                 }
@@ -805,23 +799,21 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
         {
             try
             {
-                using (SQLiteCommand command = new SQLiteCommand("SELECT id, MAX(version), localname, agname, vtname FROM agt GROUP BY localname", conn))
-                using (SQLiteDataReader datavalue = command.ExecuteReader())
+                using SQLiteCommand command = new SQLiteCommand("SELECT id, MAX(version), localname, agname, vtname FROM agt GROUP BY localname", conn);
+                using SQLiteDataReader datavalue = command.ExecuteReader();
+                int i = 0;
+                while (datavalue.Read())
                 {
-                    int i = 0;
-                    while (datavalue.Read())
-                    {
-                        ArchiveDownloadInfo adi = new ArchiveDownloadInfo();
-                        adi.ID = datavalue[0].ToString();
-                        adi.Max = datavalue[1].ToString();
-                        adi.Name = datavalue[2].ToString();
-                        adi.AGName = datavalue[3].ToString();
-                        adi.TableName = datavalue[4].ToString();
-                        // Inserting at the running index puts SQLite archives at the front of the
-                        // list, ahead of any MMS entries kept by ClearOnlyArchives, in query order.
-                        Archives.Insert(i, adi);
-                        i++;
-                    }
+                    ArchiveDownloadInfo adi = new ArchiveDownloadInfo();
+                    adi.ID = datavalue[0].ToString();
+                    adi.Max = datavalue[1].ToString();
+                    adi.Name = datavalue[2].ToString();
+                    adi.AGName = datavalue[3].ToString();
+                    adi.TableName = datavalue[4].ToString();
+                    // Inserting at the running index puts SQLite archives at the front of the
+                    // list, ahead of any MMS entries kept by ClearOnlyArchives, in query order.
+                    Archives.Insert(i, adi);
+                    i++;
                 }
             }
             catch (Exception ex)
@@ -843,34 +835,30 @@ namespace WPF.PL.WPFMain.Windows.Main.DataVisualization
                 {
                     if (!adi.MMSArchive)
                     {
-                        using (SQLiteCommand command5 =
+                        using SQLiteCommand command5 =
                     new SQLiteCommand("SELECT dot.dompath,dot.doname, dot.dotype, dot.agtid, dot.localname, dot.dompathimport, ldt.fixed " +
                         "FROM dot JOIN ldt ON dot.id = ldt.dotid " +
                         "WHERE ldt.dotid = dot.id " +
                         "AND ldt.leaftype = 2 " +
-                        "AND dot.agtid = @agtid", conn))
+                        "AND dot.agtid = @agtid", conn);
+                        long agtid;
+                        // The archive id is sent as an integer when it parses as one, so it
+                        // compares as a number against dot.agtid; otherwise it is sent as text.
+                        command5.Parameters.AddWithValue("@agtid", long.TryParse(adi.ID, out agtid) ? (object)agtid : adi.ID);
+                        using SQLiteDataReader unitvalue = command5.ExecuteReader();
+                        while (unitvalue.Read())
                         {
-                            long agtid;
-                            // The archive id is sent as an integer when it parses as one, so it
-                            // compares as a number against dot.agtid; otherwise it is sent as text.
-                            command5.Parameters.AddWithValue("@agtid", long.TryParse(adi.ID, out agtid) ? (object)agtid : adi.ID);
-                            using (SQLiteDataReader unitvalue = command5.ExecuteReader())
-                            {
-                                while (unitvalue.Read())
-                                {
-                                    ArchiveColumnInfo ac = new ArchiveColumnInfo();
-                                    ac.DomPath = unitvalue[0].ToString();
-                                    ac.DomName = unitvalue[1].ToString();
-                                    ac.DotType = unitvalue[2].ToString();
-                                    ac.AgtId = unitvalue[3].ToString();
-                                    ac.ColumnName = unitvalue[4].ToString();
-                                    ac.DomPathImport = unitvalue[5].ToString();
-                                    // The unit shown in brackets in the CSV header comes from the
-                                    // ldt.fixed column.
-                                    ac.UnitName = unitvalue[6].ToString();
-                                    adi.ArchiveColumns.Add(ac);
-                                }
-                            }
+                            ArchiveColumnInfo ac = new ArchiveColumnInfo();
+                            ac.DomPath = unitvalue[0].ToString();
+                            ac.DomName = unitvalue[1].ToString();
+                            ac.DotType = unitvalue[2].ToString();
+                            ac.AgtId = unitvalue[3].ToString();
+                            ac.ColumnName = unitvalue[4].ToString();
+                            ac.DomPathImport = unitvalue[5].ToString();
+                            // The unit shown in brackets in the CSV header comes from the
+                            // ldt.fixed column.
+                            ac.UnitName = unitvalue[6].ToString();
+                            adi.ArchiveColumns.Add(ac);
                         }
                     }
                 }
